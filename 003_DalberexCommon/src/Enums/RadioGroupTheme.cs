@@ -1,0 +1,11 @@
+namespace Dalberex.Common.Enums
+{
+    /// <summary>
+    /// Grayscale is 0 and is the default theme value.
+    /// </summary>
+    public enum RadioGroupTheme
+    {
+        Grayscale,
+        Colored,
+    }
+}

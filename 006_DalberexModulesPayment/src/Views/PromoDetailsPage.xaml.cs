@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.CommunityToolkit.Effects;
+using Xamarin.CommunityToolkit.Extensions;
+
+namespace Dalberex.Modules.Payment.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public sealed partial class PromoDetailsPage : ContentPage
+	{
+		public PromoDetailsPage()
+		{
+			// Builds the controls declared in the XAML; without it the page stays empty.
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,127 @@
+using Core.FE.XAM;
+using Core.FE.XAM.ViewModels.Reactive;
+using Core.FE.XAM.Validators.Constants;
+using Dalberex.BE.Common.ApiClient.Vehicle.Models.Request.Driver;
+using Dalberex.BE.Common.ApiClient.Vehicle.Models.Response.Driver;
+using Dalberex.BE.Vehicle.ApiClient.Models.Response.Driver;
+using Dalberex.Common.Models.Booking.Driver;
+using Dalberex.Common.Models.Payment;
+using Dalberex.Common.Services.Pricing.Models.Request;
+using Dalberex.Modules.Vehicle.Models.Booking;
+using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
+using Dalberex.Modules.Vehicle.Models.Response.Booking;
+using Dalberex.Modules.Vehicle.Models.Specs.Payment;
+using Dalberex.Modules.Vehicle.Models.Specs.Profile;
+using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
+using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
+using Dalberex.Modules.Vehicle.Views.Modals.Cancellation.Driver;
+using Prism.AppModel;
+using Prism.Common;
+using Prism.Navigation;
+using ReactiveUI;
+using Syncfusion.SfCalendar.XForms;
+using System;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Dalberex.Modules.Vehicle.ViewModels.Observables;
+using Dalberex.Common.Models.Booking;
+using Dalberex.Common.Models.Payment.PaymentMethods.Models;
+using Dalberex.Modules.Vehicle.Models.Trips;
+using Dalberex.Common.Models.Profile;
+using Dalberex.Common.Models.StartTrip;
+using static Dalberex.Common.UI.Enumerations.UiEnumerations;
+using Enums.NET;
+using Humanizer;
+using Dalberex.Modules.Vehicle.Utils;
+using Dalberex.Common.Services.Popups;
+using Dalberex.Common.Platform.Messages;
+using Dalberex.Common.Models.Calendar;
+using TimeRange = Dalberex.Modules.Vehicle.Models.Calendar.TimeRange;
+using Dalberex.Modules.Hermes.Services.TripTracker;
+using Dalberex.Modules.Vehicle.ViewModels.Specs;
+using Dalberex.BE.Common.ApiClient.Vehicle.Models.Response.Booking;
+using Dalberex.Modules.Vehicle.Models.Adjustment;
+using Dalberex.Modules.Vehicle.Utils.PaymentTransactions;
+using Dalberex.Common.Models;
+using Dalberex.Common.Models.TripTracker;
+
+namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
+{
+    public sealed partial class TripDetailsPageViewModel : ReactivePageViewModel
+    {
+        /// <summary>
+        /// Reads the trip and car codes from the navigation parameters, starts every load and binds
+        /// each result to its property on the main thread. It returns only after each sequence has
+        /// completed.
+        /// </summary>
+        public override async Task OnNavigatingTo(INavigationParameters parameters)
+        {
+            await base.OnNavigatingTo(parameters);
+
+            string detailsTripCode = null;
+            string detailsVehicleCode = null;
+            // A "TripDetails" parameter may be either a DriverTripDetails or a
+            // BaseTripsObservable. Codes taken from it win over the separate "TripCode" and
+            // "VehicleCode" parameters.
+            if (parameters.TryGetValue("TripDetails", out object notNullTripDetails))
+            {
+                detailsTripCode = (notNullTripDetails as DriverTripDetails)?.TripCode ?? (notNullTripDetails as BaseTripsObservable)?.TripCode;
+                detailsVehicleCode = (notNullTripDetails as DriverTripDetails)?.VehicleSummary?.Code ?? (notNullTripDetails as BaseTripsObservable)?.VehicleSummary?.Code;
+            }
+            parameters.TryGetValue("TripCode", out string tripCode);
+            parameters.TryGetValue("VehicleCode", out string vehicleSummaryCode);
+
+            // Takes the first code that is not null, empty or whitespace. If both candidates fail,
+            // the code is null and the loads still start with it.
+            var t1 = tripCode = new[] { detailsTripCode, tripCode }.FirstOrDefault(tripCode => !string.IsNullOrWhiteSpace(tripCode));
+            var enumerable = new[] { detailsVehicleCode, vehicleSummaryCode };
+            var t2 = vehicleSummaryCode = enumerable.FirstOrDefault(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode));
+            // Each sequence below is subscribed once for its property and once more by the await
+            // at the end. With cold observables, each load would therefore run twice.
+            var userPaymentMethodObservables = CreateUserPaymentMethodObservables();
+
+            userPaymentMethodObservables
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(userPaymentMethod => UserPaymentMethod = userPaymentMethod);
+            var tripDetailsObservables = CreateTripDetailsObservable(t1);
+
+            tripDetailsObservables
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(tripDetails => TripDetails = tripDetails);
+            // The car code comes from the loaded trip's VehicleSummary or from the navigation
+            // code, whichever arrives first and is not blank. FirstOrDefaultAsync means the car is
+            // loaded once at most. If neither code is usable, it yields null and the car lookup
+            // runs with a null code.
+            var vehicleDetailsObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.VehicleSummary?.Code).Merge(Observable.Return(t2)).Where(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode)).FirstOrDefaultAsync().SelectMany(vehicleCode => CreateVehicleDetailsObservable(vehicleCode));
+
+            vehicleDetailsObservables
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(vehicleDetails => VehicleDetails = vehicleDetails);
+            // Only a NormalBookingDriver reaches BookingDetails. Any other booking type, or a null
+            // result, sets it to null.
+            var bookingDetailsObservables = from uncastedDriverBookingDetails in (from tripDetails in tripDetailsObservables select tripDetails?.BookingCode).SelectMany(bookingCode => CreateBookingDetailsObservable(bookingCode))
+                                            select uncastedDriverBookingDetails is NormalBookingDriver ? uncastedDriverBookingDetails as NormalBookingDriver : null;
+            bookingDetailsObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(driverBookingDetails => BookingDetails = driverBookingDetails);
+            // Invoices and the owner profile run off each trip result, even when the trip result
+            // is null. In that case a null booking code or owner id is passed on.
+            var bookingInvoicesObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.BookingCode).SelectMany(bookingCode => CreateBookingInvoicesObservable(bookingCode));
+            bookingInvoicesObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(bookingInvoices => InvoiceDetails = bookingInvoices);
+            var ownerDataObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.OwnerId).SelectMany(ownerId => CreateOwnerDataObservable(ownerId));
+            ownerDataObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ownerProfile => OwnerData = ownerProfile);
+
+            // Each await yields the sequence's last value and throws if that sequence fails. A
+            // failure in an earlier await stops the later ones from being awaited.
+            await userPaymentMethodObservables;
+            await tripDetailsObservables;
+            await vehicleDetailsObservables;
+            await bookingDetailsObservables;
+            await bookingInvoicesObservables;
+            await ownerDataObservables;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
+{
+    public sealed partial class OwnerProfilePage
+    {
+    }
+}

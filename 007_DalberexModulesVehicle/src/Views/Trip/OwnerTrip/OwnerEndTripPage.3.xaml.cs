@@ -1,0 +1,11 @@
+using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OwnerEndTripPage : ContentPage
+    {
+    }
+}

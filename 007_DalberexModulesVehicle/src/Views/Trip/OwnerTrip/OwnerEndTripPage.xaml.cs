@@ -1,0 +1,14 @@
+using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip;
+using Dalberex.Modules.Vehicle.Views.Bases;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OwnerEndTripPage : ContentPage {
+        public OwnerEndTripPage() {
+            // Named XAML elements stay null until this call builds the view tree.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Core.FE.XAM.Pages;
+
+namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip;
+
+public partial class TripsPage : TabbedContentPage
+{
+}
