@@ -107,6 +107,11 @@ namespace Dalberex.Common.Settings
             Payment = new PaymentSettings();
 
             SetEnvironment(EnvironmentMode.Production);
+            var server = Environment.GetEnvironmentVariable("DALBEREX_SERVER")?.Split(':');
+            if (server?.Length == 2)
+            {
+                (BaseServerUrl, BaseServerPort) = (server[0], int.Parse(server[1]));
+            }
 
             // A new ID on each process start, e.g. "Anon" plus a 36-character hyphenated GUID. It
             // is not stored, so it changes every launch.
