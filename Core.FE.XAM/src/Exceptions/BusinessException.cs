@@ -1,0 +1,27 @@
+using System;
+
+namespace Core.FE.XAM.Exceptions
+{
+    public class BusinessException : Exception
+    {
+        public BusinessException(int errorCode) : this(errorCode, null)
+        {
+        }
+
+        public BusinessException(int errorCode, string message) : base(message ?? $"Business error {errorCode}")
+        {
+            ErrorCode = errorCode;
+        }
+
+        public int ErrorCode { get; }
+
+        public string ErrorTitle { get; set; }
+    }
+
+    internal sealed class UnauthorizedException : Exception
+    {
+        public UnauthorizedException(string message) : base(message)
+        {
+        }
+    }
+}
