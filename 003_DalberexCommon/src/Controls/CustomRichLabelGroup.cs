@@ -129,7 +129,7 @@ public sealed class CustomRichLabelGroup : Grid
         }
 
         // Unhook before clearing so the old labels no longer call back into this group.
-        view.Children.OfType<RichLabel>().ForEach(d => { d.TappedChanged -= view.OnTappedChanged; });
+        view.Children.OfType<ImageRichLabel>().ForEach(d => { d.TappedChanged -= view.OnTappedChanged; });
         view.Children.Clear();
 
         if (newValue is IList newSource)
@@ -143,7 +143,7 @@ public sealed class CustomRichLabelGroup : Grid
                 var leftImageSource = item.GetType()?.GetProperty("Images")?.GetValue(item, null) as ImageSource;
                 var rightImgSource = item.GetType()?.GetProperty("Image")?.GetValue(item, null) as Core.FE.XAM.Models.Image;
 
-                var itemView = new RichLabel
+                var itemView = new ImageRichLabel
                 {
                     Index = index,
                     Text = dataSource,
@@ -172,7 +172,7 @@ public sealed class CustomRichLabelGroup : Grid
     /// </summary>
     private void OnTappedChanged(object? sender, bool e)
     {
-        if (sender is not RichLabel item)
+        if (sender is not ImageRichLabel item)
         {
             return;
         }

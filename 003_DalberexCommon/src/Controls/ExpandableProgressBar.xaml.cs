@@ -1,7 +1,6 @@
 using Core.FE.XAM.Extensions;
 using Core.FE.XAM.Logging;
 using System;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -17,11 +17,11 @@ namespace Dalberex.Common.Controls
         /// Rebuilt on every ItemsSource change. Each button's Index equals its position here, from
         /// 0 to count - 1.
         /// </summary>
-        public ObservableCollection<HelpCenterRadioButton> Items;
+        public ObservableCollection<CustomCheckbox> Items;
 
         public HelpCenterRadioButtonGroup()
         {
-            Items = new ObservableCollection<HelpCenterRadioButton>();
+            Items = new ObservableCollection<CustomCheckbox>();
         }
 
         public static readonly BindableProperty RadioGroupThemeProperty =
@@ -157,12 +157,12 @@ namespace Dalberex.Common.Controls
                 var itemVehicleText = string.IsNullOrWhiteSpace(control.VehicleText) ? null :
                     (string)item?.GetType()?.GetProperty(control.VehicleText)?.GetValue(item);
 
-                var radioButton = new HelpCenterRadioButton
+                var radioButton = new CustomCheckbox
                 {
                     Index = count,
                     Text = itemName,
                     SubText = itemSubText,
-                    VehicleText = itemVehicleText,
+                    SecondTitle = itemVehicleText,
                     ImageSource = control.DeselectedImage
                 };
 
@@ -202,7 +202,7 @@ namespace Dalberex.Common.Controls
         /// </summary>
         private void OnCheckedChanged(object sender, bool e)
         {
-            if (!(sender is HelpCenterRadioButton button))
+            if (!(sender is CustomCheckbox button))
             {
                 return;
             }

@@ -44,7 +44,7 @@ namespace Dalberex.Common.Controls
 
         
         public static readonly BindableProperty SelectedIndexProperty =
-            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(CustomImageBoxView), -1, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(ImageBox), -1, BindingMode.TwoWay);
         
         public int SelectedIndex
         {

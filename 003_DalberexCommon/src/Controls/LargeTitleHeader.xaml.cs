@@ -348,7 +348,7 @@ namespace Dalberex.Common.Controls
                 View.MarginProperty.PropertyName,
                 View.HorizontalOptionsProperty.PropertyName,
                 View.VerticalOptionsProperty.PropertyName,
-                Layout.PaddingProperty.PropertyName,
+                Xamarin.Forms.Layout.PaddingProperty.PropertyName,
                 Label.TextProperty.PropertyName,
                 Label.FormattedTextProperty.PropertyName,
                 Label.HorizontalTextAlignmentProperty.PropertyName,

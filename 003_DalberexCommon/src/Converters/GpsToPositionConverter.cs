@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Dalberex.Common.Models.Address;
 using Xamarin.Forms;
-using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Dalberex.Common.Converters
 {

@@ -17,6 +17,22 @@ namespace Dalberex.Common.Enums
         Guest = 2,
 
         [Description("GuestOwner")]
-        GuestOwner = 3
+        GuestOwner = 3,
+        [Description("None")]
+        None = -1,
+        [Description("Both")]
+        Both = 4,
+        [Description("Admin")]
+        Admin = 5,
+        [Description("CustomerCare")]
+        CustomerCare = 6,
+        [Description("Company")]
+        Company = 7,
+        [Description("PartnerAdmin")]
+        PartnerAdmin = 8,
+        [Description("Receptionist")]
+        Receptionist = 9,
+        [Description("Accountant")]
+        Accountant = 10
     }
 }

@@ -1,6 +1,6 @@
 using Dalberex.Common.Models.Address;
 
-using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Dalberex.Common.Extensions
 {

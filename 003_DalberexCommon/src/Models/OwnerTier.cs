@@ -1,4 +1,3 @@
-using Dalberex.Common.Abstractions;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Resources;
 using Newtonsoft.Json;

@@ -12,6 +12,7 @@ using Dalberex.Common.Models.Address;
 using GoogleApi.Entities.Common.Enums;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
+using Address = Plugin.Geolocator.Abstractions.Address;
 using Prism.Ioc;
 using Position = Dalberex.Common.Models.Address.Position;
 

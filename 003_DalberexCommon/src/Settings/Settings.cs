@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using Core.FE.XAM.Enums;
 using Core.FE.XAM.Managers;
+using Core.FE.XAM.Services;
 using Dalberex.Common.Enums;
 using Segment.Model;
 
@@ -112,6 +113,7 @@ namespace Dalberex.Common.Settings
             {
                 (BaseServerUrl, BaseServerPort) = (server[0], int.Parse(server[1]));
             }
+            DataService.Configure(BaseServerUrl, BaseServerPort, BaseApiUrl, CaseStrategy);
 
             // A new ID on each process start, e.g. "Anon" plus a 36-character hyphenated GUID. It
             // is not stored, so it changes every launch.

@@ -34,4 +34,8 @@ namespace Syncfusion.SfRangeSlider.XForms
 
         public void MoveThumb(double value) => Value = System.Math.Max(Minimum, System.Math.Min(Maximum, value));
     }
+
+    public class Items
+    {
+    }
 }

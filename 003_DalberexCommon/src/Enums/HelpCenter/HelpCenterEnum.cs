@@ -41,5 +41,7 @@ namespace Dalberex.Common.Enums.HelpCenter
         /// </summary>
         [Description("Ts")]
         TripsTS = 14,
+        [Description("GenCon")]
+        ContactDalberexMe = 15,
     }
 }

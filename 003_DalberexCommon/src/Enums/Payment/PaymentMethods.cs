@@ -8,6 +8,9 @@ namespace Dalberex.Common.Enums.Payment
         DalberexCredit = -1,
         FawryPOS = 0,
         CreditCard = 1,
-        InternationalCreditCard = 2
+        InternationalCreditCard = 2,
+        PayToMobile = 3,
+        Cash = 4,
+        Unknown = -2
     }
 }

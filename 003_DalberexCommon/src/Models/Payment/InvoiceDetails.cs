@@ -60,7 +60,7 @@ namespace Dalberex.Common.Models.Payment
         /// This is nullable. When it is absent, IsPaymentFailed returns false whatever the status.
         /// </summary>
         [Reactive, JsonProperty("payment_method")]
-        public PaymentMethods? PaymentMethod { get; set; }
+        public Enums.Payment.PaymentMethods? PaymentMethod { get; set; }
 
         [Reactive, JsonProperty("price_boost")]
         public bool PriceBoost { get; set; }
@@ -162,7 +162,7 @@ namespace Dalberex.Common.Models.Payment
 
         // Payment failed if payment method is card or pay to mobile and status is pending or open or partially settled
 
-        public bool IsPaymentFailed() => PaymentMethod is PaymentMethods.Card or PaymentMethods.PayToMobile &&
+        public bool IsPaymentFailed() => PaymentMethod is Enums.Payment.PaymentMethods.CreditCard or Enums.Payment.PaymentMethods.PayToMobile &&
             Status is TransactionStatus.Pending or TransactionStatus.Open or TransactionStatus.PartiallySettled;
     }
 }

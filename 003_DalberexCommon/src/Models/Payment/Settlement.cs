@@ -24,7 +24,7 @@ namespace Dalberex.Common.Models.Payment
 
         [Reactive]
         [JsonProperty("payment_method")]
-        public PaymentMethods PaymentMethod { get; set; }
+        public Enums.Payment.PaymentMethods PaymentMethod { get; set; }
 
         /// <summary>
         /// The C# name differs from the JSON key "credit_code", so only the key must match the

@@ -2,6 +2,8 @@ using Dalberex.Common.Enums.Payment;
 
 namespace Dalberex.Common.Models.Payment.PaymentMethods
 {
+    using PaymentMethods = Dalberex.Common.Enums.Payment.PaymentMethods;
+
     public class CreditCardObserv
     {
         #region Properties

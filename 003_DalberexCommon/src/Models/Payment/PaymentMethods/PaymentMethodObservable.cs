@@ -8,6 +8,8 @@ using Prism.Mvvm;
 
 namespace Dalberex.Common.Models.Payment.PaymentMethods
 {
+    using PaymentMethods = Dalberex.Common.Enums.Payment.PaymentMethods;
+
     public sealed class PaymentMethodObservable : BindableBase
     {
         #region Members

@@ -8,7 +8,7 @@ namespace Dalberex.Common.Services.Abstractions.Interfaces
     /// </summary>
     public interface IAdjustEventTracker
     {
-        void Track(string userId, string eventName, IDictionary<string, object> properties, IDictionary<string, object> options);
+        void Track(string userId, string eventName, IDictionary<string, object> properties, IDictionary<string, object> options = null);
     }
 
 }

@@ -9,6 +9,6 @@ namespace Dalberex.Common.Services.Abstractions.Interfaces
 	{
 		void Identify(string userId, string email, string firstName, string lastName, string phone);
 		void Logout();
-		void Track(string userId, string eventName, IDictionary<string, object> properties, IDictionary<string, object> options);
+		void Track(string userId, string eventName, IDictionary<string, object> properties, IDictionary<string, object> options = null);
 	}
 }

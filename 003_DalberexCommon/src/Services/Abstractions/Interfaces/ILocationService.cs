@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Dalberex.Common.Events.PlacesSearch;
 using Dalberex.Common.Models.Address;
 using Dalberex.Common.Models.PlacesSearch;
 

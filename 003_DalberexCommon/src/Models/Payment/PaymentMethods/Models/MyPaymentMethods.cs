@@ -2,6 +2,8 @@ using Dalberex.Common.Enums.Payment;
 
 namespace Dalberex.Common.Models.Payment.PaymentMethods.Models
 {
+    using PaymentMethods = Dalberex.Common.Enums.Payment.PaymentMethods;
+
     public sealed class MyPaymentMethods
     {
         #region Properties

@@ -1,0 +1,9 @@
+namespace Dalberex.Common.Enums
+{
+    public enum PaymentType
+    {
+        TripPayout,
+        Payment,
+        CreditNote
+    }
+}

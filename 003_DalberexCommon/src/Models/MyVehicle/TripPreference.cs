@@ -1,0 +1,36 @@
+using Core.FE.XAM.Models;
+
+namespace Dalberex.Common.Models.MyVehicle
+{
+    public class TripPreference
+    {
+        public string VehicleCode { get; set; }
+        public int DailyRate { get; set; }
+        public double TotalDailyRate { get; set; }
+        public int? ProposedDailyRate { get; set; }
+        public double MinTripDays { get; set; }
+        public int? LimitRentalDays { get; set; }
+        public int? MaxTripDays { get; set; }
+        public double AdvanceNoticeInDays { get; set; }
+        public string BlockedStartTime { get; set; }
+        public string BlockedEndTime { get; set; }
+        public bool WeeklyDiscount { get; set; }
+        public bool FortnightlyDiscount { get; set; }
+        public bool MonthlyDiscount { get; set; }
+
+        public bool IsBlockedTimesSet => !string.IsNullOrWhiteSpace(BlockedStartTime) && !string.IsNullOrWhiteSpace(BlockedEndTime);
+
+        public bool IsValid => DailyRate > 0 && MinTripDays > 0;
+    }
+
+    public class Insurance
+    {
+        public string ProviderName { get; set; }
+        public string ExpiryDate { get; set; }
+        public string ImageCode { get; set; }
+        public Image Image { get; set; }
+
+        public bool IsValid => !string.IsNullOrWhiteSpace(ProviderName) && !string.IsNullOrWhiteSpace(ExpiryDate)
+            && !string.IsNullOrWhiteSpace(ImageCode ?? Image?.ImageCode);
+    }
+}

@@ -1,0 +1,16 @@
+namespace Dalberex.Common.Models
+{
+    public class UserVerificationStatus
+    {
+        public bool IsProfileImageRequired { get; set; }
+        public bool IsIdentificationDocumentRequired { get; set; }
+        public bool IsDriversLicenseRequired { get; set; }
+        public bool IsPaymentRequired { get; set; }
+        public bool IsExtraDocumentsActionRequired { get; set; }
+        public bool IsDocumentsActionRequired { get; set; }
+        public bool IsExtraAvailable { get; set; }
+        public bool IsOwnerOptionalStepCompleted { get; set; }
+        public bool IsUseroOptionalStepCompleted { get; set; }
+        public int AllDocumentsStepCompletedPercent { get; set; }
+    }
+}

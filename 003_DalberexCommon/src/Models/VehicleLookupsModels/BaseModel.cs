@@ -1,0 +1,20 @@
+namespace Dalberex.Common.Models.VehicleLookupsModels
+{
+    public sealed class BaseModel
+    {
+        public string ModelCode { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsValid => !string.IsNullOrWhiteSpace(ModelCode);
+
+        public BaseModel()
+        {
+        }
+
+        public BaseModel(string modelCode)
+        {
+            ModelCode = modelCode;
+        }
+    }
+}

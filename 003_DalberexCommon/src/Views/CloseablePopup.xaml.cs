@@ -1,0 +1,14 @@
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms.Xaml;
+
+namespace Dalberex.Common.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public sealed partial class CloseablePopup : PopupPage
+    {
+        public CloseablePopup()
+        {
+            InitializeComponent();
+        }
+    }
+}
