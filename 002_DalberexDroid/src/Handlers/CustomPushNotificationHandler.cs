@@ -13,6 +13,8 @@ using Java.Util;
 
 namespace Dalberex.Droid.Handlers
 {
+    using Resources = Android.Content.Res.Resources;
+
     /// <summary>
     /// Builds and posts the system notification itself. It reaches private members of
     /// DefaultPushNotificationHandler and PushNotificationManager through reflection.

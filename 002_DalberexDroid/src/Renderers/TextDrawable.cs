@@ -16,7 +16,7 @@ namespace Dalberex.Droid.Renderers
         /// <summary>
         /// This must be set before Draw runs, because Draw reads it without a null check.
         /// </summary>
-        public Pattern Pattern { get; set; } = null!;
+        public Pattern Pattern { get; set; }
 
         public TextDrawable(Color color) : base(color)
         {
@@ -43,7 +43,7 @@ namespace Dalberex.Droid.Renderers
 
             // If both flags are set, centring wins over Right. For example, bounds 0..100 and text
             // 0..40 give x = 50 - 20 = 30.
-            if ((textAlign & TextAlign.CenterHorizontal) == TextAlign.CenterHorizontal)
+            if ((textAlign & TextAlign.HCenter) == TextAlign.HCenter)
             {
                 x = Bounds.CenterX() - Math.Abs(textBounds.CenterX());
             }
@@ -56,7 +56,7 @@ namespace Dalberex.Droid.Renderers
             // size puts the glyph tops at Bounds.Top.
             var y = Bounds.Top + Math.Abs(textBounds.Top);
 
-            if ((textAlign & TextAlign.Center) == TextAlign.Center)
+            if ((textAlign & TextAlign.VCenter) == TextAlign.VCenter)
             {
                 y = Bounds.CenterY() + Math.Abs(textBounds.CenterY());
             }
