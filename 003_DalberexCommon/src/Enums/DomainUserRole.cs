@@ -12,6 +12,9 @@ namespace Dalberex.Common.Enums
         [Description("CarOwner")]
         CarOwner = 1,
         [Description("Both")]
-        Both = 2
+        Both = 2,
+        None = -1,
+        User = 3,
+        Guest = 4
     }
 }

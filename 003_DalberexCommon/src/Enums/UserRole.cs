@@ -33,6 +33,10 @@ namespace Dalberex.Common.Enums
         [Description("Receptionist")]
         Receptionist = 9,
         [Description("Accountant")]
-        Accountant = 10
+        Accountant = 10,
+        DriverProxy = 11,
+        GuestAndUserMode = 12,
+        User = 13,
+        GuestMode = 14
     }
 }

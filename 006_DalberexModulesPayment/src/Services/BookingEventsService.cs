@@ -5,6 +5,7 @@ using Core.FE.XAM.Models;
 using Core.FE.XAM.Services;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Dalberex.Modules.Payment.Models.Booking;
+using SeasonalPriceInfo = Dalberex.Common.Models.SeasonalPriceInfo;
 
 namespace Dalberex.Modules.Payment.Services
 {

@@ -11,6 +11,7 @@ using Dalberex.Common.Models.Booking.OwnerBooking;
 using Dalberex.Common.Models.Payment;
 using Dalberex.Common.Models.Payment.BookingInvoice;
 using Dalberex.Modules.Payment.Models.Booking;
+using SeasonalPriceInfo = Dalberex.Common.Models.SeasonalPriceInfo;
 
 namespace Dalberex.Modules.Payment.Services
 {
@@ -244,7 +245,7 @@ namespace Dalberex.Modules.Payment.Services
             // Status code 12 is listed as allowed, so a response with that code is handled as
             // accepted rather than as an error.
             return DataService.Post<bool>("payment/booking_events",
-                "update_user_invitation_code", invitationCode, allowedStatusCodes: new List<int>
+                "update_user_invitation_code", invitationCode, expectedResponses: new List<int>
                 {
                     12
                 });

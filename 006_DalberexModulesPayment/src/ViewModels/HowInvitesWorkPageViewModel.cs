@@ -250,9 +250,9 @@ namespace Dalberex.Modules.Payment.ViewModels
             {
                 // Price categories are subscribed to twice, once per table, so the service may be
                 // queried once for each subscription.
-                var priceCategories = _paymentService.GetPriceCategories().Select(x => x.Data);
-                var driverReferralConfigurations = _paymentService.GetDriverReferralConfig().Select(x => x.Data);
-                var ownerReferralConfigurations = _paymentService.GetOwnerReferralConfig().Select(x => x.Data);
+                var priceCategories = Observable.FromAsync(() => _paymentService.GetPriceCategories()).Select(x => x.Data);
+                var driverReferralConfigurations = Observable.FromAsync(() => _paymentService.GetDefaultDriverReferralConfigurations()).Select(x => x.Data);
+                var ownerReferralConfigurations = Observable.FromAsync(() => _paymentService.GetDefaultOwnerReferralConfigurations()).Select(x => x.Data);
 
                 // CombineLatest waits until both streams have produced a value, then rebuilds the
                 // table whenever either changes; until then the default table set in the

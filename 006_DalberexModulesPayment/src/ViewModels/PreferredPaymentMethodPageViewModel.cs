@@ -221,17 +221,17 @@ namespace Dalberex.Modules.Payment.ViewModels
 
             // A null record is treated as PendingDetails, so a user with no record yet can edit.
             // Unlisted status values lock editing.
-            criminalRecordChanged.Select(criminalRecord => (criminalRecord?.VerificationStatus ?? (int) VerificationStatus.PendingDetails) switch
+            criminalRecordChanged.Select(criminalRecord => (criminalRecord?.VerificationStatus ?? (int) VerificationStatus.NotSubmitted) switch
                                          {
-                                             (int) VerificationStatus.PendingDetails => true,
+                                             (int) VerificationStatus.NotSubmitted => true,
 
-                                             (int) VerificationStatus.PendingVerification => false,
+                                             (int) VerificationStatus.Submitted => false,
 
-                                             (int) VerificationStatus.InReview => false,
+                                             (int) VerificationStatus.Resubmitted => false,
 
                                              (int) VerificationStatus.Rejected => true,
 
-                                             (int) VerificationStatus.Missing => true,
+                                             (int) VerificationStatus.Expired => true,
 
                                              (int) VerificationStatus.Verified => false,
 
@@ -249,7 +249,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                                                                                      // A loaded criminal record's status overrides the
                                                                                      // status kept in user settings. With neither
                                                                                      // present, the status falls back to PendingDetails.
-                                                                                     return criminalRecord == null ? userSettings?.SupportingDocumentStatus ?? VerificationStatus.PendingDetails : (VerificationStatus) criminalRecord.VerificationStatus;
+                                                                                     return criminalRecord == null ? userSettings?.SupportingDocumentStatus ?? VerificationStatus.NotSubmitted : (VerificationStatus) criminalRecord.VerificationStatus;
                                                                                  });
 
             this.WhenAnyValue(vm => vm.IsPartOfProcess)
@@ -267,15 +267,15 @@ namespace Dalberex.Modules.Payment.ViewModels
                             // including unlisted ones, shows submit.
                             return supportingDocumentStatus switch
                                    {
-                                       VerificationStatus.PendingVerification => CommonResource.submit,
+                                       VerificationStatus.Submitted => CommonResource.submit,
 
-                                       VerificationStatus.PendingDetails => CommonResource.submit,
+                                       VerificationStatus.NotSubmitted => CommonResource.submit,
 
-                                       VerificationStatus.InReview => CommonResource.submit,
+                                       VerificationStatus.Resubmitted => CommonResource.submit,
 
                                        VerificationStatus.Rejected => CommonResource.reSubmit,
 
-                                       VerificationStatus.Missing => CommonResource.reSubmit,
+                                       VerificationStatus.Expired => CommonResource.reSubmit,
 
                                        VerificationStatus.Verified => CommonResource.submit,
 
@@ -408,13 +408,13 @@ namespace Dalberex.Modules.Payment.ViewModels
                                                             IsCreditSelected = false;
                                                             break;
 
-                                                        case Common.Enums.Payment.PaymentMethods.Deferred:
+                                                        case Common.Enums.Payment.PaymentMethods.FawryPOS:
 
                                                             IsCashSelected  = true;
                                                             IsCreditSelected = false;
                                                             break;
 
-                                                        case Common.Enums.Payment.PaymentMethods.Credit:
+                                                        case Common.Enums.Payment.PaymentMethods.CreditCard:
 
                                                             IsCashSelected  = false;
                                                             IsCreditSelected = true;
@@ -481,9 +481,9 @@ namespace Dalberex.Modules.Payment.ViewModels
 
             // Capturing a document is allowed only in PendingDetails, Rejected or Missing.
             // Pending, in-review and verified documents cannot be replaced from here.
-            var captureSupportedDocumentsCommandCanExecute = NoCommandsIsExecuting.CombineLatest(supportingDocumentStatusUpdated.Select(verificationStatus => verificationStatus == VerificationStatus.PendingDetails ||
+            var captureSupportedDocumentsCommandCanExecute = NoCommandsIsExecuting.CombineLatest(supportingDocumentStatusUpdated.Select(verificationStatus => verificationStatus == VerificationStatus.NotSubmitted ||
                                                                                                                                                     verificationStatus == VerificationStatus.Rejected ||
-                                                                                                                                                    verificationStatus == VerificationStatus.Missing))
+                                                                                                                                                    verificationStatus == VerificationStatus.Expired))
                                                                                   .Select(ReactiveHelpers.CanExecuteCombiner);
 
             CaptureSupportedDocumentsCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteCaptureSupportedDocumentsCommand,
@@ -570,7 +570,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 UserDocumentStatusTracker                    = userDocumentStatusTracker;
                 // The payment step is marked Processing while the page is open. Skip and submit
                 // later move it to Suspended or Submitted.
-                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Processing;
+                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Current;
             }
 
             // Settings must load first because the driver profile request needs the user id.
@@ -616,7 +616,7 @@ namespace Dalberex.Modules.Payment.ViewModels
             // step is reset to NotRun. IsPartOfProcess being true means the tracker is present.
             if (isFromAddNewCompany && IsPartOfProcess)
             {
-                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.NotRun;
+                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.None;
             }
         }
 
@@ -640,7 +640,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 Analytics.Client.Track(selfDrivenUserSettings.GetSanitizedUserSettingsSegmentId(), "Skip Preferred Payment Method", Settings.SegmentContext);
 
                 // Set the payment action status as suspended.
-                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Suspended;
+                UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Skipped;
 
                 // Navigate to thank you page.
                 await NavigationService.NavigateAsync("Identity_VerificationThankYou", new NavigationParameters
@@ -672,7 +672,7 @@ namespace Dalberex.Modules.Payment.ViewModels
 
             // All is true on an empty list as well. So with no saved cards, selecting card goes
             // straight into the add-card flow.
-            if (CreditCards.All(card => card.Data.Code == Common.Enums.Payment.PaymentMethods.Credit.AsString()))
+            if (CreditCards.All(card => card.Data.Code == Common.Enums.Payment.PaymentMethods.CreditCard.AsString()))
             {
                 await AddNewCreditCardCommand.Execute();
             }
@@ -776,7 +776,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 }
                 else
                 {
-                    await _creditCardServices.UpdateUserPaymentMethod(Common.Enums.Payment.PaymentMethods.Credit);
+                    await _creditCardServices.UpdateUserPaymentMethod(Common.Enums.Payment.PaymentMethods.CreditCard, null);
 
                     // Check if it's a process of registration or a profile editing.
                     if (IsPartOfProcess)
@@ -825,11 +825,11 @@ namespace Dalberex.Modules.Payment.ViewModels
                 var userSettings = await _userSettingsManager.GetSettings();
                 userSettings.IsSupportingDocumentSubmitted = true;
                 userSettings.IsSupportingDocumentVerified = false;
-                userSettings.SupportingDocumentStatus = VerificationStatus.PendingVerification;
+                userSettings.SupportingDocumentStatus = VerificationStatus.Submitted;
 
                 await _userSettingsManager.UpdateProfile(userSettings);
 
-                Analytics.Client.Track(userSettings.GetSanitizedUserSettingsSegmentId(), "Criminal Record Submitted", userSettings.GetUserDataProperties()
+                Analytics.Client.Track(userSettings.GetSanitizedUserSettingsSegmentId(), "Criminal Record Submitted", ModelToSegmentPropertiesConverter.GetUserDataProperties(userSettings)
                                                                                                                                  .Flatten(), Settings.SegmentContext);
 
                 // Check if it's a process of registration or a profile editing.
@@ -841,7 +841,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 {
                     // In the registration process, the step is marked Submitted before the tracker
                     // is passed on to the thank-you page.
-                    UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Submitted;
+                    UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Completed;
 
                     await NavigationService.NavigateAsync("Identity_VerificationThankYou", new NavigationParameters
                                                                                            {
@@ -860,7 +860,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 }
                 else
                 {
-                    UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Submitted;
+                    UserDocumentStatusTracker.PaymentActionStatus = ActionStatus.Completed;
 
                     await NavigationService.NavigateAsync("Identity_VerificationThankYou", new NavigationParameters
                                                                                            {

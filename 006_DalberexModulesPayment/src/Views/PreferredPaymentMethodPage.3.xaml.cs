@@ -13,10 +13,7 @@ namespace Dalberex.Modules.Payment.Views
 	public sealed partial class PreferredPaymentMethodPage : ReactiveContentPage<PreferredPaymentMethodPageViewModel>
     {
 
-        public PreferredPaymentMethodPage ()
-		{
-			InitializeComponent ();
-		}
+        public static DataTemplate CreditCardItemTemplate { get; } = new DataTemplate(CreateCreditCardItemView);
 
         /// <summary>
         /// Builds one saved-card tile for a list; bindings resolve against each item, so the item

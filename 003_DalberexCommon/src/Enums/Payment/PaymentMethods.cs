@@ -11,6 +11,7 @@ namespace Dalberex.Common.Enums.Payment
         InternationalCreditCard = 2,
         PayToMobile = 3,
         Cash = 4,
-        Unknown = -2
+        Unknown = -2,
+        Package = 5
     }
 }

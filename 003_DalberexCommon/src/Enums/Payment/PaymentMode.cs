@@ -10,6 +10,7 @@ namespace Dalberex.Common.Enums.Payment
         [Description("Payable")]
         Payable,
         [Description("Receivable")]
-        Receivable
+        Receivable,
+        Offline
     }
 }

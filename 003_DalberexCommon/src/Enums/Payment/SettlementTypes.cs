@@ -11,6 +11,8 @@ namespace Dalberex.Common.Enums.Payment
         /// </summary>
         Payment,    
         Invoice,     
-        CreditNote
+        CreditNote,
+        ForLateReturn,
+        ForExtension
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.Enums;
@@ -108,7 +109,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                         {
                             Dalberex.Common.Enums.UserRole.Driver => DomainUserRole.Driver,
                             Dalberex.Common.Enums.UserRole.None => DomainUserRole.None,
-                            Dalberex.Common.Enums.UserRole.Rider => DomainUserRole.None,
+                            Dalberex.Common.Enums.UserRole.Guest => DomainUserRole.None,
                             Dalberex.Common.Enums.UserRole.DriverProxy => DomainUserRole.Driver,
                             _ => DomainUserRole.None
                         })

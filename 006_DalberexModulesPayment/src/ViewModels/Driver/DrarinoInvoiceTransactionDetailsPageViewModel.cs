@@ -8,7 +8,6 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Core.FE.Common.Extensions;
 using Core.FE.XAM.Enums;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Resources;
@@ -25,7 +24,6 @@ using Dalberex.Common.Models.Trips;
 using Dalberex.Common.Services.Abstractions.Interfaces;
 using Dalberex.Modules.Payment.Models.Booking;
 using Dalberex.Modules.Payment.Models.Observables;
-using Dalberex.Modules.Payment.ServiceModels.Requests.Payment;
 using Dalberex.Modules.Payment.Services;
 using Prism.Commands;
 using Prism.Navigation;
@@ -144,14 +142,14 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
             // member becomes null. That keeps CanTryPaymentAgain false instead of throwing.
             var transactionStatus = this
                 .WhenAnyValue(vm => vm.DrarinoTransaction.TransactionStatus)
-                .Select(x => Enums.TryParse(x.ToString(CultureInfo.InvariantCulture), false, out TransactionStatus value, EnumFormat.UnderlyingValue) ? (TransactionStatus?)value : default)
+                .Select(x => EnumsNET.Enums.TryParse(x.ToString(CultureInfo.InvariantCulture), false, out TransactionStatus value, EnumFormat.UnderlyingValue) ? (TransactionStatus?)value : default)
                 .StartWith((TransactionStatus?)default);
             
             // This is parsed the same way as the status, so an unknown mode number becomes null
             // and no retry is offered.
             var transactionMode = this
                 .WhenAnyValue(vm => vm.DrarinoTransaction.TransactionMode)
-                .Select(x => Enums.TryParse(x.ToString(CultureInfo.InvariantCulture), false, out PaymentMode value, EnumFormat.UnderlyingValue) ? (PaymentMode?)value : default)
+                .Select(x => EnumsNET.Enums.TryParse(x.ToString(CultureInfo.InvariantCulture), false, out PaymentMode value, EnumFormat.UnderlyingValue) ? (PaymentMode?)value : default)
                 .StartWith((PaymentMode?)default);
             
             // --
@@ -164,8 +162,8 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 )
                 .Select(changed =>
                     changed.Item3 is PaymentMode.Offline &&
-                    changed.Item1 is PaymentMethods.Card &&
-                    changed.Item2 is TransactionStatus.Unpaid or TransactionStatus.Cancelled or TransactionStatus.PartiallyPaid )
+                    changed.Item1 is PaymentMethods.CreditCard &&
+                    changed.Item2 is TransactionStatus.Open or TransactionStatus.Cancelled or TransactionStatus.PartiallySettled )
                 .ToPropertyEx(this, vm => vm.CanTryPaymentAgain)
                 .DisposeWith(Disposal);
             
@@ -250,7 +248,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                         if ( settlement.Type is SettlementTypes.ForLateReturn or SettlementTypes.ForExtension )
                         {
                             result.Add(
-                                new PaymentMethodObservable(PaymentMethods.Undefined, null,
+                                new PaymentMethodObservable(PaymentMethods.Unknown, null,
                                     settlement.SettledAmount.ToString(CultureInfo.InvariantCulture)
                                         .ConvertToCurrentCulture()));
 
@@ -267,15 +265,15 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                                             .ConvertToCurrentCulture()));
                                 break;
 
-                            case PaymentMethods.Undefined:
-                                result.Add( new PaymentMethodObservable(PaymentMethods.Undefined, null, settlement.SettledAmount.ToString(CultureInfo.InvariantCulture).ConvertToCurrentCulture()));
+                            case PaymentMethods.Unknown:
+                                result.Add( new PaymentMethodObservable(PaymentMethods.Unknown, null, settlement.SettledAmount.ToString(CultureInfo.InvariantCulture).ConvertToCurrentCulture()));
                                 break;
                             
-                            case PaymentMethods.Card:
+                            case PaymentMethods.CreditCard:
                                 // The card is matched by code against the user's saved cards. When
                                 // the card or the card list is missing, the entry is still added
                                 // with a null card.
-                                result.Add(new PaymentMethodObservable(PaymentMethods.Card,
+                                result.Add(new PaymentMethodObservable(PaymentMethods.CreditCard,
                                     changed.Item2?.Cards?.Cards?.FirstOrDefault(card => card.Code == settlement.CreditCardCode),
                                     settlement.SettledAmount.ToString(CultureInfo.InvariantCulture).ConvertToCurrentCulture()));
                                 break;
@@ -318,10 +316,10 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
 
                     return preferred switch
                     {
-                        PaymentMethods.Undefined =>
+                        PaymentMethods.Unknown =>
                             new ObservableCollection<PaymentMethodObservable>
                             {
-                                new PaymentMethodObservable(PaymentMethods.Undefined, null, default)
+                                new PaymentMethodObservable(PaymentMethods.Unknown, null, default)
                             },
 
                         PaymentMethods.Cash =>
@@ -330,10 +328,10 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                                 new PaymentMethodObservable(PaymentMethods.Cash, null, default)
                             },
 
-                        PaymentMethods.Card =>
+                        PaymentMethods.CreditCard =>
                             new ObservableCollection<PaymentMethodObservable>
                             {
-                                new PaymentMethodObservable(PaymentMethods.Card,
+                                new PaymentMethodObservable(PaymentMethods.CreditCard,
                                     changed.Item1?.Cards?.Cards.FirstOrDefault(c => c.Code == changed.Item3),
                                     default)
                             },
@@ -460,7 +458,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                         {"InvoiceNumber", invoiceNumber}
                     });
                 }
-                else if (DriverBooking.PaymentMethod == PaymentMethods.Card)
+                else if (DriverBooking.PaymentMethod == PaymentMethods.CreditCard)
                 {
                     // The booking's saved card is charged for the invoice. A failure propagates to
                     // the command's Exceptions stream, so the success alert and the refresh are

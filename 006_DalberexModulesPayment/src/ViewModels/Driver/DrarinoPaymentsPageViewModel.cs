@@ -105,7 +105,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
             // Both Drarino and Applicant count as guests. ExecuteRefreshTransactionsCommand checks
             // this value before fetching.
             whenUserRoleChanges
-                .Select(userRole => userRole == UserRole.Drarino || userRole == UserRole.Applicant)
+                .Select(userRole => userRole == UserRole.Guest || userRole == UserRole.GuestOwner)
                 .ToPropertyEx(this, vm => vm.IsGuest)
                 .DisposeWith(Disposal);
 
@@ -176,12 +176,12 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 .Select(paymentTransactions => 
                 {
                     if (paymentTransactions is null)
-                        return PaymentMode.Load;
+                        return PaymentMode.Payable;
 
                     // The sign of TotalBalance picks the mode: zero or below, or no data, gives
                     // Load; above zero gives Refund. The balance strings show magnitudes only, so
                     // this mode is what carries the sign.
-                    return paymentTransactions.TotalBalance <= decimal.Zero ? PaymentMode.Load : PaymentMode.Refund;
+                    return paymentTransactions.TotalBalance <= decimal.Zero ? PaymentMode.Payable : PaymentMode.Receivable;
                 })
                 .ToPropertyEx(this, vm => vm.TransactionMode)
                 .DisposeWith(Disposal);
@@ -267,21 +267,21 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 case TransactionType.Invoice:
                     await NavigationService.NavigateAsync("Payment_DrarinoInvoiceTransactionDetails", new NavigationParameters
                     {
-                        { nameof(ViewModels.Driver.DrarinoInvoiceTransactionDetailsPageViewModel.TransactionNumber), selectedTransaction.TransactionNumber }
+                        { nameof(Transaction.TransactionNumber), selectedTransaction.TransactionNumber }
                     });
                     break;
                 
                 case TransactionType.Payment:
                     await NavigationService.NavigateAsync("Payment_PaymentTransactionDetails", new NavigationParameters
                     {
-                        { nameof(ViewModels.Driver.PaymentTransactionDetailsPageViewModel.TransactionNumber), selectedTransaction.TransactionNumber }
+                        { nameof(Transaction.TransactionNumber), selectedTransaction.TransactionNumber }
                     });
                     break;
                 
                 case TransactionType.CreditNote:
                     await NavigationService.NavigateAsync("Payment_CreditNoteTransactionDetails", new NavigationParameters
                     {
-                        { nameof(ViewModels.Driver.CreditNoteTransactionDetailsPageViewModel.TransactionNumber), selectedTransaction.TransactionNumber }
+                        { nameof(Transaction.TransactionNumber), selectedTransaction.TransactionNumber }
                     });
                     break;
             }

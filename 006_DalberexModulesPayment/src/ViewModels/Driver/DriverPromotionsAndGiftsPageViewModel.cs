@@ -150,11 +150,11 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
             // undefined roles send Owner. Changing it changes the UserType the service receives.
             var userRole = userSettings.UserRole switch
             {
-                UserRole.Owner => DomainUserRole.Driver,
-                UserRole.OwnerAndDriver => DomainUserRole.Driver,
-                UserRole.Driver => DomainUserRole.Owner,
-                UserRole.Undefined => DomainUserRole.Owner,
-                _ => DomainUserRole.Owner
+                UserRole.CarOwner => DomainUserRole.Driver,
+                UserRole.Both => DomainUserRole.Driver,
+                UserRole.Driver => DomainUserRole.CarOwner,
+                UserRole.None => DomainUserRole.CarOwner,
+                _ => DomainUserRole.CarOwner
             };
             
             var promo = await _paymentService.ActivateUserPromoCode(new PromoCodeRequest()

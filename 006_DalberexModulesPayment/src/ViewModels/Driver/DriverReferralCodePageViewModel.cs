@@ -24,7 +24,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
     /// Shows the driver's invitation code and shares it by text along with the highest reward
     /// offered.
     /// </summary>
-    public sealed class DriverReferralCodePageViewModel : ReactivePageViewModel
+    public sealed partial class DriverReferralCodePageViewModel : ReactivePageViewModel
     {
         private readonly IExceptionHandler _exceptionHandler;
         private readonly IPageDialogService _pageDialogService;
@@ -92,11 +92,11 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
             // FromAsync is cold, so each service call starts only when the combined observable is
             // invoked below.
             var driverReferralConfigResponse = Observable.FromAsync(() =>
-                _paymentService.GetDriverReferralConfig())
+                _paymentService.GetDefaultDriverReferralConfigurations())
                 .Select(x => x.Data);
             
             var ownerReferralConfigResponse = Observable.FromAsync(() =>
-                    _paymentService.GetOwnerReferralConfig())
+                    _paymentService.GetDefaultOwnerReferralConfigurations())
                 .Select(x => x.Data);
             
             var referralCodeObservable = Observable.FromAsync(() => _paymentService.GetUserInvitationCode())

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
+using Dalberex.Common.Models.Booking.OwnerBooking;
 using Dalberex.Modules.Payment.Models.Booking;
 using Dalberex.Modules.Payment.Models.Observables;
 using Dalberex.Modules.Payment.Resources;

@@ -161,7 +161,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Owner
                     Description = null,
                     TypeCode = null,
                     HasLine = false,
-                    InvoiceLineStyle = InvoiceLineStyle.CreditHorizontal
+                    InvoiceLineStyle = InvoiceLineStyle.Credit
                 },
                 new ObservableInvoiceLine
                 {
@@ -171,7 +171,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Owner
                     Description = null,
                     TypeCode = null,
                     HasLine = false,
-                    InvoiceLineStyle = InvoiceLineStyle.CreditVertical
+                    InvoiceLineStyle = InvoiceLineStyle.Credit
                 },
                 new ObservableInvoiceLine
                 {
@@ -179,9 +179,9 @@ namespace Dalberex.Modules.Payment.ViewModels.Owner
                     Title = "Credit",
                     Category = null,
                     Description = "asd",
-                    TypeCode = LinesTypeCodes.Invoice.AsString(EnumFormat.Description),
+                    TypeCode = LinesTypeCodes.Rental.AsString(EnumFormat.Description),
                     HasLine = true,
-                    InvoiceLineStyle = InvoiceLineStyle.None
+                    InvoiceLineStyle = InvoiceLineStyle.Default
                 }
             };
 

@@ -1,21 +1,19 @@
-using Dalberex.Core.XAM;
 using Dalberex.Modules.Payment.ViewModels.Driver;
-using Enums.NET;
 using FFImageLoading.Forms;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI.XamForms;
 using System.Reactive.Disposables;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Payment.Views.Driver
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class DriverPromotionsAndGiftsPage : ContentPage
     {
+        private void InitializeComponent() => BuildLayout();
+
         /// <summary>
         /// Every binding uses a view model member name and resolves against whatever BindingContext
         /// the page has.
@@ -24,11 +22,11 @@ namespace Dalberex.Modules.Payment.Views.Driver
         {
             // Both tabs share ChangeViewModeCommand, so this parameter string is the only thing
             // that tells the command which tab was tapped.
-            var referTabButton = new Button { Text = "Refer", CommandParameter = "Refer" };
+            var referTabButton = new Button { Text = "Refer", CommandParameter = "1" };
             referTabButton.SetBinding(Button.CommandProperty, nameof(DriverPromotionsAndGiftsPageViewModel.ChangeViewModeCommand));
             referTabButton.Triggers.Add(CreateSelectedTabTrigger(false));
 
-            var promoTabButton = new Button { Text = "Promo", CommandParameter = "Promo" };
+            var promoTabButton = new Button { Text = "Promo", CommandParameter = "0" };
             promoTabButton.SetBinding(Button.CommandProperty, nameof(DriverPromotionsAndGiftsPageViewModel.ChangeViewModeCommand));
             promoTabButton.Triggers.Add(CreateSelectedTabTrigger(true));
 

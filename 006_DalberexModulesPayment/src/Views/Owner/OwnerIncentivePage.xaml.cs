@@ -1,10 +1,8 @@
-using Dalberex.Common.ViewModels.Owner.Vehicles;
 using Core.FE.XAM.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ReactiveUI.XamForms;
 using Dalberex.Common.Models;
-using Xamarin.CommunityToolkit.Extensions;
 using Dalberex.Common;
 using ReactiveUI;
 using System.Reactive.Linq;

@@ -1,0 +1,8 @@
+namespace Dalberex.Modules.Payment.Enums.Referral
+{
+    public enum ReferralStatus
+    {
+        Pending,
+        Activated
+    }
+}
