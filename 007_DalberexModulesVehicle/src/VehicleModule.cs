@@ -62,6 +62,7 @@ namespace Dalberex.Modules.Vehicle
             // string; navigating with the bare constant finds nothing. For example, a key value
             // "Favorites" gives the route "Vehicle_Favorites".
             containerRegistry.RegisterForNavigation<FavoriteVehiclesPage, FavoriteVehiclesPageViewModel>($"Vehicle_{C.FAVORITE_VEHICLES_KEY}");
+            containerRegistry.RegisterForNavigation<FavoriteVehiclesPage, FavoriteVehiclesPageViewModel>("Vehicle_Favorites");
 
             // Unprefixed literal routes; the literal itself is the whole route name.
             containerRegistry.RegisterForNavigation<AddVehicleTutorial, AddVehicleTutorialViewModel>("AddVehicleTutorial");
@@ -145,6 +146,7 @@ namespace Dalberex.Modules.Vehicle
             containerRegistry.RegisterForNavigation<TripPickupInstructionsPage, TripPickupInstructionsPageViewModel>($"Trip_{C.TRIP_PICK_UP_INSTRUCTIONS_KEY}");
             containerRegistry.RegisterForNavigation<TripPayoutPolicyPage, TripPayoutPolicyPageViewModel>($"Trip_{C.TRIP_PAYOUT_POLICY_KEY}");
             containerRegistry.RegisterForNavigation<OwnerStartTripPage, OwnerStartTripPageViewModel>($"Trip_{C.OWNER_START_TRIP_KEY}");
+            containerRegistry.RegisterForNavigation<OwnerStartTripPage, OwnerStartTripPageViewModel>("Trip_OwnerViewInspection");
             containerRegistry.RegisterForNavigation<DriverTripEndedSuccessfullyPage, DriverTripEndedSuccessfullyPageViewModel>($"Trip_{C.DRIVER_TRIP_ENDED_SUCCESSFULLY}");
             containerRegistry.RegisterForNavigation<OwnerTripStartedSuccessfullyPage, OwnerTripStartedSuccessfullyPageViewModel>($"Trip_{C.OWNER_TRIP_STARTED_SUCCESSFULLY}");
             containerRegistry.RegisterForNavigation<AlredorAndCarLicensePage, AlredorAndCarLicensePageViewModel>($"Vehicle_{C.ALREDOR_AND_CAR_LICENSE_PAGE_KEY}");

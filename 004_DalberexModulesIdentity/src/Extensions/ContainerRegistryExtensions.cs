@@ -17,6 +17,7 @@ namespace Dalberex.Modules.Identity.Extensions
             if (!Settings.Identity.EnableMock)
             {
                 containerRegistry.RegisterSingleton<IIdentityService, IdentityService>();
+                containerRegistry.RegisterSingleton<Common.Services.Identity.IIdentityService, IdentityService>();
                 containerRegistry.RegisterSingleton<ILoginManager, LoginManager>();
                 containerRegistry.RegisterSingleton<ICountryService, CountryService>();
             }
@@ -31,6 +32,7 @@ namespace Dalberex.Modules.Identity.Extensions
             if (!Settings.Identity.EnableMock)
             {
                 containerRegistry.RegisterSingleton<IIdentityService, IdentityService>();
+                containerRegistry.RegisterSingleton<Common.Services.Identity.IIdentityService, IdentityService>();
                 containerRegistry.RegisterSingleton<ILoginManager, LoginManager>();
                 containerRegistry.RegisterSingleton<ICountryService, CountryService>();
             }

@@ -45,7 +45,7 @@ namespace Dalberex.Modules.Identity.Managers
 		private readonly UserRole[] _availableUserRoles =
 		{
 			UserRole.Driver,
-			UserRole.Owner
+			UserRole.CarOwner
 		};
 
 		public LoginManager(
@@ -74,14 +74,14 @@ namespace Dalberex.Modules.Identity.Managers
 			UserSettings userSettings,
 			Common.Models.Profile.NationalIdProfile nationalId)
 		{
-			userSettings.IdentificationDocumentVerificationStatus = nationalId?.VerificationStatus
-				?? VerificationStatus.Missing;
+			userSettings.IdentificationDocumentVerificationStatus = (VerificationStatus?)nationalId?.VerificationStatus
+				?? VerificationStatus.NotSubmitted;
 
 			userSettings.IsIdentificationSubmitted =
-				userSettings.IdentificationDocumentVerificationStatus != VerificationStatus.Missing;
+				userSettings.IdentificationDocumentVerificationStatus != VerificationStatus.NotSubmitted;
 
 			userSettings.IsIdentificationVerified =
-				userSettings.IdentificationDocumentVerificationStatus == VerificationStatus.Approved;
+				userSettings.IdentificationDocumentVerificationStatus == VerificationStatus.Verified;
 
 			// A null document type counts as Passport; any other value not listed throws instead
 			// of being stored.
@@ -92,7 +92,7 @@ namespace Dalberex.Modules.Identity.Managers
 				userSettings.IdentificationDocumentType = nationalId.DocumentType switch
 				{
 					IdentityTypes.Passport => NationalIdType.Passport,
-					IdentityTypes.IDCard => NationalIdType.NationalId,
+					IdentityTypes.NationalId => NationalIdType.NationalId,
 					null => NationalIdType.Passport,
 					_ => throw new InvalidEnumArgumentException(
 						nameof(nationalId.DocumentType),
@@ -131,7 +131,7 @@ namespace Dalberex.Modules.Identity.Managers
 				// Marital Status Settings
 				userSettings.MaritalStatus = extraInfoModel.ProfessionStatus is null
 					? (MaritalStatusType?)null
-					: extraInfoModel.MaritalStatus ?? MaritalStatusType.Unknown;
+					: extraInfoModel.MaritalStatus ?? MaritalStatusType.NotMentioned;
 
 				// Social Profiles Settings
 				if (extraInfoModel.SocialProfiles?.Count > 0)
@@ -180,7 +180,7 @@ namespace Dalberex.Modules.Identity.Managers
 			// verified flags false.
 			if (drivingLicense is null)
 			{
-				userSettings.DrivingLicenseStatus = VerificationStatus.Missing;
+				userSettings.DrivingLicenseStatus = VerificationStatus.NotSubmitted;
 			}
 			else
 			{
@@ -188,10 +188,10 @@ namespace Dalberex.Modules.Identity.Managers
 			}
 
 			userSettings.IsDriverLicenseSubmitted =
-				userSettings.DrivingLicenseStatus != VerificationStatus.Missing;
+				userSettings.DrivingLicenseStatus != VerificationStatus.NotSubmitted;
 
 			userSettings.IsDriverLicenseVerified =
-				userSettings.DrivingLicenseStatus == VerificationStatus.Approved;
+				userSettings.DrivingLicenseStatus == VerificationStatus.Verified;
 		}
 
 		private static void SetSupportingDocumentDataInSettings(
@@ -202,7 +202,7 @@ namespace Dalberex.Modules.Identity.Managers
 			// verified.
 			if (criminalRecord is null)
 			{
-				userSettings.SupportingDocumentStatus = VerificationStatus.Missing;
+				userSettings.SupportingDocumentStatus = VerificationStatus.NotSubmitted;
 			}
 			else
 			{
@@ -210,10 +210,10 @@ namespace Dalberex.Modules.Identity.Managers
 			}
 
 			userSettings.IsSupportingDocumentSubmitted =
-				userSettings.SupportingDocumentStatus != VerificationStatus.Missing;
+				userSettings.SupportingDocumentStatus != VerificationStatus.NotSubmitted;
 
 			userSettings.IsSupportingDocumentVerified =
-				userSettings.SupportingDocumentStatus == VerificationStatus.Approved;
+				userSettings.SupportingDocumentStatus == VerificationStatus.Verified;
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace Dalberex.Modules.Identity.Managers
 
 			// Check if the user role was passed into the method as an argument
 			if (userRole.HasValue
-				&& Enums.IsDefined(typeof(UserRole), userRole.Value)
+				&& EnumsNET.Enums.IsDefined(typeof(UserRole), userRole.Value)
 				&& _availableUserRoles.Contains(userRole.Value))
 			{
 				selectedUserRole = userRole.Value;
@@ -242,7 +242,7 @@ namespace Dalberex.Modules.Identity.Managers
 			// Check if the current user role in the settings manager is valid
 			UserSettings userSettings = await _userSettingsManager.GetSettings().ConfigureAwait(false);
 
-			if (Enums.IsDefined(typeof(UserRole), userSettings.UserRole)
+			if (EnumsNET.Enums.IsDefined(typeof(UserRole), userSettings.UserRole)
 				&& _availableUserRoles.Contains(userSettings.UserRole))
 			{
 				selectedUserRole = userSettings.UserRole;
@@ -304,7 +304,7 @@ namespace Dalberex.Modules.Identity.Managers
 				: Task.FromResult<Core.FE.XAM.Models.BaseResponse<Common.Models.Profile.DriverProfile>>(null)
 					.ConfigureAwait(true);
 
-			var ownerProfileTask = userSettings.UserRoles.Contains(UserRole.Owner)
+			var ownerProfileTask = userSettings.UserRoles.Contains(UserRole.CarOwner)
 				? _identityService.GetOwnerProfile(userSettings.UserId).ConfigureAwait(false)
 				: Task.FromResult<Core.FE.XAM.Models.BaseResponse<Common.Models.Profile.OwnerProfile>>(null)
 					.ConfigureAwait(true);

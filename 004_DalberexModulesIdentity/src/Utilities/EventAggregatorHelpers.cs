@@ -2,13 +2,13 @@ using Prism.Events;
 
 namespace Dalberex.Modules.Identity.Utilities
 {
-    public class EventAggregatorHelpers
+    public static class EventAggregatorHelpers
     {
         /// <summary>
         /// Safe to call repeatedly: after the first call the token is null and later calls return
         /// at once.
         /// </summary>
-        public static void Unsubscribe<T>(IEventAggregator eventAggregator, ref SubscriptionToken subscriptionToken)
+        public static void Unsubscribe<T>(this IEventAggregator eventAggregator, ref SubscriptionToken subscriptionToken)
             where T : EventBase, new()
         {
             if (subscriptionToken == null)

@@ -39,21 +39,21 @@ namespace Dalberex.Modules.Identity.Utilities
 
             // Check for missing or rejected/stale identity document
             if (!userProfileSettings.IsIdentificationSubmitted ||
-                userProfileSettings.IdentificationDocumentVerificationStatus is VerificationStatus.Rejected or VerificationStatus.NotAvailable or VerificationStatus.Stale)
+                userProfileSettings.IdentificationDocumentVerificationStatus is VerificationStatus.Rejected or VerificationStatus.NotSubmitted or VerificationStatus.Expired)
             {
                 isIdentityMissing = true;
             }
 
             // Check for missing or rejected/stale driving license (for riders)
-            if (userProfileSettings.UserRole == Common.Enums.UserRole.Rider &&
+            if (userProfileSettings.UserRole == Common.Enums.UserRole.Driver &&
                 (!userProfileSettings.IsDriverLicenseSubmitted ||
-                userProfileSettings.DrivingLicenseStatus is VerificationStatus.Rejected or VerificationStatus.NotAvailable or VerificationStatus.Stale))
+                userProfileSettings.DrivingLicenseStatus is VerificationStatus.Rejected or VerificationStatus.NotSubmitted or VerificationStatus.Expired))
             {
                 isLicenseMissing = true;
             }
 
             // Check for credit card status (for riders)
-            if (userProfileSettings.UserRole == Common.Enums.UserRole.Rider && creditCardService is not null)
+            if (userProfileSettings.UserRole == Common.Enums.UserRole.Driver && creditCardService is not null)
             {
                 // A missing country code counts as Egyptian, and the match is a substring test, so
                 // any code containing "eg" in any case takes this branch.
@@ -63,7 +63,7 @@ namespace Dalberex.Modules.Identity.Utilities
                     // For these riders a valid supporting document is enough; cards are fetched
                     // only when that document is absent, rejected, unavailable or stale.
                     if (!userProfileSettings.IsSupportingDocumentSubmitted ||
-                        userProfileSettings.SupportingDocumentStatus is VerificationStatus.Rejected or VerificationStatus.NotAvailable or VerificationStatus.Stale)
+                        userProfileSettings.SupportingDocumentStatus is VerificationStatus.Rejected or VerificationStatus.NotSubmitted or VerificationStatus.Expired)
                     {
                         var paymentMethodsResult = await creditCardService.GetMyPaymentMethods();
                         // Only cards not marked deleted count; a null card list means the card is
@@ -76,7 +76,7 @@ namespace Dalberex.Modules.Identity.Utilities
                     var paymentMethodsResult = await creditCardService.GetMyPaymentMethods();
                     // A card is usable only if it is the preferred method and at least one card is
                     // not deleted.
-                    if (paymentMethodsResult.Data.PreferredPaymentMethod == Common.Enums.Payment.PaymentMethods.Card &&
+                    if (paymentMethodsResult.Data.PreferredPaymentMethod == Common.Enums.Payment.PaymentMethods.CreditCard &&
                         paymentMethodsResult.Data.Cards?.Cards?.Any(cc => !cc.IsDeleted) == true)
                     {
                         isCreditCardMissing = false;
@@ -85,7 +85,7 @@ namespace Dalberex.Modules.Identity.Utilities
                     {
                         // Preferring Wallet also clears the requirement; any other preference,
                         // including Card with no live cards, leaves it missing.
-                        isCreditCardMissing = paymentMethodsResult.Data.PreferredPaymentMethod != Common.Enums.Payment.PaymentMethods.Wallet;
+                        isCreditCardMissing = paymentMethodsResult.Data.PreferredPaymentMethod != Common.Enums.Payment.PaymentMethods.DalberexCredit;
                     }
                 }
             }

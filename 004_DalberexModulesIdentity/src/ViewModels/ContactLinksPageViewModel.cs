@@ -80,62 +80,62 @@ namespace Dalberex.Modules.Identity.ViewModels
 
             // The number is converted for display only; the tel: link in ExecuteCallUsCommand uses
             // LandPhoneNumber unchanged.
-            this.WhenAnyValue(vm => vm.LandPhoneNumber, landPhoneNumber => NumbersHandler.ConvertToCurrentCulture(landPhoneNumber))
+            this.WhenAnyValue(vm => vm.LandPhoneNumber, (string landPhoneNumber) => NumbersHandler.ConvertToCurrentCulture(landPhoneNumber))
                 .ToPropertyEx(this, vm => vm.LandPhoneNumberText, string.Empty).DisposeWith(Disposal);
 
 
             // The custom-scheme link uses the number exactly as configured, while the web link
             // below adds a prefix in front of it.
-            this.WhenAnyValue(vm => vm.MobilePhoneNumber, mobilePhoneNumber => $"whatsapp://send?phone={mobilePhoneNumber}")
+            this.WhenAnyValue(vm => vm.MobilePhoneNumber, (string mobilePhoneNumber) => $"whatsapp://send?phone={mobilePhoneNumber}")
                 .ToPropertyEx(this, vm => vm.WhatsAppCustomSchemeLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.MobilePhoneNumber, mobilePhoneNumber => $"https://wa.me/+20{mobilePhoneNumber}")
+            this.WhenAnyValue(vm => vm.MobilePhoneNumber, (string mobilePhoneNumber) => $"https://wa.me/+20{mobilePhoneNumber}")
                 .ToPropertyEx(this, vm => vm.WhatsAppHttpLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.MobilePhoneNumber, mobilePhoneNumber => NumbersHandler.ConvertToCurrentCulture(mobilePhoneNumber))
+            this.WhenAnyValue(vm => vm.MobilePhoneNumber, (string mobilePhoneNumber) => NumbersHandler.ConvertToCurrentCulture(mobilePhoneNumber))
                 .ToPropertyEx(this, vm => vm.MobilePhoneNumberText, string.Empty).DisposeWith(Disposal);
 
 
-            this.WhenAnyValue(vm => vm.TelegramId, telegramId => $"tg://msg?to={telegramId}")
+            this.WhenAnyValue(vm => vm.TelegramId, (string telegramId) => $"tg://msg?to={telegramId}")
                 .ToPropertyEx(this, vm => vm.TelegramCustomSchemeLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.TelegramId, telegramId => $"https://t.me/{telegramId}")
+            this.WhenAnyValue(vm => vm.TelegramId, (string telegramId) => $"https://t.me/{telegramId}")
                 .ToPropertyEx(this, vm => vm.TelegramHttpLink, string.Empty).DisposeWith(Disposal);
 
             // The Telegram label shows the full web address. Because it is derived from
             // TelegramHttpLink, it updates whenever TelegramId changes.
-            this.WhenAnyValue(vm => vm.TelegramHttpLink, telegramHttpLink => telegramHttpLink)
+            this.WhenAnyValue(vm => vm.TelegramHttpLink, (string telegramHttpLink) => telegramHttpLink)
                 .ToPropertyEx(this, vm => vm.TelegramText, string.Empty).DisposeWith(Disposal);
 
 
-            this.WhenAnyValue(vm => vm.FacebookId, facebookId => $"fb://{facebookId}")
+            this.WhenAnyValue(vm => vm.FacebookId, (string facebookId) => $"fb://{facebookId}")
                 .ToPropertyEx(this, vm => vm.FacebookCustomSchemeLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.FacebookId, facebookId => $"https://facebook.com/{facebookId}")
+            this.WhenAnyValue(vm => vm.FacebookId, (string facebookId) => $"https://facebook.com/{facebookId}")
                 .ToPropertyEx(this, vm => vm.FacebookHttpLink, string.Empty).DisposeWith(Disposal);
 
             // AppResource.followUsOn must contain a {0} placeholder, which receives the handle
             // with an "@" in front, for example "@name".
-            this.WhenAnyValue(vm => vm.FacebookId, facebookId => string.Format(AppResource.followUsOn, $"@{facebookId}"))
+            this.WhenAnyValue(vm => vm.FacebookId, (string facebookId) => string.Format(AppResource.followUsOn, $"@{facebookId}"))
                 .ToPropertyEx(this, vm => vm.FacebookText, string.Empty).DisposeWith(Disposal);
 
 
-            this.WhenAnyValue(vm => vm.InstagramId, instagramId => $"instagram://user?username={instagramId}")
+            this.WhenAnyValue(vm => vm.InstagramId, (string instagramId) => $"instagram://user?username={instagramId}")
                 .ToPropertyEx(this, vm => vm.InstagramCustomSchemeLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.InstagramId, instagramId => $"https://instagram.com/{instagramId}")
+            this.WhenAnyValue(vm => vm.InstagramId, (string instagramId) => $"https://instagram.com/{instagramId}")
                 .ToPropertyEx(this, vm => vm.InstagramHttpLink, string.Empty).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.InstagramId, instagramId => string.Format(AppResource.followUsOn, $"@{instagramId}"))
+            this.WhenAnyValue(vm => vm.InstagramId, (string instagramId) => string.Format(AppResource.followUsOn, $"@{instagramId}"))
                 .ToPropertyEx(this, vm => vm.InstagramText, string.Empty).DisposeWith(Disposal);
 
 
             // No initial value is passed here, so the time stays null until the first value
             // arrives. The link and text properties above start as empty strings instead.
-            this.WhenAnyValue(vm => vm.StartHourString, hourString => GetTimeOfDay(hourString))
+            this.WhenAnyValue(vm => vm.StartHourString, (string hourString) => GetTimeOfDay(hourString))
                 .ToPropertyEx(this, vm => vm.StartTimeOfDay).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.EndHourString, hourString => GetTimeOfDay(hourString))
+            this.WhenAnyValue(vm => vm.EndHourString, (string hourString) => GetTimeOfDay(hourString))
                 .ToPropertyEx(this, vm => vm.EndTimeOfDay).DisposeWith(Disposal);
 
 
@@ -144,22 +144,22 @@ namespace Dalberex.Modules.Identity.ViewModels
             // only and ignores case, so "monday" works but "1" does not. DayNames is indexed by
             // the DayOfWeek value, with Sunday at 0, and gives the name in the user's culture.
             this.WhenAnyValue(vm => vm.StartDaysString,
-                dayString =>  string.IsNullOrWhiteSpace(dayString) || !Enums.TryParse<DayOfWeek>(dayString, true, out var day, EnumFormat.Name) ?
+                dayString =>  string.IsNullOrWhiteSpace(dayString) || !EnumsNET.Enums.TryParse<DayOfWeek>(dayString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Sunday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day])
                 .ToPropertyEx(this, vm => vm.StartDay).DisposeWith(Disposal);
 
             // An empty or unparsable end day falls back to Thursday, so the default working week
             // runs Sunday to Thursday.
             this.WhenAnyValue(vm => vm.EndDaysString,
-                daysString => string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+                daysString => string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Thursday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day])
                 .ToPropertyEx(this, vm => vm.EndDay).DisposeWith(Disposal);
 
 
-            this.WhenAnyValue(vm => vm.WhatsAppStartHourString, hourString => GetTimeOfDay(hourString))
+            this.WhenAnyValue(vm => vm.WhatsAppStartHourString, (string hourString) => GetTimeOfDay(hourString))
                 .ToPropertyEx(this, vm => vm.WhatsAppStartTimeOfDay).DisposeWith(Disposal);
 
-            this.WhenAnyValue(vm => vm.WhatsAppEndHourString, hourString => GetTimeOfDay(hourString))
+            this.WhenAnyValue(vm => vm.WhatsAppEndHourString, (string hourString) => GetTimeOfDay(hourString))
                 .ToPropertyEx(this, vm => vm.WhatsAppEndTimeOfDay).DisposeWith(Disposal);
 
 
@@ -167,14 +167,14 @@ namespace Dalberex.Modules.Identity.ViewModels
             // Uses the same parse and fallback rules as the general start day, with Sunday as the
             // default.
             this.WhenAnyValue(vm => vm.WhatsAppStartDaysString,
-                    daysString => string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+                    daysString => string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                         CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Sunday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day])
                 .ToPropertyEx(this, vm => vm.WhatsAppStartDay).DisposeWith(Disposal);
 
             // Uses the same parse and fallback rules as the general end day, with Thursday as the
             // default.
             this.WhenAnyValue(vm => vm.WhatsAppEndDaysString,
-                daysString => string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+                daysString => string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Thursday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day])
                 .ToPropertyEx(this, vm => vm.WhatsAppEndDay).DisposeWith(Disposal);
 
@@ -386,25 +386,25 @@ namespace Dalberex.Modules.Identity.ViewModels
 
         string GetTimeDay(string dayString)
         {
-            return string.IsNullOrWhiteSpace(dayString) || !Enums.TryParse<DayOfWeek>(dayString, true, out var day, EnumFormat.Name) ?
+            return string.IsNullOrWhiteSpace(dayString) || !EnumsNET.Enums.TryParse<DayOfWeek>(dayString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Sunday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day];
         }
 
         string GetEndDay(string daysString)
         {
-            return string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+            return string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Thursday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day];
         }
 
 
         string GetWhatsAppStartDay(string daysString)
         {
-            return string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+            return string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Sunday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day];
         }
         string GetWhatsAppEndDay(string daysString)
         {
-            return string.IsNullOrWhiteSpace(daysString) || !Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
+            return string.IsNullOrWhiteSpace(daysString) || !EnumsNET.Enums.TryParse<DayOfWeek>(daysString, true, out var day, EnumFormat.Name) ?
                     CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)DayOfWeek.Thursday] : CultureManager.CurrentCulture.DateTimeFormat.DayNames[(int)day];
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using PropertyChangingEventArgs = Xamarin.Forms.PropertyChangingEventArgs;
 using System.Linq;
 using Core.FE.XAM.Extensions;
 using Dalberex.Common.Helpers;

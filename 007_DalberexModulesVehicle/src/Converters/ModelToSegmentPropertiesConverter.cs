@@ -22,6 +22,8 @@ using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using EnumsNET;
 using Segment.Model;
 using Syncfusion.SfCalendar.XForms;
+using Dalberex.Common.Models.Booking;
+using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
 
 namespace Dalberex.Modules.Vehicle.Converters
 {

@@ -10,6 +10,7 @@ namespace Dalberex.Modules.Vehicle.Enums
         [Description("SystemDefined")]
         SystemDefined,
         [Description("UserDefined")]
-        UserDefined
+        UserDefined,
+        Bool
     }
 }

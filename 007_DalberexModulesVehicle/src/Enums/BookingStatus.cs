@@ -18,6 +18,9 @@ namespace Dalberex.Modules.Vehicle.Enums
         [Description("Cancelled")]
         Cancelled,
         [Description("Expired")]
-        Expired
+        Expired,
+        BookingModifiedAndConfirmed,
+        PendingPayment,
+        Finished
     }
 }

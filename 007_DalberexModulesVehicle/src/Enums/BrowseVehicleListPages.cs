@@ -9,6 +9,7 @@ namespace Dalberex.Modules.Vehicle.Enums
         BrowseListPage = 1,
         SearchPage = 2,
         OngoingTripPage = 3,
-        DeepLink = 4
+        DeepLink = 4,
+        BrowseMapPage = 5
     }
 }

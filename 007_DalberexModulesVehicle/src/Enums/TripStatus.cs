@@ -23,6 +23,8 @@ namespace Dalberex.Modules.Vehicle.Enums
         [Description("Cancelled")]
         Cancelled,
         [Description("OwnerRequestedRetryPickupInspection")]
-        OwnerRequestedRetryPickupInspection
+        OwnerRequestedRetryPickupInspection,
+        Confirmed,
+        Expired
     }
 }

@@ -1,5 +1,4 @@
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
-using Dalberex.Modules.Vehicle.Models.Specs.Country.City;
 using Contracts = Dalberex.Common.Models.Address;
 
 namespace Dalberex.Modules.Vehicle.Extensions;

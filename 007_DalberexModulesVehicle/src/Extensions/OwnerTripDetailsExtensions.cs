@@ -12,7 +12,7 @@ namespace Dalberex.Modules.Vehicle.Extensions
         {
             // ExtendedBooking is dereferenced without a null check once a booking code exists.
             return !string.IsNullOrWhiteSpace(ownerTripDetails.ExtendedBookingCode)
-                && ownerTripDetails.ExtendedBooking.BookingStatus == Models.Enums.BookingStatus.Approved
+                && ownerTripDetails.ExtendedBooking.BookingStatus == (int)Enums.BookingStatus.Confirmed
                 && !string.IsNullOrWhiteSpace(ownerTripDetails.ExtendedTripCode)
                 && ownerTripDetails.ExtendedTrip is not null;
         }

@@ -1,4 +1,5 @@
 using Core.FE.XAM.Utilities;
+using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.Models.Booking;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -23,9 +23,9 @@ namespace Dalberex.Modules.Vehicle.Resources
             if (Text == null)
                 return "";
 
-            var assembly = typeof(AppResources).Assembly;
+            var assembly = typeof(AppResource).Assembly;
 
-            var resources = new ResourceManager("Dalberex.Modules.Vehicle.Resources.AppResources", assembly);
+            var resources = new ResourceManager("Dalberex.Modules.Vehicle.Resources.AppResource", assembly);
 
             // Looks up with the current thread culture at the moment the XAML is evaluated, not
             // afterwards.

@@ -10,20 +10,15 @@ using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Prism;
 using Dalberex.Common.Extensions;
-using Dalberex.Common.Services.Document;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
-using Dalberex.Modules.Identity.Models.Document;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.Commands;
-using Dalberex.Modules.Vehicle.ViewModels.Sidemenu;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using Xamarin.CommunityToolkit.Effects.Helpers;
 using Xamarin.Forms;
-using Validations.Enums;
 using Core.FE.XAM.Services.Abstractions.Models;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
@@ -33,6 +28,7 @@ using Xamarin.Essentials;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
+    using AutoCareInspection = Dalberex.Modules.Vehicle.Models.MyVehicle.AutoCareInspection;
     /// <summary>
     /// View model for the auto-care inspection step: takes the inspection photo and date and, when
     /// editing, shows the verification status and whether it may be changed.

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Core.FE.XAM.ViewModels.Prism;
-using Dalberex.Common.Models.Generic;
 using Dalberex.Modules.Vehicle.Resources;
 using Prism.Commands;
 using Prism.Navigation;

@@ -8,7 +8,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
     /// Holds the choices needed to book one vehicle. No values are checked here, so the order of
     /// StartDate and EndDate is not enforced.
     /// </summary>
-    public sealed class BookingCriteria
+    public sealed partial class BookingCriteria
     {
         public string VehicleCode { get; set; }
 

@@ -1,3 +1,4 @@
+using Dalberex.Common.Models.Booking;
 using System.Reactive;
 using System.Windows.Input;
 using Dalberex.Common.Interfaces;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
-using Analytics;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities;
@@ -29,13 +28,11 @@ using Dalberex.Modules.Vehicle.Interfaces;
 using Dalberex.Modules.Vehicle.Managers.Abstractions.Interfaces;
 using Dalberex.Modules.Vehicle.Models;
 using Dalberex.Modules.Vehicle.Models.Booking;
-using Dalberex.Modules.Vehicle.Models.Specs.Member;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Services;
 using Dalberex.Modules.Vehicle.Services.Booking;
 using Dalberex.Modules.Vehicle.Services.BookingCart;
 using Dalberex.Modules.Vehicle.Services.Payment;
-using Dalberex.Modules.Vehicle.Services.Payment.Requests;
 using Dalberex.Modules.Vehicle.Services.Trips;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using DynamicData;
@@ -46,7 +43,6 @@ using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Forms.Maps;
-using DalberexTrip = Dalberex.Modules.Vehicle.Models.Specs.Trips.Trip;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {

@@ -1,3 +1,4 @@
+using Dalberex.Common.Models.Booking;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reactive;

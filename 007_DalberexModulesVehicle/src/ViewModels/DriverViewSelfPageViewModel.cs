@@ -23,6 +23,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
+	using RatingItem = Dalberex.Common.Models.Rating.Rating;
 	public sealed class DriverViewSelfPageViewModel : PageViewModel
 	{
 		public readonly IVehicleService VehicleService;
@@ -111,13 +112,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 			get => _reviewsCount;
 			set => SetProperty(ref _reviewsCount, value);
 		}
-		public List<Rating> RatingsAndReviews
+		public List<RatingItem> RatingsAndReviews
 		{
 			get => _ratingsAndReviews;
 			set => SetProperty(ref _ratingsAndReviews, value);
 		}
 
-		public List<Rating> Rates { get; set; } = new List<Rating>();
+		public List<RatingItem> Rates { get; set; } = new List<RatingItem>();
 
 		public DelegateCommand GoBack => new NavigationCommandHandler(NavigationService).GoBack();
 		
@@ -128,7 +129,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 			HideLoading();
 		});
 		
-		private List<Rating> _ratingsAndReviews = new List<Rating>();
+		private List<RatingItem> _ratingsAndReviews = new List<RatingItem>();
 		public DriverViewSelfPageViewModel(IVehicleService vehicleService, INavigationService navigationService,
 			IPageDialogService pageDialogService, ICultureManager cultureManager) : base(navigationService,
 			pageDialogService)
@@ -146,8 +147,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 		/// Merges a fetched page into the already-loaded list, matching ratings by Code, so a
 		/// review returned twice across pages is not shown twice.
 		/// </summary>
-		private static List<Rating> UpdateMergedList(IList<Rating> oldList, IEnumerable<Rating> newList) =>
-			(List<Rating>) CollectionHandler.UpdateMergedList(oldList, newList,
+		private static List<RatingItem> UpdateMergedList(IList<RatingItem> oldList, IEnumerable<RatingItem> newList) =>
+			(List<RatingItem>) CollectionHandler.UpdateMergedList(oldList, newList,
 				(oldRating, newRating) => oldRating.Code == newRating.Code);
 		
 		private async Task LoadReviews()
@@ -170,7 +171,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 			// A new list instance is assigned so SetProperty sees a changed reference and raises
 			// the change; passing Rates itself again after a merge could leave the view
 			// unrefreshed.
-			RatingsAndReviews = new List<Rating>(Rates);
+			RatingsAndReviews = new List<RatingItem>(Rates);
 			HideLoading();
 		}
 

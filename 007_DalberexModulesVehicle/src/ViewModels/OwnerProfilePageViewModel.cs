@@ -32,17 +32,18 @@ using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Rating = Dalberex.Common.Models.Rating.Rating;
-using RatingCriteria = Dalberex.Modules.Vehicle.Models.Rating.RatingCriteria;
+using RatingCriteria = Dalberex.Common.Models.Profile.RatingCriteria;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
+    using RatingItem = Dalberex.Common.Models.Rating.Rating;
     public sealed partial class OwnerProfilePageViewModel : ReactivePageViewModel
     {
         private readonly IExceptionHandler _exceptionHandler;
         private readonly IUserSettingsManager _userSettingsManager;
         private readonly IVehicleService _vehicleService;
-        private readonly SourceCache<Rating, string> _ratingsAndReviewsCache;
-        private readonly ReadOnlyObservableCollection<Rating> _ratingsAndReviews;
+        private readonly SourceCache<RatingItem, string> _ratingsAndReviewsCache;
+        private readonly ReadOnlyObservableCollection<RatingItem> _ratingsAndReviews;
         private const int PageSize = 4;
 
         [Reactive]
@@ -74,7 +75,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         [Reactive]
         public bool IsCarTabSelected { get; set; }
 
-        public ReadOnlyObservableCollection<Rating> RatingsAndReviews => _ratingsAndReviews;
+        public ReadOnlyObservableCollection<RatingItem> RatingsAndReviews => _ratingsAndReviews;
 
         [ObservableAsProperty]
         public string ReviewsCount { get; }
@@ -108,7 +109,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         {
             // Reviews are keyed by Code, so a review that comes back again replaces the cached
             // entry instead of being added twice.
-            _ratingsAndReviewsCache = new SourceCache<Rating, string>(rating => rating.Code);
+            _ratingsAndReviewsCache = new SourceCache<RatingItem, string>(rating => rating.Code);
 
             _exceptionHandler = exceptionHandler;
             _userSettingsManager = userSettingsManager;
@@ -235,7 +236,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // 1.
             RefreshReviewsCommand
                 .Subscribe(refreshedList => _ratingsAndReviewsCache.EditDiff(
-                    refreshedList?.RatingsAndReviews ?? Enumerable.Empty<Rating>(),
+                    refreshedList?.RatingsAndReviews ?? Enumerable.Empty<RatingItem>(),
                     (first, second) => first.Code == second.Code))
                 .DisposeWith(Disposal);
 
@@ -263,7 +264,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // refresh left.
             LoadMoreReviewsCommand
                 .Subscribe(refreshedList => _ratingsAndReviewsCache.AddOrUpdate(
-                    refreshedList?.RatingsAndReviews ?? Enumerable.Empty<Rating>()))
+                    refreshedList?.RatingsAndReviews ?? Enumerable.Empty<RatingItem>()))
                 .DisposeWith(Disposal);
 
             LoadMoreReviewsCommand

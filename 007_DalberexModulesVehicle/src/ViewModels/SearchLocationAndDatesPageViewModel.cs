@@ -13,12 +13,11 @@ using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common;
 using Dalberex.Common.Models;
-using Dalberex.Modules.Vehicle.Abstractions.Interfaces;
 using Dalberex.Modules.Vehicle.Models;
 using Dalberex.Modules.Vehicle.Models.Address;
 using Dalberex.Modules.Vehicle.Models.Booking;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
-using Enums.NET;
+using EnumsNET;
 using Humanizer;
 using Prism.Navigation;
 using Prism.Regions;
@@ -32,6 +31,7 @@ using Core.FE.XAM.Models;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
+    using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
     /// <summary>
     /// Page result for the caller: whether the current location was chosen, the picked GPS area and
     /// the booking date range. A null tuple means nothing was handed back.

@@ -3,7 +3,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Core.FE.XAM.Pages.Reactive;
 using Core.FE.XAM.Utilities;
-using Dalberex.Common.Constants.FA;
 using Dalberex.Modules.Vehicle.ViewModels;
 using ReactiveUI;
 using Xamarin.Forms;

@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views
 {
-    [XamlFilePath("Views\\VehicleDetailsPage.xaml")]
+    using MyVehicle = Dalberex.Modules.Vehicle.Models.MyVehicle.MyVehicle;
     public sealed partial class VehicleDetailsPage : ContentPage
     {
         // bindings against VehicleDetailsPageViewModel

@@ -3,6 +3,8 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views
 {
+    using View = Xamarin.Forms.View;
+    using CarouselView = Xamarin.Forms.CarouselView;
     public sealed partial class VehicleDetailsPage : ContentPage
     {
         /// <summary>

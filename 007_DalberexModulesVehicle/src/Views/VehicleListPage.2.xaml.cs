@@ -21,17 +21,11 @@ namespace Dalberex.Modules.Vehicle.Views
         private ListView VehicleList;
         private StackLayout OpenBrowsePageButton;
 
-        public VehicleListPage()
-        {
-            BindingContext = ViewModel;
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             FlowDirection = (FlowDirection)((IMarkupExtension)new FlowDirectionExtension()).ProvideValue(null);
             BackgroundColor = (Color)FindStaticResource("MainBackgroundColor");
-            SetBinding(IsBusyProperty, "IsBusy");
+            this.SetBinding(IsBusyProperty, "IsBusy");
 
             var inverseBoolConverter = new InverseBoolConverter();
             Resources.Add("InverseBoolConverter", inverseBoolConverter);

@@ -9,6 +9,9 @@ using Dalberex.Common.Models.Profile;
 using Dalberex.Modules.Identity.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ContactUs = Dalberex.Modules.Identity.Models.ContactUs;
+using RatingAndReview = Dalberex.Modules.Identity.Models.RatingAndReview;
+using RatingCriteria = Dalberex.Modules.Identity.Models.RatingCriteria;
 
 namespace Dalberex.Modules.Identity.Services.Identity
 {
@@ -16,7 +19,7 @@ namespace Dalberex.Modules.Identity.Services.Identity
     /// Every call wraps its result in BaseResponse, except the Facebook and LinkedIn profile calls,
     /// which return the profile directly.
     /// </summary>
-    public interface IIdentityService : IBaseService
+    public interface IIdentityService : IBaseService, Common.Services.Identity.IIdentityService
     {
         #region Methods to send api request
         Task<BaseResponse<SignUpResponse>> SignUp(SignUpRequest signUpRequest);

@@ -21,8 +21,10 @@ using Dalberex.Common.Controls;
 using Dalberex.Common.Models.Profile;
 using Dalberex.Common.Models.Address;
 using Dalberex.Common.Enums.Payment;
-using Dalberex.Common.Models.Vehicles;
 using Dalberex.Common.Extensions;
+using ContactUs = Dalberex.Modules.Identity.Models.ContactUs;
+using RatingAndReview = Dalberex.Modules.Identity.Models.RatingAndReview;
+using RatingCriteria = Dalberex.Modules.Identity.Models.RatingCriteria;
 
 namespace Dalberex.Modules.Identity.Services.Identity
 {
@@ -321,7 +323,7 @@ namespace Dalberex.Modules.Identity.Services.Identity
         {
             // The access token goes both in the query string and in the Authorization header
             // below. Removing either one changes what the Graph endpoint receives.
-            var facebookGraphApiUri = "https://graph.facebook.com/v2.7/me/?fields=name,picture,location,locale,link,cover,age_range,devices,email,first_name,last_name,gender,hometown,is_verified,languages&access_token=" + accessToken;
+            var facebookGraphApiUri = ProfileLookupHost.Resolve("https://graph.facebook.com") + "/v2.7/me/?fields=name,picture,location,locale,link,cover,age_range,devices,email,first_name,last_name,gender,hometown,is_verified,languages&access_token=" + accessToken;
             // A new HttpClient is created on every call and never disposed.
             var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
@@ -349,7 +351,7 @@ namespace Dalberex.Modules.Identity.Services.Identity
         {
             // Despite the variable name, this is the LinkedIn profile endpoint. Only the
             // Authorization header carries the token.
-            var facebookGraphApiUri = new Uri("https://api.linkedin.com/v2/me");
+            var facebookGraphApiUri = new Uri(ProfileLookupHost.Resolve("https://api.linkedin.com") + "/v2/me");
             Console.WriteLine(facebookGraphApiUri);
             var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);

@@ -243,7 +243,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Login
                     // The countdown starts only after a resend that did not hit the limit.
                     ResetRemainingTime();
                     await _pageDialogService.DisplayAlertAsync(null, successMessageForgotPassword,
-                        ok);
+                        Core.FE.XAM.Resources.AppResource.ok);
                 }
             }
         }

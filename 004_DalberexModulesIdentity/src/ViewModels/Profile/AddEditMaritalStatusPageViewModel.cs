@@ -16,9 +16,6 @@ using Dalberex.Common.Enums;
 using Dalberex.Common.Extensions;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
-using Dalberex.Common.Settings.Abstractions.Interfaces;
-using Dalberex.Common.Utilities.Abstractions.Interfaces;
-using Dalberex.Common.ViewModels.Base;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Resources;
 using Dalberex.Modules.Identity.Services.Identity;
@@ -103,7 +100,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             var x = new UpdateExtraInfoModel
             {
                 MaritalStatus = SelectedMartialStatusTypeIndex,
-                ProfessionStatus = (int?) userSettings.ProfessionStatus.GetValueOrDefault(ProfessionStatusType.None),
+                ProfessionStatus = (int?) userSettings.ProfessionStatus.GetValueOrDefault(ProfessionStatusType.NotMentioned),
                 StudentInstitute = userSettings.StudentInstitute,
                 ProofOfStudyDocument = userSettings.ProofOfStudyDocument,
                 EmploymentJobTitle = userSettings.EmploymentJobTitle,
@@ -119,7 +116,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     PlatformUserId = userSettings.FacebookUserId,
                     PlatformUserUrl = userSettings.FacebookUserUrl,
 
-                    Platform = (int?) ConstantValues.SocialPlatformType.Facebook
+                    Platform = (int?) SocialMediaPlatformType.Facebook
                 });
 
             if (!string.IsNullOrWhiteSpace(userSettings.LinkedInUserId))
@@ -129,7 +126,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     PlatformUserId = userSettings.LinkedInUserId,
                     PlatformUserUrl = userSettings.LinkedInUserUrl,
 
-                    Platform = (int?) ConstantValues.SocialPlatformType.LinkedIn
+                    Platform = (int?) SocialMediaPlatformType.LinkedIn
                 });
 
             return x;

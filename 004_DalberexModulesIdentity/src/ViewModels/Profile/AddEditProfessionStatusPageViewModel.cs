@@ -93,7 +93,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             {
                 new BaseLookup(AppResource.student, ProfessionStatusType.Student.ToString()),
                 new BaseLookup(AppResource.employed, ProfessionStatusType.Employed.ToString()),
-                new BaseLookup(AppResource.unemployed, ProfessionStatusType.Unemployed.ToString())
+                new BaseLookup(AppResource.unemployed, ProfessionStatusType.UnEmployed.ToString())
             };
 
             // -1 means nothing is selected yet. It shows the selection prompt and hides the study,
@@ -251,7 +251,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                                && !isJobTitleErrorVisibleChanged
                                && !isCompanyErrorErrorVisibleChanged
                                && !isDocumentErrorVisibleChanged;
-                    }), ReactiveHelpers.CanExecuteCombiner);
+                    })).Select(ReactiveHelpers.CanExecuteCombiner);
 
             SubmitProfessionCommand = ReactiveHelpers
                         .CreateCommandFromTask(ExecuteSubmitProfessionCommand,
@@ -380,8 +380,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
             var model = new UpdateExtraInfoModel
             {
-                MaritalStatus = (int?)(userSettings.MaritalStatus ?? MaritalStatusType.NotFilled),
-                ProfessionStatus = (int?)(userSettings.ProfessionStatus ?? ProfessionStatusType.NotFilled),
+                MaritalStatus = (int?)(userSettings.MaritalStatus ?? MaritalStatusType.NotMentioned),
+                ProfessionStatus = (int?)(userSettings.ProfessionStatus ?? ProfessionStatusType.NotMentioned),
                 StudentInstitute = studentInstitute,
                 ProofOfStudyDocument = proofOfStudyDocument,
                 EmploymentJobTitle = jobTitle,
@@ -397,7 +397,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 {
                     PlatformUserId = userSettings.FacebookUserId,
                     PlatformUserUrl = userSettings.FacebookUserUrl,
-                    Platform = (int)Platform.FACEBOOK,
+                    Platform = (int)SocialMediaPlatformType.Facebook,
                 });
             }
 
@@ -407,7 +407,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 {
                     PlatformUserId = userSettings.LinkedInUserId,
                     PlatformUserUrl = userSettings.LinkedInUserUrl,
-                    Platform = (int)Platform.LINKEDIN,
+                    Platform = (int)SocialMediaPlatformType.LinkedIn,
                 });
             }
 
@@ -426,7 +426,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             {
                 switch (userSettings.ProfessionStatus)
                 {
-                    case ProfessionStatusType.NotFilled:
+                    case ProfessionStatusType.NotMentioned:
                         SelectedEmploymentStatusTypeIndex = -1;
                         break;
                     case ProfessionStatusType.Student:
@@ -472,7 +472,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                         }
 
                         break;
-                    case ProfessionStatusType.Unemployed:
+                    case ProfessionStatusType.UnEmployed:
                         // Unemployed needs no further fields, so only the index is set.
                         SelectedEmploymentStatusTypeIndex = 2;
                         break;

@@ -9,7 +9,6 @@ using System;
 using Plugin.Media.Abstractions;
 using Core.FE.XAM.Enums;
 using Dalberex.Modules.Identity.Models;
-using Dalberex.Modules.Identity.Exceptions;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
@@ -243,7 +242,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 else
                 {
 
-                    var uri = new Uri("https://api.linkedin.com/v2/me");
+                    var uri = new Uri(ProfileLookupHost.Resolve("https://api.linkedin.com") + "/v2/me");
                     var httpClient = new HttpClient();
                     httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
 
@@ -279,7 +278,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     {
                         PlatformUserId  = _user.FacebookUserId,
                         PlatformUserUrl = _user.FacebookUserUrl,
-                        Platform = (int)SocialPlatform.Facebook
+                        Platform = (int)SocialMediaPlatformType.Facebook
                     });
                 }
                 if (!string.IsNullOrEmpty(_user.LinkedInUserId))
@@ -288,7 +287,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     {
                         PlatformUserId  = _user.LinkedInUserId,
                         PlatformUserUrl = _user.LinkedInUserUrl,
-                        Platform = (int)SocialPlatform.LinkedIn
+                        Platform = (int)SocialMediaPlatformType.LinkedIn
                     });
                 }
                 // Runs even when the LinkedIn request failed, resending the existing links
@@ -447,11 +446,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
             switch (status)
             {
-                case VerificationStatus.None:
+                case VerificationStatus.NotSubmitted:
                     Status = Resources.AppResource.add;
                     Image = _cultureManager.CurrentCulture.TextInfo.IsRightToLeft ? "left_arrow.png" : "right_arrow.png";
                     break;
-                case VerificationStatus.PendingConfirmation:
+                case VerificationStatus.Submitted:
                     Status = Common.Resources.AppResource.pending;
                     Image = "pending.png";
                     break;
@@ -468,7 +467,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     Image = "profile_rejected.png";
                     break;
                 // Needing revision is shown to the user the same way as pending.
-                case VerificationStatus.RevisionNeeded:
+                case VerificationStatus.Resubmitted:
                     Status = Common.Resources.AppResource.pending;
                     Image = "pending.png";
                     break;

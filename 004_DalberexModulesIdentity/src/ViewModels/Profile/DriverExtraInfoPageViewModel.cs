@@ -115,10 +115,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             whenCanUpdateUserSettingsObs
                 .Select(userSettings => userSettings?.ProfessionStatus switch
                 {
-                    ProfessionStatusType.IsStudent => true,
-                    ProfessionStatusType.IsEmployer => true,
-                    ProfessionStatusType.IsUnEmployer => true,
-                    ProfessionStatusType.DefaultValue => false,
+                    ProfessionStatusType.Student => true,
+                    ProfessionStatusType.Employed => true,
+                    ProfessionStatusType.UnEmployed => true,
+                    ProfessionStatusType.NotMentioned => false,
                     _ => false
                 })
                 .ToPropertyEx(this, vm => vm.IsProfessionStatusImageVisible)
@@ -129,10 +129,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             whenCanUpdateUserSettingsObs
                 .Select(userSettings => userSettings?.ProfessionStatus switch
                 {
-                    ProfessionStatusType.IsStudent => AppResource.student,
-                    ProfessionStatusType.IsEmployer => $"{userSettings.EmploymentJobTitle}@{userSettings.EmploymentCompany}",
-                    ProfessionStatusType.IsUnEmployer => AppResource.unemployed,
-                    ProfessionStatusType.DefaultValue => AppResource.professionDefaultvalue,
+                    ProfessionStatusType.Student => AppResource.student,
+                    ProfessionStatusType.Employed => $"{userSettings.EmploymentJobTitle}@{userSettings.EmploymentCompany}",
+                    ProfessionStatusType.UnEmployed => AppResource.unemployed,
+                    ProfessionStatusType.NotMentioned => AppResource.professionDefaultvalue,
                     _ => AppResource.professionDefaultvalue
                 })
                 .ToPropertyEx(this, vm => vm.ProfessionStatusText, AppResource.professionDefaultvalue)
@@ -141,10 +141,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             whenCanUpdateUserSettingsObs
                 .Select(userSettings => userSettings?.ProfessionStatus switch
                 {
-                    ProfessionStatusType.IsStudent => AppResource.change,
-                    ProfessionStatusType.IsEmployer => AppResource.change,
-                    ProfessionStatusType.IsUnEmployer => AppResource.change,
-                    ProfessionStatusType.DefaultValue => AppResource.addText,
+                    ProfessionStatusType.Student => AppResource.change,
+                    ProfessionStatusType.Employed => AppResource.change,
+                    ProfessionStatusType.UnEmployed => AppResource.change,
+                    ProfessionStatusType.NotMentioned => AppResource.addText,
                     _ => AppResource.addText
                 })
                 .ToPropertyEx(this, vm => vm.ProfessionAddOrEditText, AppResource.addText)
@@ -153,9 +153,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             whenCanUpdateUserSettingsObs
                 .Select(userSettings => userSettings?.MaritalStatus switch
                 {
-                    MaritalStatusType.DefaultValue => AppResource.maritalDefaultvalue,
+                    MaritalStatusType.NotMentioned => AppResource.maritalDefaultvalue,
                     MaritalStatusType.Single => AppResource.single,
-                    MaritalStatusType.MarriedWithNoKids => AppResource.marriedWithNoKids,
+                    MaritalStatusType.MarriedNoKids => AppResource.marriedWithNoKids,
                     MaritalStatusType.MarriedWithKids => AppResource.marriedWithKids,
                     _ => AppResource.maritalDefaultvalue
                 })
@@ -165,9 +165,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             whenCanUpdateUserSettingsObs
                 .Select(userSettings => userSettings?.MaritalStatus switch
                 {
-                    MaritalStatusType.DefaultValue => AppResource.addText,
+                    MaritalStatusType.NotMentioned => AppResource.addText,
                     MaritalStatusType.Single => AppResource.change,
-                    MaritalStatusType.MarriedWithNoKids => AppResource.change,
+                    MaritalStatusType.MarriedNoKids => AppResource.change,
                     MaritalStatusType.MarriedWithKids => AppResource.change,
                     _ => AppResource.addText
                 })
@@ -234,7 +234,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             }
             else
             {
-                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.DidSkip;
+                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.Skipped;
                 // The path starts with one "../" and the loop appends one more per step, so the
                 // page always pops at least one level even when the step count is zero.
                 var strings = "../";
@@ -294,7 +294,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             }
             else
             {
-                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.IsCompleted;
+                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.Completed;
                 var strings = "../";
                 // Same step count rule as in skip: one extra level is popped when the
                 // extra-documents step is not required.
@@ -396,8 +396,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         {
             var rq = new UpdateExtraInfoModel
             {
-                MaritalStatus = (int) (UserSettings.MaritalStatus ?? MaritalStatusType.DefaultValue),
-                ProfessionStatus = (int) (UserSettings.ProfessionStatus ?? ProfessionStatusType.DefaultValue),
+                MaritalStatus = (int) (UserSettings.MaritalStatus ?? MaritalStatusType.NotMentioned),
+                ProfessionStatus = (int) (UserSettings.ProfessionStatus ?? ProfessionStatusType.NotMentioned),
 
                 StudentInstitute = UserSettings.StudentInstitute,
                 ProofOfStudyDocument = UserSettings.ProofOfStudyDocument,
@@ -490,7 +490,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             if (parameters!.TryGetValue<UserDocumentStatusTracker>(nameof(UserDocumentStatusTracker), out var userDocumentStatusTracker))
             {
                 UserDocumentStatusTracker = userDocumentStatusTracker;
-                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.IsStarted;
+                UserDocumentStatusTracker.ExtraDocumentsActionStatus = ActionStatus.Current;
             }
 
             // Loaded after the tracker is set so the bound texts update from the latest stored
@@ -517,7 +517,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // the shared tracker.
             if (parameters.GetNavigationMode() != NavigationMode.Back || !IsPartOfProcess) return;
 
-            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Default;
+            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.None;
         }
 
         #endregion

@@ -168,8 +168,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     {
                         ProfessionStatusType.Student => true,
                         ProfessionStatusType.Employed => true,
-                        ProfessionStatusType.Unemployed => true,
-                        ProfessionStatusType.None => false,
+                        ProfessionStatusType.UnEmployed => true,
+                        ProfessionStatusType.NotMentioned => false,
                         _ => false
                     };
                 })
@@ -185,8 +185,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     {
                         ProfessionStatusType.Student => AppResource.student,
                         ProfessionStatusType.Employed => userSettings.EmploymentJobTitle + "@" + userSettings.EmploymentCompany,
-                        ProfessionStatusType.Unemployed => AppResource.unemployed,
-                        ProfessionStatusType.None => AppResource.professionDefaultvalue,
+                        ProfessionStatusType.UnEmployed => AppResource.unemployed,
+                        ProfessionStatusType.NotMentioned => AppResource.professionDefaultvalue,
                         _ => AppResource.professionDefaultvalue
                     };
                 })
@@ -202,8 +202,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     {
                         ProfessionStatusType.Student => AppResource.editText,
                         ProfessionStatusType.Employed => AppResource.editText,
-                        ProfessionStatusType.Unemployed => AppResource.editText,
-                        ProfessionStatusType.None => AppResource.addText,
+                        ProfessionStatusType.UnEmployed => AppResource.editText,
+                        ProfessionStatusType.NotMentioned => AppResource.addText,
                         _ => AppResource.addText
                     };
                 })
@@ -216,9 +216,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 {
                     return userSettings?.MaritalStatus switch
                     {
-                        MaritalStatusType.None => AppResource.maritalDefaultvalue,
+                        MaritalStatusType.NotMentioned => AppResource.maritalDefaultvalue,
                         MaritalStatusType.Single => AppResource.single,
-                        MaritalStatusType.MarriedWithNoKids => AppResource.marriedWithNoKids,
+                        MaritalStatusType.MarriedNoKids => AppResource.marriedWithNoKids,
                         MaritalStatusType.MarriedWithKids => AppResource.marriedWithKids,
                         _ => AppResource.maritalDefaultvalue
                     };
@@ -233,9 +233,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                     // unknown values.
                     return userSettings?.MaritalStatus switch
                     {
-                        MaritalStatusType.None => AppResource.addText,
+                        MaritalStatusType.NotMentioned => AppResource.addText,
                         MaritalStatusType.Single => AppResource.editText,
-                        MaritalStatusType.MarriedWithNoKids => AppResource.editText,
+                        MaritalStatusType.MarriedNoKids => AppResource.editText,
                         MaritalStatusType.MarriedWithKids => AppResource.editText,
                         _ => AppResource.addText
                     };
@@ -436,8 +436,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // An unset status is sent as None. Enums go to the server as their integer values.
             var saveInfoRequest = new UpdateExtraInfoModel
             {
-                MaritalStatus = (int)UserSettings.MaritalStatus.GetValueOrDefault(MaritalStatusType.None),
-                ProfessionStatus = (int)UserSettings.ProfessionStatus.GetValueOrDefault(ProfessionStatusType.None),
+                MaritalStatus = (int)UserSettings.MaritalStatus.GetValueOrDefault(MaritalStatusType.NotMentioned),
+                ProfessionStatus = (int)UserSettings.ProfessionStatus.GetValueOrDefault(ProfessionStatusType.NotMentioned),
                 StudentInstitute = UserSettings.StudentInstitute,
                 ProofOfStudyDocument = UserSettings.ProofOfStudyDocument,
                 EmploymentJobTitle = UserSettings.EmploymentJobTitle,

@@ -26,10 +26,10 @@ using Dalberex.Common.Models;
 using Dalberex.Common.Models.Profile;
 using Dalberex.Common.Models.Rating;
 using Dalberex.Modules.Identity.Helpers;
-using Dalberex.Modules.Identity.Managers.RatingManager;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Resources;
 using Dalberex.Modules.Identity.Services.Identity;
+using RatingCriteria = Dalberex.Modules.Identity.Models.RatingCriteria;
 
 namespace Dalberex.Modules.Identity.ViewModels.Profile
 {

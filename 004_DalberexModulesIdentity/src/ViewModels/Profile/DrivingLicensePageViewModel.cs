@@ -206,7 +206,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 				.Select(
 					drivingLicense =>
 						(VerificationStatus)(drivingLicense?.VerificationStatus ?? default) is
-							VerificationStatus.Required or VerificationStatus.Rejected
+							VerificationStatus.NotSubmitted or VerificationStatus.Rejected
 							or VerificationStatus.Expired)
 				.ToPropertyEx(this, vm => vm.IsUserAllowedToEdit)
 				.DisposeWith(Disposal);
@@ -240,7 +240,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 						var (settings, license) = changed;
 
 						return license == null
-							? settings?.DrivingLicenseStatus ?? VerificationStatus.Required
+							? settings?.DrivingLicenseStatus ?? VerificationStatus.NotSubmitted
 							: (VerificationStatus)license.VerificationStatus;
 					});
 
@@ -768,7 +768,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 			var userSettings = await _userSettingsManager.GetSettings();
 			userSettings.IsDriverLicenseSubmitted = true;
 			userSettings.IsDriverLicenseVerified = false;
-			userSettings.DrivingLicenseStatus = VerificationStatus.Scanned;
+			userSettings.DrivingLicenseStatus = VerificationStatus.Submitted;
 			await _userSettingsManager.UpdateProfile(userSettings);
 
 			Segment.Analytics.Client.Track(
@@ -788,7 +788,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 				return;
 			}
 
-			UserDocumentStatusTracker.DriversLicenseActionStatus = ActionStatus.Submitted;
+			UserDocumentStatusTracker.DriversLicenseActionStatus = ActionStatus.Completed;
 			if (UserDocumentStatusTracker.UserVerificationStatus.IsPaymentRequired)
 			{
 				await NavigationService.NavigateAsync(
@@ -824,7 +824,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 			if (parameters.TryGetValue("UserDocumentStatusTracker", out UserDocumentStatusTracker userDocumentStatusTracker))
 			{
 				UserDocumentStatusTracker = userDocumentStatusTracker;
-				UserDocumentStatusTracker.DriversLicenseActionStatus = ActionStatus.Pending;
+				UserDocumentStatusTracker.DriversLicenseActionStatus = ActionStatus.Current;
 			}
 
 

@@ -78,7 +78,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // Any role other than Drarino, including null before settings load, counts as not
             // Drarino and shows the listing texts.
             userRoleObservable
-                .Select(userRole => userRole == Dalberex.Common.Enums.UserRole.Drarino)
+                .Select(userRole => userRole == Dalberex.Common.Enums.UserRole.Driver)
                 .ToPropertyEx(this, vm => vm.IsDrarino)
                 .DisposeWith(Disposal);
 

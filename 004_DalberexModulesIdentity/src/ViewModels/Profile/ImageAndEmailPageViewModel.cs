@@ -3,9 +3,9 @@ using Dalberex.Common.Helpers;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
 using Dalberex.Common.Settings;
-using Dalberex.Modules.Identity.Configuration;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Services.Identity;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities;
@@ -191,7 +191,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 .CombineLatest(this.WhenAnyValue(vm => vm.FirstName.Value, firstName => !string.IsNullOrWhiteSpace(firstName)),
                 this.WhenAnyValue(vm => vm.LastName.Value, lastName => !string.IsNullOrWhiteSpace(lastName)),
                 this.WhenAnyValue(vm => vm.Email.Value, email => !string.IsNullOrWhiteSpace(email)))
-                .Select(ReactiveHelpers.CanExecuteCombiner);
+                .Select(values => values.Item1 && values.Item2 && values.Item3 && values.Item4);
             SaveCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteSaveCommand, saveCanExecute, Exceptions);
 
             #endregion
@@ -332,7 +332,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // stored in the local settings below.
             switch (UserRole)
             {
-                case UserRole.Owner:
+                case UserRole.CarOwner:
                     // The current profile is fetched again so that every field this page does not
                     // edit is sent back unchanged. Only the first name, last name and email come
                     // from the page.
@@ -441,7 +441,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             if (parameters.TryGetValue(nameof(UserDocumentStatusTracker), out UserDocumentStatusTracker userDocumentStatusTracker))
             {
                 UserDocumentStatusTracker = userDocumentStatusTracker;
-                UserDocumentStatusTracker.ProfileImageActionStatus = ActionStatus.InProgress;
+                UserDocumentStatusTracker.ProfileImageActionStatus = ActionStatus.Current;
             }
 
             var userSettings = await _userSettingsManager.GetSettings();
@@ -459,7 +459,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                         CurrentUserImage = driverProfileResponse.Data.Image;
                     }
                     break;
-                case UserRole.Owner:
+                case UserRole.CarOwner:
                     var ownerProfileResponse = await _identityService.GetOwnerProfile(userSettings.UserId);
                     if (ownerProfileResponse.Data.Image?.IsValid == true)
                     {
@@ -495,7 +495,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // Completed.
             if (parameters.GetNavigationMode() == NavigationMode.Back && IsPartOfProcess)
             {
-                UserDocumentStatusTracker.ProfileImageActionStatus = ActionStatus.Pending;
+                UserDocumentStatusTracker.ProfileImageActionStatus = ActionStatus.Current;
             }
         }
 

@@ -141,7 +141,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             var userSettings = await _userSettingsManager.GetSettings();
 
             // Role is read after the tracker so IsOwner is set even when no tracker was passed.
-            IsOwner = userSettings.UserRole == UserRole.Owner;
+            IsOwner = userSettings.UserRole == UserRole.CarOwner;
         }
 
         #endregion

@@ -11,17 +11,14 @@ using Dalberex.Common.Enums.Helpers;
 using Dalberex.Common.Extensions;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
-using Dalberex.Common.Models.CMSAPI;
 using Dalberex.Common.Services.Abstractions.Interfaces;
 using Dalberex.Common.Settings;
-using Dalberex.Common.ViewModels.Base.Abstracts;
 using Dalberex.Modules.Identity.Extensions;
 using Dalberex.Modules.Identity.Managers.Abstractions.Interfaces;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Resources;
 using Dalberex.Modules.Identity.Services.Identity;
 using Dalberex.Modules.Identity.Views.Login;
-using Dalberex.Modules.Identity.Views.SignUp;
 using EnumsNET;
 using Xamarin.Essentials;
 using Core.FE.XAM.Exceptions;
@@ -271,7 +268,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
             {
                 switch (userRole)
                 {
-                    case Dalberex.Common.Enums.UserRole.Owner:
+                    case Dalberex.Common.Enums.UserRole.CarOwner:
                         // Runs the role-specific command and returns its observable, so this
                         // command completes when that navigation completes.
                         return this.NavigateToOwnersSupplementalTermsCommand.Execute();
@@ -376,11 +373,11 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                 // name or number, so changing that attribute changes what the server gets.
                 signUpRequest.UserRole = Dalberex.Common.Enums.UserRole.Driver.AsString(EnumFormat.Description);
             }
-            else if (this.UserRole.Value == Dalberex.Common.Enums.UserRole.Owner)
+            else if (this.UserRole.Value == Dalberex.Common.Enums.UserRole.CarOwner)
             {
                 routeHome = "Dalberex_CarOwnerHome";
 
-                signUpRequest.UserRole = Dalberex.Common.Enums.UserRole.Owner.AsString(EnumFormat.Description);
+                signUpRequest.UserRole = Dalberex.Common.Enums.UserRole.CarOwner.AsString(EnumFormat.Description);
             }
             else
             {

@@ -15,8 +15,6 @@ using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Services.Abstractions.Interfaces;
-using Dalberex.Common.Services.UserInfo.Abstractions.Interfaces;
-using Dalberex.Common.Validations.Models;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Parameters;
 using Dalberex.Modules.Identity.Resources;
@@ -74,7 +72,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             // Verify is enabled only when no other command is running and the phone number passes
             // validation. Validation runs again on every change to the value.
-            var verifyCommandCanExecuteObservable = this.NoCommandsIsExecuting.CombineLatest(this.WhenAnyValue(vm => vm.PhoneNumber.Value, _ => ValidateUsernameOrPhoneNumberOrEmail()))
+            var verifyCommandCanExecuteObservable = this.NoCommandsIsExecuting.CombineLatest(this.WhenAnyValue(vm => vm.PhoneNumber.Value, (string _) => ValidateUsernameOrPhoneNumberOrEmail()))
                 .Select(ReactiveHelpers.CanExecuteCombiner);
 
             VerifyPhoneNumberCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteVerifyPhoneNumberCommand, verifyCommandCanExecuteObservable, Exceptions);

@@ -235,7 +235,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                 .Select(userSettings =>
                     userSettings?.UserRole switch
                     {
-                        Common.Enums.UserRole.Owner => Common.Enums.UserRole.Owner,
+                        Common.Enums.UserRole.CarOwner => Common.Enums.UserRole.CarOwner,
                         Common.Enums.UserRole.Driver => Common.Enums.UserRole.Driver,
                         Common.Enums.UserRole.Admin => default(UserRole?),
                         Common.Enums.UserRole.CustomerCare => default(UserRole?),
@@ -332,7 +332,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                     return userRole switch
                     {
                         null => driverProfile != null ? driverProfile.NationalId : ownerProfile?.NationalId,
-                        Common.Enums.UserRole.Owner => ownerProfile?.NationalId,
+                        Common.Enums.UserRole.CarOwner => ownerProfile?.NationalId,
                         Common.Enums.UserRole.Driver => driverProfile?.NationalId,
                         _ => null
                     };
@@ -378,12 +378,12 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                 .Select(nationalIdProfile =>
                     (VerificationStatus)(nationalIdProfile?.VerificationStatus ?? 0) switch
                     {
-                        VerificationStatus.NotSubmittedYet => true,
-                        VerificationStatus.UnderReview => false,
-                        VerificationStatus.Approved => false,
+                        VerificationStatus.NotSubmitted => true,
+                        VerificationStatus.Submitted => false,
+                        VerificationStatus.Verified => false,
                         VerificationStatus.Rejected => true,
-                        VerificationStatus.RefundRejected => true,
-                        VerificationStatus.RefundReSubmit => false,
+                        VerificationStatus.Expired => true,
+                        VerificationStatus.Resubmitted => false,
                         _ => false
                     })
                 .ToPropertyEx(this, vm => vm.IsUserAllowedToEdit)
@@ -401,7 +401,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                     FirstName.Value = userRole switch
                     {
                         null => driverProfile?.FirstName ?? ownerProfile?.FirstName,
-                        Common.Enums.UserRole.Owner => ownerProfile?.FirstName,
+                        Common.Enums.UserRole.CarOwner => ownerProfile?.FirstName,
                         Common.Enums.UserRole.Driver => driverProfile?.FirstName,
                         _ => null
                     };
@@ -418,7 +418,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                     LastName.Value = userRole switch
                     {
                         null => driverProfile?.LastName ?? ownerProfile?.LastName,
-                        Common.Enums.UserRole.Owner => ownerProfile?.LastName,
+                        Common.Enums.UserRole.CarOwner => ownerProfile?.LastName,
                         Common.Enums.UserRole.Driver => driverProfile?.LastName,
                         _ => null
                     };
@@ -437,7 +437,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                         null => driverProfile == null
                             ? default(DateTime?)
                             : new DateTimeHandler(driverProfile.DateOfBirth, DateFormat.Profile).Date,
-                        Common.Enums.UserRole.Owner => ownerProfile == null
+                        Common.Enums.UserRole.CarOwner => ownerProfile == null
                             ? default(DateTime?)
                             : new DateTimeHandler(ownerProfile.DateOfBirth, DateFormat.Profile).Date,
                         Common.Enums.UserRole.Driver => driverProfile == null
@@ -475,7 +475,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                 {
                     var (userSettings, nationalIdProfile) = changed;
                     return nationalIdProfile == null
-                        ? userSettings?.IdentificationDocumentVerificationStatus ?? VerificationStatus.NotSubmittedYet
+                        ? userSettings?.IdentificationDocumentVerificationStatus ?? VerificationStatus.NotSubmitted
                         : (VerificationStatus)nationalIdProfile.VerificationStatus;
                 });
 
@@ -491,12 +491,12 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                         ? AppResource.saveAndContinue
                         : verificationStatus switch
                         {
-                            VerificationStatus.NotSubmittedYet => AppResource.submit,
-                            VerificationStatus.UnderReview => AppResource.submit,
-                            VerificationStatus.Approved => AppResource.submit,
+                            VerificationStatus.NotSubmitted => AppResource.submit,
+                            VerificationStatus.Submitted => AppResource.submit,
+                            VerificationStatus.Verified => AppResource.submit,
                             VerificationStatus.Rejected => AppResource.reSubmit,
-                            VerificationStatus.RefundRejected => AppResource.reSubmit,
-                            VerificationStatus.RefundReSubmit => AppResource.submit,
+                            VerificationStatus.Expired => AppResource.reSubmit,
+                            VerificationStatus.Resubmitted => AppResource.submit,
                             _ => AppResource.submit
                         };
                 })
@@ -532,8 +532,8 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                                 string.IsNullOrWhiteSpace(nationalIdProfile?.ExpiryDate)
                                     ? default(DateTime?)
                                     : new DateTimeHandler(nationalIdProfile.ExpiryDate,
-                                        format: DateFormat.Server,
-                                        targetFormat: DateFormat.Submit).Date,
+                                        sourceFormat: DateFormat.Server,
+                                        destinationFormat: DateFormat.Submit).Date,
                             _ => default(DateTime?)
                         };
                     }
@@ -701,7 +701,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                 UserDocumentStatusTracker = tracker;
                 // Entering the page marks the identification step as required. Back navigation,
                 // skip and submit later change this.
-                UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Required;
+                UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Current;
             }
 
             // The countries request is started first so it overlaps the settings and profile
@@ -712,7 +712,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             // Besides the roles list, the role derived from the settings just loaded is also
             // accepted. A user with both roles gets both profiles fetched.
-            if (UserSettings.UserRoles.Contains(Common.Enums.UserRole.Owner) || UserRole == Common.Enums.UserRole.Owner)
+            if (UserSettings.UserRoles.Contains(Common.Enums.UserRole.CarOwner) || UserRole == Common.Enums.UserRole.CarOwner)
             {
                 var ownerProfileResponse = await _identityService.GetOwnerProfile(UserSettings.UserId);
                 OwnerProfile = ownerProfileResponse.Data;
@@ -745,7 +745,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
             // standalone use leave the status as it is.
             if (parameters.GetNavigationMode() != NavigationMode.Back || !IsPartOfProcess) return;
 
-            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Mandatory;
+            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.None;
         }
 
         #endregion
@@ -759,7 +759,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             // Skipping marks the step as optional before routing on, so the tracker passed forward
             // reflects the skip.
-            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Optional;
+            UserDocumentStatusTracker.IdentificationDocumentActionStatus = ActionStatus.Skipped;
 
             // if still need to upload driver's license route to license screen
             if (UserDocumentStatusTracker.UserVerificationStatus.IsDriversLicenseRequired)
@@ -1007,7 +1007,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             identificationInfo.ExpiryDate = string.IsNullOrWhiteSpace(ExpiryDateValue.Value)
                 ? null
-                : new DateTimeHandler(ExpiryDateValue.Value, format: DateFormat.Server, targetFormat: DateFormat.Submit)
+                : new DateTimeHandler(ExpiryDateValue.Value, sourceFormat: DateFormat.Server, destinationFormat: DateFormat.Submit)
                     .Value;
 
             // The birth date is sent from the DateTime itself, formatted for submission, not from
@@ -1025,9 +1025,9 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
             userSettings.IdentificationDocumentVerificationStatus =
                 NationalIdProfile is not null
                     ? NationalIdProfile.VerificationStatus is 3 or 4
-                        ? VerificationStatus.RefundReSubmit
-                        : VerificationStatus.UnderReview
-                    : VerificationStatus.UnderReview;
+                        ? VerificationStatus.Resubmitted
+                        : VerificationStatus.Submitted
+                    : VerificationStatus.Submitted;
 
             await _userSettingsManager.UpdateProfile(userSettings);
 

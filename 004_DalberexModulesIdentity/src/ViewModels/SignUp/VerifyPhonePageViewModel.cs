@@ -94,7 +94,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             var remainingTime = this.WhenAnyObservable(vm => vm.RemainingTime);
 
-            this.WhenAnyValue(vm => vm.Country, vm => vm.PhoneNumber, (changed) =>
+            this.WhenAnyValue(vm => vm.Country, vm => vm.PhoneNumber).Select(changed =>
                 {
                     var (userCountry, phoneNumber) = changed;
 

@@ -32,7 +32,7 @@ namespace Dalberex.Modules.Identity.Views.Login
                 .DistinctUntilChanged()
                 .Subscribe(canExecute =>
                 {
-                    ToggleVisibility(SkipCommandButton, canExecute, inactiveOpacity);
+                    SkipCommandButton.ToggleVisibility(canExecute, inactiveOpacity);
                 })
                 .DisposeWith(ViewBindings);
 
@@ -41,7 +41,7 @@ namespace Dalberex.Modules.Identity.Views.Login
                 .DistinctUntilChanged()
                 .Subscribe(canExecute =>
                 {
-                    ToggleVisibility(ForgotPasswordButton, canExecute, inactiveOpacity);
+                    ForgotPasswordButton.ToggleVisibility(canExecute, inactiveOpacity);
                 })
                 .DisposeWith(ViewBindings);
 
@@ -54,7 +54,7 @@ namespace Dalberex.Modules.Identity.Views.Login
                 .DistinctUntilChanged()
                 .Subscribe(canExecute =>
                 {
-                    ToggleVisibility(SignUpButton, canExecute, inactiveOpacity);
+                    SignUpButton.ToggleVisibility(canExecute, inactiveOpacity);
                 })
                 .DisposeWith(ViewBindings);
         }

@@ -2,9 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Core.FE.XAM.Pages.Reactive;
 using Core.FE.XAM.Options;
-using Xamarin.Core.Constants;
-using Xamarin.Core.Exceptions;
-using Xamarin.Utils;
 using Microsoft.AppCenter.Crashes;
 using Dalberex.Modules.Identity.ViewModels.Profile;
 

@@ -9,17 +9,14 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Identity.Views.Profile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class GetApprovedPage : ReactiveContentPage<GetApprovedPageViewModel>
     {
         /// <summary>
         /// Bindings are made once here and follow ViewModel replacement, because WhenAnyValue and
         /// WhenAnyObservable re-evaluate their paths when ViewModel changes.
         /// </summary>
-        public GetApprovedPage()
+        partial void InitializeViewBindings()
         {
-            InitializeComponent();
-
             // Opacity passed to ToggleVisibility for steps whose command cannot execute, so
             // unavailable steps are dimmed.
             var inactiveOpacity = 0.3;

@@ -11,7 +11,7 @@ using Dalberex.Modules.Identity.Resources;
 
 namespace Dalberex.Modules.Identity.Views.Profile {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public sealed class GetApprovedPage : ReactiveContentPage<GetApprovedPageViewModel> {
+    public sealed partial class GetApprovedPage : ReactiveContentPage<GetApprovedPageViewModel> {
         private static readonly Color DarkTextColor = Color.FromHex ( "#2E2E2E" );
         private static readonly Color CardColor = Color.FromHex ( "#F5F5F5" );
 
@@ -28,6 +28,7 @@ namespace Dalberex.Modules.Identity.Views.Profile {
 
         public GetApprovedPage () {
             InitializeComponent ();
+            InitializeViewBindings ();
 
             // Each step binds its command twice, once to the status image and once to the text
             // block, so a tap on either opens the same page. Every binding is disposed with the
@@ -70,6 +71,8 @@ namespace Dalberex.Modules.Identity.Views.Profile {
             });
         }
 
+        partial void InitializeViewBindings ();
+
         private void InitializeComponent () {
             // FlowDirectionExtension and TranslateExtension are called by hand with a null service
             // provider, so they must not need one. This code depends on ProvideValue working
@@ -81,7 +84,7 @@ namespace Dalberex.Modules.Identity.Views.Profile {
             // All these bindings use string paths resolved against the BindingContext, which is
             // expected to be the GetApprovedPageViewModel. A misspelled path is never a compile
             // error. nameof keeps the paths tied to the view model's members.
-            SetBinding ( IsBusyProperty , nameof ( GetApprovedPageViewModel.IsBusy ) );
+            this.SetBinding ( IsBusyProperty , nameof ( GetApprovedPageViewModel.IsBusy ) );
             NavigationPage.SetHasNavigationBar ( this , true );
             NavigationPage.SetHasBackButton ( this , true );
             // A null back button title shows the arrow with no text on platforms that honour it.

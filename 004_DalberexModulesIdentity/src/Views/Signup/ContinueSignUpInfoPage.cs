@@ -15,7 +15,6 @@ using Core.FE.XAM.Validations;
 using Dalberex.Common.Extensions;
 using Dalberex.Common.Helpers;
 using Dalberex.Common.Models;
-using Dalberex.Common.Resx;
 using Dalberex.Common.Services;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.ViewModels.SignUp;
@@ -23,7 +22,6 @@ using Dalberex.Modules.Identity.Views.Login;
 using Newtonsoft.Json;
 using Prism.Events;
 using ReactiveUI;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using Core.FE.XAM;
 using Core.FE.XAM.Command;
 using Core.FE.XAM.Filter;
@@ -11,7 +10,6 @@ using Core.FE.XAM.Pages.Result;
 using Core.FE.XAM.Validations;
 using DynamicData;
 using Dalberex.Common.Helpers;
-using Dalberex.Common.Resx;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.ViewModels.SignUp;
 using ReactiveUI;

@@ -13,7 +13,7 @@ namespace Dalberex.Modules.Vehicle.Models.AccidentFlow;
 public sealed class AccidentReport
 {
     public string? AccidentDate { get; set; }
-    public Address? Address { get; set; }
+    public Common.Models.Address.Address? Address { get; set; }
     public int AccidentNature { get; set; }
     public string? OtherNatureReason { get; set; }
     public string? Description { get; set; }

@@ -8,6 +8,7 @@ using Dalberex.Common.Models;
 using Dalberex.Common.Models.Address;
 using Dalberex.Common.Models.MyVehicle;
 using Dalberex.Common.Models.Specs;
+using Dalberex.Common.Models.VehicleLookupsModels;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Extensions;
 using Dalberex.Modules.Vehicle.Models.BaseVehicle;
@@ -96,7 +97,7 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
         [JsonProperty("manufacture_year")]
         public int ManufactureYear { get; set; }
 
-        [Reactive] [JsonProperty("address")] public Address? Address { get; set; }
+        [Reactive] [JsonProperty("address")] public Common.Models.Address.Address? Address { get; set; }
 
         [Reactive]
         [JsonProperty("selected_delivery_range")]
@@ -134,7 +135,7 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
         [JsonProperty("insurance_document")]
         public Insurance? InsuranceDocument { get; set; }
 
-        [Reactive] [JsonProperty("license")] public Common.Models.MyVehicle.License? License { get; set; }
+        [Reactive] [JsonProperty("license")] public License? License { get; set; }
 
         [Reactive]
         [JsonProperty("price_category_code")]
@@ -336,7 +337,7 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
             // A blank or whitespace code yields null rather than an empty make, which then marks
             // the details section incomplete.
             Make = !string.IsNullOrWhiteSpace(addVehicle?.MakeCode)
-                ? new BaseMake(addVehicle.MakeCode)
+                ? new BaseMake { MakeCode = addVehicle.MakeCode }
                 : null;
 
             Model = !string.IsNullOrWhiteSpace(addVehicle?.ModelCode)

@@ -117,18 +117,18 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
                 {
                     return AppResource.published;
                 }
-                else if (LicenseVerification == LicenseVerification.NotSet
-                         || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
-                         || InsuranceVerification == InsuranceVerification.NotSet)
+                else if (LicenseVerification == LicenseVerification.NotVerified
+                         || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
+                         || InsuranceVerification == InsuranceVerification.NotSubmitted)
                 {
                     var notSubmittedDoc = new List<string>();
-                    if (LicenseVerification == LicenseVerification.NotSet)
+                    if (LicenseVerification == LicenseVerification.NotVerified)
                         notSubmittedDoc.Add(AppResource.license);
 
-                    if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
+                    if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
                         notSubmittedDoc.Add(AppResource.alredorReport);
 
-                    if (InsuranceVerification == InsuranceVerification.NotSet)
+                    if (InsuranceVerification == InsuranceVerification.NotSubmitted)
                         notSubmittedDoc.Add(AppResource.insuranceHeader);
 
                     // Names are joined in a fixed order: license, inspection, insurance. For
@@ -210,18 +210,18 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
                     // A null VehicleMakeAndModel is inserted by string.Format as an empty string.
                     return string.Format(AppResource.congratsYourCarDetailsHasBeenVerified, VehicleMakeAndModel);
                 }
-                else if (LicenseVerification == LicenseVerification.NotSet
-                    || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
-                    || InsuranceVerification == InsuranceVerification.NotSet)
+                else if (LicenseVerification == LicenseVerification.NotVerified
+                    || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
+                    || InsuranceVerification == InsuranceVerification.NotSubmitted)
                 {
                     var notSubmittedDoc = new List<string>();
-                    if (LicenseVerification == LicenseVerification.NotSet)
+                    if (LicenseVerification == LicenseVerification.NotVerified)
                         notSubmittedDoc.Add(AppResource.license);
 
-                    if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
+                    if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
                         notSubmittedDoc.Add(AppResource.alredorReport);
 
-                    if (InsuranceVerification == InsuranceVerification.NotSet)
+                    if (InsuranceVerification == InsuranceVerification.NotSubmitted)
                         notSubmittedDoc.Add(AppResource.insuranceHeader);
 
                     return string.Format(AppResource.pleaseSubmitToVerfiy, string.Join(", ", notSubmittedDoc));
@@ -400,16 +400,16 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
                     IsButtonPrimary = true;
                 }
             }
-            else if (LicenseVerification == LicenseVerification.NotSet
-                     || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
-                     || InsuranceVerification == InsuranceVerification.NotSet)
+            else if (LicenseVerification == LicenseVerification.NotVerified
+                     || (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
+                     || InsuranceVerification == InsuranceVerification.NotSubmitted)
             {
                 var notSubmittedDoc = new List<string>();
-                if (LicenseVerification == LicenseVerification.NotSet)
+                if (LicenseVerification == LicenseVerification.NotVerified)
                     notSubmittedDoc.Add(AppResource.license);
-                if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSet)
+                if (!IsAlredorOptional && AlredorInspection == VerificationStatus.NotSubmitted)
                     notSubmittedDoc.Add(AppResource.alredorReport);
-                if (InsuranceVerification == InsuranceVerification.NotSet)
+                if (InsuranceVerification == InsuranceVerification.NotSubmitted)
                     notSubmittedDoc.Add(AppResource.insuranceHeader);
 
                 // Each branch is entered only when at least one document matched, so the list is

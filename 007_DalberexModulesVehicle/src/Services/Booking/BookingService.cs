@@ -6,6 +6,7 @@ using Dalberex.Modules.Vehicle.Models.Booking;
 using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
 using Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking;
 using Dalberex.Modules.Vehicle.Models.SimilarVehicles;
+using Dalberex.Modules.Vehicle.ViewModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -18,7 +19,7 @@ namespace Dalberex.Modules.Vehicle.Services.Booking
     public class BookingService : BaseService, IBookingService
     {
         public BookingService(IDataService dataService)
-        : base(dataService: dataService, baseServiceName: "vehicle/booking")
+        : base(dataService: dataService, serviceName: "vehicle/booking")
         {
 
         }

@@ -19,7 +19,7 @@ namespace Dalberex.Modules.Vehicle.Services.BookingCart
     class BookingCartService : BaseService, IBookingCartService
     {
         public BookingCartService(IDataService dataService)
-             : base(dataService: dataService, baseServiceName: "vehicle/booking-cart/current-transaction")
+             : base(dataService: dataService, serviceName: "vehicle/booking-cart/current-transaction")
         {
         }
 
@@ -65,7 +65,7 @@ namespace Dalberex.Modules.Vehicle.Services.BookingCart
     /// JSON names are snake_case. The [Reactive] attribute makes Fody weave change notification
     /// into every setter.
     /// </summary>
-    public sealed class Cart : ReactiveObject
+    public sealed partial class Cart : ReactiveObject
     {
         [Reactive, JsonProperty(PropertyName = "id")]
         public Guid Id { get; set; }

@@ -11,6 +11,7 @@ using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Models.Payment;
 using Dalberex.Common.Models.Payment.BookingInvoice;
 using Dalberex.Modules.Vehicle.Models.Booking;
+using Dalberex.Modules.Payment.Models.Booking;
 
 
 namespace Dalberex.Modules.Vehicle.Services.Payment

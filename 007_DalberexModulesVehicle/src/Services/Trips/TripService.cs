@@ -11,7 +11,7 @@ namespace Dalberex.Modules.Vehicle.Services.Trips
     /// Client for trip lifecycle and trip history endpoints under "vehicle/trip". Lifecycle calls
     /// are POSTs that return only a success flag.
     /// </summary>
-    public class TripService : BaseService, ITripService
+    public partial class TripService : BaseService, ITripService
     {
         public TripService(IDataService dataService) : base(dataService, "vehicle/trip")
         {

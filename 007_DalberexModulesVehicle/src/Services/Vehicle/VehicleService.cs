@@ -13,6 +13,7 @@ using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Models.HelpCenter;
 using Dalberex.Common.Models.MyVehicle;
 using Dalberex.Common.Models.Profile;
+using Dalberex.Common.Models.VehicleLookupsModels;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Models;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
@@ -20,12 +21,14 @@ using Dalberex.Modules.Vehicle.Models.BaseVehicle;
 using Dalberex.Modules.Vehicle.Models.EditVehicle;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.PartialAddVehicle;
-using Dalberex.Modules.Vehicle.Models.Profile;
 using Dalberex.Modules.Vehicle.Models.Rating;
 using Dalberex.Modules.Vehicle.Models.Specs;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
-using Dalberex.Modules.Vehicle.Services.Vehicle.Interfaces;
+using PriceCategory = Dalberex.Modules.Identity.Models.PriceCategory;
+using UpdateNationalId = Dalberex.Modules.Identity.Models.UpdateNationalId;
+using AutoCareInspection = Dalberex.Modules.Vehicle.Models.AddVehicle.AutoCareInspection;
+using Insurance = Dalberex.Common.Models.MyVehicle.Insurance;
 
 #endregion
 
@@ -226,7 +229,7 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
         {
             // Request id 14 is passed with this call only.
             return DataService.Post<bool>("identity", "rate_review_user", reviewUser,
-                  requestIds: new List<int> {14});
+                  expectedResponses: new List<int> {14});
         }
 
         public Task<BaseResponse<List<Setting>>> GetSettings()

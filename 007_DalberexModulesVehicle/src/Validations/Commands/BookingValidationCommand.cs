@@ -1,7 +1,7 @@
 using System;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Abstractions.Interfaces;
-using Dalberex.Modules.Vehicle.Validations.Abstractions.Interfaces;
+using Core.FE.XAM.Validations.ValidationRules;
 using Dalberex.Modules.Vehicle.Validations.Rules;
 using Core.FE.XAM.Utilities;
 using Dalberex.Common.Models;
@@ -48,7 +48,7 @@ namespace Dalberex.Modules.Vehicle.Validations.Commands
             // Without this rule an empty selection is not rejected for being empty, and it reaches
             // the remaining rules as it is.
             if (isRequired)
-                validatableObject.Validations.Add(new IsNotNullRule<SelectionRange>() { ValidationMessage = AppResource.pleaseSelectDates });
+                validatableObject.Validations.Add(new IsNotNullOrEmptyRule<SelectionRange>() { ValidationMessage = AppResource.pleaseSelectDates });
 
             // A new trip gets the notice-time check and the high-season check, but an extension
             // gets neither. Its start time is tied to the current trip instead.

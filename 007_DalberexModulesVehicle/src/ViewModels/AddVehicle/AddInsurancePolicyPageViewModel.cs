@@ -15,7 +15,6 @@ using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
 using Core.FE.XAM.ViewModels.Prism;
 using Dalberex.Common.Enums;
-using Dalberex.Common.Models.BaseVehicle;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Resources;

@@ -31,7 +31,7 @@ using Prism.Commands;
 using Prism.Common;
 using Prism.Navigation;
 using Prism.Services;
-using OdometerRange = Dalberex.Modules.Vehicle.ViewModels.Observables.OdometerRange;
+using OdometerRange = Dalberex.Modules.Vehicle.Models.Specs.OdometerRange;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 {

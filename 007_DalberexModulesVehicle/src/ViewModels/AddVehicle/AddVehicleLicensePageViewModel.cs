@@ -5,7 +5,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Threading.Tasks;
-    using Common.Constants.Address;
     using Common.Managers.Abstractions.Interfaces;
     using Common.Models;
     using Common.Models.Address;

@@ -18,7 +18,6 @@ using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
 using Core.FE.XAM.ViewModels.Prism;
-using Dalberex.Common.Managers.Abstractions.Extensions;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
 using Dalberex.Common.Models.Address;

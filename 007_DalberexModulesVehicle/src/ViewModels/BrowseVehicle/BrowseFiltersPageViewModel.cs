@@ -1209,9 +1209,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                 {
                     new CheckedModel { Id = (int) VehicleSortBy.Nearest, IsSelected = false, Name = AppResource.Nearest, SelectedIcon = "selected_nearby", UnSelectedIcon = "unselected_nearby"},
                     new CheckedModel { Id = (int) VehicleSortBy.Featured, IsSelected = false, Name = AppResource.featured, SelectedIcon = "selected_featured", UnSelectedIcon = "unselected_featured"},
-                    new CheckedModel { Id = (int) VehicleSortBy.MostRecent, IsSelected = false, Name = AppResource.mostRecent, SelectedIcon = "selectedLatest", UnSelectedIcon = "unselectedLatest"},
-                    new CheckedModel { Id = (int) VehicleSortBy.LowestPrice, IsSelected = false, Name = AppResource.pricesLowToHigh, SelectedIcon = "selectedLowToHighPrices", UnSelectedIcon = "unselectedLowToHighPrices"},
-                    new CheckedModel { Id = (int) VehicleSortBy.HighestPrice, IsSelected = false, Name = AppResource.pricesHighToLow, SelectedIcon = "selectedHighToLowPrices", UnSelectedIcon = "unselectedHighToLowPrices"},
+                    new CheckedModel { Id = (int) VehicleSortBy.RecentlyAdded, IsSelected = false, Name = AppResource.mostRecent, SelectedIcon = "selectedLatest", UnSelectedIcon = "unselectedLatest"},
+                    new CheckedModel { Id = (int) VehicleSortBy.PricesLowToHigh, IsSelected = false, Name = AppResource.pricesLowToHigh, SelectedIcon = "selectedLowToHighPrices", UnSelectedIcon = "unselectedLowToHighPrices"},
+                    new CheckedModel { Id = (int) VehicleSortBy.PricesHighToLow, IsSelected = false, Name = AppResource.pricesHighToLow, SelectedIcon = "selectedHighToLowPrices", UnSelectedIcon = "unselectedHighToLowPrices"},
                     new CheckedModel { Id = (int) VehicleSortBy.MostViewed, IsSelected = false, Name = AppResource.mostViewed, SelectedIcon = "selected_most_viewed", UnSelectedIcon = "unselected_most_viewed"}
                 }
             );

@@ -14,7 +14,6 @@ using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models.Specs;
 using DynamicData;
-using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using ReactiveUI;

@@ -18,6 +18,7 @@ using Dalberex.Common.Models;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Calendar
 {
+    using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
     /// <summary>
     /// Hosts the date picker region and returns the chosen booking range to the page that opened
     /// it.

@@ -22,15 +22,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Commands
         {
             Context.ShowLoading();
             // Cancelled trips are requested too, so they count as upcoming in the check below.
-            var Triptatuses = new List<int>() { (int)TripStatusType.Cancelled, (int)TripStatusType.WaitingOwner, (int)TripStatusType.UpComing, (int)TripStatusType.OnGoing };
+            var Triptatuses = new List<int>() { (int)TripStatus.Cancelled, (int)TripStatus.DriverInitiatedPickup, (int)TripStatus.NotStarted, (int)TripStatus.Ongoing };
             var tripsResponse = (await Context.TripService.GetMyOwnerTrips(CreateTripCriteria(Triptatuses, TripSortBy.TripStartDate))).Data;
 
 
             Context.HideLoading();
             // Any ongoing trip sets the first flag; any trip with another of the requested
             // statuses sets the second.
-            bool CheckForTripsOnGoing = tripsResponse.FirstOrDefault(s => s.TripStatus == (int)TripStatusType.OnGoing) is not null;
-            bool CheckForTripsUpComing = tripsResponse.FirstOrDefault(s => s.TripStatus != (int)TripStatusType.OnGoing) is not null;
+            bool CheckForTripsOnGoing = tripsResponse.FirstOrDefault(s => s.TripStatus == (int)TripStatus.Ongoing) is not null;
+            bool CheckForTripsUpComing = tripsResponse.FirstOrDefault(s => s.TripStatus != (int)TripStatus.Ongoing) is not null;
             if (!CheckForTripsUpComing && !CheckForTripsOnGoing)
             {
                 return AppResource.noUpComingNoOnGoingUnPublishMessage;

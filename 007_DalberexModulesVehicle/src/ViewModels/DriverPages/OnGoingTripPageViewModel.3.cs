@@ -16,7 +16,6 @@ using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
-using Dalberex.Modules.Vehicle.Navigation;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Services.Booking;
 using Dalberex.Modules.Vehicle.Services.Payment;
@@ -41,9 +40,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static Dalberex.Common.Navigation.AppNavigation;
-using static Dalberex.Modules.Vehicle.Navigation.VehicleNavigation;
-using static Dalberex.Modules.Vehicle.ViewModels.DriverPages.ReportProblemPopupViewModel;
 using Location = Xamarin.Essentials.Location;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
@@ -456,7 +452,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                         OngoingTripTimeStatus.LastDayOfExtension => OverallOngoingTripTimeStatus.LastDay,
                         OngoingTripTimeStatus.DuringMain => OverallOngoingTripTimeStatus.During,
                         OngoingTripTimeStatus.LastDayOfMain =>
-                            changed.Item1 ? OverallOngoingTripTimeStatus.LastDayOfMain : OverallOngoingTripTimeStatus.LastDayOfReturn,
+                            changed.Item1 ? OverallOngoingTripTimeStatus.LastDay : OverallOngoingTripTimeStatus.LastDayOfReturn,
                         OngoingTripTimeStatus.DuringExtension => OverallOngoingTripTimeStatus.During,
                         _ => OverallOngoingTripTimeStatus.Before
                     })

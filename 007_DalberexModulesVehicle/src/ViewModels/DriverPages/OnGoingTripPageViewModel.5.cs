@@ -24,6 +24,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
         [UsedImplicitly] During,
         [UsedImplicitly] LastDay,
         [UsedImplicitly] After,
+        LastDayOfReturn
     }
     public enum TripExtensionStatus
     {
@@ -34,7 +35,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
         [UsedImplicitly] RequestExpired = 5,
         [UsedImplicitly] PaymentExpired = 6,
         [UsedImplicitly] Paid = 7,
-        [UsedImplicitly] PaymentFailed = 8
+        [UsedImplicitly] PaymentFailed = 8,
+        Cancelled = 2
     }
     public sealed partial class OnGoingTripPageViewModel : ReactivePageViewModel
     {

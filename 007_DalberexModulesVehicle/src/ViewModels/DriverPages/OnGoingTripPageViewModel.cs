@@ -7,12 +7,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
     using Dalberex.Common.Enums;
     using Dalberex.Common.Managers.Abstractions.Interfaces;
     using Dalberex.Common.Models.Booking;
-    using Dalberex.Common.Models.Categories;
-    using Dalberex.Common.Models.Exceptions;
-    using Dalberex.Common.Models.Insurances;
     using Dalberex.Common.Models.Payment;
     using Dalberex.Common.Models.Profile;
-    using Dalberex.Common.Models.Share;
     using Dalberex.Common.Services.Abstractions.Interfaces;
     using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
     using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
@@ -28,17 +24,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
     using Prism.Services.Dialogs;
     using Vehicle.Services.Vehicle;
     using Xamarin.Essentials;
-    using Dalberex.Common.Utilities.Abstractions.Interfaces;
-    using Dalberex.Common.Models.Statics;
-    using Dalberex.Common.Utilities.Abstractions.Services;
-    using Dalberex.Common.Models.Reason_Cancel_Others;
-    using Dalberex.Modules.Vehicle.Models.Coupons;
-    using Dalberex.Modules.Vehicle.Models.Prices;
-    using Dalberex.Common.Models.Booking.Insurances;
     using Dalberex.Modules.Vehicle.ViewModels.Observables;
     using Dalberex.Modules.Vehicle.Models.Trips;
     using ReactiveUI.XamForms;
-    using Dalberex.Common.Models.Reminders;
 
     /// <summary>
     /// OnGoingTripPageViewModel Methods.

@@ -27,6 +27,7 @@ using Image = Core.FE.XAM.Models.Image;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Observables
 {
+    using View = Xamarin.Forms.View;
     /// <summary>
     /// Detail view model that adds display text and a carousel of tappable image views on top of
     /// the copied vehicle data.
@@ -72,7 +73,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
             Accessories = new List<BaseAccessory>();
             Features = new List<Feature>();
             VehicleServiceCenters = new List<Models.Specs.VehicleServiceCenters>();
-            AutoCareInspection = new AutoCareInspection { VerificationStatus = VerificationStatus.Pending };
+            AutoCareInspection = new AutoCareInspection { VerificationStatus = VerificationStatus.Submitted };
             // Gives CarouselImages an empty collection for the parameterless path, so bindings
             // never see null before images are set.
             Observable.Return(new ObservableCollection<View>())
@@ -140,7 +141,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
             // Any transmission other than Auto is shown as manual.
             this.WhenAnyValue(vm => vm.TransmissionType).Select(transmissionType =>
             {
-                return transmissionType == TransmissionType.Auto ? AppResource.automatic : AppResource.manual;
+                return transmissionType == TransmissionType.Automatic ? AppResource.automatic : AppResource.manual;
             }).ToPropertyEx(this, vm => vm.Type, string.Empty);
 
             // A null trim still gives the trim label followed by a space.

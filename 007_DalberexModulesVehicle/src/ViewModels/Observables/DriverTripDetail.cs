@@ -52,7 +52,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
             {
                 // Falls back to NotStarted when the status does not map to a known value.
                 var tripStatus = TripStatus.ConvertToEnum(Dalberex.Modules.Vehicle.Enums.TripStatus.NotStarted);
-                if (tripStatus == Dalberex.Modules.Vehicle.Enums.TripStatus.Started ||
+                if (tripStatus == Dalberex.Modules.Vehicle.Enums.TripStatus.Ongoing ||
                     tripStatus == Dalberex.Modules.Vehicle.Enums.TripStatus.DriverInitiatedPickup ||
                     tripStatus == Dalberex.Modules.Vehicle.Enums.TripStatus.OwnerRequestedRetryPickupInspection)
                 {

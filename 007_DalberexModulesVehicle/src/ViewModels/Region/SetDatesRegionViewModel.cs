@@ -16,7 +16,6 @@ using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Extensions;
 using Dalberex.Modules.Vehicle.Models;
 using Dalberex.Modules.Vehicle.Resources;
-using Dalberex.Modules.Vehicle.ViewModels.Popup;
 using Prism.Navigation;
 using Prism.Regions.Navigation;
 using Prism.Services;
@@ -27,6 +26,7 @@ using IServiceProvider = System.IServiceProvider;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Region
 {
+    using SelectionRange = Core.FE.XAM.Utilities.SelectionRange;
     /// <summary>
     /// Region for picking booking dates and start/end times. It derives the real trip range, its
     /// duration and any matching high season, and writes the range back into SetDatesParameters.

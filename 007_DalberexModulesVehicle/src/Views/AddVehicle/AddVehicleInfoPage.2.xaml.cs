@@ -5,9 +5,12 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
+    using View = Xamarin.Forms.View;
     public sealed partial class AddVehicleInfoPage : ContentPage
     {
         private static readonly InvertedBoolConverter InvertedBool = new InvertedBoolConverter();
+        private void InitializeComponent() => Content = CreateVehicleInfoForm();
+
 
         private View CreateVehicleInfoForm()
         {

@@ -7,11 +7,6 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
     public sealed partial class AddVehicleLicensePage : ContentPage
     {
-        public AddVehicleLicensePage()
-        {
-            this.InitializeComponent();
-            this.BindingContext = ViewModelHelper.CreateViewModel<AddVehicleLicensePageViewModel>(this);
-        }
 
         private void InitializeComponent()
         {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChooseCarLocation : ContentPage
     {
         /// <summary>

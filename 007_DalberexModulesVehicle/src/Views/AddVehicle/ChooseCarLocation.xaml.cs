@@ -10,6 +10,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
+    using TranslateExtension = Dalberex.Modules.Vehicle.Resources.TranslateExtension;
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChooseCarLocation : ContentPage
     {
@@ -317,13 +318,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             suggestionsList.HasUnevenRows = true;
             suggestionsList.RowHeight = 35;
 
-            var itemTemplate = new DataTemplate();
-            var suggestedLocationTemplate = new SuggestedLocationTemplate
-            {
-                parentValues = new object[] { itemTemplate, suggestionsList, formGrid, bottomFrame, mainGrid, contentPage, this },
-                root = this
-            };
-            ((IDataTemplate)itemTemplate).LoadTemplate = suggestedLocationTemplate.LoadDataTemplate;
+            var itemTemplate = new DataTemplate(CreateAddressCell);
             suggestionsList.ItemTemplate = itemTemplate;
             formGrid.Children.Add(suggestionsList);
 

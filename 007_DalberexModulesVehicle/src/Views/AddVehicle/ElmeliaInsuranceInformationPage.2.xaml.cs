@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class ElmeliaInsuranceInformationPage : ContentPage
     {
         private static DataTemplate CreateInsuranceAdvantageTemplate()

@@ -1,5 +1,4 @@
 using Dalberex.Common.Constants;
-using Dalberex.Common.Interface;
 using Dalberex.Common.Resources;
 using Dalberex.Common.Services;
 using Dalberex.Modules.Identity.Models;

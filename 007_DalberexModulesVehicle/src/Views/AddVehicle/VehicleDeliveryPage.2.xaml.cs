@@ -1,4 +1,3 @@
-using Dalberex.Common.Localization;
 using Syncfusion.SfRangeSlider.XForms;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
@@ -6,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VehicleDeliveryPage : ContentPage
     {
         private SfRangeSlider range;
@@ -15,7 +13,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
         /// Every binding here uses a property name as a string, so the page's BindingContext must
         /// expose these names; a renamed property makes its binding silently stay empty.
         /// </summary>
-        public VehicleDeliveryPage()
+        private void InitializeComponent()
         {
             var previousNavTap = new TapGestureRecognizer();
             previousNavTap.SetBinding(TapGestureRecognizer.CommandProperty, "GoBack");

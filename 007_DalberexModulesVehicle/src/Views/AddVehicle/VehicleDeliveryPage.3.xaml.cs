@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Enums.NET;
 using System.Reactive.Linq;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle;
@@ -8,13 +7,9 @@ using Dalberex.Modules.Vehicle.Models.AddVehicle;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    using View = Xamarin.Forms.View;
     public partial class VehicleDeliveryPage : ContentPage
     {
-        public VehicleDeliveryPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds one delivery-tier row for a list template; each call returns a new view tree, so

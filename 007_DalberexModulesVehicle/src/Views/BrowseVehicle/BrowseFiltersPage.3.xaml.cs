@@ -1,15 +1,6 @@
-using Dalberex.Common.Models.Pagination;
-using Dalberex.Common.Models.Search;
-using Dalberex.Common.Models.Validation;
-using Dalberex.Common.Utils.Body;
-using Dalberex.Common.Utils.Paging;
-using Dalberex.Common.Utils.Select.Requests;
 using Dalberex.Modules.Vehicle.Models.Filters;
-using Dalberex.Modules.Vehicle.Models.Filters.Dynamic;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle;
-using Dalberex.Modules.Vehicle.ViewModels.VehicleModelInfo;
-using Dalberex.Modules.Vehicle.ViewModels.VehicleModelInfo.Infrastructure;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

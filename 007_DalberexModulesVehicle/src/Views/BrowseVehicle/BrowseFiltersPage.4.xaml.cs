@@ -3,12 +3,15 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class BrowseFiltersPage : ContentPage
     {
         /// <summary>
         /// Loads the compiled XAML; the filter row template lives in page resources.
         /// </summary>
-        public BrowseFiltersPage() => InitializeComponent();
+        public BrowseFiltersPage()
+        {
+            InitializeComponent();
+            InitializeLayout();
+        }
     }
 }

@@ -1,21 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Enums.NET;
+using EnumsNET;
 using Newtonsoft.Json;
 
 using Core.FE.XAM.Exceptions;
 
 using Dalberex.Common.Constants;
 using Dalberex.Common.Interfaces;
-using Dalberex.Common.nfg_Constants;
-using Dalberex.Common.nfg_Constants.Routes;
-using Dalberex.Common.Models.API;
-using Dalberex.Common.Models.API.Output;
-using Dalberex.Common.Mobile.Models;
-using Dalberex.Common.Mobile.Constants.Enums;
 using Dalberex.Modules.Identity.Services;
-using Dalberex.Common.Mobile.Models.RelOutModels;
 
 namespace Dalberex.Modules.Vehicle.Views.Controls {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,4 @@
 using Dalberex.Common.Controls;
-using Dalberex.Modules.Vehicle.Dtos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -12,6 +12,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.Controls
 {
+    using View = Xamarin.Forms.View;
     /// <summary>
     /// This builds one radio-style row per branch from ItemsSource, grouped under address headers.
     /// At most one branch is selected, and that selection is mirrored in SelectedBranch.

@@ -12,6 +12,7 @@ using TranslateInputExtension = Core.FE.XAM.Extensions.Markup.TranslateInputExte
 
 namespace Dalberex.Modules.Vehicle.Views.Regions
 {
+    using View = Xamarin.Forms.View;
     [SuppressMessage("ReSharper", "RedundantBoolCompare")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class SetDatesRegion : ContentView, IDestructible, IDisposable

@@ -5,7 +5,6 @@ using Core.FE.XAM.Managers;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.Utilities;
 using Dalberex.Modules.Identity.Services.Identity;
-using Dalberex.Modules.Identity.Services.Images;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Media;
 using Prism.Services;

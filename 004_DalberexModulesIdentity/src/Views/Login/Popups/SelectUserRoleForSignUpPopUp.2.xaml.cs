@@ -18,12 +18,4 @@ namespace Dalberex.Modules.Identity.Views.Login.Popups
             this.BindCommand(ViewModel, x => x.SelectCommand, x => x.SelectButton).DisposeWith(ViewBindings);
         }
     }
-
-    /// <summary>
-    /// Closes the generic BasePopUpsPage over the view model so XAML can name a non-generic base
-    /// type.
-    /// </summary>
-    public class SelectUserRoleForSignUpPopUpBase : BasePopUpsPage<SelectUserRoleForSignUpPopUpViewModel>
-    {
-    }
 }

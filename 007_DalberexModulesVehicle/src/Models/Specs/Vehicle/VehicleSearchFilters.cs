@@ -15,7 +15,7 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
     /// Search filter set sent as JSON. Equality and GetHashCode cover every property except
     /// LoadOwnerProfile, so two sets that differ only in that flag compare equal.
     /// </summary>
-    public sealed class VehicleSearchFilters : ReactiveUI.ReactiveObject, IEquatable<VehicleSearchFilters>, ICloneable
+    public sealed partial class VehicleSearchFilters : ReactiveUI.ReactiveObject, IEquatable<VehicleSearchFilters>, ICloneable
     {
         [JsonProperty("year_from", NullValueHandling = NullValueHandling.Ignore), Reactive]
         public int? YearFrom { get; set; }

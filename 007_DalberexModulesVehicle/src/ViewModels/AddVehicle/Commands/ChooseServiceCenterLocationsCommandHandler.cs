@@ -8,7 +8,6 @@ using Core.FE.XAM.Resources;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.ViewModels.Prism;
 using Dalberex.Common.Models;
-using Dalberex.Common.Requests;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 using Dalberex.Modules.Vehicle.Models.EditVehicle;
 using Dalberex.Modules.Vehicle.Services;

@@ -4,12 +4,10 @@ using Core.FE.XAM.Commands;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.Utilities;
-using Dalberex.Common.Configuration;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
-using Dalberex.Modules.Vehicle.Services.PoliciesService;
 using Prism.Navigation;
 
 // ReSharper disable once CheckNamespace;

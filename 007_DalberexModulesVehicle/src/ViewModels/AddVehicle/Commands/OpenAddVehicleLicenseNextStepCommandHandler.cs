@@ -8,13 +8,10 @@ using Core.FE.XAM.Models;
 using Core.FE.XAM.Services.FileSelection;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.DataSources;
-using Dalberex.Common.Configuration;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.PartialAddVehicle;
-using Dalberex.Modules.Vehicle.Services.CarInspectionService;
-using Dalberex.Modules.Vehicle.Services.PoliciesService;
 using Prism.Navigation;
 
 // ReSharper disable once CheckNamespace

@@ -1,10 +1,7 @@
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Core.FE.XAM.Models;
-using Dalberex.Common.Configuration;
 using Dalberex.Modules.Vehicle.Models.PartialAddVehicle;
-using Dalberex.Modules.Vehicle.Services.CarInspectionService;
-using Dalberex.Modules.Vehicle.Services.PoliciesService;
 using Prism.Navigation;
 
 // ReSharper disable once CheckNamespace

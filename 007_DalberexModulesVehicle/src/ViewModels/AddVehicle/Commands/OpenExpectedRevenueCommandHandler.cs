@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Utilities;
-using Dalberex.Common.Configuration;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 
 // ReSharper disable once CheckNamespace

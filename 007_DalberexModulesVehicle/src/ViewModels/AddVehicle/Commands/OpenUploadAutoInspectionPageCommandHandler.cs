@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
-using Dalberex.Common.Configuration;
 using Prism.Navigation;
 
 // ReSharper disable once CheckNamespace

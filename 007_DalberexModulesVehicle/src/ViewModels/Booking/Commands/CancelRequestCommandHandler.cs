@@ -81,8 +81,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
             if (isCancellationOccurred)
             {
                 // Updates the local copy so the details page shows it as voided before going back.
-                Context.SelectedBooking.BookingStatus = (int) BookingsStatus.Voided;
-                Context.SelectedBooking.CancelledBy = (int) Role.Guest;
+                Context.SelectedBooking.BookingStatus = (int) BookingStatus.Cancelled;
+                Context.SelectedBooking.CancelledBy = (int) Common.Enums.UserRole.Guest;
                 Context.DrawUi();
                 await NavigationService.GoBackAsync();
             }

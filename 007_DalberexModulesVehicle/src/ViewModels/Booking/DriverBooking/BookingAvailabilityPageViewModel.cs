@@ -38,7 +38,6 @@ using Prism.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Syncfusion.SfCalendar.XForms;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using SelectionRange = Core.FE.XAM.Utilities.SelectionRange;
 using BaseLicense = Dalberex.Modules.Vehicle.Models.BaseVehicle.BaseLicense;
@@ -49,6 +48,7 @@ using CoreResource = Core.FE.XAM.Resources.AppResource;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 {
+    using License = Dalberex.Modules.Vehicle.Models.MyVehicle.License;
     /// <summary>
     /// View model for the page where a renter picks trip dates and times, for a new booking or for
     /// extending an existing booking or trip. It merges every source of unavailable time into
@@ -1558,14 +1558,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                                                                                            null,
                                                                                            new List<int> //both modification and cancelling are not active bookings
                                                                                            {
-                                                                                               (int)BookingStatus.BookingConfirmed,
+                                                                                               (int)BookingStatus.Confirmed,
                                                                                                (int)BookingStatus.BookingModifiedAndConfirmed,
                                                                                                (int)BookingStatus.Pending
                                                                                            }));
                 // Confirmed bookings block time on any vehicle, because the renter cannot hold two
                 // cars at once. Pending bookings block time only on this vehicle.
                 DriverBookingsBlockedRanges = driverBookingsResponse.Data.Where(
-                                                                            booking => booking.BookingStatus is (int)BookingStatus.BookingConfirmed or (int)BookingStatus.BookingModifiedAndConfirmed ||
+                                                                            booking => booking.BookingStatus is (int)BookingStatus.Confirmed or (int)BookingStatus.BookingModifiedAndConfirmed ||
                                                                                        booking.BookingStatus == (int)BookingStatus.Pending && booking.VehicleSummary.Code == vehicleCode)
                                                                     .Select(booking => CommonBaseBooking.GetSelectionRangeForBooking(booking))
                                                                     .Where(range => range != null).ToArray();

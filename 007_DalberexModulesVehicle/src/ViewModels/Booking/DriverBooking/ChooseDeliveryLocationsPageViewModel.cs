@@ -21,7 +21,6 @@ using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities.Exceptions;
 using Core.FE.XAM.ViewModels.Reactive;
-using Dalberex.Common.Messages;
 using Dalberex.Common.Models.Address;
 using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Services;

@@ -1,3 +1,4 @@
+using Dalberex.Modules.Vehicle.Enums;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,7 +16,7 @@ using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
 using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Models.Booking.OwnerBooking;
-using Dalberex.Common.Models.ExtraInfo;
+using static Dalberex.Common.Models.ExtraInfo;
 using Dalberex.Common.Models.Payment;
 using Dalberex.Common.Models.Profile;
 using Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking;
@@ -34,6 +35,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
 {
+    using BookingOwner = Dalberex.Modules.Vehicle.ViewModels.Observables.BookingOwner;
     /// <summary>
     /// View model for the owner's view of one booking request: loads the booking, renter profile
     /// and vehicle on first navigation, then drives header text, delivery section, social links and
@@ -510,30 +512,30 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
             // DriverProfile.FirstName, so DriverProfile must be loaded before this runs.
             switch (SelectedBooking.BookingStatus)
             {
-                case (int)BookingStatusType.Pending:
+                case (int)BookingStatus.Pending:
                     HeaderTitle = SelectedBooking.IsBookingExtension
                         ? AppResource.pendingExtRequest
                         : AppResource.tripRequest;
                     break;
-                case (int)BookingStatusType.Confirmed:
+                case (int)BookingStatus.Confirmed:
                     HeaderTitle = SelectedBooking.IsBookingExtension
                         ? AppResource.acceptedExtRequest
                         : AppResource.acceptedRequest;
                     break;
-                case (int)BookingStatusType.Rejected:
+                case (int)BookingStatus.Rejected:
                     HeaderTitle = SelectedBooking.IsBookingExtension
                         ? AppResource.rejectedExtRequest
                         : AppResource.rejectedRequest;
                     StateMessage = AppResource.youHaveRejected;
                     break;
                 // Pending-payment and finished bookings share one header text.
-                case (int)BookingStatusType.PendingPayment:
-                case (int)BookingStatusType.Finished:
+                case (int)BookingStatus.PendingPayment:
+                case (int)BookingStatus.Finished:
                     HeaderTitle = SelectedBooking.IsBookingExtension
                         ? AppResource.confirmedExtRequest
                         : AppResource.confirmedRequestHeader;
                     break;
-                case (int)BookingStatusType.Cancelled:
+                case (int)BookingStatus.Cancelled:
                     HeaderTitle = SelectedBooking.IsBookingExtension
                         ? AppResource.cancelledExtRequest
                         : AppResource.cancelledRequest;
@@ -542,43 +544,43 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                     // or body message.
                     switch (SelectedBooking?.CancelledBy)
                     {
-                        case (int)CancellationBy.Owner:
+                        case (int)CancelledBy.Owner:
                             StateMessage = AppResource.youHaveCancelled;
                             break;
 
-                        case (int)CancellationBy.Driver:
+                        case (int)CancelledBy.Driver:
                             StateMessage =
                                 string.Format(AppResource.driverHasCancelled, DriverProfile.FirstName);
                             break;
 
-                        case (int)CancellationBy.Expired:
+                        case (int)CancelledBy.Expired:
                             StateMessage = AppResource.thisRequestHasCancelled;
                             BodyMessage = AppResource.weHadToCancel;
                             break;
 
-                        case (int)CancellationBy.AutoCancelledDueToAnotherAcceptance:
+                        case (int)CancelledBy.AutoByAnotherBookingFromDriverAccepted:
                             StateMessage = AppResource.beQuickerNextTime;
                             BodyMessage = string.Format(AppResource.driverAnotherAcceptance, DriverProfile.FirstName);
                             break;
 
-                        case (int)CancellationBy.AutoCancelledDueToAnotherOwnerAcceptance:
+                        case (int)CancelledBy.AutoByAnotherBookingToOwnerAccepted:
                             StateMessage = AppResource.ownerAnotherAcceptance;
                             break;
                     }
 
                     break;
                 // Expired requests use one header whether or not they are extensions.
-                case (int)BookingStatusType.Expired:
+                case (int)BookingStatus.Expired:
                     HeaderTitle = AppResource.expiredRequest;
 
                     switch (SelectedBooking.ExpiredBy)
                     {
-                        case (int)ExpirationBy.Driver:
+                        case (int)ExpiredBy.DriverDidNotPayAcceptedRequest:
                             StateMessage = AppResource.thisRequestHasExpired;
                             BodyMessage = AppResource.youCanRespond;
                             break;
 
-                        case (int)ExpirationBy.Owner:
+                        case (int)ExpiredBy.OwnerDidNotAcceptPendingRequest:
                             BodyMessage = string.Format(AppResource.unfortunatelyDriver, DriverProfile.FirstName);
                             break;
                     }

@@ -100,7 +100,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
         private void LoadData()
         {
             List<DateTime> disabledRangeDates = new List<DateTime>();
-            if (AddSchedule.ScheduleType == (short)CarAvailabilityType.CUSTOM && AddSchedule.CustomSchedulePeriods != null)
+            if (AddSchedule.ScheduleType == (short)ScheduleType.Custom && AddSchedule.CustomSchedulePeriods != null)
             {
                 List<SelectionRange> ranges = AddSchedule.CustomSchedulePeriods.Select(range => new SelectionRange(startDate: new DateTimeHandler(range.FromDate).Date, endDate: new DateTimeHandler(range.ToDate).Date)).ToList();
 
@@ -153,7 +153,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                     AddSchedule = new AddSchedule
                     {
                         VehicleCode = VehicleDetails.VehicleCode,
-                        ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)CarAvailabilityType.NONE,
+                        ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)ScheduleType.Always,
                         CustomSchedulePeriods = VehicleDetails.Schedule?.CustomSchedulePeriods
                     };
                 }
@@ -174,7 +174,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                     AddSchedule = new AddSchedule()
                     {
                         VehicleCode = VehicleDetails.VehicleCode,
-                        ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)CarAvailabilityType.NONE,
+                        ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)ScheduleType.Always,
                         CustomSchedulePeriods = VehicleDetails.Schedule?.CustomSchedulePeriods
                     };
                 }
@@ -192,7 +192,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                 AddSchedule = new AddSchedule
                 {
                     VehicleCode = VehicleDetails.VehicleCode,
-                    ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)CarAvailabilityType.NONE,
+                    ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)ScheduleType.Always,
                     CustomSchedulePeriods = VehicleDetails.Schedule?.CustomSchedulePeriods
                 };
             }

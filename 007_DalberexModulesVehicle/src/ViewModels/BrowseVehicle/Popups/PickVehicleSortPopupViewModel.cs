@@ -111,7 +111,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
                 new CheckedModel
                 {
-                    Id = (int)VehicleSortBy.MostRecent,
+                    Id = (int)VehicleSortBy.RecentlyAdded,
                     IsSelected = false,
                     Name = AppResource.mostRecent,
                     SelectedIcon = "selectedLatest",
@@ -120,7 +120,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
                 new CheckedModel
                 {
-                    Id = (int)VehicleSortBy.LowToHighPrices,
+                    Id = (int)VehicleSortBy.PricesLowToHigh,
                     IsSelected = false,
                     Name = AppResource.pricesLowToHigh,
                     SelectedIcon = "selectedLowToHighPrices",
@@ -129,7 +129,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
                 new CheckedModel
                 {
-                    Id = (int)VehicleSortBy.HighToLowPrices,
+                    Id = (int)VehicleSortBy.PricesHighToLow,
                     IsSelected = false,
                     Name = AppResource.pricesHighToLow,
                     SelectedIcon = "selectedHighToLowPrices",

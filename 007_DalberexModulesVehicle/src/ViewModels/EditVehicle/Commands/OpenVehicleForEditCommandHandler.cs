@@ -1,10 +1,9 @@
+using Dalberex.Modules.Vehicle.Views.AddVehicle;
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle;
 using Dalberex.Modules.Vehicle.ViewModels.Calendar;
-using Dalberex.Modules.Vehicle.ViewModels.VehicleInsurance;
-using Dalberex.Modules.Vehicle.ViewModels.VehiclePreferences;
 using Prism.Navigation;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands

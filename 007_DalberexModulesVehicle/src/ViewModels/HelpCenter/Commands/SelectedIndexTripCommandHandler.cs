@@ -17,11 +17,7 @@ using Core.FE.XAM.Commands;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Models.Trips.OwnerTrips;
 using ReactiveUI;
-using Dalberex.Modules.Vehicle.Paths;
-using Dalberex.Modules.Vehicle.Models.Requests;
 using System;
-using Dalberex.Modules.Vehicle.Models.LookupItems;
-using Dalberex.Common.Models.ProfileStatus;
 using Core.FE.XAM.Validations;
 
 #endregion

@@ -14,7 +14,6 @@ using Core.FE.XAM.Validations.Commands;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Models;
 using Dalberex.Common.Models.HelpCenter;
-using Dalberex.Modules.Vehicle.Paths;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Plugin.Media.Abstractions;
 using ReactiveUI;

@@ -221,11 +221,11 @@ public sealed partial class DriverPickUpPageViewModel : ReactivePageViewModel
 
         AllFuelTankLevels = new ObservableCollection<BaseLookupClass>
         {
-            new BaseLookupClass(AppResource.fullTank, (int) FuelTankLevel.Full),
-            new BaseLookupClass(AppResource.threeQuartersTank, (int) FuelTankLevel.ThreeQuarters),
-            new BaseLookupClass(AppResource.halfTank, (int) FuelTankLevel.Half),
-            new BaseLookupClass(AppResource.quarterTank, (int) FuelTankLevel.Quarter),
-            new BaseLookupClass(AppResource.emptyTank, (int) FuelTankLevel.Empty)
+            new BaseLookupClass(AppResource.fullTank, (int) FuelTankLevel.FullTank),
+            new BaseLookupClass(AppResource.threeQuartersTank, (int) FuelTankLevel.ThreeQuartersTank),
+            new BaseLookupClass(AppResource.halfTank, (int) FuelTankLevel.HalfTank),
+            new BaseLookupClass(AppResource.quarterTank, (int) FuelTankLevel.QuarterTank),
+            new BaseLookupClass(AppResource.emptyTank, (int) FuelTankLevel.EmptyTank)
         };
 
         ExteriorIssue = new ObservableCollection<BaseLookup>
@@ -1379,7 +1379,7 @@ public sealed partial class DriverPickUpPageViewModel : ReactivePageViewModel
         // Full is used only as a fallback. The command cannot run while FuelLevel.Value is null,
         // because the readiness check requires it.
         driverStartTrip.FuelTankLevel =
-            (int?) FuelLevel.Value ?? (int) FuelTankLevel.Full;
+            (int?) FuelLevel.Value ?? (int) FuelTankLevel.FullTank;
         // Falls back to 0 when the text does not parse, which the readiness check normally
         // prevents.
         driverStartTrip.Odometer =

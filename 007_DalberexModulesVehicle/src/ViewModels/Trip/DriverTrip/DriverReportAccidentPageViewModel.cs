@@ -45,7 +45,6 @@ using static Core.FE.XAM.Resources.AppResource;
 using Image = Core.FE.XAM.Models.Image;
 using ImageSource = Xamarin.Forms.ImageSource;
 using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
-using ResourceKeys = Dalberex.Common.Resources.ResourceKeys;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 {

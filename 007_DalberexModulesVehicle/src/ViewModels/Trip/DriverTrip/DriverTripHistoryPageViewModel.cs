@@ -6,7 +6,6 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Analytics;
 using DynamicData;
 using DynamicData.Binding;
 using Dalberex.Common.Enums;
@@ -280,7 +279,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 CancelledRequestsSelected => BookingCriteria.CreateBookingCriteria(
                     0,
                     PageSize, 
-                    new Sorting(SortBy.BookingStartDate, Direction.Desc), 
+                    new Sorting((int)BookingSortBy.StartDate, Direction.Desc), 
                     new List<int> { (int)BookingStatus.Cancelled }),
                 _ => BookingCriteria.CreateBookingCriteria(0, 1)
             };
@@ -304,7 +303,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 CancelledRequestsSelected => BookingCriteria.CreateBookingCriteria(
                     _requestsCache.Count,
                     PageSize, 
-                    new Sorting(SortBy.BookingStartDate, Direction.Desc), 
+                    new Sorting((int)BookingSortBy.StartDate, Direction.Desc), 
                     new List<int> { (int)BookingStatus.Cancelled }),
                 _ => BookingCriteria.CreateBookingCriteria(_requestsCache.Count, 1)
             };

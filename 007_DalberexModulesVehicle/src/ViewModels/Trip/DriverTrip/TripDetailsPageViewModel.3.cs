@@ -16,11 +16,7 @@ using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Resources;
-using Dalberex.Modules.Vehicle.Services.Bookings;
-using Dalberex.Modules.Vehicle.Services.Profile;
-using Dalberex.Modules.Vehicle.Services.TransactionInvoices;
 using Dalberex.Modules.Vehicle.Services.Trips;
-using Dalberex.Modules.Vehicle.Services.Vehicles;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Prism.Navigation;
 using Prism.Services;
@@ -68,73 +64,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
 
 
-        public override async Task InitializeAsync(INavigationParameters parameters)
-        {
-            await base.InitializeAsync(parameters);
-            // On each change the handler is detached from the previous source and attached to the
-            // current one, so one source never holds a second subscription and a replaced source
-            // no longer raises navigation.
-            CreateImageSourceListObservable(BrowseVehicleDetail.Events().SelectedCarouselImage)
-                .Subscribe(changed =>
-                {
-                    if (changed[0] is { } previous)
-                        previous.SelectedCarouselImage -= OnSelectedCarouselImage;
-                    if (changed[1] is { } current)
-                        current.SelectedCarouselImage += OnSelectedCarouselImage;
-                });
-        }
-
-
-        public override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-
-            // The projection casts both indices to int? so the filter can test them against null;
-            // it passes once either index is set or the start interior list has items. The
-            // subscriber body is empty, so a passing value has no effect.
-            this.WhenAnyValue(
-                vm => vm.InteriorInspectionAtStartIndex,
-                vm => vm.ExteriorInspectionAtStartIndex,
-                vm => vm.InteriorTripInspectionsAtStart,
-                (internalIndex, externalIndex, lines) =>
-                    (internalIndex: (int?)internalIndex, externalIndex: (int?)externalIndex, lines))
-                .Where(info => info.internalIndex is not null || info.externalIndex is not null || info.lines?.Count > 0)
-                .Subscribe(info =>
-                {
-                });
-
-            (UserPaymentMethodObservable ?? throw new ArgumentNullException())
-                .TakeUntil(DestroyedSignal)
-                .BindTo(this, vm => vm.UserPaymentMethod);
-
-
-            (TripDetailObservable ?? throw new ArgumentNullException())
-                .TakeUntil(DestroyedSignal)
-                .BindTo(this, vm => vm.TripDetails);
-
-            // Switch drops the previous inner observable when a new trip arrives, so a slow lookup
-            // for an older vehicle code cannot overwrite the details of the current trip. The same
-            // holds for the booking, invoice and owner bindings below.
-            TripDetailObservable.Select(m => CreateVehicleDetailsObservable(m.VehicleCode))
-                .TakeUntil(DestroyedSignal)
-                .Switch()
-                .BindTo(this, vm => vm.VehicleDetails);
-
-            TripDetailObservable.Select(m => CreateBookingDetailsObservable(m.BookingCode))
-                .TakeUntil(DestroyedSignal)
-                .Switch()
-                .BindTo(this, vm => vm.BookingDetails);
-
-            TripDetailObservable.Select(m => CreateBookingInvoicesObservable(m.BookingCode))
-                .TakeUntil(DestroyedSignal)
-                .Switch()
-                .BindTo(this, vm => vm.InvoiceDetails);
-
-            TripDetailObservable.Select(m => CreateOwnerDataObservable(m.OwnerId))
-                .TakeUntil(DestroyedSignal)
-                .Switch()
-                .BindTo(this, vm => vm.OwnerData);
-        }
 
         #endregion
 

@@ -1,20 +1,11 @@
 using Core.FE.XAM;
 using Core.FE.XAM.ViewModels.Reactive;
 using Core.FE.XAM.Validators.Constants;
-using Dalberex.BE.Common.ApiClient.Vehicle.Models.Request.Driver;
-using Dalberex.BE.Common.ApiClient.Vehicle.Models.Response.Driver;
-using Dalberex.BE.Vehicle.ApiClient.Models.Response.Driver;
-using Dalberex.Common.Models.Booking.Driver;
 using Dalberex.Common.Models.Payment;
-using Dalberex.Common.Services.Pricing.Models.Request;
 using Dalberex.Modules.Vehicle.Models.Booking;
 using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
-using Dalberex.Modules.Vehicle.Models.Response.Booking;
-using Dalberex.Modules.Vehicle.Models.Specs.Payment;
-using Dalberex.Modules.Vehicle.Models.Specs.Profile;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
-using Dalberex.Modules.Vehicle.Views.Modals.Cancellation.Driver;
 using Prism.AppModel;
 using Prism.Common;
 using Prism.Navigation;
@@ -33,22 +24,9 @@ using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Models.Payment.PaymentMethods.Models;
 using Dalberex.Modules.Vehicle.Models.Trips;
 using Dalberex.Common.Models.Profile;
-using Dalberex.Common.Models.StartTrip;
-using static Dalberex.Common.UI.Enumerations.UiEnumerations;
-using Enums.NET;
+using EnumsNET;
 using Humanizer;
-using Dalberex.Modules.Vehicle.Utils;
-using Dalberex.Common.Services.Popups;
-using Dalberex.Common.Platform.Messages;
-using Dalberex.Common.Models.Calendar;
-using TimeRange = Dalberex.Modules.Vehicle.Models.Calendar.TimeRange;
-using Dalberex.Modules.Hermes.Services.TripTracker;
-using Dalberex.Modules.Vehicle.ViewModels.Specs;
-using Dalberex.BE.Common.ApiClient.Vehicle.Models.Response.Booking;
-using Dalberex.Modules.Vehicle.Models.Adjustment;
-using Dalberex.Modules.Vehicle.Utils.PaymentTransactions;
 using Dalberex.Common.Models;
-using Dalberex.Common.Models.TripTracker;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 {
@@ -59,9 +37,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
         /// each result to its property on the main thread. It returns only after each sequence has
         /// completed.
         /// </summary>
-        public override async Task OnNavigatingTo(INavigationParameters parameters)
+        public override async Task InitializeAsync(INavigationParameters parameters)
         {
-            await base.OnNavigatingTo(parameters);
+            await base.InitializeAsync(parameters);
 
             string detailsTripCode = null;
             string detailsVehicleCode = null;

@@ -11,7 +11,6 @@ using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
-using Dalberex.Common.Resources.Strings;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Services.Trips;
 using Prism.Navigation;

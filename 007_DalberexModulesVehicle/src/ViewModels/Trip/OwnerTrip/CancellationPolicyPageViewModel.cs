@@ -5,7 +5,6 @@ using System.Reactive.Disposables;
 using Prism.Services;
 using System.Threading.Tasks;
 using Prism.Navigation;
-using Dalberex.Common.Utils;
 using Dalberex.Modules.Vehicle.Services.Trips;
 using Core.FE.XAM.ViewModels.Prism;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;

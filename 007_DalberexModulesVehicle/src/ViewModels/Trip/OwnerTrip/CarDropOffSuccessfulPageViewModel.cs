@@ -15,7 +15,7 @@ using Dalberex.Modules.Vehicle.Services.Trips;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
-using Enums.NET;
+using EnumsNET;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

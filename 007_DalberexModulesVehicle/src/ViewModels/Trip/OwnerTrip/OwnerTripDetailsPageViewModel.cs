@@ -29,6 +29,7 @@ using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands.OwnerTripDetails;
 using Prism.Commands;
 using Prism.Navigation;
+using Prism.Common;
 using Prism.Services;
 using System;
 using System.Collections.Generic;

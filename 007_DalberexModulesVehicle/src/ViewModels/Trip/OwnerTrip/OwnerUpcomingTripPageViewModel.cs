@@ -1,5 +1,6 @@
 using Core.FE.XAM.Commands;
 using Core.FE.XAM.Managers;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Prism;
 using Dalberex.Common.Managers.Abstractions.Interfaces;

@@ -10,7 +10,6 @@ using Core.FE.XAM.Pages.Reactive;
 using Core.FE.XAM.Resources.Translation;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.ViewModels;
-using Dalberex.Common.Events.MessageUs;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.Models;
 using Rg.Plugins.Popup.Services;

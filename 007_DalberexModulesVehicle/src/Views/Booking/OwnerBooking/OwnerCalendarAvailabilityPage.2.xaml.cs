@@ -14,40 +14,6 @@ namespace Dalberex.Modules.Vehicle.Views.Booking.OwnerBooking
         private SfCalendar MainCalendar;
         private Label HeaderLabel;
 
-        public OwnerCalendarAvailabilityPage()
-        {
-            InitializeComponent();
-        }
-
-        void LeftButton_Clicked(System.Object sender, System.EventArgs e)
-        {
-            DateTime dateTime = MainCalendar.DisplayDate;
-            var previousMonth = dateTime.AddMonths(-1);
-            // AddMonths clamps the day (31 Jan becomes 28 or 29 Feb); the date is then rebuilt on
-            // day 2, so it always lands inside the target month.
-            MainCalendar.DisplayDate = new DateTime(previousMonth.Year, previousMonth.Month, 2);
-            // Only recases the label's current text, for example "MARCH 2024" becomes "March
-            // 2024". The text must hold at least two space-separated words with a non-empty first
-            // one, or the indexing throws.
-            var lbl = HeaderLabel.Text.Split(' ');
-            var val = lbl[0].ElementAt(0).ToString().ToUpper();
-            var subStr = lbl[0].Substring(1).ToLower();
-            var monthLbl = val + subStr;
-            HeaderLabel.Text = monthLbl + " " + lbl[1];
-
-        }
-        void RightButton_Clicked(System.Object sender, System.EventArgs e)
-        {
-            DateTime dateTime = MainCalendar.DisplayDate;
-            var nextMonth = dateTime.AddMonths(1);
-            MainCalendar.DisplayDate = new DateTime(nextMonth.Year, nextMonth.Month, 2);
-            var lbl = HeaderLabel.Text.Split(' ');
-            var val = lbl[0].ElementAt(0).ToString().ToUpper();
-            var subStr = lbl[0].Substring(1).ToLower();
-            var monthLbl = val + subStr;
-            HeaderLabel.Text = monthLbl + " " + lbl[1];
-        }
-
         private static string Translate(string key)
         {
             return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);

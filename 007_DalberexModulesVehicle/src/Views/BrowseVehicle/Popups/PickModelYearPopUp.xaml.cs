@@ -1,6 +1,3 @@
-using Dalberex.Common.Base;
-using Dalberex.Modules.Vehicle.ViewModels.Interface;
-using Dalberex.Modules.Vehicle.ViewModels.Popups;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

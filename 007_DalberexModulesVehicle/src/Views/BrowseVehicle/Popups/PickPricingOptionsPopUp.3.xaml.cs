@@ -14,16 +14,8 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle.Popups
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class PickPricingOptionsPopUp : PickPricingOptionsPopUpBase
     {
-        /// <summary>
-        /// The whole visual tree is built here, before any binding context is assigned.
-        /// </summary>
-        public PickPricingOptionsPopUp()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the popup tree in code, mirroring compiled XAML, so markup extensions are

@@ -14,7 +14,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle.Popups
         /// Builds one fresh row per call. The object return type matches Func&lt;object&gt;, the
         /// loader shape a DataTemplate accepts. Each row binds to one CheckedModel item.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadPricingOptionTemplate()
         {
             // Checkbox selected Image
             var image = new Image

@@ -1,3 +1,4 @@
+using Dalberex.Common.Models.Booking;
 using System;
 using System.Reactive;
 using System.Reactive.Disposables;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 {
-    [XamlFilePath("Views\\Trip\\DriverTrip\\DriverEndTripDetailsPage.xaml")]
     public sealed partial class DriverEndTripDetailsPage : ReactiveContentPage<DriverEndTripDetailsPageViewModel>
     {
         /// <summary>

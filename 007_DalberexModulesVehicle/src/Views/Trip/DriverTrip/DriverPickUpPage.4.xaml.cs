@@ -4,13 +4,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 {
+    using View = Xamarin.Forms.View;
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class DriverPickUpPage : ContentPage
     {
-        public DriverPickUpPage()
-        {
-            InitializeComponent();
-        }
 
         private View CreateInteriorInspectionSection()
         {

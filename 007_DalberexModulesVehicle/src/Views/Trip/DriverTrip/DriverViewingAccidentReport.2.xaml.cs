@@ -2,12 +2,15 @@ using Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip;
 using ReactiveUI.XamForms;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Color = System.Drawing.Color;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 {
+    using View = Xamarin.Forms.View;
+    using CarouselView = Xamarin.Forms.CarouselView;
     public sealed partial class DriverViewingAccidentReport : ContentPage
     {
+        private void InitializeComponent() => BuildLayout();
+
         /// <summary>
         /// Builds a display-only report; every binding resolves against the page's BindingContext,
         /// which is expected to be a DriverViewingAccidentReportViewModel.

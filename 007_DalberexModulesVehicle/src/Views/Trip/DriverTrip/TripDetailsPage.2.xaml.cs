@@ -6,6 +6,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 {
+    using CarouselView = Xamarin.Forms.CarouselView;
     public sealed partial class TripDetailsPage : ReactiveContentPage<TripDetailsPageViewModel>
     {
         /// <summary>

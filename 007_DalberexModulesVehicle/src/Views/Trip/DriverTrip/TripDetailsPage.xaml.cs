@@ -5,6 +5,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 {
+    using View = Xamarin.Forms.View;
     public sealed partial class TripDetailsPage
     {
         private View CreateTripDetailsContent()

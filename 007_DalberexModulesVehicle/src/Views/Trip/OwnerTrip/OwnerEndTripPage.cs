@@ -2,14 +2,8 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
   using Xamarin.Forms;
   using Xamarin.Forms.Xaml;
-
-  [XamlFilePath("Views\\Trip\\OwnerTrip\\OwnerEndTripPage.xaml")]
   public partial class OwnerEndTripPage : ContentPage
   {
-    public OwnerEndTripPage()
-    {
-      InitializeComponent();
-    }
     protected override void OnDisappearing()
     {
       base.OnDisappearing();

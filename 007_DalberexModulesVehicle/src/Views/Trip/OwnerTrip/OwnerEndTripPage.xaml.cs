@@ -1,5 +1,4 @@
 using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip;
-using Dalberex.Modules.Vehicle.Views.Bases;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,6 +2,8 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
+    using View = Xamarin.Forms.View;
+    using CarouselView = Xamarin.Forms.CarouselView;
     public partial class OwnerStartTripPage : ContentPage
     {
         public OwnerStartTripPage()

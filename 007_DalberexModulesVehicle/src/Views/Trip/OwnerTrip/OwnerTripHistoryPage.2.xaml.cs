@@ -8,19 +8,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    using TranslateExtension = Dalberex.Modules.Vehicle.Resources.TranslateExtension;
     public partial class OwnerTripHistoryPage : ContentPage
     {
         private OwnerTripHistoryPage ThisPage;
-
-        /// <summary>
-        /// Both lists bind IsRefreshing to the same IsDriverRequestsListRefreshing property, so
-        /// refreshing either tab shows the spinner on both.
-        /// </summary>
-        public OwnerTripHistoryPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code; converters are registered in page resources before any lookup

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
+    using View = Xamarin.Forms.View;
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class OwnerUpcomingTripPage : ContentPage
     {

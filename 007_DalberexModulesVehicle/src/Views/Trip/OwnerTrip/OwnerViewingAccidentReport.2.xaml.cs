@@ -3,15 +3,12 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
-    [XamlFilePath("Views\\Trip\\OwnerTrip\\OwnerViewingAccidentReport.xaml")]
+    using View = Xamarin.Forms.View;
+    using CarouselView = Xamarin.Forms.CarouselView;
 #pragma warning disable 612
     public sealed partial class OwnerViewingAccidentReport : ContentPage
     {
-        private void __InitComponentRuntime()
-        {
-            // Loads the XAML that matches this page type when the page is built.
-            LoadFromXaml(this, typeof(OwnerViewingAccidentReport));
-        }
+        private void InitializeComponent() => Content = BuildAccidentReportLayout();
 
         private View BuildAccidentReportLayout()
         {

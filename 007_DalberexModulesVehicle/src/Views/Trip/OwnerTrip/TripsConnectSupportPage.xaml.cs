@@ -3,8 +3,6 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
     using Core.FE.XAM.Pages.Reactive;
     using Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip;
     using Xamarin.Forms.Xaml;
-
-    [XamlFilePath("Views\\Trip\\OwnerTrip\\TripsConnectSupportPage.xaml")]
     public sealed partial class TripsConnectSupportPage : ReactiveContentPage<TripsConnectSupportPageViewModel>
     {
         public TripsConnectSupportPage()

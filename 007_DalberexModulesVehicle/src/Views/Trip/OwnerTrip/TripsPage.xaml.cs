@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 {
-    [XamlFilePath("Views\\Trip\\OwnerTrip\\TripsPage.xaml")]
     public partial class TripsPage : Core.FE.XAM.Pages.TabbedContentPage
     {
         /// <summary>

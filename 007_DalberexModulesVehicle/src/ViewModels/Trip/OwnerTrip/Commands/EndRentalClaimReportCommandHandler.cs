@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dalberex.Common.Models;
-using Dalberex.Common.Repository;
 using Dalberex.Modules.Identity.Resources;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Extensions;
 using Dalberex.Modules.Vehicle.Managers;
 using Dalberex.Modules.Vehicle.Models;
 using Dalberex.Modules.Vehicle.Models.Trips;
-using Dalberex.Modules.Vehicle.Repository;
 using Dalberex.Modules.Vehicle.ViewModels.AccidentFlow;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Core.FE.XAM.Commands;
@@ -26,7 +24,6 @@ using Prism.Navigation;
 using Segment;
 using Segment.Model;
 using Dalberex.Modules.Vehicle.Models.AccidentFlow;
-using Dalberex.Modules.Vehicle.Models.Rental;
 using Dalberex.Common.Services.Abstractions.Interfaces;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Common.Settings;
@@ -35,7 +32,6 @@ using Core.FE.XAM.Enums;
 using Core.FE.XAM.Validations;
 using Dalberex.Common.Helpers;
 using Core.FE.XAM.Validations.Commands;
-using Dalberex.Modules.Identity.Models.Profile;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
 
@@ -85,7 +81,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
                         if (item.ImageSourcePath.Value != null)
                             tripInspection.Add(new TripInspections
                             {
-                                VehicleView = (int)InspectionVehicleView.Interior,
+                                VehicleView = (int)VehicleView.Interior,
                                 Description = item.BodyValidatableObject.Value,
                                 ImageCode = item.MediaFile.Image.ImageCode,
                                 ImageUrl = item.MediaFile.Image.Url
@@ -106,7 +102,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
                             if (item.ImageSourcePath.Value != null)
                                 tripInspection.Add(new TripInspections
                                 {
-                                    VehicleView = (int)InspectionVehicleView.Exterior,
+                                    VehicleView = (int)VehicleView.Exterior,
                                     Description = item.BodyValidatableObject.Value,
                                     ImageCode = item.MediaFile.Image.ImageCode,
                                     ImageUrl = item.MediaFile.Image.Url

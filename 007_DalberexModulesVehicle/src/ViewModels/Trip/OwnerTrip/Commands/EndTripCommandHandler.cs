@@ -19,7 +19,6 @@ using Dalberex.Modules.Vehicle.Extensions;
 using Dalberex.Modules.Vehicle.Managers;
 using Dalberex.Modules.Vehicle.Models.AccidentFlow;
 using Dalberex.Modules.Vehicle.Models.Trips;
-using Dalberex.Modules.Vehicle.Repository;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AccidentFlow;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;

@@ -13,7 +13,6 @@ using Dalberex.Modules.Vehicle.Converters;
 using Dalberex.Modules.Vehicle.Extensions;
 using Dalberex.Modules.Vehicle.Managers;
 using Dalberex.Modules.Vehicle.Models;
-using Dalberex.Modules.Vehicle.Repository;
 using Dalberex.Modules.Vehicle.Resources;
 using Prism.Navigation;
 using Segment;

@@ -7,15 +7,10 @@ using Core.FE.XAM.Managers;
 using Core.FE.XAM.Repository;
 using Core.FE.XAM.RequestProvider;
 using Core.FE.XAM.ViewModels;
-using Dalberex.Common.Repository;
 using Dalberex.Common.Services.Abstractions.Interfaces;
-using Dalberex.Modules.Identity.Models.Profile;
-using Dalberex.Modules.Identity.Repository;
 using Dalberex.Modules.Identity.Resources;
-using Dalberex.Modules.Identity.Validations;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Extensions;
-using Dalberex.Modules.Vehicle.Models.Rental;
 using Dalberex.Modules.Vehicle.Models.Trips;
 using Prism.Navigation;
 

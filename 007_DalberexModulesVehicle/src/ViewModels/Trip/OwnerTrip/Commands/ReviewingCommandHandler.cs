@@ -7,7 +7,6 @@ using Core.FE.XAM.RequestProvider;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.ViewModels;
 using Dalberex.Modules.Vehicle.Models.AccidentFlow;
-using Dalberex.Modules.Vehicle.Repository;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AccidentFlow;
 using Prism.Navigation;

@@ -1,3 +1,4 @@
+using Dalberex.Modules.Vehicle.Enums;
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Dalberex.Modules.Vehicle.Constants;
@@ -28,7 +29,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands.OwnerTripD
                 ExtendedBookingCode = Context.ExtensionBookingDetails.BookingCode,
                 RejectionReason = new BookingRejectionReason
                 {
-                    Type = BookingRejectionReasonType.NonSystemDefined,
+                    Type = RejectionType.UserDefined,
                     SystemDefinedReasonCode = "other",
                     UserDefinedReason = string.Empty
                 }

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Dalberex.Modules.Vehicle.Models.Specs.Accessories;
+using Dalberex.Modules.Vehicle.Models.Specs.Features;
+
+namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
+{
+    public sealed class Specs
+    {
+        public List<Feature> Features { get; set; }
+
+        public List<BaseAccessory> Accessories { get; set; }
+
+        public List<OdometerRange> OdometerRanges { get; set; }
+    }
+}

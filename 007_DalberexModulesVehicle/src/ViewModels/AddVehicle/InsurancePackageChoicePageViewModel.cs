@@ -1,0 +1,95 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Core.FE.XAM.Commands;
+using Core.FE.XAM.ViewModels.Prism;
+using Dalberex.Modules.Vehicle.Services.Vehicle;
+using Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands;
+using Prism.Commands;
+using Prism.Navigation;
+using Prism.Services;
+
+namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
+{
+    public sealed class InsurancePackageChoicePageViewModel : PageViewModel
+    {
+        internal readonly IVehicleService VehicleService;
+        private InsurancePackageChoice _selectedInsurancePackageType;
+
+        public InsurancePackageChoicePageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, IVehicleService vehicleService)
+            : base(navigationService, pageDialogService)
+        {
+            VehicleService = vehicleService;
+            InsurancePackageChoices = new ObservableCollection<InsurancePackageChoice>
+            {
+                new InsurancePackageChoice { Id = 0, IsSelected = true },
+                new InsurancePackageChoice { Id = 1 }
+            };
+            SelectedInsurancePackageType = InsurancePackageChoices.First();
+        }
+
+        public ObservableCollection<InsurancePackageChoice> InsurancePackageChoices { get; }
+
+        public InsurancePackageChoice SelectedInsurancePackageType
+        {
+            get => _selectedInsurancePackageType;
+            set => SetProperty(ref _selectedInsurancePackageType, value);
+        }
+
+        public InsurancePackageChoicePageMode FormMode { get; private set; }
+
+        public Models.MyVehicle.MyVehicle Vehicle { get; private set; }
+
+        public bool IsPageSubmitted { get; set; }
+
+        public bool IsSubstandard => Vehicle?.ManufactureYear < System.DateTime.Today.Year - 10;
+
+        public DelegateCommand GoBackCommand => new NavigationCommandHandler(NavigationService).GoBack();
+
+        public DelegateCommand NextStepCommand => new InsurancePackageChoiceNextStepCommandHandler(this).Subscribe();
+
+        public DelegateCommand<InsurancePackageChoice> InsurancePackageSelectedCommand => new DelegateCommand<InsurancePackageChoice>(choice =>
+        {
+            foreach (var item in InsurancePackageChoices)
+            {
+                item.IsSelected = item == choice;
+            }
+
+            SelectedInsurancePackageType = choice;
+        });
+
+        public override Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
+        {
+            if (parameters == null)
+            {
+                return Task.CompletedTask;
+            }
+
+            if (parameters.TryGetValue("InsurancePackageChoicePageMode", out InsurancePackageChoicePageMode formMode))
+            {
+                FormMode = formMode;
+            }
+
+            if (parameters.TryGetValue("Vehicle", out Models.MyVehicle.MyVehicle vehicle))
+            {
+                Vehicle = vehicle;
+                RaisePropertyChanged(nameof(IsSubstandard));
+            }
+
+            return Task.CompletedTask;
+        }
+    }
+
+    public sealed class InsurancePackageChoice : Prism.Mvvm.BindableBase
+    {
+        private bool _isSelected;
+
+        public int Id { get; set; }
+
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set => SetProperty(ref _isSelected, value);
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Core.FE.XAM.Managers;
+using Core.FE.XAM.Models;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
+using Core.FE.XAM.Utilities.Abstractions.Interfaces;
+using Core.FE.XAM.ViewModels.Reactive;
+using Dalberex.Modules.Vehicle.Events;
+using Dalberex.Modules.Vehicle.Services.Vehicle;
+using Dalberex.Modules.Vehicle.ViewModels.Observables;
+using Prism.Events;
+using Prism.Navigation;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+
+namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
+{
+    public sealed class BrowseVehicleDetailsPageViewModel : ReactivePageViewModel
+    {
+        private readonly IVehicleService _vehicleService;
+        private readonly IEventAggregator _eventAggregator;
+
+        public BrowseVehicleDetailsPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
+            IVehicleService vehicleService, IEventAggregator eventAggregator)
+            : base(navigationService, cultureManager)
+        {
+            _vehicleService = vehicleService;
+            _eventAggregator = eventAggregator;
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+
+            var hasVehicle = this.WhenAnyValue(vm => vm.VehicleDetail).Select(vehicle => vehicle != null);
+            BookCarCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteBookCarCommand, hasVehicle, Exceptions);
+            OpenOwnerProfileCommand = ReactiveHelpers.CreateCommandFromTask(
+                () => NavigationService.NavigateAsync($"Vehicle_{C.OWNER_PROFILE_KEY}", new NavigationParameters { { "OwnerId", VehicleDetail?.OwnerId } }), hasVehicle, Exceptions);
+            OpenReviewsPageCommand = ReactiveHelpers.CreateCommandFromTask(
+                () => NavigationService.NavigateAsync($"Vehicle_{C.VEHICLE_REVIEWS_KEY}", new NavigationParameters { { "VehicleCode", VehicleDetail?.VehicleCode } }), hasVehicle, Exceptions);
+            ShowMapDialogCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteShowMapDialogCommand, hasVehicle, Exceptions);
+            ShowOtherFeaturesCommand = ReactiveCommand.Create(() => { IsOtherFeaturesVisible = !IsOtherFeaturesVisible; }, hasVehicle);
+            ViewItemsDetailsCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteViewItemsDetailsCommand, hasVehicle, Exceptions);
+
+            SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
+            RegisterNonParallelCommands(BookCarCommand.IsExecuting, OpenOwnerProfileCommand.IsExecuting, OpenReviewsPageCommand.IsExecuting,
+                ShowMapDialogCommand.IsExecuting, ViewItemsDetailsCommand.IsExecuting);
+        }
+
+        [Reactive] public BrowseVehicleDetail VehicleDetail { get; private set; }
+
+        [Reactive] public bool IsOtherFeaturesVisible { get; private set; }
+
+        public ReactiveCommand<Unit, Unit> BookCarCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> OpenOwnerProfileCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> OpenReviewsPageCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> ShowMapDialogCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> ShowOtherFeaturesCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> ViewItemsDetailsCommand { get; }
+
+        public override async Task InitializeAsync(INavigationParameters parameters)
+        {
+            var vehicleCode = parameters?.GetValue<string>("VehicleCode");
+            if (string.IsNullOrEmpty(vehicleCode))
+            {
+                return;
+            }
+
+            ShowLoading();
+            try
+            {
+                var response = await _vehicleService.GetVehiclesDetails(vehicleCode, parameters.GetValue<string>("BookingFrom"), parameters.GetValue<string>("BookingTo"));
+                if (response?.Data == null)
+                {
+                    return;
+                }
+
+                VehicleDetail = new BrowseVehicleDetail(response.Data);
+                Title = VehicleDetail.Type;
+                Singleton<StateManager>.Instance.SetItem("BrowseVehicleDetails", response.Data);
+                _eventAggregator.GetEvent<CarLocationUpdatedEvent>().Publish(VehicleDetail.Address);
+            }
+            finally
+            {
+                HideLoading();
+            }
+        }
+
+        private Task ExecuteBookCarCommand() =>
+            NavigationService.NavigateAsync($"Booking_{C.BOOKING_AVAILABILITY_KEY}", new NavigationParameters { { "VehicleDetails", VehicleDetail } });
+
+        private Task ExecuteShowMapDialogCommand()
+        {
+            _eventAggregator.GetEvent<CarLocationUpdatedEvent>().Publish(VehicleDetail.Address);
+            return Task.CompletedTask;
+        }
+
+        private Task ExecuteViewItemsDetailsCommand()
+        {
+            var vehicleImages = VehicleDetail.Images;
+            var images = new[] { vehicleImages?.ProfileImage }
+                .Concat(vehicleImages?.ExteriorImages ?? Enumerable.Empty<Image>())
+                .Concat(vehicleImages?.InteriorImages ?? Enumerable.Empty<Image>())
+                .Where(image => image != null)
+                .ToList();
+            return NavigationService.NavigateAsync("Dalberex_CarouselImagePreview", new NavigationParameters
+            {
+                { "Images", images },
+                { "SelectedImageIndex", 0 }
+            });
+        }
+    }
+}

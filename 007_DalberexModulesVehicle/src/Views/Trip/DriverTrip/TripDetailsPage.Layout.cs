@@ -1,0 +1,85 @@
+using SkiaRate;
+using Xamarin.Forms;
+
+namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
+{
+    using CarouselView = Xamarin.Forms.CarouselView;
+
+    public sealed partial class TripDetailsPage
+    {
+        private readonly RatingView OwnerRating = new RatingView();
+        private readonly TapGestureRecognizer CallOwnerTapGesture = new TapGestureRecognizer();
+        private readonly StackLayout AutoCareInspectionLayout = new StackLayout();
+        private readonly TapGestureRecognizer AlredorTapGesture = new TapGestureRecognizer();
+        private readonly BoxView AutoCareInspectionSeparator = new BoxView { HeightRequest = 1 };
+        private readonly Label TotalKmsLabel = new Label();
+        private readonly StackLayout KmPackageLayout = new StackLayout();
+        private readonly Label ExtraKmsLabel = new Label();
+        private readonly StackLayout InvoiceLinesLayout = new StackLayout();
+        private readonly StackLayout PaymentMethodLayout = new StackLayout();
+        private readonly StackLayout StartInspectionLayout = new StackLayout();
+        private readonly Label FuelLevelAtStartValue = new Label();
+        private readonly Entry OdometerAtStartValue = new Entry { IsReadOnly = true };
+        private readonly TapGestureRecognizer ExteriorAtStartTapGesture = new TapGestureRecognizer();
+        private readonly CarouselView ExteriorAtStartCarousel = new CarouselView { HeightRequest = 120 };
+        private readonly TapGestureRecognizer InteriorAtStartTapGesture = new TapGestureRecognizer();
+        private readonly CarouselView InteriorAtStartCarousel = new CarouselView { HeightRequest = 120 };
+        private readonly StackLayout EndInspectionLayout = new StackLayout();
+        private readonly Label FuelLevelAtCompleteValue = new Label();
+        private readonly Entry OdometerAtCompleteValue = new Entry { IsReadOnly = true };
+        private readonly TapGestureRecognizer ExteriorAtCompleteTapGesture = new TapGestureRecognizer();
+        private readonly CarouselView ExteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
+        private readonly TapGestureRecognizer InteriorAtCompleteTapGesture = new TapGestureRecognizer();
+        private readonly CarouselView InteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
+        private readonly Button MainButton = new Button();
+        private readonly TapGestureRecognizer ContactUsTapGesture = new TapGestureRecognizer();
+        private IndicatorView IndicatorView;
+        private Label OpenVehicleDetailsNameButton;
+        private Label OpenVehicleDetailsReviewsButton;
+        private Label OpenPickupDeliveryLocationButton;
+        private Label OpenGoogleMapsForPickUpButton;
+        private Label OpenDropOffDeliveryLocationButton;
+        private Label OpenGoogleMapsForDropOffButton;
+        private Grid GoToOwnerProfileButton;
+        private Image CallOwnerButton;
+        private StackLayout AlredorButton;
+
+        public TripDetailsPage()
+        {
+            var details = CreateTripDetailsContent();
+            var callOwner = new Label { Text = "Call owner" };
+            callOwner.GestureRecognizers.Add(CallOwnerTapGesture);
+            var alredor = new Label { Text = "Auto-care inspection" };
+            alredor.GestureRecognizers.Add(AlredorTapGesture);
+            AutoCareInspectionLayout.Children.Add(alredor);
+            ExteriorAtStartCarousel.GestureRecognizers.Add(ExteriorAtStartTapGesture);
+            InteriorAtStartCarousel.GestureRecognizers.Add(InteriorAtStartTapGesture);
+            ExteriorAtCompleteCarousel.GestureRecognizers.Add(ExteriorAtCompleteTapGesture);
+            InteriorAtCompleteCarousel.GestureRecognizers.Add(InteriorAtCompleteTapGesture);
+            KmPackageLayout.Children.Add(TotalKmsLabel);
+            KmPackageLayout.Children.Add(ExtraKmsLabel);
+            StartInspectionLayout.Children.Add(FuelLevelAtStartValue);
+            StartInspectionLayout.Children.Add(OdometerAtStartValue);
+            StartInspectionLayout.Children.Add(ExteriorAtStartCarousel);
+            StartInspectionLayout.Children.Add(InteriorAtStartCarousel);
+            EndInspectionLayout.Children.Add(FuelLevelAtCompleteValue);
+            EndInspectionLayout.Children.Add(OdometerAtCompleteValue);
+            EndInspectionLayout.Children.Add(ExteriorAtCompleteCarousel);
+            EndInspectionLayout.Children.Add(InteriorAtCompleteCarousel);
+            var contactUs = new Label { Text = "Contact us" };
+            contactUs.GestureRecognizers.Add(ContactUsTapGesture);
+            InitializeTripBindings();
+            Content = new ScrollView
+            {
+                Content = new StackLayout
+                {
+                    Children =
+                    {
+                        details, OwnerRating, callOwner, AutoCareInspectionLayout, AutoCareInspectionSeparator, KmPackageLayout,
+                        InvoiceLinesLayout, PaymentMethodLayout, StartInspectionLayout, EndInspectionLayout, MainButton, contactUs
+                    }
+                }
+            };
+        }
+    }
+}
