@@ -4,7 +4,6 @@ using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Utilities;
-using Dalberex.Common.Enums;
 using Dalberex.Modules.Vehicle.Enums.Filters;
 using Prism.Navigation;
 using ReactiveUI;
@@ -74,7 +73,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 IsOpenedFromOwner = isOpenedFromOwner;
             }
 
-            if (parameters.TryGetValue(nameof(BrowseVehicleListPages), out BrowseVehicleListPages page))
+            if (parameters.TryGetValue(nameof(BrowseVehicleListPages), out Dalberex.Modules.Vehicle.Enums.BrowseVehicleListPages page))
             {
                 BrowseVehicleListPages = page;
             }

@@ -17,6 +17,17 @@ namespace Dalberex.Modules.Vehicle.Models.Vehicle
             GpsArea = new GpsArea();
         }
 
+        public LocationSearchCriteria(GpsAddressResponse response) : this()
+        {
+            SetGpsAreaFromGpsAddressResponse(response);
+        }
+
+        public LocationSearchCriteria(GpsArea gpsArea, bool isCurrentLocation)
+        {
+            GpsArea = gpsArea ?? new GpsArea();
+            IsCurrentLocation = isCurrentLocation;
+        }
+
         public void SetGpsAreaFromGpsAddressResponse(GpsAddressResponse response)
         {
             if (response == null)

@@ -11,7 +11,6 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using YoutubeExplode.Channels;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 {

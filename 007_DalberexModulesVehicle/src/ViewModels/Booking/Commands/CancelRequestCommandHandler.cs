@@ -1,3 +1,4 @@
+using Dalberex.Modules.Vehicle.Enums;
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Core.FE.XAM.Models;

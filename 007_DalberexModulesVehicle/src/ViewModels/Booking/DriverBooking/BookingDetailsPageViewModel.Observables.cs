@@ -13,7 +13,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 {
     public sealed partial class BookingDetailsPageViewModel
     {
-        private IObservable<MyPaymentMethods> CreateUserPaymentMethodObservables() => Load(() => _creditCardService.GetMyPaymentMethods(), string.Empty);
+        private IObservable<MyPaymentMethods> CreateUserPaymentMethodObservables() => Load(() => _creditCardService.GetMyPaymentMethods(), nameof(MyPaymentMethods));
 
         private IObservable<BrowseVehicleDetails> CreateVehicleDetailsObservable(string vehicleCode) => Load(() => _vehicleService.GetVehiclesDetails(vehicleCode), vehicleCode);
 
@@ -23,14 +23,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
         private IObservable<OwnerProfile> CreateOwnerDataObservable(string ownerId) => Load(() => _vehicleService.GetOwnerData(ownerId), ownerId);
 
-        private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) =>
-            (string.IsNullOrWhiteSpace(key) ? Observable.Return(default(T)) : Observable.FromAsync(request).Select(response => response == null ? default : response.Data))
-                .Catch<T, Exception>(exception =>
-                {
-                    Exceptions.OnNext(exception);
-                    return Observable.Return(default(T));
-                })
-                .Replay(1)
-                .AutoConnect();
+        private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) => ServiceObservables.Load(request, key, Exceptions);
     }
 }

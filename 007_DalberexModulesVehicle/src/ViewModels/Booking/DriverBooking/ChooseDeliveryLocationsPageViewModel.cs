@@ -37,6 +37,7 @@ using Position = Xamarin.Forms.Maps.Position;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 {
+    using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
     public sealed class ChooseDeliveryLocationsPageViewModel : ReactivePageViewModel
     {
         readonly SourceCache<AddressDetail, string> _locationsCache;

@@ -68,8 +68,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                         // of day is not sent.
                         var result = await vehicleService.GetKmPackages(
                             changed.Item1, 
-                            new DateTimeHandler(changed.Item2.Value, Enums.DateFormat.DateOnly).Value,
-                            new DateTimeHandler(changed.Item3.Value, Enums.DateFormat.DateOnly).Value);
+                            new DateTimeHandler(changed.Item2.Value, Core.FE.XAM.Enums.DateFormat.DateOnly).Value,
+                            new DateTimeHandler(changed.Item3.Value, Core.FE.XAM.Enums.DateFormat.DateOnly).Value);
                         return result.Data
                             .Select(kmPackage => new SelectableChoice<KmPackage>{Data = kmPackage})
                             .ToList();

@@ -1,3 +1,4 @@
+using System.Reactive.Disposables;
 using ReactiveUI;
 using Xamarin.Essentials;
 using Prism.Navigation;

@@ -13,7 +13,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 {
     public sealed partial class TripDetailsPageViewModel
     {
-        private IObservable<MyPaymentMethods> CreateUserPaymentMethodObservables() => Load(() => _creditCardService.GetMyPaymentMethods(), string.Empty);
+        private IObservable<MyPaymentMethods> CreateUserPaymentMethodObservables() => Load(() => _creditCardService.GetMyPaymentMethods(), nameof(MyPaymentMethods));
 
         private IObservable<DriverTripDetails> CreateTripDetailsObservable(string tripCode) => Load(() => _tripService.DriverTripDetails(tripCode), tripCode);
 
@@ -25,14 +25,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
         private IObservable<OwnerProfile> CreateOwnerDataObservable(string ownerId) => Load(() => _vehicleService.GetOwnerData(ownerId), ownerId);
 
-        private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) =>
-            (string.IsNullOrWhiteSpace(key) ? Observable.Return(default(T)) : Observable.FromAsync(request).Select(response => response == null ? default : response.Data))
-                .Catch<T, Exception>(exception =>
-                {
-                    Exceptions.OnNext(exception);
-                    return Observable.Return(default(T));
-                })
-                .Replay(1)
-                .AutoConnect();
+        private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) => ServiceObservables.Load(request, key, Exceptions);
     }
 }

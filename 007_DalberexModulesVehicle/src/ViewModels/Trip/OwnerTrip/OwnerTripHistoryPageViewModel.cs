@@ -262,7 +262,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         {
             get
             {
-                return new SelectedIndexOwnerTripHistoryCommandHandler(this).Subscribe();
+                return new SelectedIndexOwnerTripHistoryCommandHandler(this, false, false).Subscribe();
             }
         }
 

@@ -1,3 +1,4 @@
+using Core.FE.XAM.Commands;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Core.FE.XAM.Extensions;

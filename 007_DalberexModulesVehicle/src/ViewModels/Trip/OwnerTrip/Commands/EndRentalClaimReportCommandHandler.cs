@@ -34,6 +34,7 @@ using Dalberex.Common.Helpers;
 using Core.FE.XAM.Validations.Commands;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
+using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
 
 /// <summary>
 /// Collects the end-of-rental inspection together with damage claims, stores them in shared state

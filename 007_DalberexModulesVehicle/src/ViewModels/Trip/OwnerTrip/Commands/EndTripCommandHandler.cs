@@ -30,6 +30,7 @@ using Segment;
 using Segment.Model;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
+using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
 
 /// <summary>
 /// Ends the trip without a damage claim, once the owner confirms. The trip data is sent to the

@@ -19,6 +19,7 @@ using Segment;
 using Segment.Model;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
+using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
 
 /// <summary>
 /// Accepts the driver's pickup inspection and starts the trip, but only inside the allowed window

@@ -1,3 +1,4 @@
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Extensions;
 using System;
 using System.Threading.Tasks;

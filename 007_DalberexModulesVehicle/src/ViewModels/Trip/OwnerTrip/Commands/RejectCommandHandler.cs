@@ -1,3 +1,4 @@
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Extensions;
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
@@ -17,6 +18,7 @@ using Plugin.Geolocator.Abstractions;
 using Prism.Navigation;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
+using AppResource = Dalberex.Modules.Vehicle.Resources.AppResource;
 
 /// <summary>
 /// After the owner confirms, rejects the driver's pickup inspection and goes back to the trip

@@ -1,3 +1,4 @@
+using Dalberex.Modules.Vehicle.Enums;
 using System;
 using System.Net;
 using System.Threading.Tasks;
