@@ -257,7 +257,7 @@ namespace Dalberex
                     // The confirmation is awaited inside the case guard, so this alert appears
                     // only for this role. Declining it matches no case and leaves settings and
                     // navigation untouched.
-                    case UserRole.BasicOwner when await PageDialogService.DisplayAlertAsync(null, AppResource.switchRoleToOwnerToProceed, AppResource.ok, AppResource.cancel):
+                    case UserRole.CarOwner when await PageDialogService.DisplayAlertAsync(null, AppResource.switchRoleToOwnerToProceed, AppResource.ok, AppResource.cancel):
                         // A role the user already holds is switched locally and opens its home
                         // page. Otherwise the server switch below runs and the user is sent to
                         // login.
@@ -279,7 +279,7 @@ namespace Dalberex
 
                         // The role is sent as the text of its Description attribute, not as its
                         // identifier name.
-                        await IdentityService.SwitchRole(UserRole.BasicOwner.AsString(EnumFormat.Description), uberID);
+                        await IdentityService.SwitchRole(UserRole.CarOwner.AsString(EnumFormat.Description), uberID);
                         userSettings.UserRole = userRole;
                         await userSettingsManager.UpdateProfile(userSettings);
                         await NavigationService.NavigateAsync("/NavigationPage/Identity_Login");
@@ -324,7 +324,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsIdentificationVerified = false;
                 userSettings.IsIdentificationSubmitted = false;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentRejected;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Rejected;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -333,7 +333,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsIdentificationVerified = false;
                 userSettings.IsIdentificationSubmitted = false;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentExpired;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Expired;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -342,7 +342,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsIdentificationVerified = true;
                 userSettings.IsIdentificationSubmitted = true;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentVerified;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Verified;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -353,7 +353,7 @@ namespace Dalberex
                 userSettings.IsDriverLicenseSubmitted = false;
                 // All three document kinds write the same IdentificationDocumentVerificationStatus
                 // field, so it reflects whichever document event arrived last.
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentRejected;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Rejected;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -362,7 +362,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsDriverLicenseVerified = false;
                 userSettings.IsDriverLicenseSubmitted = false;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentExpired;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Expired;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -371,7 +371,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsDriverLicenseVerified = true;
                 userSettings.IsDriverLicenseSubmitted = true;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentVerified;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Verified;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -381,7 +381,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsSupportingDocumentVerified = false;
                 userSettings.IsSupportingDocumentSubmitted = false;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentRejected;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Rejected;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -390,7 +390,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsSupportingDocumentVerified = false;
                 userSettings.IsSupportingDocumentSubmitted = false;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentExpired;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Expired;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
 
@@ -399,7 +399,7 @@ namespace Dalberex
                 UserSettings userSettings = await UserSettingsManager.GetSettings();
                 userSettings.IsSupportingDocumentVerified = true;
                 userSettings.IsSupportingDocumentSubmitted = true;
-                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.DocumentVerified;
+                userSettings.IdentificationDocumentVerificationStatus = VerificationStatus.Verified;
                 await UserSettingsManager.UpdateProfile(userSettings);
             });
         }
@@ -508,7 +508,7 @@ namespace Dalberex
                             case UserRole.Driver:
                                 await NavigateTracked("/NavigationPage/Dalberex_DriverHome");
                                 break;
-                            case UserRole.BasicOwner:
+                            case UserRole.CarOwner:
                                 await NavigateTracked("/NavigationPage/Dalberex_CarOwnerHome");
                                 break;
                             default:
@@ -716,11 +716,11 @@ namespace Dalberex
                     {
                         case "referral":
                             route = "Payment_DriverReferralCode";
-                            deepLinkType = DeepLinkingScreen.Referrals;
+                            deepLinkType = DeepLinkingScreen.ReferralCodeViewing;
                             break;
                         case "promo":
                             route = "Payment_DriverPromotionsAndGifts";
-                            deepLinkType = DeepLinkingScreen.Promos;
+                            deepLinkType = DeepLinkingScreen.PromoCode;
                             break;
                         case "get-verified":
                             route = "Identity_GetApproved";
@@ -747,20 +747,20 @@ namespace Dalberex
                             route = "Vehicle_BrowseVehicle";
                             StateParameters.Add(
                                 "BrowseVehicleListPages",
-                                Dalberex.Modules.Vehicle.Enums.BrowseVehicleListPages.All
+                                Dalberex.Modules.Vehicle.Enums.BrowseVehicleListPages.DeepLink
                             );
                             deepLinkType = DeepLinkingScreen.Search;
                             break;
 
                         case "list-car":
                             route = "Vehicle_AddVehicleInfo";
-                            deepLinkType = DeepLinkingScreen.ListCar;
+                            deepLinkType = DeepLinkingScreen.CarListing;
                             break;
 
                         case "view-car":
                             route = "Vehicle_BrowseVehicleDetails";
                             deepLinkType = DeepLinkingScreen.ViewCar;
-                            StateParameters.Add("BrowseVehicleListPages", Dalberex.Modules.Vehicle.Enums.BrowseVehicleDetailsMode.View);
+                            StateParameters.Add("BrowseVehicleListPages", Dalberex.Modules.Vehicle.Enums.BrowseVehicleDetailsMode.FromBrowseMode);
                             break;
 
                         case "terms":
@@ -770,14 +770,14 @@ namespace Dalberex
 
                         case "owner-supp":
                             route = "Dalberex_TermsAndConditionsAggregate";
-                            StateParameters.Add("DeepLinkType", DeepLinkingScreen.OwnerSuppylemental);
-                            deepLinkType = DeepLinkingScreen.OwnerSuppylemental;
+                            StateParameters.Add("DeepLinkType", DeepLinkingScreen.OwnerSupp);
+                            deepLinkType = DeepLinkingScreen.OwnerSupp;
                             break;
 
                         case "driver-supp":
                             route = "Dalberex_TermsAndConditionsAggregate";
-                            StateParameters.Add("DeepLinkType", DeepLinkingScreen.DriverSupplemental);
-                            deepLinkType = DeepLinkingScreen.DriverSupplemental;
+                            StateParameters.Add("DeepLinkType", DeepLinkingScreen.DriverSupp);
+                            deepLinkType = DeepLinkingScreen.DriverSupp;
                             break;
 
                         case "privacy-policy":
@@ -826,7 +826,7 @@ namespace Dalberex
                                 bool isOwnerAndPageIsForOwner =
                                     dictionary.Any(kvp => kvp.Key is CarOwnerHomePage) && 
                                     ExternalDeepLinkTypes.RoleMappings.TryGetValue(rqType, out List<UserRole> result) && 
-                                    result.Contains(UserRole.BasicOwner);
+                                    result.Contains(UserRole.CarOwner);
                                 
                                 bool isDriverAndPageIsForDriver =
                                     dictionary.Any(kvp => kvp.Key is DriverHomePage) && 

@@ -10,7 +10,7 @@ using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Constants;
 using Dalberex.Handlers;
 using Dalberex.Managers;
-using Dalberex.Services;
+using Dalberex.Common.Managers;
 using Dalberex.Utilities;
 using Prism;
 using Prism.Plugin.Popups;

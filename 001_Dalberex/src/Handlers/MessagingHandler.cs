@@ -65,14 +65,14 @@ namespace Dalberex.Handlers
         /// </summary>
         bool CheckSwitchRole(string notificationType, UserRole currentRole)
         {
-            if (PushNotificationTypes.DrarinoTypes.Contains(notificationType) && currentRole == UserRole.Owner)
+            if (PushNotificationTypes.DrarinoTypes.Contains(notificationType) && currentRole == UserRole.CarOwner)
             {
                 _eventAggregator.GetEvent<SwitchRoleEvent>().Publish(UserRole.Driver);
                 return true;
             }
             else if (PushNotificationTypes.OwnerTypes.Contains(notificationType) && currentRole == UserRole.Driver)
             {
-                _eventAggregator.GetEvent<SwitchRoleEvent>().Publish(UserRole.Owner);
+                _eventAggregator.GetEvent<SwitchRoleEvent>().Publish(UserRole.CarOwner);
                 return true;
             }
             return false;
@@ -358,7 +358,7 @@ namespace Dalberex.Handlers
                     {
                         switch (userRole.Value)
                         {
-                            case UserRole.Owner:
+                            case UserRole.CarOwner:
                                 pushAction.Route = "Identity_CarOwnerProfile";
                                 break;
                             case UserRole.Driver:
@@ -378,7 +378,7 @@ namespace Dalberex.Handlers
                     {
                         switch (userRole.Value)
                         {
-                            case UserRole.Owner:
+                            case UserRole.CarOwner:
                                 pushAction.Route = "Identity_CarOwnerProfile";
                                 break;
                             case UserRole.Driver:
@@ -635,7 +635,7 @@ namespace Dalberex.Handlers
                     {
                         switch (userRole.Value)
                         {
-                            case UserRole.Owner:
+                            case UserRole.CarOwner:
                                 pushAction.Route = "Identity_CarOwnerProfile";
                                 break;
                             case UserRole.Driver:
@@ -652,7 +652,7 @@ namespace Dalberex.Handlers
                     {
                         switch (userRole.Value)
                         {
-                            case UserRole.Owner:
+                            case UserRole.CarOwner:
                                 pushAction.Route = "Identity_CarOwnerProfile";
                                 break;
                             case UserRole.Driver:
@@ -811,7 +811,7 @@ namespace Dalberex.Handlers
                 UserSettings userSettings = await _userSettingsManager.GetSettings();
                 // None and Unknown both collapse to null, so the logic handlers and
                 // CheckSwitchRole see only Owner, Driver or no role at all.
-                var userRole = userSettings.UserRole != UserRole.None && userSettings.UserRole != UserRole.Unknown ? userSettings.UserRole : null as UserRole?;
+                var userRole = userSettings.UserRole != UserRole.None && userSettings.UserRole != UserRole.None ? userSettings.UserRole : null as UserRole?;
 
                 // The status update starts before the alert is shown and is awaited only at the
                 // end, so the server call runs while the dialog is open. Every exit path that
@@ -889,7 +889,7 @@ namespace Dalberex.Handlers
                 var userSettings = await _userSettingsManager.GetSettings();
                 // None and Unknown collapse to null here too; that null both skips the status
                 // update and blocks navigation further down.
-                var userRole = userSettings.UserRole != UserRole.None && userSettings.UserRole != UserRole.Unknown ? userSettings.UserRole : null as UserRole?;
+                var userRole = userSettings.UserRole != UserRole.None && userSettings.UserRole != UserRole.None ? userSettings.UserRole : null as UserRole?;
 
                 // With no usable role the tapped status is never sent; Task.CompletedTask keeps
                 // the later awaits valid on both paths.

@@ -133,7 +133,7 @@ namespace Dalberex.ViewModels
                             uri = "Vehicle_AddVehicleInfo";
                             break;
                         }
-                    case DeepLinkingScreen.TermsAndConditions:
+                    case DeepLinkingScreen.Terms:
                         {
                             uri = "Dalberex_TermsAndConditionsAggregate";
                             break;
@@ -194,7 +194,7 @@ namespace Dalberex.ViewModels
         public override async Task InitializeAsync(INavigationParameters parameters)
         {
             var ensureConfigurationsLoadedTask = _configurationsManager.EnsureConfigurationsLoaded();
-            var getDefaultCountryTask = LoginPageViewModel.GetDefaultCountry(_configurationsManager, _countryService, startGetCitiesImmediately: true);
+            var getDefaultCountryTask = LoginPageViewModel.GetDefaultCountry(_configurationsManager, _countryService, @override: true);
             var checkApplicationVersionTask = LoginPageViewModel.CheckApplicationVersion(NavigationService, _pageDialogService, _applicationManager, _nativeService, _identityService);
             await Task.WhenAll(ensureConfigurationsLoadedTask, getDefaultCountryTask, checkApplicationVersionTask);
         }

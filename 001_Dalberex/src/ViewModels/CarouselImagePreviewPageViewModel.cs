@@ -5,8 +5,6 @@ using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models;
-using Dalberex.Modules.Identity.Common;
-using Dalberex.Modules.Identity.Common.Commands.Authentication;
 using Prism.Navigation;
 using ReactiveUI;
 
@@ -56,7 +54,7 @@ namespace Dalberex.ViewModels
                 CarouselImages = result.Select(image =>
                         new CarouselImagesModel
                         {
-                            ImageUrl = ImageManager.GetImageSource(image) as string
+                            ImageUrl = (ImageManager.GetImageSource(image) as Xamarin.Forms.UriImageSource)?.Uri?.ToString()
                         })
                     .ToList();
             }

@@ -145,10 +145,10 @@ namespace Dalberex.ViewModels
                     case DeepLinkingScreen.RentACar:
                         {
                             uri = "Vehicle_BrowseVehicleDetails";
-                            deepLinkData.Add("BrowseVehicleDetailsMode", Dalberex.Modules.Vehicle.Enums.BrowseVehicleDetailsMode.RentACar);
+                            deepLinkData.Add("BrowseVehicleDetailsMode", Dalberex.Modules.Vehicle.Enums.BrowseVehicleDetailsMode.FromBrowseMode);
                             break;
                         }
-                    case DeepLinkingScreen.TermsAndConditions:
+                    case DeepLinkingScreen.Terms:
                         {
                             uri = "Dalberex_TermsAndConditionsAggregate";
                             break;
@@ -210,7 +210,7 @@ namespace Dalberex.ViewModels
             await base.InitializeAsync(parameters);
 
             var ensureConfigurationsLoadedTask = _configurationsManager.EnsureConfigurationsLoaded();
-            var getDefaultCountryTask = LoginPageViewModel.GetDefaultCountry(_configurationsManager, _countryService, startGetCitiesImmediately: true);
+            var getDefaultCountryTask = LoginPageViewModel.GetDefaultCountry(_configurationsManager, _countryService, @override: true);
             var checkApplicationVersionTask = LoginPageViewModel.CheckApplicationVersion(NavigationService, _pageDialogService, _applicationManager, _nativeService, _identityService);
             await Task.WhenAll(ensureConfigurationsLoadedTask, getDefaultCountryTask, checkApplicationVersionTask);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices ;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ using Dalberex.Models;
 using Dalberex.Modules.Identity.Enums;
 using Dalberex.Modules.Vehicle.Services.Booking;
 using Dalberex.Resources;
-using IPlatformUtilities = Dalberex.Utilities.Abstractions.Interfaces.IPlatformUtilities;
+using Dalberex.Common.Enums.Payment;
 using Prism.Common;
 using Prism.Navigation;
 using ReactiveUI;
@@ -138,7 +139,7 @@ namespace Dalberex.ViewModels
                                                                Data = new FawryPaymentMethod
                                                                       {
                                                                           Status = fawryStatus,
-                                                                          Type   = Common.Enums.Payment.PaymentMethods.Fawry,
+                                                                          Type   = Common.Enums.Payment.PaymentMethods.FawryPOS,
                                                                           UnavailabilityReason = fawryStatus switch
                                                                           {
                                                                               PaymentMethodStatus.Available        => null,
@@ -213,7 +214,7 @@ namespace Dalberex.ViewModels
                                    {
                                        switch (selectedPaymentMethodValue)
                                        {
-                                           case Common.Enums.Payment.PaymentMethods.Fawry:
+                                           case Common.Enums.Payment.PaymentMethods.FawryPOS:
                                            case Common.Enums.Payment.PaymentMethods.Cash:
                                            case Common.Enums.Payment.PaymentMethods.InternationalCreditCard:
                                                // Type comparison covers these options, which appear
@@ -305,7 +306,7 @@ namespace Dalberex.ViewModels
 
             switch (param.Data.Type)
             {
-                case Common.Enums.Payment.PaymentMethods.Fawry :
+                case Common.Enums.Payment.PaymentMethods.FawryPOS :
                     break;
                 
                 case Common.Enums.Payment.PaymentMethods.CreditCard :
@@ -350,7 +351,7 @@ namespace Dalberex.ViewModels
                                              {
                                                  CreditCardPaymentMethod cc => (Code: (string?) cc.Code                              , Type: Common.Enums.Payment.PaymentMethods.CreditCard),
                                                  InternationalCreditCardPaymentMethod intCC => (Code: (string?) null                 , Type: Common.Enums.Payment.PaymentMethods.InternationalCreditCard),
-                                                 _ =>                                            (Code: (string?) null               , Type: Common.Enums.Payment.PaymentMethods.Fawry)
+                                                 _ =>                                            (Code: (string?) null               , Type: Common.Enums.Payment.PaymentMethods.FawryPOS)
                                              };
             
             // ViewMode is fixed in InitializeAsync from the navigation parameters. The value None

@@ -14,6 +14,7 @@ using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.Extensions;
 using ReactiveUI.Fody.Helpers;
 using Dalberex.Resources;
+using PageViewModelBase = Core.FE.XAM.ViewModels.Reactive.ReactivePageViewModel;
 
 namespace Dalberex.ViewModels
 {
@@ -201,7 +202,7 @@ namespace Dalberex.ViewModels
             {
                 // These types, including TermsAndConditions, only leave the list open; no document
                 // is opened for them.
-                case DeepLinkingScreen.TermsAndConditions:
+                case DeepLinkingScreen.Terms:
                 case DeepLinkingScreen.VehicleAddProcess:
                 case DeepLinkingScreen.Payment:
                 case DeepLinkingScreen.ChangePayment:
@@ -214,12 +215,12 @@ namespace Dalberex.ViewModels
                 case DeepLinkingScreen.EquityRequest:
                 default:
                     break;
-                case DeepLinkingScreen.OwnerSupplemental:
+                case DeepLinkingScreen.OwnerSupp:
                     // TryExecuteCommand leaves it to the command whether it runs, so if another
                     // command is still going, this deep link can open nothing.
                     OpenOwnerSupplementaryTermsCommand.TryExecuteCommand();
                     break;
-                case DeepLinkingScreen.RenterSupplemental:
+                case DeepLinkingScreen.DriverSupp:
                     OpenDriverSupplementaryTermsCommand.TryExecuteCommand();
                     break;
                 case DeepLinkingScreen.PrivacyPolicy:

@@ -1,14 +1,27 @@
-// Stand-in for the phone's Android head: creates the application it would load.
+// Stand-in for the phone's Android head: creates the application it would load, with the head's platform registrations and push hand-off.
 using System;
+using Prism;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Dalberex.Host
 {
     internal static class AppStart
     {
+        private static HostSession _session;
+
         public static Application Create(HostSession session)
         {
-            throw new NotSupportedException("App is not wired into the host yet: start it with --app PATH.dll:TYPE");
+            if (_session == null)
+            {
+                DeviceCalls.Recorded += call => _session?.Note("* " + call);
+            }
+
+            _session = session;
+            DeviceHost.AppDataFolder = session.DataDirectory;
+            var app = (PrismApplicationBase)Activator.CreateInstance(Type.GetType("Dalberex.App, Dalberex", true), new HostPlatformInitializer(session.DataDirectory));
+            session.PushHandler = json => PushReceiver.Receive(app, json);
+            return app;
         }
     }
 }

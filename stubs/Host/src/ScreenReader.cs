@@ -286,9 +286,9 @@ namespace Dalberex.Host
 
                     return;
                 case Image image:
-                    if (tap)
+                    if (tappable)
                     {
-                        Emit("image", null, element, $"image {name ?? Source(image.Source)}{mark}", null);
+                        Emit("image", Source(image.Source), element, $"image {name ?? Source(image.Source)}{mark}", null);
                     }
 
                     return;

@@ -75,7 +75,7 @@ namespace Dalberex.ViewModels.HelpCenter
         public DelegateCommand SpecificGeneralInquiryCommand => new DelegateCommand(async () =>
         {
             // Same flow as above, with the general-inquiry category.
-            Singleton<StateManager>.Instance.SetItem(StateConstants.HelpCenter.CategoryCode, HelpCenterEnum.GeneralInquiry.AsString(EnumFormat.Description));
+            Singleton<StateManager>.Instance.SetItem(StateConstants.HelpCenter.CategoryCode, HelpCenterEnum.General.AsString(EnumFormat.Description));
             await NavigationService.NavigateAsync(NavigationConstants.Vehicle_MessageUs);
         });
 
@@ -98,7 +98,7 @@ namespace Dalberex.ViewModels.HelpCenter
 
                 // Guest and Other both count as not signed in here. Other still gets the car-owner
                 // FAQ below.
-                IsNotGuest = userSettings.UserRole is not UserRole.Guest and not UserRole.Other;
+                IsNotGuest = userSettings.UserRole is not UserRole.Guest and not UserRole.GuestOwner;
 
                 var assembly = typeof(Views.HelpCenter.GeneralInquiryPage).GetTypeInfo().Assembly;
 
@@ -118,11 +118,11 @@ namespace Dalberex.ViewModels.HelpCenter
                         switch (userSettings.UserRole)
                         {
                             case UserRole.CarOwner:
-                            case UserRole.Other:
+                            case UserRole.GuestOwner:
                                 CarOwner = faqs.FirstOrDefault();
                                 break;
 
-                            case UserRole.Passenger:
+                            case UserRole.Driver:
                             case UserRole.Guest:
                                 CarOwner = faqs.LastOrDefault();
                                 break;
@@ -134,8 +134,10 @@ namespace Dalberex.ViewModels.HelpCenter
             HideLoading();
         }
 
-        private void ExecuteSelectedTopicCommand()
+        private async void ExecuteSelectedTopicCommand()
         {
+            if (CarOwner?.Topics != null && SelectedTopicIndex >= 0 && SelectedTopicIndex < CarOwner.Topics.Count)
+                await NavigationService.NavigateAsync("Dalberex_SpecificGeneralInquiry", new NavigationParameters { { "Topic", CarOwner.Topics[SelectedTopicIndex] } });
         }
     }
 }

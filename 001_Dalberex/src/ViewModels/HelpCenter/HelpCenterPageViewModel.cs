@@ -44,7 +44,7 @@ namespace Dalberex.ViewModels.HelpCenter
                                                                       // StateManager, so it is stored before navigating.
                                                                       // The stored value is the enum's Description
                                                                       // attribute text, not its name or number.
-                                                                      Singleton<StateManager>.Instance.SetItem("CategoryCode", HelpCenterEnum.MyTrips.AsString(EnumFormat.Description));
+                                                                      Singleton<StateManager>.Instance.SetItem("CategoryCode", HelpCenterEnum.TripsTS.AsString(EnumFormat.Description));
                                                                       await NavigationService.NavigateAsync("Vehicle_HelpCenterTripSupport");
                                                                   });
 
@@ -52,7 +52,7 @@ namespace Dalberex.ViewModels.HelpCenter
                                                                     {
                                                                         // Same rule as in OpenMyTrips, using the MyCars
                                                                         // category.
-                                                                        Singleton<StateManager>.Instance.SetItem("CategoryCode", HelpCenterEnum.MyCars.AsString(EnumFormat.Description));
+                                                                        Singleton<StateManager>.Instance.SetItem("CategoryCode", HelpCenterEnum.Cars.AsString(EnumFormat.Description));
                                                                         await NavigationService.NavigateAsync("Vehicle_CarSupport");
                                                                     });
 
@@ -87,7 +87,7 @@ namespace Dalberex.ViewModels.HelpCenter
             // Owner and Driver and false for both combined roles.
             switch (userSettings.UserRole)
             {
-                case UserRole.Owner:
+                case UserRole.CarOwner:
                     IsOwner = true;
                     IsBoth = true;
                     break;

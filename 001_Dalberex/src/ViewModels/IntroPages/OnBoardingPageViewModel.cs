@@ -1,4 +1,5 @@
 using Core.FE.XAM.Enums;
+using Core.FE.XAM.Extensions;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
@@ -25,7 +26,7 @@ namespace Dalberex.ViewModels.IntroPages
     /// View model for the intro slides. It adds a carousel to the same language, sign-up, login and
     /// guest actions as the landing screen.
     /// </summary>
-    public sealed class OnBoardingPageViewModel : ReactivePageViewModel
+    public sealed partial class OnBoardingPageViewModel : ReactivePageViewModel
     {
         /* FIELDS */
 

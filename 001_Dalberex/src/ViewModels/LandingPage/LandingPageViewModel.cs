@@ -1,4 +1,5 @@
 using Core.FE.XAM.Enums;
+using Core.FE.XAM.Extensions;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
@@ -23,7 +24,7 @@ namespace Dalberex.ViewModels.LandingPage
     /// View model for the entry screen. It offers a language switch, sign-up, login and guest
     /// entry, and runs the app version check on every visit.
     /// </summary>
-    public sealed class LandingPageViewModel : ReactivePageViewModel
+    public sealed partial class LandingPageViewModel : ReactivePageViewModel
     {
         /* FIELDS */
 

@@ -88,8 +88,8 @@ namespace Dalberex.ViewModels.SideMenu
                     var userRoleTopics = changed.Item2
                         .FirstOrDefault(x => string.Equals(x.Role, changed.Item1.Value switch
                         {
-                            UserRole.Passenger => "Renter",
-                            UserRole.Driver => "CarOwner",
+                            Common.Enums.UserRole.Driver => "Renter",
+                            Common.Enums.UserRole.CarOwner => "CarOwner",
                             _ => null
                         },
                                                             StringComparison.Ordinal))
@@ -225,7 +225,7 @@ namespace Dalberex.ViewModels.SideMenu
           UserRole = settings.UserRole;
           try
           {
-            var howDalberexWorkTopics = await _lookups.GetHowDalberexWorkTopics();
+            var howDalberexWorkTopics = await _lookups.ReadHowDalberexWorkTopics();
             HowDalberexWorks = howDalberexWorkTopics;
           }
           catch (Exception e)

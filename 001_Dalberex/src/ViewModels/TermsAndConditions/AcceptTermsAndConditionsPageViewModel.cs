@@ -222,7 +222,7 @@ namespace Dalberex.ViewModels.TermsAndConditions
         private IObservable<Unit> ExecuteNavigateToSupplementalTermsCommand() =>
             UserRole switch
             {
-                UserRole.Owner => NavigateToOwnersSupplementalTermsCommand.Execute(),
+                UserRole.CarOwner => NavigateToOwnersSupplementalTermsCommand.Execute(),
                 UserRole.Driver => NavigateToDriversSupplementalTermsCommand.Execute(),
                 UserRole.Receptionist => Observable.Return(Unit.Default),
                 UserRole.Accountant => Observable.Return(Unit.Default),
@@ -303,8 +303,8 @@ namespace Dalberex.ViewModels.TermsAndConditions
 
                 switch (ViewMode)
                 {
-                    case TermsAndConditionMode.Signup:
-                    case TermsAndConditionMode.Update:
+                    case TermsAndConditionMode.FromLanding:
+                    case TermsAndConditionMode.FromLogin:
                         IsAccepted = false;
                         break;
                 }

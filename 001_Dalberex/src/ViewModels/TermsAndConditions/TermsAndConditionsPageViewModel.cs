@@ -11,6 +11,7 @@ using Prism.Services;
 using Core.FE.XAM.Commands;
 using Xamarin.Essentials;
 using Core.FE.XAM.Utilities;
+using Core.FE.XAM.Extensions;
 
 namespace Dalberex.ViewModels.TermsAndConditions
 {

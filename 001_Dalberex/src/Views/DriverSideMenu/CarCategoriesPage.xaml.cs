@@ -1,8 +1,8 @@
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using ReactiveUI;
 using ReactiveUI.XamForms;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -18,7 +18,7 @@ namespace Dalberex.Views.DriverSideMenu
         public DriverMorePage()
         {
             // Controls must exist before WhenActivated binds to them by name.
-            __InitComponentRuntime();
+            InitializeComponent();
 
             NavigationPage.SetHasNavigationBar(this, true);
 

@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Views.SideMenu
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CarOwnerInstructionsOfUseContentView : ContentView
     {
-        public CarOwnerInstructionsOfUseContentView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole tree in code. The resource lookups throw if "HighLightNotes" or
         /// "DarkGrayLabel" is absent from the application resources.

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Views.SideMenu
 {
-    [XamlFilePath("Views\\SideMenu\\InsurancePage.xaml")]
     public partial class InsurancePage : ContentPage
     {
         public InsurancePage()

@@ -9,11 +9,6 @@ namespace Dalberex.Views.SideMenu
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class LegalContractsPage : ContentPage
     {
-        public LegalContractsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each owner/driver pair binds IsCarOwner once directly and once through InverseBool, so
         /// exactly one of the pair is visible at a time.

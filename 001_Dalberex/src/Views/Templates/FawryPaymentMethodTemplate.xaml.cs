@@ -1,5 +1,4 @@
 using Core.FE.XAM.Converters;
-using Dalberex.Common.Constants.FA;
 using Dalberex.Common.Models;
 using Dalberex.Enums;
 using Dalberex.Models;

@@ -7,7 +7,6 @@ using ReactiveUI;
 
 namespace Dalberex.Views.TermsAndConditions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DryversSupplementalPage : ContentPage
     {
         /// <summary>

@@ -1,8 +1,5 @@
 using System.Reactive.Linq;
 using Dalberex.Extensions;
-using Dalberex.Forms.XAM;
-using Dalberex.Helpers;
-using Dalberex.Services;
 using Dalberex.ViewModels.TermsAndConditions;
 using ReactiveUI.XamForms;
 using Xamarin.Forms;
@@ -12,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalberex.Views.TermsAndConditions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OwnersSupplementalPage : ContentPage
     {
         // Bindings used by the page layout against TermsAndConditionsPageViewModel.

@@ -1,0 +1,6 @@
+namespace Dalberex.Configurations
+{
+    public sealed class UserDetails
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dalberex.Enums
+{
+    public enum PaymentMethodStatus
+    {
+        Available,
+        Pending,
+        NeedsExtraSteps,
+        Unavailable
+    }
+}

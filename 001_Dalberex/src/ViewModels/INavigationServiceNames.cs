@@ -1,0 +1,7 @@
+namespace Dalberex.ViewModels
+{
+    internal interface INavigationServiceNames
+    {
+        string Identity_CreditCardMethod { get; }
+    }
+}

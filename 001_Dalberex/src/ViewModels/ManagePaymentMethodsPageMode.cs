@@ -1,0 +1,11 @@
+namespace Dalberex.ViewModels
+{
+    public enum ManagePaymentMethodsPageMode
+    {
+        None,
+        ChangeUserPaymentMethod,
+        ReportBackPaymentMethod,
+        ChangeBookingPaymentMethod,
+        PayBooking
+    }
+}

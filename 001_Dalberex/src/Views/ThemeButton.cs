@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Dalberex.Views
+{
+    public class ThemeButton : Button
+    {
+    }
+}
