@@ -19,6 +19,8 @@ namespace Dalberex.Common.Enums
         [Description("Expired")]
         Expired =4,
         [Description("Resubmitted")]
-        Resubmitted=5
+        Resubmitted=5,
+        VerifiedNotInsured=6,
+        Requested=7
     }
 }

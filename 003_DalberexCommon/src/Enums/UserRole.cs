@@ -37,6 +37,7 @@ namespace Dalberex.Common.Enums
         DriverProxy = 11,
         GuestAndUserMode = 12,
         User = 13,
-        GuestMode = 14
+        GuestMode = 14,
+        BothViaOwner = 15
     }
 }

@@ -19,6 +19,12 @@ namespace Dalberex.Common.Enums
         [Description("Expired")]
         Expired = 4,
         [Description("Resubmitted")]
-        Resubmitted = 5
+        Resubmitted = 5,
+        Initial = 6,
+        Requested = 7,
+        Assigned = 8,
+        PendingResults = 9,
+        Closed = 10,
+        GeneratingDocument = 11
     }
 }

@@ -4,5 +4,6 @@ namespace Dalberex.Common.Models
     {
         public string CityCode { get; set; }
         public string Name { get; set; }
+        public System.Collections.Generic.List<Area> Areas { get; set; }
     }
 }

@@ -22,5 +22,7 @@ namespace Dalberex.Common.Models
         public ValidatableObject<string> ImageSourcePath { get; set; } = new ValidatableObject<string>();
 
         public ValidatableObject<string> BodyValidatableObject { get; set; } = new ValidatableObject<string>();
+
+        public string Description { get; set; }
     }
 }

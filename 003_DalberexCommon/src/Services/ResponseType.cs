@@ -9,6 +9,12 @@ namespace Dalberex.Common.Services
         NoLocationPermission,
         UnableToDetectLocation,
         NoAddressFound,
-        AddressFound
+        AddressFound,
+        OutsideDevelopmentCountry,
+        ServiceInudstry,
+        ApiError,
+        NotConnected,
+        RequestTimedOut,
+        Uncategorized
     }
 }

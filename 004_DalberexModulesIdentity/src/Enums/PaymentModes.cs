@@ -8,5 +8,6 @@ namespace Dalberex.Modules.Identity.Enums
         None = 0,
         PreferredPaymentMethod = 1 << 2 | 1 << 0,
         InternationalCreditCard = 1 << 2 | 1 << 1,
+        PayNow = 1 << 3,
     }
 }

@@ -28,6 +28,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Forms;
 using MessageStatus = Dalberex.Modules.Messaging.Enums.MessageStatus;
+using Notification = Dalberex.Modules.Messaging.Models.Notification;
 
 namespace Dalberex.Modules.Messaging.ViewModels
 {
@@ -220,6 +221,7 @@ namespace Dalberex.Modules.Messaging.ViewModels
             var tappedNotification = new Dictionary<string, object>
                                      {
                                          { "code", myNotification.Code },
+                                         { "type", myNotification.Type },
                                          { "title", myNotification.Title },
                                          { "body", myNotification.Body },
                                          { "alert", "false" },

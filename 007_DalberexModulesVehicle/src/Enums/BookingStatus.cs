@@ -21,6 +21,8 @@ namespace Dalberex.Modules.Vehicle.Enums
         Expired,
         BookingModifiedAndConfirmed,
         PendingPayment,
-        Finished
+        Finished,
+        Started,
+        Incoming
     }
 }

@@ -17,6 +17,7 @@ namespace Dalberex.Modules.Vehicle.Enums
         [Description("AutoByAnotherBookingFromDriverAccepted")]
         AutoByAnotherBookingFromDriverAccepted,
         [Description("AutoByAnotherBookingToOwnerAccepted")]
-        AutoByAnotherBookingToOwnerAccepted
+        AutoByAnotherBookingToOwnerAccepted,
+        Expired
     }
 }

@@ -7,18 +7,23 @@ using Dalberex.Modules.Vehicle.Models.Vehicle;
 
 namespace Dalberex.Modules.Vehicle.Models
 {
-    public sealed class TimeLookup
+    public sealed class TimeLookup : BaseLookup
     {
-        public int Code { get; set; }
+        public TimeLookup(string name, string code) : base(name, code)
+        {
+        }
 
         public TimeSpan Time { get; set; }
     }
 
-    public sealed class TripDurationLookup
+    public sealed class TripDurationLookup : BaseLookup
     {
-        public int Code { get; set; }
+        public TripDurationLookup(string name, string code, int numOfDays) : base(name, code)
+        {
+            NumOfDays = numOfDays;
+        }
 
-        public int NumOfDays { get; set; }
+        public int NumOfDays { get; }
     }
 
     public sealed class SimilarVehicle
@@ -43,7 +48,7 @@ namespace Dalberex.Modules.Vehicle.Models
 
     public sealed class SetDatesParameters
     {
-        public SelectionRange BookingDatesRange { get; set; }
+        public Syncfusion.SfCalendar.XForms.SelectionRange BookingDatesRange { get; set; }
 
         public List<HighSeason> HighSeasons { get; }
 
@@ -55,6 +60,10 @@ namespace Dalberex.Modules.Vehicle.Models
 
     public sealed class MakeModels
     {
+        public string MakeCode { get; set; }
+
+        public List<Common.Models.VehicleLookupsModels.BaseModel> Models { get; set; }
+
         public string ModelCode { get; set; }
 
         public string Name { get; set; }

@@ -34,11 +34,11 @@ namespace Dalberex.Modules.Vehicle.Utilities
                 {
                     // Full and High each pair a percentage with a daily rate, and that daily rate
                     // times numberOfDays is subtracted from the commission.
-                    case InsuranceTier.Full:
+                    case InsuranceTier.Standard:
                         commissionPercentage = 35.0 / 100;
                         extraCost = numberOfDays * 90;
                         break;
-                    case InsuranceTier.High:
+                    case InsuranceTier.Premium:
                         commissionPercentage = 47.5 / 100;
                         extraCost = numberOfDays * 120;
                         break;

@@ -42,7 +42,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         internal readonly IBlobService BlobService;
         public readonly ICameraService CameraService;
 
-        public AutoCareInspection AutoCareInspection { get; set; }
+        public Models.AddVehicle.AutoCareInspection AutoCareInspection { get; set; }
 
         private string _autoCareInspectionStatus;
         private MyVehicle _myVehicle;
@@ -191,7 +191,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // Each stored item falls back to a new instance when shared state holds nothing of the
             // expected type.
             AutoCareInspection = StateManager.Instance.GetItem(AppConstants.AutoCareInspection)
-                as AutoCareInspection ?? new AutoCareInspection();
+                as Models.AddVehicle.AutoCareInspection ?? new Models.AddVehicle.AutoCareInspection();
 
             MyVehicle = StateManager.Instance.GetItem(AppConstants.MyVehicle)
                 as MyVehicle ?? new MyVehicle();
@@ -229,11 +229,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 // verified and document generation lock it. Generation shows the pending text.
                 switch (MyVehicle.AutoCareInspection.VerificationStatus)
                 {
-                    case VerificationStatus.NotVerified:
+                    case VerificationStatus.NotSubmitted:
                         AutoCareInspectionStatus = AppResource.pleaseTakephoto;
                         IsUserAllowedToEdit = true;
                         break;
-                    case VerificationStatus.Pending:
+                    case VerificationStatus.Submitted:
                         AutoCareInspectionStatus = Common.Resources.AppResource.pending;
                         IsUserAllowedToEdit = false;
                         break;

@@ -712,7 +712,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // limit is read after.
             this.MinCartItem = _configurationsManager.Configurations.Vehicle.MinimumNumberOfBookingItemsInCartForCheckout;
 
-            await _configurationsManager.EnsureConfigurationsLoaded(group: ConfigurationGroup.EngagementGroup);
+            await _configurationsManager.EnsureConfigurationsLoaded(configurationGroup: ConfigurationGroup.EngagementGroup);
 
             this.RemainingBookingRequestsPossible = _configurationsManager.Configurations.Vehicle.MaximumNumberOfPendingRequestsForDriverAtATime;
 

@@ -44,7 +44,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         [Reactive]
         public DriverTripDetails DriverTripDetails { get; set; }
         public ICommand ValidateBodyCommand 
-            => new RequiredValidationCommand<string>(Body, field: AppResource.yourComplain);
+            => new RequiredValidationCommand<string>(Body, name: AppResource.yourComplain);
 
         public ReactiveCommand<Unit, Unit> SendMessageCommand { get; }
 

@@ -5,6 +5,7 @@ using Core.FE.XAM.Managers;
 using Core.FE.XAM.Utilities;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 using Prism.Navigation;
+using Dalberex.Modules.Vehicle.Models.MyVehicle;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {

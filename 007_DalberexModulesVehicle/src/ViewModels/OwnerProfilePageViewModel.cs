@@ -178,7 +178,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                     // If the tier list was never stored, or no tier matches, OwnerTier.Empty is
                     // formatted into the text.
                     var allTiers = (StateManager.Instance.GetItem("OwnerTier") as List<OwnerTier>);
-                    var ownerTier = allTiers?.FirstOrDefault(x => x.TierCategory == currentTierCategory.GetValueOrDefault(TierCategory.Unknown)) ?? OwnerTier.Empty;
+                    var ownerTier = allTiers?.FirstOrDefault(x => x.TierCategory == currentTierCategory.GetValueOrDefault(TierCategory.None)) ?? OwnerTier.Empty;
 
                     return $"{string.Format(AppResource.tieredMemberSince, ownerTier)} {new DateTimeHandler(registrationDate, DateFormat.DateOnly).Localized}";
                 })
@@ -370,7 +370,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // Load-more is hidden once a page comes back shorter than PageSize, for example 3
             // against 4. A full last page keeps it visible, and the next request then returns an
             // empty page and hides it.
-            HideLoadMore = refreshedList.RatingsAndReviews.Count < PageSize;
+            HideLoadMore = refreshedList.RatingsAndReviews.Length < PageSize;
 
             return refreshedList;
         }
@@ -382,7 +382,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             var refreshedList = (await _vehicleService.GetRevieweeRatingsAndReviews(CreateRatingCriteria(_ratingsAndReviewsCache.Count)))
                 .Data;
 
-            HideLoadMore = refreshedList.RatingsAndReviews.Count < PageSize;
+            HideLoadMore = refreshedList.RatingsAndReviews.Length < PageSize;
 
             return refreshedList;
         }

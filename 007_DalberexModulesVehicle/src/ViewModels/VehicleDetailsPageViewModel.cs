@@ -359,10 +359,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             {
                 LicenseVerification = (LicenseVerification)Vehicle.License.VerificationStatus,
                 AlredorInspection = Vehicle.AutoCareInspection.VerificationStatus,
-                InsuranceVerification = Vehicle.InsuranceDocument?.VerificationStatus ?? InsuranceVerification.None,
+                InsuranceVerification = Vehicle.InsuranceDocument?.VerificationStatus ?? InsuranceVerification.NotSubmitted,
                 IsAlredorOptional = IsAlredorInspectionOptional ?? true,
                 IsPublished = Vehicle.IsPublished,
-                IsTripPreferencesSubmitted = Vehicle.TripPreference > 0,
+                IsTripPreferencesSubmitted = Vehicle.TripPreferences != null,
                 VehicleMakeAndModel = Vehicle.VehicleMakeAndModel,
                 LicenseCommand = OpenLicenseCommand,
                 AlredorCommand = UploadResultsCommand,
@@ -413,7 +413,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                                 CarStateMessage = string.Format(AppResource.congratsYourCarDetailsHasBeenVerified,
                                     Vehicle.VehicleMakeAndModel);
                             }
-                            else if(Vehicle.TripPreference > 0)
+                            else if(Vehicle.TripPreferences != null)
                             {
                                 if (Vehicle.IsPublished)
                                 {
@@ -437,7 +437,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                             VehicleState = VehicleDetailsState.VerifiedLicenseAndPendingAlredorInspection;
                             break;
                         case Common.Enums.VerificationStatus.Assigned:
-                            if (Vehicle.TripPreference > 0)
+                            if (Vehicle.TripPreferences != null)
                             {
                                 if (Vehicle.IsPublished)
                                 {
@@ -545,7 +545,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // wins. Requested and Pending both map to PendingInsurance. With no insurance
             // document, the switch result stands.
             if (Vehicle.InsuranceDocument != null && Vehicle.InsuranceDocument.VerificationStatus == InsuranceVerification.Requested ||
-                                            Vehicle.InsuranceDocument != null && Vehicle.InsuranceDocument.VerificationStatus == InsuranceVerification.Pending)
+                                            Vehicle.InsuranceDocument != null && Vehicle.InsuranceDocument.VerificationStatus == InsuranceVerification.Submitted)
             {
                 VehicleState = VehicleDetailsState.PendingInsurance;
             }
@@ -723,7 +723,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
                 // These shared state entries are replaced with data from this vehicle, under the
                 // keys other pages read.
-                Singleton<Core.FE.XAM.Managers.StateManager>.Instance.SetItem("AddSchedule", new Models.AddVehicle.AddSchedule
+                Singleton<Core.FE.XAM.Managers.StateManager>.Instance.SetItem("AddSchedule", new Models.MyVehicle.AddSchedule
                 {
                     CustomSchedulePeriods = vehicleDetails.Schedule.CustomSchedulePeriods,
                     ScheduleType = vehicleDetails.Schedule.ScheduleType,

@@ -16,7 +16,7 @@ namespace Dalberex.Modules.Vehicle.Views
 {
     public sealed partial class VehicleListPage : Core.FE.XAM.Pages.Reactive.ReactiveTabbedContentPage<VehicleListPageViewModel>
     {
-        private CustomWhiteContentHeader Header;
+        private CustomContentHeader Header;
         private PancakeView GetApprovedButton;
         private ListView VehicleList;
         private StackLayout OpenBrowsePageButton;
@@ -46,38 +46,38 @@ namespace Dalberex.Modules.Vehicle.Views
             Grid.SetColumn(contentStack, 0);
 
             // Header
-            Header = new CustomWhiteContentHeader
+            Header = new CustomContentHeader
             {
                 HorizontalOptions = LayoutOptions.Fill,
                 VerticalOptions = LayoutOptions.Start,
                 HeaderTitle = Translate("myCars")
             };
-            Header.SetValue(CustomWhiteContentHeader.HasRightImageProperty, true);
-            Header.SetValue(CustomWhiteContentHeader.RightImageProperty, ImageSource.FromFile("add_cars.png"));
-            Header.SetBinding(CustomWhiteContentHeader.RightCommandProperty, "OpenAddVehicleCommand");
-            Header.SetValue(CustomWhiteContentHeader.HasBottomShadowProperty, false);
+            Header.SetValue(CustomContentHeader.HasRightImageProperty, true);
+            Header.SetValue(CustomContentHeader.RightImageProperty, ImageSource.FromFile("add_cars.png"));
+            Header.SetBinding(CustomContentHeader.RightCommandProperty, "OpenAddVehicleCommand");
+            Header.SetValue(CustomContentHeader.HasBottomShadowProperty, false);
 
-            var hasVehiclesTrigger = new DataTrigger(typeof(CustomWhiteContentHeader))
+            var hasVehiclesTrigger = new DataTrigger(typeof(CustomContentHeader))
             {
                 Binding = new Binding("HasNoVehicles", converter: inverseBoolConverter),
                 Value = "True"
             };
-            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HeaderTitleProperty, Value = Translate("myCars") });
-            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HasRightImageProperty, Value = true });
-            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HasRightHeaderProperty, Value = false });
-            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.RightCommandProperty, Value = new Binding("OpenAddVehicleCommand") });
+            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HeaderTitleProperty, Value = Translate("myCars") });
+            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HasRightImageProperty, Value = true });
+            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HasRightHeaderProperty, Value = false });
+            hasVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.RightCommandProperty, Value = new Binding("OpenAddVehicleCommand") });
             Header.Triggers.Add(hasVehiclesTrigger);
 
-            var noVehiclesTrigger = new DataTrigger(typeof(CustomWhiteContentHeader))
+            var noVehiclesTrigger = new DataTrigger(typeof(CustomContentHeader))
             {
                 Binding = new Binding("HasNoVehicles"),
                 Value = "True"
             };
-            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HeaderTitleProperty, Value = "" });
-            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HasRightImageProperty, Value = false });
-            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.RightHeaderProperty, Value = Translate("howWeWork") });
-            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.HasRightHeaderProperty, Value = true });
-            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomWhiteContentHeader.RightCommandProperty, Value = new Binding("OpenHowDalberexWorksCommand") });
+            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HeaderTitleProperty, Value = "" });
+            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HasRightImageProperty, Value = false });
+            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.RightHeaderProperty, Value = Translate("howWeWork") });
+            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.HasRightHeaderProperty, Value = true });
+            noVehiclesTrigger.Setters.Add(new Setter { Property = CustomContentHeader.RightCommandProperty, Value = new Binding("OpenHowDalberexWorksCommand") });
             Header.Triggers.Add(noVehiclesTrigger);
 
             contentStack.Children.Add(Header);

@@ -185,6 +185,13 @@ namespace Prism.Navigation
             return AsPlatform(navigationService).GoBackToRootAsync(parameters);
         }
 
+        public static Task<INavigationResult> GoBackToRouteAsync(this INavigationService navigationService, string routeName, INavigationParameters parameters = null)
+        {
+            return navigationService is PageNavigationService pageNavigationService
+                ? pageNavigationService.GoBackToRouteAsync(routeName, parameters)
+                : throw new NotSupportedException($"{navigationService.GetType().Name} cannot go back to a route.");
+        }
+
         private static IPlatformNavigationService AsPlatform(INavigationService navigationService)
         {
             return navigationService as IPlatformNavigationService

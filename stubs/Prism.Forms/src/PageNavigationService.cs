@@ -323,6 +323,50 @@ namespace Prism.Navigation
             PageUtilities.OnNavigatedTo(navigationPage.RootPage, segmentParameters);
         }
 
+        public virtual Task<INavigationResult> GoBackToRouteAsync(string routeName, INavigationParameters parameters)
+        {
+            return Run(null, parameters, () => GoBackToRouteInternal(routeName, parameters));
+        }
+
+        protected virtual async Task GoBackToRouteInternal(string routeName, INavigationParameters parameters)
+        {
+            Page page = GetCurrentPage();
+            NavigationPage navigationPage = GetNavigationHost(page, out _)
+                ?? throw new NavigationException(NavigationException.CannotGoBackFromRoot, page);
+            Type target = PageNavigationRegistry.GetPageType(routeName);
+            List<Page> stack = navigationPage.Navigation.NavigationStack.ToList();
+            int index = stack.FindLastIndex(p => p.GetType() == target);
+            if (target == null || index < 0)
+            {
+                throw new NavigationException($"{NavigationException.NoPageIsRegistered}: {routeName}", page);
+            }
+
+            NavigationParameters segmentParameters = UriParsingHelper.GetSegmentParameters(null, parameters, NavigationMode.Back);
+            if (!await PageUtilities.CanNavigateAsync(page, segmentParameters))
+            {
+                throw new NavigationException(NavigationException.IConfirmNavigationReturnedFalse, page);
+            }
+
+            List<Page> removed = stack.Skip(index + 1).Reverse().ToList();
+            foreach (Page removedPage in removed.Skip(1))
+            {
+                navigationPage.Navigation.RemovePage(removedPage);
+            }
+
+            if (removed.Count > 0)
+            {
+                await navigationPage.PopAsync();
+            }
+
+            foreach (Page removedPage in removed)
+            {
+                PageUtilities.OnNavigatedFrom(removedPage, segmentParameters);
+                PageUtilities.DestroyPage(removedPage);
+            }
+
+            PageUtilities.OnNavigatedTo(stack[index], segmentParameters);
+        }
+
         protected virtual Page CreatePageFromSegment(string segment)
         {
             string name = UriParsingHelper.GetSegmentName(segment);

@@ -26,10 +26,10 @@ namespace Dalberex.Views.SideMenu
             resources.Add("InverseBool", inverseBool);
             Resources = resources;
 
-            var header = new CustomWhiteContentHeader();
-            header.SetValue(CustomWhiteContentHeader.HasLeftImageProperty, true);
-            header.SetValue(CustomWhiteContentHeader.LeftImageProperty, ImageSource.FromFile("arrow_left_red.png"));
-            header.SetBinding(CustomWhiteContentHeader.LeftCommandProperty, "GoBackCommand");
+            var header = new CustomContentHeader();
+            header.SetValue(CustomContentHeader.HasLeftImageProperty, true);
+            header.SetValue(CustomContentHeader.LeftImageProperty, ImageSource.FromFile("arrow_left_red.png"));
+            header.SetBinding(CustomContentHeader.LeftCommandProperty, "GoBackCommand");
             header.HeaderTitle = Translate("legalContracts");
 
             var content = new StackLayout

@@ -12,6 +12,7 @@ namespace Dalberex.Common.Enums.Payment
         PayToMobile = 3,
         Cash = 4,
         Unknown = -2,
+        NotAssigned = -3,
         Package = 5
     }
 }

@@ -24,7 +24,10 @@ namespace Dalberex.Common.Enums.Payment
         /// <summary>
         /// This is when the rental service had changed the credit note  
         /// </summary>
-        PendingServiceDelivery
+        PendingServiceDelivery,
+        Authorize,
+        Collect,
+        ConfirmationForRefund
 
 
     }

@@ -48,6 +48,12 @@ namespace Dalberex.Common.Enums.Payment
         /// <summary>
         /// Freeze (6) carries no summary and no Description attribute, unlike the other members.
         /// </summary>
-        Freeze
+        Freeze,
+        Failed,
+        Unbilled,
+        Processed,
+        Uncollectible,
+        PendingProcessing,
+        Received
     }
 }

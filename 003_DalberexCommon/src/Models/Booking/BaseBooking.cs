@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace Dalberex.Common.Models.Booking
 {
-    public abstract class BaseBooking
+    public abstract partial class BaseBooking
     {
         [JsonProperty("book_from")]
         public DateTime BookFrom { get; set; }

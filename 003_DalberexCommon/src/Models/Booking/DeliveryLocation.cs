@@ -20,5 +20,7 @@ namespace Dalberex.Common.Models.Booking
         public ICommand ShowOnTheLocationCommand { get; set; }
 
         public object Clone() => MemberwiseClone();
+
+        public bool HasValidLocation() => Latitude.HasValue && Longitude.HasValue;
     }
 }

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace Dalberex.Common.Models.Booking
 {
-    public class VehicleSummary
+    public partial class VehicleSummary
     {
         [JsonProperty("code")]
         public string Code { get; set; }

@@ -1,3 +1,4 @@
+using Dalberex.Common.Enums;
 using Core.FE.XAM.Models;
 
 namespace Dalberex.Common.Models.MyVehicle
@@ -5,9 +6,10 @@ namespace Dalberex.Common.Models.MyVehicle
     public class TripPreference
     {
         public string VehicleCode { get; set; }
-        public int DailyRate { get; set; }
+        public double DailyRate { get; set; }
+        public double MaintenanceDailyFees { get; set; }
         public double TotalDailyRate { get; set; }
-        public int? ProposedDailyRate { get; set; }
+        public double? ProposedDailyRate { get; set; }
         public double MinTripDays { get; set; }
         public int? LimitRentalDays { get; set; }
         public int? MaxTripDays { get; set; }
@@ -29,6 +31,7 @@ namespace Dalberex.Common.Models.MyVehicle
         public string ExpiryDate { get; set; }
         public string ImageCode { get; set; }
         public Image Image { get; set; }
+        public InsuranceVerification VerificationStatus { get; set; }
 
         public bool IsValid => !string.IsNullOrWhiteSpace(ProviderName) && !string.IsNullOrWhiteSpace(ExpiryDate)
             && !string.IsNullOrWhiteSpace(ImageCode ?? Image?.ImageCode);

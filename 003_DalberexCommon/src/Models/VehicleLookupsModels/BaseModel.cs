@@ -6,6 +6,10 @@ namespace Dalberex.Common.Models.VehicleLookupsModels
 
         public string Name { get; set; }
 
+        public int? EligibleFromYear { get; set; }
+
+        public int? ManufactureToYear { get; set; }
+
         public bool IsValid => !string.IsNullOrWhiteSpace(ModelCode);
 
         public BaseModel()

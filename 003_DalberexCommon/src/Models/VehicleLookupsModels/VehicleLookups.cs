@@ -2,7 +2,7 @@ namespace Dalberex.Common.Models.VehicleLookupsModels
 {
     public class BaseMake
     {
-        public int Id { get; set; }
+        public int? Id { get; set; }
         public string MakeCode { get; set; }
         public string Name { get; set; }
 

@@ -165,7 +165,7 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
     {
         public string VehicleCode { get; set; }
 
-        public int DailyRate { get; set; }
+        public double DailyRate { get; set; }
 
         public int MinTripDays { get; set; }
 

@@ -1,6 +1,6 @@
 namespace Dalberex.Modules.Vehicle.Models.BaseVehicle
 {
-    public sealed class BaseLicense
+    public class BaseLicense
     {
         public string PlateNumber { get; set; }
 

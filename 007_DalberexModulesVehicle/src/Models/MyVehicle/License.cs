@@ -2,17 +2,17 @@ using Core.FE.XAM.Models;
 
 namespace Dalberex.Modules.Vehicle.Models.MyVehicle
 {
-    public sealed class License
+    public sealed class License : BaseVehicle.BaseLicense
     {
-        public string PlateNumber { get; set; }
-
         public string ChassisNumber { get; set; }
-
-        public string ExpiryDate { get; set; }
 
         public string CityCode { get; set; }
 
-        public int? VerificationStatus { get; set; }
+        public Common.Enums.VerificationStatus? VerificationStatus { get; set; }
+
+        public bool OwnerCarLicense { get; set; }
+
+        public bool OwnedByCompany { get; set; }
 
         public Image FrontImage { get; set; }
 

@@ -27,7 +27,7 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
     /// Vehicle listing model. Properties marked JsonIgnore are derived in the constructor from the
     /// serialized ones and are never sent or read as JSON.
     /// </summary>
-    public sealed class MyVehicle : ReactiveObject
+    public sealed partial class MyVehicle : ReactiveObject
     {
         [ObservableAsProperty] [JsonIgnore] public bool IsVehicleDetailsIncomplete { get; }
 

@@ -34,7 +34,7 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
 
         public DateTime? InspectionDate { get; set; }
 
-        public VerificationStatus? VerificationStatus { get; set; }
+        public VerificationStatus VerificationStatus { get; set; }
 
         public bool IsValid => !string.IsNullOrWhiteSpace(ImageCode) && InspectionDate.HasValue;
     }
@@ -61,11 +61,24 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
         public double? MaxDailyRateWithBoost { get; set; }
 
         public double? AverageDailyRateWithBoost { get; set; }
+
+        public double MaintenanceDailyFees { get; set; }
     }
 
     public sealed class PriceRange : RecommendedPrice
     {
-        public double MaintenanceDailyFees { get; set; }
+        public double From { get; set; }
+
+        public double To { get; set; }
+
+        public double? FromWithBoost { get; set; }
+
+        public double? ToWithBoost { get; set; }
+
+        public double Preferences { get; set; }
+
+
+        public bool IsValid => From > 0 && To >= From;
     }
 
     public sealed class DeliveryRange

@@ -36,7 +36,7 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
 
         Task<BaseResponse<List<string>>> GetVehicleYears();
 
-        Task<BaseResponse<List<MakeModels>>> GetVehicleModels(string makeCode, string year, bool? eligibleOnly = null);
+        Task<BaseResponse<List<MakeModels>>> GetVehicleModels(string makeCode, string year = null, bool? getAllModels = null);
 
         Task<BaseResponse<Specs>> GetVehicleSpecs();
 

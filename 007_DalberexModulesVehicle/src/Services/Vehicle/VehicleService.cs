@@ -73,11 +73,11 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
             return DataService.Get<List<string>>(BaseServiceName, "years");
         }
 
-        public Task<BaseResponse<List<MakeModels>>> GetVehicleModels(string makeCode, string year,
-            bool? eligibleOnly = null)
+        public Task<BaseResponse<List<MakeModels>>> GetVehicleModels(string makeCode, string year = null,
+            bool? getAllModels = null)
         {
             return DataService.Get<List<MakeModels>>(BaseServiceName, "models",
-                new {makeCode, year, eligibleOnly});
+                new {makeCode, year, getAllModels});
         }
 
 

@@ -320,11 +320,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     // before.
                     switch (myVehicleInsuranceDocument.VerificationStatus)
                     {
-                        case Common.Enums.InsuranceVerification.None:
+                        case Common.Enums.InsuranceVerification.NotSubmitted:
                             InsuranceStatus = AppResource.notSubmitted;
                             IsUserAllowedToEdit = true;
                             break;
-                        case Common.Enums.InsuranceVerification.Pending:
+                        case Common.Enums.InsuranceVerification.Submitted:
                             InsuranceStatus = Common.Resources.AppResource.pending;
                             IsUserAllowedToEdit = false;
                             break;
@@ -354,13 +354,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                         InsuranceProviderText.Value = myVehicleInsuranceDocument.ProviderName;
 
                         // A blank expiry string leaves the date empty instead of parsing it.
-                        if (string.IsNullOrWhiteSpace(((BaseInsurance)myVehicleInsuranceDocument).ExpiryDate))
+                        if (string.IsNullOrWhiteSpace(myVehicleInsuranceDocument.ExpiryDate))
                         {
                             SelectedExpiryDate = null;
                         }
                         else
                         {
-                            SelectedExpiryDate = new DateTimeHandler(((BaseInsurance)myVehicleInsuranceDocument).ExpiryDate).Date;
+                            SelectedExpiryDate = new DateTimeHandler(myVehicleInsuranceDocument.ExpiryDate).Date;
                         }
 
                         PolicyScanImage = ImageManager.GetImageSource(myVehicleInsuranceDocument.Image);
@@ -429,7 +429,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     {
                         // The parameter is cast directly, so it must hold a VerificationStatus
                         // value, otherwise the cast throws.
-                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.None;
+                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.NotSubmitted;
                         // Only IsUserEditing is fixed here. The edit permission is decided by
                         // InitializeDataForEdit.
                         IsUserEditing = false;
@@ -438,7 +438,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     }
                     case AddInsurancePolicyPageMode.Edit:
                     {
-                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.None;
+                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.NotSubmitted;
                         IsUserEditing = true;
                         // Reset before InitializeDataForEdit, so the verification switch has the
                         // final say.
@@ -448,7 +448,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     }
                     case AddInsurancePolicyPageMode.EditInsuranceOnly:
                     {
-                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.None;
+                        _insuranceVerificationStatus = parameters.ContainsKey("VerificationStatus") ? (VerificationStatus)parameters["VerificationStatus"] : VerificationStatus.NotSubmitted;
                         IsUserEditing = true;
                         IsUserAllowedToEdit = true;
                         await InitializeDataForEdit();

@@ -32,6 +32,7 @@ using Prism.Common;
 using Prism.Navigation;
 using Prism.Services;
 using OdometerRange = Dalberex.Modules.Vehicle.Models.Specs.OdometerRange;
+using Specs = Dalberex.Modules.Vehicle.Models.Specs.Vehicle.Specs;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 {

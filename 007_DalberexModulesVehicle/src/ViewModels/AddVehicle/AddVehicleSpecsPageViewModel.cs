@@ -350,7 +350,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                         .Select(selectedAccessory => new Models.AddVehicle.Accessory()
                         {
                             Code = Accessories[selectedAccessory.i].AccessoryCode,
-                            Type = AccessoryType.Bool
+                            Type = (int)AccessoryType.Bool
                         }).ToList();
                     break;
                 case AddVehicleSpecsFields.SmokingOptions:

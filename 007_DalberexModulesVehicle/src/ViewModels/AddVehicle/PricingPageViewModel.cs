@@ -603,7 +603,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
                 if (IsPriceBoosted)
                 {
-                    PriceChangeType = seaonalPricesResponse.Data!.PriceType!.Value;
+                    PriceChangeType = (PriceConfigurationType)seaonalPricesResponse.Data!.PriceType!.Value;
                 }                              
                 
                 if (IsPriceBoosted)
@@ -632,8 +632,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     // needs both scales to map a saved rate.
                     MinUnBoostedSliderValue = priceRange.From;
                     MaxUnBoostedSliderValue = priceRange.To;
-                    SeasonStartDate = new DateTimeHandler(seaonalPricesResponse.Data!.StartDate, DateFormat.Iso).Date!.Value;
-                    SeasonEndDate = new DateTimeHandler(seaonalPricesResponse.Data!.EndDate, DateFormat.Iso).Date!.Value;
+                    SeasonStartDate = new DateTimeHandler(seaonalPricesResponse.Data!.StartDate, DateFormat.Iso).Date;
+                    SeasonEndDate = new DateTimeHandler(seaonalPricesResponse.Data!.EndDate, DateFormat.Iso).Date;
                 }
                 
                 var minimumDailyRateResponse = await getMinimumDailyRateAsync;
@@ -696,7 +696,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
                     if (IsPriceBoosted)
                     {
-                        PriceChangeType = seasonalPricesResponse.Data!.PriceType!.Value;
+                        PriceChangeType = (PriceConfigurationType)seasonalPricesResponse.Data!.PriceType!.Value;
                     }
                    
                     if (IsPriceBoosted)
@@ -709,8 +709,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                         // The slider starts at the boosted average without being clamped to the
                         // rounded bounds.
                         SliderValue = priceRangeResponse.Data!.AverageDailyRateWithBoost ?? 0;
-                        SeasonStartDate = new DateTimeHandler(seasonalPricesResponse.Data!.StartDate, DateFormat.Iso).Date!.Value;
-                        SeasonEndDate = new DateTimeHandler(seasonalPricesResponse.Data!.EndDate, DateFormat.Iso).Date!.Value;
+                        SeasonStartDate = new DateTimeHandler(seasonalPricesResponse.Data!.StartDate, DateFormat.Iso).Date;
+                        SeasonEndDate = new DateTimeHandler(seasonalPricesResponse.Data!.EndDate, DateFormat.Iso).Date;
                     }
                     else
                     {

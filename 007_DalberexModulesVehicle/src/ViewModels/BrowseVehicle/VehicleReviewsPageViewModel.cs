@@ -50,7 +50,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             // Empty change sets are dropped so no-op edits don't touch the list; changes are moved
             // to the main thread before binding because the bound collection feeds the UI.
             _reviewsCache
-                .Connect(filterController: null, suppressEmptyChangeSets: true)
+                .Connect(predicate: null, suppressEmptyChangeSets: true)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Bind(out _reviews)
                 .DisposeMany()
@@ -100,7 +100,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                     }
                 });
 
-            return response.Data.VehicleRatesAndReviewViews;
+            return response.Data.RatesAndReviews;
         }
         
         public override async Task InitializeAsync(INavigationParameters parameters)

@@ -99,7 +99,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Calendar
             if (mode == NavigationMode.New)
             {
 
-                FormMode = FormMode.Add;
+                FormMode = FormMode.New;
                 // Without a "BookingDatesRange" parameter, no loading happens and no region is
                 // shown.
                 if (parameters.TryGetValue("BookingDatesRange", out SelectionRange tripDates))

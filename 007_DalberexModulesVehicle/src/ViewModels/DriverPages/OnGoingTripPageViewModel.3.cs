@@ -822,7 +822,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 
             var openPickupDeliveryLocationCanExecute =
                 this.NoCommandsIsExecuting.CombineLatest(this.WhenAnyValue(vm => vm.PickupLocationCoordinates,
-                    pickupLocationCoordinates => pickupLocationCoordinates != null))
+                    selector: pickupLocationCoordinates => pickupLocationCoordinates != null))
                     .Select(ReactiveHelpers.CanExecuteCombiner);
 
             OpenPickupDeliveryLocationCommand =
@@ -830,7 +830,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 
             var openDropOffDeliveryLocationCanExecute =
                 this.NoCommandsIsExecuting.CombineLatest(this.WhenAnyValue(vm => vm.DropOffLocationCoordinates,
-                        dropOffLocationCoordinates => dropOffLocationCoordinates != null))
+                        selector: dropOffLocationCoordinates => dropOffLocationCoordinates != null))
                     .Select(ReactiveHelpers.CanExecuteCombiner);
 
             OpenDropOffDeliveryLocationCommand =

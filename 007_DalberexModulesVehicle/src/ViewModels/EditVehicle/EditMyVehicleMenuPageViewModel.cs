@@ -260,7 +260,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
 
             MakeModelYear = MyVehicle.VehicleMakeAndModelAndManufactureYear;
 
-            var vehicle = new AddVehicle(MyVehicle);
+            var vehicle = new Models.AddVehicle.AddVehicle(MyVehicle);
             // The inspection gets the vehicle code only when it already has an image code.
             if (vehicle.AutoCareInspection.ImageCode != null)
             {
@@ -368,7 +368,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
                 }
                 else
                 {
-                    InsuranceVerificationStatus = (int)VerificationStatus.NotVerified;
+                    InsuranceVerificationStatus = (int)VerificationStatus.NotSubmitted;
                 }
             }
             else
@@ -387,18 +387,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
             // This reads vehicle.License and vehicle.AutoCareInspection, so both must be non-null.
             switch (vehicle.License.VerificationStatus)
             {
-                case VerificationStatus.NotVerified:
+                case VerificationStatus.NotSubmitted:
                     VehicleState = VehicleDetailsState.PendingLicense;
                     break;
-                case VerificationStatus.Pending:
+                case VerificationStatus.Submitted:
                     switch (vehicle.AutoCareInspection.VerificationStatus)
                     {
-                        case VerificationStatus.NotVerified:
+                        case VerificationStatus.NotSubmitted:
 
                             VehicleState = VehicleDetailsState.PendingLicense;
 
                             break;
-                        case VerificationStatus.Pending:
+                        case VerificationStatus.Submitted:
                             VehicleState = VehicleDetailsState.PendingLicenseAndPendingAlredorInspection;
                             break;
                         // A Pending license with a Verified inspection still reports a pending
@@ -426,7 +426,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
 
                     switch (vehicle.AutoCareInspection.VerificationStatus)
                     {
-                        case VerificationStatus.NotVerified:
+                        case VerificationStatus.NotSubmitted:
                             // The configuration value may be null. Anything other than true, null
                             // included, means the inspection is not optional.
                             if (IsAlredorInspectionOptional != true)
@@ -458,7 +458,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
                             }
 
                             break;
-                        case VerificationStatus.Pending:
+                        case VerificationStatus.Submitted:
                             VehicleState = VehicleDetailsState.VerifiedLicenseAndPendingAlredorInspection;
 
                             break;
@@ -500,11 +500,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
 
                     switch (vehicle.AutoCareInspection.VerificationStatus)
                     {
-                        case VerificationStatus.NotVerified:
+                        case VerificationStatus.NotSubmitted:
                             VehicleState = VehicleDetailsState.RejectedLicense;
 
                             break;
-                        case VerificationStatus.Pending:
+                        case VerificationStatus.Submitted:
                             VehicleState = VehicleDetailsState.RejectedLicenseAndPendingAlredorInspection;
 
                             break;
@@ -532,9 +532,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
 
                     switch (vehicle.AutoCareInspection.VerificationStatus)
                     {
-                        case VerificationStatus.NotVerified:
+                        case VerificationStatus.NotSubmitted:
                             break;
-                        case VerificationStatus.Pending:
+                        case VerificationStatus.Submitted:
                             break;
                         case VerificationStatus.Verified:
                             break;
@@ -553,10 +553,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
                 case VerificationStatus.Closed:
                     switch (vehicle.AutoCareInspection.VerificationStatus)
                     {
-                        case VerificationStatus.NotVerified:
+                        case VerificationStatus.NotSubmitted:
                             VehicleState = VehicleDetailsState.PendingLicense;
                             break;
-                        case VerificationStatus.Pending:
+                        case VerificationStatus.Submitted:
                             VehicleState = VehicleDetailsState.PendingLicenseAndPendingAlredorInspection;
                             break;
                         case VerificationStatus.Verified:

@@ -26,6 +26,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
 
         public string ToTripDuration { get; }
 
+        public OwnerTripsObservable()
+        {
+        }
+
         public OwnerTripsObservable(TripOwner trip) : base()
         {
             TripCode = trip.TripCode;

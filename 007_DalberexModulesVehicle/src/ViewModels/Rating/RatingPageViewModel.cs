@@ -24,6 +24,7 @@ using Xamarin.Forms;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Models.Trips.OwnerTrips;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
+using Dalberex.Common.Models.HelpCenter;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Rating
 {

@@ -26,7 +26,7 @@ using IServiceProvider = System.IServiceProvider;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Region
 {
-    using SelectionRange = Core.FE.XAM.Utilities.SelectionRange;
+    using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
     /// <summary>
     /// Region for picking booking dates and start/end times. It derives the real trip range, its
     /// duration and any matching high season, and writes the range back into SetDatesParameters.

@@ -27,7 +27,7 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
         public static readonly BindableProperty RadioGroupThemeProperty = BindableProperty.Create(nameof(RadioGroupTheme),
                                                                                                   typeof(RadioGroupTheme),
                                                                                                   typeof(CustomCheckboxGroup),
-                                                                                                  RadioGroupTheme.Classic);
+                                                                                                  RadioGroupTheme.Grayscale);
 
         #endregion
 

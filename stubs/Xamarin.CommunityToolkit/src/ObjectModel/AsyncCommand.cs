@@ -22,6 +22,11 @@ namespace Xamarin.CommunityToolkit.ObjectModel
             _allowsMultipleExecutions = allowsMultipleExecutions;
         }
 
+        public AsyncCommand(Func<Task> execute, Action<Exception> exceptionHandler)
+            : this(execute, exceptionHandler, true)
+        {
+        }
+
         public event EventHandler CanExecuteChanged;
 
         public bool IsExecuting => _executionCount > 0;

@@ -43,6 +43,8 @@ namespace Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking
         public bool Cancelled { get; set; }
 
         public string Message { get; set; }
+
+        public string WarningMessage { get; set; }
     }
 
     public sealed class BookingRejectionResult
@@ -50,5 +52,7 @@ namespace Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking
         public bool Rejected { get; set; }
 
         public string Message { get; set; }
+
+        public string WarningMessage { get; set; }
     }
 }

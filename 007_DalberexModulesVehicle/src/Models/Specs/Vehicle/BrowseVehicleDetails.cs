@@ -30,6 +30,7 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
         [Reactive] public OdometerRange OdometerRange { get; set; }
         [Reactive] public int? AutoCareInspectionStatus { get; set; }
         [Reactive] public AutoCareInspection AutoCareInspection { get; set; }
+        public bool? AutoCareInspectionAvailable { get; set; }
         [Reactive] public Images Images { get; set; }
         [Reactive] public Common.Models.Address.Address Address { get; set; }
         [Reactive] public License License { get; set; }

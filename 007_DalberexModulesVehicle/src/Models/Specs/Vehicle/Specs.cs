@@ -10,6 +10,15 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
 
         public List<BaseAccessory> Accessories { get; set; }
 
-        public List<OdometerRange> OdometerRanges { get; set; }
+        public List<string> OdometerRanges { get; set; }
+
+        public List<FeatureGroup> FeatureGroups { get; set; }
+    }
+
+    public sealed class FeatureGroup
+    {
+        public string Name { get; set; }
+
+        public List<Feature> Features { get; set; }
     }
 }

@@ -9,6 +9,7 @@ using Dalberex.Common.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.AddVehicle;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Prism.Navigation;
+using Insurance = Dalberex.Common.Models.MyVehicle.Insurance;
 
 // ReSharper disable once CheckNamespace;
 namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
@@ -124,7 +125,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                             await Context.VehicleService.GetInsuranceDocument(Context.Vehicle.VehicleCode);
 
                         // These statuses reopen only the insurance fields for editing.
-                        if (insurance.Data.VerificationStatus is InsuranceVerification.Expired or InsuranceVerification.Rejected or InsuranceVerification.NotVerified)
+                        if (insurance.Data.VerificationStatus is InsuranceVerification.Expired or InsuranceVerification.Rejected or InsuranceVerification.NotSubmitted)
                         {
                             pageName = "Vehicle_AddInsurancePolicy";
                             parameters.Add("Vehicle", Context.Vehicle);

@@ -110,7 +110,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                 // A missing national ID or a NotVerified status goes to verification. Every other
                 // status continues to insurance.
                 if (ownerProfile.Data.NationalId is null ||
-                    ownerProfile.Data.NationalId.VerificationStatus == VerificationStatus.NotVerified)
+                    ownerProfile.Data.NationalId.VerificationStatus == (int)VerificationStatus.NotSubmitted)
                 {
                     await NavigationService.NavigateAsync("Identity_VerifyAccount");
 

@@ -6,6 +6,7 @@ using Core.FE.XAM.Validations.Rules;
 using Dalberex.Modules.Vehicle.Models.PartialAddVehicle;
 using Dalberex.Modules.Vehicle.Resources;
 using Prism.Navigation;
+using Dalberex.Modules.Vehicle.Models.AddVehicle;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 {

@@ -181,7 +181,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
             {
                 rejectBooking.RejectionReason = new Models.Booking.BookingRejectionReason()
                 {
-                    Type = 1,
+                    Type = (Enums.RejectionType)1,
                     UserDefinedReason = Context.RejectionReasonDescription.Value
                 };
             }

@@ -1335,7 +1335,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             if (upComingLevels.Length == 0)
             {
                 return await _pageDialogService.DisplayAlertAsync(CommonResource.congratulations,
-                                                                  string.Format(AppResource.youWillGetReferralReward, driverCurrentReferralConfigForCurrentBooking.DiscountMaxValue.GetValueOrDefault()),
+                                                                  string.Format(AppResource.youWillGetReferralReward, driverCurrentReferralConfigForCurrentBooking.DiscountValue.GetValueOrDefault()),
                                                                   AppResource.Continue,
                                                                   AppResource.modifyDates);
             }
@@ -1348,27 +1348,27 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 {
                     listOfOffers.Add(string.Format(AppResource.referralDaysOrMoreToGet,
                                                    upComingLevel.MaximumDuration.GetValueOrDefault() + 1,
-                                                   upComingLevel.DiscountMaxValue.GetValueOrDefault()));
+                                                   upComingLevel.DiscountValue.GetValueOrDefault()));
                 }
                 else if (upComingLevel.MaximumDuration >= 100)
                 {
                     listOfOffers.Add(string.Format(AppResource.referralDaysOrMoreToGet,
                                                    upComingLevel.MinimumDuration.GetValueOrDefault(),
-                                                   upComingLevel.DiscountMaxValue.GetValueOrDefault()));
+                                                   upComingLevel.DiscountValue.GetValueOrDefault()));
                 }
                 else
                 {
                     listOfOffers.Add(string.Format(AppResource.referralBetweenDaysToGet,
                                                    upComingLevel.MinimumDuration.GetValueOrDefault(),
                                                    upComingLevel.MaximumDuration.GetValueOrDefault(),
-                                                   upComingLevel.DiscountMaxValue.GetValueOrDefault()));
+                                                   upComingLevel.DiscountValue.GetValueOrDefault()));
                 }
             }
 
             var message = AppResource.bookSpace + string.Join(AppResource.orSpacePadded, listOfOffers) + ".";
 
             return await _pageDialogService.DisplayAlertAsync(CommonResource.congratulations,
-                                                              $"{string.Format(AppResource.youWillGetReferralReward, driverCurrentReferralConfigForCurrentBooking.DiscountMaxValue.GetValueOrDefault())} {AppResource.referralIncreaseTripDays} {message}",
+                                                              $"{string.Format(AppResource.youWillGetReferralReward, driverCurrentReferralConfigForCurrentBooking.DiscountValue.GetValueOrDefault())} {AppResource.referralIncreaseTripDays} {message}",
                                                               AppResource.Continue,
                                                               AppResource.modifyDates);
         }
@@ -1518,7 +1518,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             var highSeasonsTask = _lookups.GetHighSeasons()
                                           .ContinueWith(result => result.Status == TaskStatus.RanToCompletion ? result.Result.Data : null);
 
-            if (parameters.TryGetValue("VehicleDetails", out var unCastedVehicleDetails))
+            if (parameters.TryGetValue("VehicleDetails", out object unCastedVehicleDetails))
             {
                 string? vehicleCode = null;
                 License? license = null;
@@ -1575,11 +1575,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                                                               .Where(range => range != null).ToArray();
                 LicenseBlockedRange = GetBlockedRangeFromLicense(license);
                 // A trip takes precedence over a booking when both parameters are present.
-                if (parameters.TryGetValue("TripToBeModified", out var tripToBeModified))
+                if (parameters.TryGetValue("TripToBeModified", out object tripToBeModified))
                 {
                     TripToBeExtended = tripToBeModified;
                 }
-                else if (parameters.TryGetValue("BookingToBeModified", out var bookingToBeModified))
+                else if (parameters.TryGetValue("BookingToBeModified", out object bookingToBeModified))
                 {
                     BookingToBeExtended = bookingToBeModified;
                 }

@@ -64,7 +64,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         /// Only Unpaid, Failed and PartiallyPaid lines count as still owing. Every other status is
         /// treated as settled and never shows up in UnpaidInvoiceLines.
         /// </summary>
-        private static readonly Func<InvoiceDetails, bool> _isInvoiceNotFullyPaid = invoiceDetail => invoiceDetail.Status is TransactionStatus.Unpaid or TransactionStatus.Failed or TransactionStatus.PartiallyPaid;
+        private static readonly Func<InvoiceDetails, bool> _isInvoiceNotFullyPaid = invoiceDetail => invoiceDetail.Status is TransactionStatus.Open or TransactionStatus.Failed or TransactionStatus.PartiallySettled;
 
         public BookingDetailsPageViewModel(INavigationService navigationService, Core.FE.XAM.Managers.Abstractions.Interfaces.ICultureManager cultureManager, Core.FE.XAM.Utilities.Abstractions.Interfaces.IExceptionHandler exceptionHandler, IPageDialogService pageDialogService, ICreditCardService creditCardService, IPaymentService paymentService, IBookingService bookingService, IVehicleService vehicleService) : base(navigationService, cultureManager)
         {
@@ -273,7 +273,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
             // Pay Now is shown only for CreditCard or Fawry bookings that are Accepted and still
             // have unpaid lines.
-            whenBookingPaymentMethodChanged.CombineLatest(whenBookingStatusChanged, whenUnpaidInvoiceLinesChanged).Select(changed => changed.Item1 is PaymentMethods.CreditCard or PaymentMethods.Fawry && changed.Item2 == BookingStatus.Accepted && changed.Item3 is { Length: > 0 }).ToPropertyEx(this, vm => vm.IsPayNowAvailable).DisposeWith(Disposal);
+            whenBookingPaymentMethodChanged.CombineLatest(whenBookingStatusChanged, whenUnpaidInvoiceLinesChanged).Select(changed => changed.Item1 is PaymentMethods.CreditCard or PaymentMethods.FawryPOS && changed.Item2 == BookingStatus.Accepted && changed.Item3 is { Length: > 0 }).ToPropertyEx(this, vm => vm.IsPayNowAvailable).DisposeWith(Disposal);
             // A card booking shows its card only when the booking's card code matches one of the
             // user's saved cards. Otherwise the list is empty. The list is recomputed when
             // UserPaymentMethod arrives later, so the card appears once both loads finish.
@@ -281,7 +281,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             {
                 PaymentMethods.NotAssigned => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.NotAssigned, default, default) },
                 PaymentMethods.CreditCard => string.IsNullOrWhiteSpace(changed.Item3) ? new ObservableCollection<PaymentMethodObservable>() : changed.Item1?.Cards?.Cards.FirstOrDefault(cc => cc.Code == changed.Item3) is BaseCreditCard baseCreditCard ? new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.CreditCard, baseCreditCard, default) } : new ObservableCollection<PaymentMethodObservable>(),
-                PaymentMethods.Fawry => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.Fawry, default, default) },
+                PaymentMethods.FawryPOS => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.FawryPOS, default, default) },
                 PaymentMethods.Unknown => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.Unknown, default, default) },
                 _ => new ObservableCollection<PaymentMethodObservable>(),
             }).ToPropertyEx(this, vm => vm.CurrentPaymentMethod, new ObservableCollection<PaymentMethodObservable>()).DisposeWith(Disposal);
@@ -337,7 +337,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
             // Like the balances, this looks only at the first invoice line. An empty list gives
             // false.
-            whenInvoiceLinesChanged.Select(invoiceLines => invoiceLines?.FirstOrDefault() is InvoiceDetails invoice ? invoice.Status == TransactionStatus.PartiallyPaid : false).ToPropertyEx(this, vm => vm.IsPartiallyPaid).DisposeWith(Disposal);
+            whenInvoiceLinesChanged.Select(invoiceLines => invoiceLines?.FirstOrDefault() is InvoiceDetails invoice ? invoice.Status == TransactionStatus.PartiallySettled : false).ToPropertyEx(this, vm => vm.IsPartiallyPaid).DisposeWith(Disposal);
 
             #region Commands
 
@@ -700,12 +700,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             // Fawry goes to the payment page with the first unpaid invoice only. The card path
             // charges every unpaid invoice one after another. A charge that throws stops the loop,
             // so later invoices are not charged and the refresh is skipped.
-            if (BookingDetails.PaymentMethod == PaymentMethods.Fawry)
+            if (BookingDetails.PaymentMethod == PaymentMethods.FawryPOS)
             {
                 await NavigationService.NavigateAsync("Dalberex_ManagePaymentMethods", new NavigationParameters
                 {
                       { "InvoiceNumber", UnpaidInvoiceLines.First().InvoiceNumber },
-                      { "PaymentMethod", PaymentMethods.Fawry },
+                      { "PaymentMethod", PaymentMethods.FawryPOS },
                       { "CreditCardCode", default}
                 });
             }

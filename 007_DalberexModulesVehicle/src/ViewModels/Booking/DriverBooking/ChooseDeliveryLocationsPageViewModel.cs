@@ -140,7 +140,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         async Task ExecuteUseCurrentLocationCommand()
         {
             var addressResponse = await GpsService.GetCurrentAddressUsingGoogle(false);
-            if (addressResponse.ResponseType is ResponseType.OutsideDevelopmentCountry or ResponseType.Fail or ResponseType.NotFound or ResponseType.ServiceInudstry)
+            if (addressResponse.ResponseType is ResponseType.OutsideDevelopmentCountry or ResponseType.UnableToDetectLocation or ResponseType.NoAddressFound or ResponseType.ServiceInudstry)
             {
                 await _pageDialogService.DisplayAlertAsync(null, AppResource.unableToGetAddress, Core.FE.XAM.Resources.AppResource.ok);
                 SelectedLocation = null;
@@ -180,7 +180,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 var addressResponse = await GpsService.GetAddressFromPlaceId(selectedAddressDetail.PlaceId);
                 if (addressResponse != null)
                 {
-                    if (addressResponse.ResponseType is not (ResponseType.OutsideDevelopmentCountry or ResponseType.Fail or ResponseType.NotFound or ResponseType.ServiceInudstry))
+                    if (addressResponse.ResponseType is not (ResponseType.OutsideDevelopmentCountry or ResponseType.UnableToDetectLocation or ResponseType.NoAddressFound or ResponseType.ServiceInudstry))
                     {
                         SelectedLocation = new LocationSearchCriteria(addressResponse){IsCurrentLocation = false};
 
@@ -225,7 +225,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             }
 
             var addressResponse = await GpsService.GetAddressFromLocationUsingGoogle(position);
-            if (addressResponse.ResponseType is not (ResponseType.OutsideDevelopmentCountry or ResponseType.Fail or ResponseType.NotFound or ResponseType.ServiceInudstry))
+            if (addressResponse.ResponseType is not (ResponseType.OutsideDevelopmentCountry or ResponseType.UnableToDetectLocation or ResponseType.NoAddressFound or ResponseType.ServiceInudstry))
             {
                 SelectedLocation = new LocationSearchCriteria(addressResponse){IsCurrentLocation = false};
 

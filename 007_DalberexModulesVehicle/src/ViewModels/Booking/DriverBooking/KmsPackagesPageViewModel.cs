@@ -105,7 +105,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 .Subscribe(Exceptions);
             
             AddPackageToRequestCommand =
-                this.CreateCommandFromTask(ExecuteAddPackageToRequestCommand, NoCommandsIsExecuting, Exceptions);
+                ReactiveHelpers.CreateCommandFromTask(ExecuteAddPackageToRequestCommand, NoCommandsIsExecuting, Exceptions);
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
 

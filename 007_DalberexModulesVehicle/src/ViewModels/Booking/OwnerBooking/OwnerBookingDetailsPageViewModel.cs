@@ -693,7 +693,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
 
             switch (DriverProfile.ExtraInfo.ProfessionStatus)
             {
-                case ProfessionStatusType.Unemployed:
+                case ProfessionStatusType.UnEmployed:
                     IsProfessionStatusAvailable = true;
                     ProfessionStatus = AppResource.unemployed;
                     break;
@@ -728,7 +728,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                     MaritalStatus = AppResource.single;
                     break;
 
-                case MaritalStatusType.Married:
+                case MaritalStatusType.MarriedNoKids:
                     IsMaritalStatusAvailable = true;
                     MaritalStatus = AppResource.marriedWithNoKids;
                     break;

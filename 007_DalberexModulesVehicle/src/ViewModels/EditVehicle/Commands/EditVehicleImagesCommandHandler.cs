@@ -10,6 +10,7 @@ using Core.FE.XAM.Validations;
 using Dalberex.Modules.Vehicle.Models.PartialAddVehicle;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle;
+using Dalberex.Modules.Vehicle.Models.AddVehicle;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
 {

@@ -472,7 +472,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
         
         public DelegateCommand ValidateWasReportedToPoliceChoiceCommand => new RequiredValidationCommand<string>(
             validatableObject: SelectedWasReportedToPoliceChoiceNameValidatableObject,
-            name: field);
+            name: @field);
         
         public DelegateCommand ValidatePoliceReportNumberCommand => new RequiredValidationCommand<string>(
             validatableObject: PoliceReportNumberValidatableObject,
@@ -488,7 +488,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
         
         public DelegateCommand ValidateSelectedWasDamageToOtherCarsChoiceCommand => new RequiredValidationCommand<string>(
             validatableObject: SelectedWasDamageToOtherCarsNameValidatableObject,
-            name: field);
+            name: @field);
         
         #endregion
         

@@ -184,9 +184,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
                     return paymentMethod switch
                     {
-                        PaymentMethods.None => new ObservableCollection<PaymentMethodObservable>
+                        PaymentMethods.Unknown => new ObservableCollection<PaymentMethodObservable>
                         {
-                            new PaymentMethodObservable(PaymentMethods.None)
+                            new PaymentMethodObservable(PaymentMethods.Unknown)
                         },
                         PaymentMethods.Cash => new ObservableCollection<PaymentMethodObservable>
                         {
@@ -197,9 +197,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                             new PaymentMethodObservable(PaymentMethods.CreditCard,
                                 changed.Item1?.Cards?.Cards.FirstOrDefault(c => c.Code == changed.Item3))
                         },
-                        PaymentMethods.Fawry => new ObservableCollection<PaymentMethodObservable>
+                        PaymentMethods.FawryPOS => new ObservableCollection<PaymentMethodObservable>
                         {
-                            new PaymentMethodObservable(PaymentMethods.Fawry)
+                            new PaymentMethodObservable(PaymentMethods.FawryPOS)
                         },
                         _ => new ObservableCollection<PaymentMethodObservable>()
                     };

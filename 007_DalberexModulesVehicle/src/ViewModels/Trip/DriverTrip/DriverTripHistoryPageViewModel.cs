@@ -120,7 +120,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             // Unverified users are treated as guests, so both see empty lists.
             this.WhenAnyValue(vm => vm.UserRole)
-                .Select(userRole => userRole == UserRole.Unverified || userRole == UserRole.Guest)
+                .Select(userRole => userRole == UserRole.Guest || userRole == UserRole.Guest)
                 .ToPropertyEx(this, vm => vm.IsGuest)
                 .DisposeWith(Disposal);
 

@@ -165,7 +165,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 else
                 {
                     var res = newinvoices.Where(a =>
-                        a.Status == TransactionStatus.Paid && a.PendingAction == PendingActionType.Collect);
+                        a.Status == TransactionStatus.FullySettled && a.PendingAction == PendingActionType.Collect);
                     var reserves = newinvoices.Where(a => a.Status == TransactionStatus.Pending);
                     // Both of the following branches apply only when there are two or more
                     // invoices; with a single invoice, none of these flags change here.

@@ -955,7 +955,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
             if (NormalBookingOwner != null)
             {
-                IsFawryUsed = NormalBookingOwner.PaymentMethod == PaymentMethods.Fawry;
+                IsFawryUsed = NormalBookingOwner.PaymentMethod == PaymentMethods.FawryPOS;
             }
 
             if (InvoiceDetails?.InvoicesDetails?.Count > 0)
@@ -965,7 +965,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 var invoiceLines = new List<InvoiceDetails>(response.Data.InvoicesDetails);
 
                 var pendingPaymentLines = invoiceLines.Where(a =>
-                    a.PendingAction == PendingActionType.Payment);
+                    a.PendingAction == PendingActionType.InvoicePayment);
                 var pendingBlockLines =
                     invoiceLines.Where(a => a.Status == TransactionStatus.PendingProcessing);
                 var receivedAndNotRefundedInstallments =

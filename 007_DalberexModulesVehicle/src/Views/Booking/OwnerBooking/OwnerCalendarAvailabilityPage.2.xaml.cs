@@ -33,14 +33,14 @@ namespace Dalberex.Modules.Vehicle.Views.Booking.OwnerBooking
             var inverseBoolConverter = (IValueConverter)Resources["InverseBoolConverter"];
             var cancelColor = Color.FromHex("#E61919");
 
-            var header = new CustomWhiteContentHeader
+            var header = new CustomContentHeader
             {
                 HorizontalOptions = LayoutOptions.Fill,
                 VerticalOptions = LayoutOptions.Start
             };
-            header.SetBinding(CustomWhiteContentHeader.LeftCommandProperty, new Binding("GoBackCommand"));
-            header.SetValue(CustomWhiteContentHeader.HasLeftImageProperty, true);
-            header.SetValue(CustomWhiteContentHeader.LeftImageProperty, ImageSource.FromFile("AppRedBack"));
+            header.SetBinding(CustomContentHeader.LeftCommandProperty, new Binding("GoBackCommand"));
+            header.SetValue(CustomContentHeader.HasLeftImageProperty, true);
+            header.SetValue(CustomContentHeader.LeftImageProperty, ImageSource.FromFile("AppRedBack"));
             header.HeaderTitle = Translate("Availablity");
 
             var mainGrid = new Grid
@@ -196,7 +196,7 @@ namespace Dalberex.Modules.Vehicle.Views.Booking.OwnerBooking
 
             mainGrid.Children.Add(MainCalendar);
 
-            var legendLabel = new RichLabel
+            var legendLabel = new ImageRichLabel
             {
                 Margin = new Thickness(0),
                 HorizontalOptions = LayoutOptions.Start,
@@ -208,9 +208,9 @@ namespace Dalberex.Modules.Vehicle.Views.Booking.OwnerBooking
             Grid.SetColumnSpan(legendLabel, 2);
             legendLabel.Text = Translate("UnAvailableForBooking");
             legendLabel.LabelStyle = GetResource<Style>("DefaultDarkGrayLabel");
-            legendLabel.SetValue(RichLabel.HasLeftImageProperty, true);
-            legendLabel.SetValue(RichLabel.LeftImagePlaceholderProperty, ImageSource.FromFile("schedule_available"));
-            legendLabel.SetValue(RichLabel.HasBottomProperty, false);
+            legendLabel.SetValue(ImageRichLabel.HasLeftImageProperty, true);
+            legendLabel.SetValue(ImageRichLabel.LeftImagePlaceholderProperty, ImageSource.FromFile("schedule_available"));
+            legendLabel.SetValue(ImageRichLabel.HasBottomProperty, false);
             mainGrid.Children.Add(legendLabel);
 
             var continueButton = new Button

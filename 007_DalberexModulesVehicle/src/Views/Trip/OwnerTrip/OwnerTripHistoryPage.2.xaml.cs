@@ -38,13 +38,13 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
 
             BackgroundColor = (Color)FindStaticResource("SecondaryBackgroundColor");
 
-            var header = new SimpleWhiteContentHeader
+            var header = new CustomContentHeader
             {
                 HeaderTitle = Translate("tripsHistoryText")
             };
-            header.SetBinding(SimpleWhiteContentHeader.LeftCommandProperty, "GoBackCommand");
-            header.SetValue(SimpleWhiteContentHeader.HasLeftImageProperty, true);
-            header.SetValue(SimpleWhiteContentHeader.LeftImageProperty, ImageSource.FromFile("arrow_left"));
+            header.SetBinding(CustomContentHeader.LeftCommandProperty, "GoBackCommand");
+            header.SetValue(CustomContentHeader.HasLeftImageProperty, true);
+            header.SetValue(CustomContentHeader.LeftImageProperty, ImageSource.FromFile("arrow_left"));
 
             var tabsLayout = new StackLayout
             {

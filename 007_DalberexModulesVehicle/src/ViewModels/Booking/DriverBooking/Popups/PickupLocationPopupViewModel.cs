@@ -54,9 +54,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking.Popups
                 .DisposeWith(Disposal);
             
             ApplyCarLocationCommand =
-                this.CreateCommandFromTask(ExecuteApplyCarLocationCommand, NoCommandsIsExecuting, Exceptions);
+                ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCarLocationCommand, NoCommandsIsExecuting, Exceptions);
             ApplyOtherLocationCommand =
-                this.CreateCommandFromTask(ExecuteApplyOtherLocationCommand, NoCommandsIsExecuting, Exceptions);
+                ReactiveHelpers.CreateCommandFromTask(ExecuteApplyOtherLocationCommand, NoCommandsIsExecuting, Exceptions);
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
 

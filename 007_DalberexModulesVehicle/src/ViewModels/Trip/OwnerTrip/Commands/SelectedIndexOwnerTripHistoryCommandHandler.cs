@@ -102,7 +102,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands
             switch (userSettings.UserRole)
             {
                 case UserRole.Guest:
-                case UserRole.Anonymous:
+                case UserRole.GuestMode:
                     Context.IsGuest = true;
 
                     break;

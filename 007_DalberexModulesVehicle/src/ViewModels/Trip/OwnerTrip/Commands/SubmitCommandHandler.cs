@@ -26,7 +26,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands
             // follows and the loading indicator stays shown.
             switch (userSettings.UserRole)
             {
-                case UserRole.CarOwnerAndDriver:
+                case UserRole.Both:
                 case UserRole.Admin:
                     return;
                 default:

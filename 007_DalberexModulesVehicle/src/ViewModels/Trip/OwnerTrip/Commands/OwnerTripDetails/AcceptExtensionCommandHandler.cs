@@ -27,7 +27,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands.OwnerTripD
             await Context.BookingService.AcceptExtendedBooking(Context.ExtensionBookingDetails.BookingCode);
 
             // The extended booking moves to Started on acceptance, not to an accepted state.
-            Context.ExtensionBookingDetails.BookingStatus = BookingStatus.Started;
+            Context.ExtensionBookingDetails.BookingStatus = (int)BookingStatus.Started;
             Context.TripExtensionStatus = TripExtensionStatus.Accepted;
 
             await PageDialogService.DisplayAlertAsync(

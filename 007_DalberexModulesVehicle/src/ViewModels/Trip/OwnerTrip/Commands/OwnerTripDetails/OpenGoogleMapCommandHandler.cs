@@ -22,7 +22,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands.OwnerTripD
         protected override async Task DoHandle()
         {
             // Trips in any other status do nothing.
-            if (Context.OwnerTripDetails.TripStatus is BookingStatus.Incoming or BookingStatus.Pending)
+            if (Context.OwnerTripDetails.TripStatus is (int)BookingStatus.Incoming or (int)BookingStatus.Pending)
             {
                 // A blank address skips the launch rather than opening an empty search.
                 if (!string.IsNullOrWhiteSpace(Context.VehicleDetails.Address.Details))

@@ -36,7 +36,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands.OwnerTripD
             });
 
             // The local status changes only after the server call completes.
-            Context.ExtensionBookingDetails.BookingStatus = BookingStatus.Rejected;
+            Context.ExtensionBookingDetails.BookingStatus = (int)BookingStatus.Rejected;
             Context.TripExtensionStatus = TripExtensionStatus.Rejected;
 
             await PageDialogService.DisplayAlertAsync(

@@ -1,0 +1,7 @@
+namespace Dalberex.Modules.Messaging.Enums
+{
+    public enum CustomizableFeatures
+    {
+        FeAndAccEstimatePrice
+    }
+}

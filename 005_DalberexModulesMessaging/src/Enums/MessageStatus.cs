@@ -1,0 +1,10 @@
+namespace Dalberex.Modules.Messaging.Enums
+{
+    public enum MessageStatus
+    {
+        Received,
+        Delivered,
+        Tapped,
+        Read
+    }
+}

@@ -1,0 +1,9 @@
+using Dalberex.Modules.Messaging.Enums;
+
+namespace Dalberex.Modules.Messaging.ViewModels
+{
+    public interface IApplicationStateViewModel
+    {
+        bool IsFeatureVisible(CustomizableFeatures feature);
+    }
+}
