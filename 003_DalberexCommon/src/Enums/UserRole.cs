@@ -38,6 +38,7 @@ namespace Dalberex.Common.Enums
         GuestAndUserMode = 12,
         User = 13,
         GuestMode = 14,
-        BothViaOwner = 15
+        BothViaOwner = 15,
+        EmailNotVerified = 16
     }
 }
