@@ -53,12 +53,15 @@ namespace Core.FE.XAM.Extensions
 
     public static class CommandExtensions
     {
-        public static void TryExecuteCommand(this ICommand command, object parameter = null)
+        public static bool TryExecuteCommand(this ICommand command, object parameter = null)
         {
             if (command != null && command.CanExecute(parameter))
             {
                 command.Execute(parameter);
+                return true;
             }
+
+            return false;
         }
     }
 
@@ -156,5 +159,14 @@ namespace Core.FE.XAM.Extensions
 
         public static (bool Success, TValue? Value) TryGetValueType<TValue>(this object value) where TValue : struct =>
             value is TValue typed ? (true, typed) : (false, (TValue?)null);
+    }
+
+    public static class TimeExtensions
+    {
+        public static TimeSpan Max(this TimeSpan value, TimeSpan other) => value >= other ? value : other;
+
+        public static TimeSpan Min(this TimeSpan value, TimeSpan other) => value <= other ? value : other;
+
+        public static DateTime ChangeTime(this DateTime value, TimeSpan time) => value.Date.Add(time);
     }
 }

@@ -103,6 +103,8 @@ namespace Core.FE.XAM.Pages.Reactive
             UpdateIcon();
         }
 
+        protected void WireUpReactiveTabbedContentPage() => UpdateIcon();
+
         private void OnCurrentPageChanged(object sender, System.EventArgs e) => UpdateIcon();
 
         private void UpdateIcon()

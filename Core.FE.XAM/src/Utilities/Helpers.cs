@@ -105,7 +105,7 @@ namespace Core.FE.XAM.Utilities
 
     public static class CollectionHandler
     {
-        public static IList<T> UpdateMergedList<T>(IList<T> oldList, IEnumerable<T> newList, Func<T, T, bool> sameItem)
+        public static List<T> UpdateMergedList<T>(IList<T> oldList, IEnumerable<T> newList, Func<T, T, bool> sameItem)
         {
             List<T> result = oldList as List<T> ?? new List<T>(oldList ?? Enumerable.Empty<T>());
             List<T> incoming = newList?.ToList() ?? new List<T>();

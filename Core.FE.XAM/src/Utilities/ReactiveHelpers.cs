@@ -28,6 +28,8 @@ namespace Core.FE.XAM.Utilities
 
         public static bool CanExecuteCombiner((bool, bool, bool) values) => values.Item1 && values.Item2 && values.Item3;
 
+        public static bool CanExecuteCombiner((bool, bool, bool, bool) values) => values.Item1 && values.Item2 && values.Item3 && values.Item4;
+
         public static Func<Exception, IObservable<T>> ExceptionNullHandler<T>(Action<Exception> handler, T fallback) =>
             exception =>
             {

@@ -26,6 +26,8 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
         [Reactive] public TransmissionType TransmissionType { get; set; }
         [Reactive] public BaseMake Make { get; set; }
         [Reactive] public BaseModel Model { get; set; }
+        public string VehicleMakeAndModelAndManufactureYear =>
+            string.Join(" ", System.Linq.Enumerable.Where(new[] { Make?.Name, Model?.Name, ManufactureYear.ToString() }, part => !string.IsNullOrWhiteSpace(part)));
         [Reactive] public Trim Trim { get; set; }
         [Reactive] public OdometerRange OdometerRange { get; set; }
         [Reactive] public int? AutoCareInspectionStatus { get; set; }
