@@ -660,6 +660,7 @@ namespace Dalberex
         protected override async void OnAppLinkRequestReceived(Uri uri)
         {
             base.OnAppLinkRequestReceived(uri);
+            MessagingCenter.Send(new Dalberex.Common.Utilities.AppLifecycle { IsOpenFromDeeplink = true }, Dalberex.Common.Utilities.AppLifecycle.LifeCycleEventKey);
 
             // NameValueCollection joins repeated keys with commas. For example,
             // "?type=promo&code=A&code=B" yields code "A,B", so ToDictionary never sees a

@@ -57,5 +57,7 @@ namespace Dalberex.Common.Controls
             }
         }
 
+        public string PinValue { get; set; }
+
     }
 }

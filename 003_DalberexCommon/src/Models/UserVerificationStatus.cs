@@ -11,6 +11,6 @@ namespace Dalberex.Common.Models
         public bool IsExtraAvailable { get; set; }
         public bool IsOwnerOptionalStepCompleted { get; set; }
         public bool IsUseroOptionalStepCompleted { get; set; }
-        public int AllDocumentsStepCompletedPercent { get; set; }
+        public double AllDocumentsStepCompletedPercent { get; set; }
     }
 }

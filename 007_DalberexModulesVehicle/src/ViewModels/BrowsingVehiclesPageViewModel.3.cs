@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
@@ -16,6 +17,7 @@ using Dalberex.Common.Events;
 using Dalberex.Common.Interfaces;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
+using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Services;
 using Dalberex.Common.Services.Abstractions.Interfaces;
 using Dalberex.Modules.Identity;
@@ -43,6 +45,7 @@ using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Forms.Maps;
+using App = Dalberex.Common.Utilities.AppLifecycle;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
@@ -81,6 +84,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // The page starts in list mode, so ViewListCommand starts disabled and ViewMapCommand
             // starts enabled.
             BrowseVehicleListPages = BrowseVehicleListPages.BrowseListPage;
+            VehicleSearchFilters = new VehicleSearchFilters();
 
             // All vehicle views read from this one cache, keyed by VehicleCode. A summary whose
             // code is already present replaces the old entry instead of adding a duplicate row or
@@ -193,7 +197,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 {
                     Position = new Position((double)x.VehicleLocation.Lat, (double)x.VehicleLocation.Lon),
                     Address = $"{x.Make}, {x.Model}",
-                    PinValue = x.TPickup > 0 ? Math.Floor(x.TPickup).ToString("0.##") : "Free",
+                    PinValue = x.TotalDailyRate > 0 ? Math.Floor(x.TotalDailyRate).ToString("0.##") : "Free",
                     Label = x.VehicleCode,
                 })
                 .ObserveOn(RxApp.MainThreadScheduler)
@@ -448,7 +452,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             // A Renter role counts as a guest. IsGuest starts as true, so favourites stay disabled
             // until a role is known.
-            this.WhenAnyValue(vm => vm.UserRole, userRole => userRole == UserRole.Renter)
+            this.WhenAnyValue(vm => vm.UserRole, userRole => userRole == Dalberex.Common.Enums.UserRole.Guest)
                 .ToPropertyEx(this, vm => vm.IsGuest, true)
                 .DisposeWith(Disposal);
 
@@ -525,7 +529,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 .DisposeWith(Disposal);
 
             CheckPriceBoostCommand
-                .Select(x => x.ObjectsType)
+                .Select(x => (PriceConfigurationType)(x.PriceType ?? 0))
                 .ToPropertyEx(this, vm => vm.PriceChangeType)
                 .DisposeWith(Disposal);
 

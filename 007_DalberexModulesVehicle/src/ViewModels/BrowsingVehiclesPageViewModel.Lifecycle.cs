@@ -30,6 +30,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 }
 
                 this.RaiseAndSetIfChanged(ref _isActive, value);
+                Dalberex.Common.Utilities.AppLifecycle.IsOnVehiclePage = value;
                 IsActiveChanged?.Invoke(this, EventArgs.Empty);
             }
         }

@@ -1,6 +1,4 @@
 // Stand-in for the phone's Android head: creates the application it would load, with the head's platform registrations and push hand-off.
-using System;
-using Prism;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -19,7 +17,7 @@ namespace Dalberex.Host
 
             _session = session;
             DeviceHost.AppDataFolder = session.DataDirectory;
-            var app = (PrismApplicationBase)Activator.CreateInstance(Type.GetType("Dalberex.App, Dalberex", true), new HostPlatformInitializer(session.DataDirectory));
+            var app = new App(new HostPlatformInitializer(session.DataDirectory));
             session.PushHandler = json => PushReceiver.Receive(app, json);
             return app;
         }
