@@ -57,6 +57,8 @@ namespace Core.FE.XAM.Pages.Reactive
 
         protected CompositeDisposable ViewBindings { get; } = new CompositeDisposable();
 
+        public System.Windows.Input.ICommand OnAppearingCommand { get; set; }
+
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
@@ -67,6 +69,10 @@ namespace Core.FE.XAM.Pages.Reactive
         {
             base.OnAppearing();
             _activated.OnNext(Unit.Default);
+            if (OnAppearingCommand?.CanExecute(null) == true)
+            {
+                OnAppearingCommand.Execute(null);
+            }
         }
 
         protected override void OnDisappearing()
