@@ -34,7 +34,7 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Identity.ViewModels.Login
 {
-    public sealed class LoginPageViewModel : Core.FE.XAM.ViewModels.Reactive.ReactivePageViewModel
+    public sealed partial class LoginPageViewModel : Core.FE.XAM.ViewModels.Reactive.ReactivePageViewModel
     {
         #region -- Private helper methods --
         /// <summary>

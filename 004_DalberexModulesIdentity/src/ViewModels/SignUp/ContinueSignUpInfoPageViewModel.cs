@@ -44,7 +44,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
     /// Second sign-up step. It gathers the user's details and registers them, reports the sign-up
     /// to analytics, logs in and opens the home page for the chosen role.
     /// </summary>
-    public sealed class ContinueSignUpInfoPageViewModel : ReactivePageViewModel
+    public sealed partial class ContinueSignUpInfoPageViewModel : ReactivePageViewModel
     {
         #region Module Private Fields
 
