@@ -1,0 +1,163 @@
+using Xunit;
+
+namespace Dalberex.Tests.Jobs
+{
+    [Collection(JobsCollection.Name)]
+    public sealed class DriverJobTests : JobTest
+    {
+        private static readonly object _booking = new { BookingCode = "B-7", VehicleCode = "V-7", OwnerName = "Omar Owner", BookFrom = "2026-12-20T10:00:00", BookTo = "2026-12-22T10:00:00" };
+
+        [Fact]
+        public void J10_the_driver_browses_vehicles_from_the_first_tab()
+        {
+            Start(Driver, Answer("POST vehicle/browse", new { Vehicles = new[] { new { VehicleCode = "V-7", MakeName = "Kia", ModelName = "Rio" } }, TotalCount = 1 }));
+
+            See("BrowseVehicleListPage");
+            Sent("POST", "vehicle/browse");
+            See("Rio");
+        }
+
+        [Fact]
+        public void J11_favourite_vehicles_come_from_the_server()
+        {
+            Start(Driver, Answer("GET vehicle/get_favourite_cars", new { Vehicles = new object[0], TotalCount = 0 }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("FavoriteVehiclesButton");
+
+            See("FavoriteVehiclesPage");
+            Sent("GET", "vehicle/get_favourite_cars");
+        }
+
+        [Fact]
+        public void J12_a_shared_car_link_opens_its_details()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }));
+            See("Trips non caps");
+
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+
+            See("BrowseVehicleDetailsPage");
+            Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
+        }
+
+        [Fact]
+        public void J13_booking_a_car_starts_with_its_availability()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }), Answer("GET vehicle/high_seasons", new object[0]));
+            See("Trips non caps");
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+            See("BrowseVehicleDetailsPage");
+
+            Phone.Tap("BookCarButton");
+
+            See("BookingAvailabilityPage");
+            Sent("GET", "vehicle/high_seasons");
+        }
+
+        [Fact]
+        public void J14_an_accepted_booking_can_be_extended()
+        {
+            Start(Driver, Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET vehicle/high_seasons", new object[0]));
+            See("Trips non caps");
+            Push("BK-ACP", new { booking_code = "B-7" });
+            Phone.Answer("Check");
+            See("BookingDetailsPage");
+
+            Phone.Tap("ExtendTripButton");
+
+            See("BookingAvailabilityPage");
+            Assert.Contains("B-7", Sent("GET", "vehicle/booking/driver_booking_details").Path);
+        }
+
+        [Fact]
+        public void J15_the_trips_tab_lists_the_driver_bookings()
+        {
+            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]));
+            See("Trips non caps");
+
+            Phone.Tap("Trips non caps");
+
+            See("DriverTripPage", "Omar Owner");
+            Sent("POST", "vehicle/booking/driver_bookings");
+        }
+
+        [Fact]
+        public void J16_a_confirmed_trip_push_opens_the_trip_details()
+        {
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner" }));
+            See("Trips non caps");
+
+            Push("BR-CNF-D", new { trip_code = "T-7" });
+            Phone.Answer(Phone.Dialogs[0].Choices[0]);
+
+            See("TripDetailsPage");
+            Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+        }
+
+        [Fact]
+        public void J17_the_driver_reports_an_accident_from_the_trip()
+        {
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7" }));
+            See("Trips non caps");
+            Push("BR-CNF-D", new { trip_code = "T-7" });
+            Phone.Answer(Phone.Dialogs[0].Choices[0]);
+            See("TripDetailsPage");
+
+            Phone.Tap("accident");
+
+            See("DriverReportAccidentPage");
+        }
+
+        [Fact]
+        public void J23_payment_methods_are_read_from_the_server()
+        {
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PaymentMethodsButton");
+
+            See("ManagePaymentMethodsPage");
+            Sent("GET", "payment/credit_cards/my_payment_methods");
+        }
+
+        [Fact]
+        public void J24_the_payments_tab_shows_the_driver_transactions()
+        {
+            Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new object[0] }));
+            See("Trips non caps");
+
+            Phone.Tap("My payment non caps");
+
+            See("DrarinoPaymentsPage");
+            Assert.Contains("MobilePhoneNumber", Sent("GET", "payment/transactions/account_transactions").Path);
+        }
+
+        [Fact]
+        public void J26_promotions_show_the_driver_invitation_code()
+        {
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PromotionsAndGiftsButton");
+
+            See("DriverPromotionsAndGiftsPage");
+            Sent("GET", "payment/booking_events/get_user_invitation_code");
+        }
+
+        [Fact]
+        public void J27_get_verified_lists_the_documents_to_send()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Phone.Link("https://dalberex.example/link?type=get-verified");
+
+            See("GetApprovedPage");
+            Assert.Empty(Phone.Errors);
+        }
+    }
+}

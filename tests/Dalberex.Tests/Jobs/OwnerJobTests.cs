@@ -1,0 +1,90 @@
+using Xunit;
+
+namespace Dalberex.Tests.Jobs
+{
+    [Collection(JobsCollection.Name)]
+    public sealed class OwnerJobTests : JobTest
+    {
+        private static readonly object _vehicle = new { VehicleCode = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, ManufactureYear = 2022 };
+
+        [Fact]
+        public void J18_listing_a_car_starts_with_its_make()
+        {
+            Start(Owner, Answer("GET vehicle/makes", new[] { new { Code = "M-1", Name = "Kia" } }));
+            See("Earnings caps");
+
+            Phone.Link("https://dalberex.example/link?type=list-car");
+
+            See("AddVehicleInfoPage");
+            Sent("GET", "vehicle/makes");
+        }
+
+        [Fact]
+        public void J19_the_cars_tab_lists_the_owner_vehicles()
+        {
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }));
+
+            See("Earnings caps", "VehicleListPage");
+            Sent("GET", "vehicle/my_vehicles");
+            See("Rio");
+        }
+
+        [Fact]
+        public void J20_the_owner_opens_a_car_calendar_from_its_details()
+        {
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/vehicle_details", _vehicle), Answer("GET vehicle/high_seasons", new object[0]));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            See("VehicleDetailsPage");
+
+            Phone.Tap("availability");
+
+            See("VehicleAvailabilityPage");
+        }
+
+        [Fact]
+        public void J21_the_owner_accepts_a_booking_request()
+        {
+            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { BookingCode = "B-9", VehicleCode = "V-9", DriverName = "Nour Driver" }), ("POST vehicle/booking/accept_booking", Ok));
+            See("Earnings caps");
+            Push("BK-SNT", new { booking_code = "B-9" });
+            Phone.Answer("Check");
+            See("OwnerBookingDetailsPage", "Nour Driver");
+
+            Phone.Tap("ConfirmBookingButton");
+            if (Phone.Dialogs.Count > 0)
+            {
+                Phone.Answer(Phone.Dialogs[0].Choices[0]);
+            }
+
+            Assert.Contains("B-9", Sent("POST", "vehicle/booking/accept_booking").Body);
+            See("AcceptRequestSuccessfulPage");
+        }
+
+        [Fact]
+        public void J22_a_confirmed_booking_push_opens_the_owner_trip()
+        {
+            Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { TripCode = "T-9", DriverName = "Nour Driver" }));
+            See("Earnings caps");
+
+            Push("BR-CNF-O", new { trip_code = "T-9" });
+            Phone.Answer(Phone.Dialogs[0].Choices[0]);
+
+            See("OwnerTripDetailsPage");
+            Assert.Contains("T-9", Sent("GET", "vehicle/trip/owner_trip_details").Path);
+        }
+
+        [Fact]
+        public void J25_the_earnings_tab_shows_the_owner_incentives()
+        {
+            Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new object[0]));
+            See("Earnings caps");
+
+            Phone.Tap("Earnings caps");
+
+            See("OwnerIncentivePage");
+            Sent("GET", "vehicle/get_vehicles_depreciation");
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using Xunit;
+
+namespace Dalberex.Tests.Jobs
+{
+    [Collection(JobsCollection.Name)]
+    public sealed class SharedJobTests : JobTest
+    {
+        [Fact]
+        public void J28_the_profile_page_shows_the_server_profile()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("ProfileInformationButton");
+
+            See("DriverProfilePage", "sam@example.com");
+            Sent("GET", "identity/driver_profile");
+        }
+
+        [Fact]
+        public void J29_a_car_reviews_come_from_the_server()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
+            See("Trips non caps");
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+            See("BrowseVehicleDetailsPage");
+
+            Phone.Tap("OpenReviewsButton");
+
+            See("VehicleReviewsPage");
+            Assert.Contains("V-7", Sent("POST", "vehicle/vehicle_ratings_and_reviews").Body);
+        }
+
+        [Fact]
+        public void J30_the_inbox_lists_the_user_notifications()
+        {
+            Start(Driver, Answer("GET messaging/notifications", new[] { new { Code = "N-1", Type = "CAR-REACT", Title = "Welcome aboard", Body = "Your account is ready" } }));
+            See("Trips non caps");
+
+            Phone.Tap("Inbox non caps");
+
+            See("InboxPage", "Welcome aboard");
+            Sent("GET", "messaging/notifications");
+        }
+
+        [Fact]
+        public void J31_a_push_shows_an_alert_and_is_marked_received()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Push("CAR-REACT", new { });
+
+            See("News CAR-REACT");
+            Phone.Answer("Dismiss");
+            Sent("POST", "messaging/update_message_status");
+        }
+
+        [Fact]
+        public void J32_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Phone.Link("https://dalberex.example/link?type=promo&code=SPRING");
+
+            See("DriverPromotionsAndGiftsPage");
+        }
+
+        [Fact]
+        public void J33_the_help_centre_offers_the_user_trips()
+        {
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new object[0]));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("ContactUsButton");
+
+            See("HelpCenterPage");
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J34_the_terms_open_from_the_more_tab()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("TermsAndConditionsButton");
+
+            See("TermsAndConditions");
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J35_how_it_works_opens_from_the_more_tab()
+        {
+            Start(Driver);
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("HowItWorksButton");
+
+            See("HowDalberexWorksPage");
+        }
+    }
+}
