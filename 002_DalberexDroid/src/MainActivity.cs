@@ -20,7 +20,7 @@ namespace Dalberex.Droid
 
             Forms.Init(this, savedInstanceState);
             Calendar.Init();
-            LoadApplication(new App(new AndroidInitializer()));
+            LoadApplication(new App(new AndroidInitializer(this)));
 
             PushNotificationManager.ProcessIntent(this, Intent);
         }
