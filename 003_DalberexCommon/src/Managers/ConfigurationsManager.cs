@@ -41,11 +41,6 @@ namespace Dalberex.Common.Managers
 
         private async Task Load(ConfigurationGroup configurationGroup)
         {
-            if (configurationGroup == ConfigurationGroup.EngagementGroup)
-            {
-                return;
-            }
-
             var serviceName = configurationGroup switch
             {
                 ConfigurationGroup.Identity => "identity",

@@ -110,7 +110,6 @@ namespace Core.FE.XAM.Utilities
             List<T> result = oldList as List<T> ?? new List<T>(oldList ?? Enumerable.Empty<T>());
             List<T> incoming = newList?.ToList() ?? new List<T>();
 
-            result.RemoveAll(old => !incoming.Any(item => sameItem(old, item)));
             foreach (T item in incoming)
             {
                 int index = result.FindIndex(old => sameItem(old, item));

@@ -57,6 +57,21 @@ namespace Dalberex.Tests.Common
         }
 
         [Fact]
+        public async Task The_cart_engagement_group_loads_the_vehicle_settings_it_reads()
+        {
+            var dataService = new ScriptedDataService();
+            dataService.Answers["vehicle/configurations/settings"] = () => new BaseResponse<object>
+            {
+                Data = new List<Setting> { new Setting { Key = "Booking:MaxNumberOfPendingRequestsForDriverAtATime", Value = "3" } }
+            };
+            var manager = new ConfigurationsManager(dataService);
+
+            await manager.EnsureConfigurationsLoaded(ConfigurationGroup.EngagementGroup);
+
+            Assert.Equal(3, manager.Configurations.Vehicle.MaximumNumberOfPendingRequestsForDriverAtATime);
+        }
+
+        [Fact]
         public async Task User_settings_persist_and_logout_keeps_only_first_time_flag()
         {
             var storage = new MemoryStorage();

@@ -118,6 +118,14 @@ namespace Dalberex.Tests.CoreFeXam
             Assert.Equal(3, DateTimeHandler.GetDaysCount(new DateTime(2024, 1, 1), new DateTime(2024, 1, 4)));
         }
 
+        [Fact]
+        public void Merging_a_next_page_keeps_the_loaded_items()
+        {
+            var merged = CollectionHandler.UpdateMergedList(new[] { "a1", "b1" }, new[] { "b2", "c2" }, (old, item) => old[0] == item[0]);
+
+            Assert.Equal(new[] { "a1", "b2", "c2" }, merged);
+        }
+
         private static string Token(DateTime expires) =>
             new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(issuer: "test", claims: null, notBefore: expires.AddHours(-2), expires: expires));
 

@@ -113,13 +113,13 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J23_payment_methods_are_read_from_the_server()
         {
-            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }));
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { Cards = new { Cards = new object[0] } }));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
             Phone.Tap("PaymentMethodsButton");
 
-            See("ManagePaymentMethodsPage");
+            See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
         }
 

@@ -28,6 +28,6 @@ namespace Dalberex.Common.Managers.Abstractions.Interfaces
         Payment,
         Identity,
         Vehicle,
-        EngagementGroup,
+        EngagementGroup = Vehicle,
     }
 }
