@@ -34,7 +34,7 @@ namespace Dalberex.Tests.Common
             await manager.EnsureConfigurationsLoaded(ConfigurationGroup.Identity);
             await manager.EnsureConfigurationsLoaded(ConfigurationGroup.Identity);
 
-            Assert.Equal(1, dataService.Calls["identity/configurations/settings"]);
+            Assert.Equal(1, dataService.CallsTo("identity/configurations/settings"));
             Assert.Equal("EG", manager.Configurations.Identity.DefaultCountry);
             Assert.Equal("dalberex", manager.Configurations.Identity.DalberexAzureBlobContainer);
         }
@@ -53,7 +53,7 @@ namespace Dalberex.Tests.Common
             fail = false;
             await manager.EnsureConfigurationsLoaded(ConfigurationGroup.Vehicle);
 
-            Assert.Equal(2, dataService.Calls["vehicle/configurations/settings"]);
+            Assert.Equal(2, dataService.CallsTo("vehicle/configurations/settings"));
         }
 
         [Fact]
@@ -111,42 +111,11 @@ namespace Dalberex.Tests.Common
             await lookups.GetCountries();
 
             Assert.Equal("EGP", countries.Data[0].CurrencyName);
-            Assert.Equal(2, dataService.Calls["identity/countries"]);
+            Assert.Equal(2, dataService.CallsTo("identity/countries"));
 
             lookups.ClearLookups();
             await lookups.GetCountries();
-            Assert.Equal(3, dataService.Calls["identity/countries"]);
-        }
-
-        private sealed class ScriptedDataService : IDataService
-        {
-            public Dictionary<string, Func<BaseResponse<object>>> Answers { get; } = new Dictionary<string, Func<BaseResponse<object>>>();
-
-            public Dictionary<string, int> Calls { get; } = new Dictionary<string, int>();
-
-            public Task<BaseResponse<T>> Get<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                bool cache = true, DataSource dataSource = DataSource.Auto, List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Post<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> expectedResponses = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Put<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Delete<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> PostForm<T>(string serviceName, string actionName, object form, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            private Task<BaseResponse<T>> Answer<T>(string serviceName, string actionName)
-            {
-                var path = serviceName + "/" + actionName;
-                Calls[path] = Calls.TryGetValue(path, out var count) ? count + 1 : 1;
-                var answer = Answers[path]();
-                var json = JsonConvert.SerializeObject(answer);
-                return Task.FromResult(JsonConvert.DeserializeObject<BaseResponse<T>>(json));
-            }
+            Assert.Equal(3, dataService.CallsTo("identity/countries"));
         }
 
         private sealed class MemoryStorage : IStorageManager

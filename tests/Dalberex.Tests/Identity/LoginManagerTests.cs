@@ -30,9 +30,9 @@ namespace Dalberex.Tests.Identity
         {
             Analytics.Initialize("test");
             var data = new ScriptedDataService();
-            data.Answers["identity/login"] = new { SuccessCode = 0, AccessToken = token };
-            data.Answers["identity/driver_profile"] = new { SuccessCode = 0, Data = new { Email = "sam@example.com", ChangePasswordIsRequired = false } };
-            data.Answers["identity/get_extra_info"] = new { SuccessCode = 14, Data = (object)null };
+            data.Answers["identity/login"] = () => new { SuccessCode = 0, AccessToken = token };
+            data.Answers["identity/driver_profile"] = () => new { SuccessCode = 0, Data = new { Email = "sam@example.com", ChangePasswordIsRequired = false } };
+            data.Answers["identity/get_extra_info"] = () => new { SuccessCode = 14, Data = (object)null };
             var session = new SessionSpy();
             var settings = new UserSettingsManager(new MemoryStorage());
             var manager = new LoginManager(new IdentityService(data, null, null), session, new Quiet(), settings, new Quiet(), new Quiet(), new Quiet());
@@ -65,14 +65,14 @@ namespace Dalberex.Tests.Identity
             Assert.Equal("EG", userSettings.UserCountry);
             Assert.Equal("sam@example.com", userSettings.Email);
             Assert.Equal(VerificationStatus.NotSubmitted, userSettings.IdentificationDocumentVerificationStatus);
-            Assert.False(data.Calls.ContainsKey("identity/owner_profile"));
+            Assert.Equal(0, data.CallsTo("identity/owner_profile"));
         }
 
         [Fact]
         public async Task A_refused_login_yields_no_token_and_starts_no_session()
         {
             var (manager, data, session, _) = Create(null);
-            data.Answers["identity/login"] = new { SuccessCode = 101 };
+            data.Answers["identity/login"] = () => new { SuccessCode = 101 };
 
             var (status, response) = await manager.Login("+201000000001", "EG", "secret");
 
@@ -86,42 +86,13 @@ namespace Dalberex.Tests.Identity
         {
             var live = Token(new Dictionary<string, object> { ["sub"] = "u-1", ["role"] = "CarOwner", ["exp"] = 4102444800 });
             var (manager, data, session, _) = Create(live);
-            data.Answers["identity/owner_profile"] = new { SuccessCode = 0, Data = new { Email = "o@example.com", CompletedTripsCount = 2 } };
+            data.Answers["identity/owner_profile"] = () => new { SuccessCode = 0, Data = new { Email = "o@example.com", CompletedTripsCount = 2 } };
             session.Current = new UserSession("u-1", live, "EG");
 
             Assert.Equal((LoginManager.LoginStatus.Success, (UserRole?)UserRole.CarOwner), await manager.LoginFromAccessToken());
 
             session.Current = new UserSession("u-1", Token(new Dictionary<string, object> { ["sub"] = "u-1", ["role"] = "CarOwner", ["exp"] = 1000 }), "EG");
             Assert.Equal((LoginManager.LoginStatus.NoToken, (UserRole?)null), await manager.LoginFromAccessToken());
-        }
-
-        private sealed class ScriptedDataService : IDataService
-        {
-            public Dictionary<string, object> Answers { get; } = new Dictionary<string, object>();
-
-            public Dictionary<string, int> Calls { get; } = new Dictionary<string, int>();
-
-            public Task<BaseResponse<T>> Get<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                bool cache = true, DataSource dataSource = DataSource.Auto, List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Post<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> expectedResponses = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Put<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> Delete<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            public Task<BaseResponse<T>> PostForm<T>(string serviceName, string actionName, object form, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Answer<T>(serviceName, actionName);
-
-            private Task<BaseResponse<T>> Answer<T>(string serviceName, string actionName)
-            {
-                var path = serviceName + "/" + actionName;
-                Calls[path] = Calls.TryGetValue(path, out var count) ? count + 1 : 1;
-                return Task.FromResult(JsonConvert.DeserializeObject<BaseResponse<T>>(JsonConvert.SerializeObject(Answers[path])));
-            }
         }
 
         private sealed class SessionSpy : ISessionManager

@@ -88,7 +88,7 @@ namespace Dalberex.Tests.Messaging
         [Fact]
         public async Task ServiceSendsItsRequestsToTheMessagingService()
         {
-            var dataService = new RecordingDataService();
+            var dataService = new ScriptedDataService();
             var service = new MessagingService(dataService);
 
             await service.GetNotifications(NotificationCriteria.CreateNotificationCriteria(40, 20, "M9"));
@@ -98,35 +98,6 @@ namespace Dalberex.Tests.Messaging
             Assert.Equal(new[] { "GET messaging/notifications", "POST messaging/update_message_status", "POST messaging/register_for_push" }, dataService.Calls);
             var criteria = Assert.IsType<NotificationCriteria>(dataService.Bodies[0]);
             Assert.Equal((40, 20, "M9"), (criteria.Offset, criteria.PageSize, criteria.LastLoadedMessageCode));
-        }
-
-        private sealed class RecordingDataService : IDataService
-        {
-            public List<string> Calls { get; } = new List<string>();
-
-            public List<object> Bodies { get; } = new List<object>();
-
-            private Task<BaseResponse<T>> Record<T>(string verb, string serviceName, string actionName, object body)
-            {
-                Calls.Add($"{verb} {serviceName}/{actionName}");
-                Bodies.Add(body);
-                return Task.FromResult(new BaseResponse<T>());
-            }
-
-            public Task<BaseResponse<T>> Get<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                bool cache = true, DataSource dataSource = DataSource.Auto, List<int> allowedStatusCodes = null) => Record<T>("GET", serviceName, actionName, parameters);
-
-            public Task<BaseResponse<T>> Post<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> expectedResponses = null) => Record<T>("POST", serviceName, actionName, body);
-
-            public Task<BaseResponse<T>> Put<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("PUT", serviceName, actionName, body);
-
-            public Task<BaseResponse<T>> Delete<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("DELETE", serviceName, actionName, parameters);
-
-            public Task<BaseResponse<T>> PostForm<T>(string serviceName, string actionName, object form, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("POST", serviceName, actionName, form);
         }
     }
 }

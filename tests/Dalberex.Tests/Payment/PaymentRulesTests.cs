@@ -20,7 +20,7 @@ namespace Dalberex.Tests.Payment
         [Fact]
         public async Task Payment_calls_reach_their_backend_paths()
         {
-            var dataService = new RecordingDataService();
+            var dataService = new ScriptedDataService();
             var service = new PaymentService(dataService, null);
 
             await service.GetUserPromos((int)DomainUserRole.Driver);
@@ -84,32 +84,6 @@ namespace Dalberex.Tests.Payment
             Assert.Equal(3, percentage.NumberOfDaysLeft);
             Assert.Equal("Get 2 days free", freeDays.FirstRewardString + freeDays.SecondRewardString + freeDays.ThirdRewardString);
             Assert.Equal(0, freeDays.NumberOfDaysLeft);
-        }
-
-        private sealed class RecordingDataService : IDataService
-        {
-            public List<string> Calls { get; } = new List<string>();
-
-            public Task<BaseResponse<T>> Get<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                bool cache = true, DataSource dataSource = DataSource.Auto, List<int> allowedStatusCodes = null) => Record<T>("GET", serviceName, actionName);
-
-            public Task<BaseResponse<T>> Post<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> expectedResponses = null) => Record<T>("POST", serviceName, actionName);
-
-            public Task<BaseResponse<T>> Put<T>(string serviceName, string actionName, object body = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("PUT", serviceName, actionName);
-
-            public Task<BaseResponse<T>> Delete<T>(string serviceName, string actionName, object parameters = null, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("DELETE", serviceName, actionName);
-
-            public Task<BaseResponse<T>> PostForm<T>(string serviceName, string actionName, object form, Dictionary<string, string> headers = null,
-                List<int> allowedStatusCodes = null) => Record<T>("POSTFORM", serviceName, actionName);
-
-            private Task<BaseResponse<T>> Record<T>(string verb, string serviceName, string actionName)
-            {
-                Calls.Add($"{verb} {serviceName}/{actionName}");
-                return Task.FromResult(new BaseResponse<T>());
-            }
         }
     }
 }
