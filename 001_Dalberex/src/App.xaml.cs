@@ -755,6 +755,7 @@ namespace Dalberex
 
                         case "list-car":
                             route = "Vehicle_AddVehicleInfo";
+                            StateParameters.Add("AddVehicleInfoPageMode", Dalberex.Modules.Vehicle.ViewModels.AddVehicleInfoPageMode.New);
                             deepLinkType = DeepLinkingScreen.CarListing;
                             break;
 

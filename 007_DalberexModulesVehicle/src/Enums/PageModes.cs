@@ -72,7 +72,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
     public enum AddVehicleMode
     {
-        AddNewVehicle
+        AddNewVehicle,
+        EditVehicle
     }
 
     public enum AddVehicleSpecsFields

@@ -26,7 +26,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             RefreshVehiclesCommand = ReactiveCommand.CreateFromTask(LoadVehiclesAsync);
             SelectedVehicleCommand = ReactiveCommand.CreateFromTask<Models.MyVehicle.MyVehicle>(OpenVehicleAsync);
-            OpenAddVehicleCommand = ReactiveCommand.CreateFromTask(() => NavigationService.NavigateAsync($"Vehicle_{C.ADD_VEHICLE_INFO_KEY}"));
+            OpenAddVehicleCommand = ReactiveCommand.CreateFromTask(() => NavigationService.NavigateAsync($"Vehicle_{C.ADD_VEHICLE_INFO_KEY}", new NavigationParameters { { "AddVehicleInfoPageMode", AddVehicleInfoPageMode.New } }));
             OpenHowDalberexWorksCommand = ReactiveCommand.CreateFromTask(() => NavigationService.NavigateAsync("Dalberex_HowDalberexWorks"));
             OpenGetApprovedScreenCommand = ReactiveCommand.CreateFromTask(() => NavigationService.NavigateAsync("Identity_GetApproved"));
             OpenBrowsePageCommand = ReactiveCommand.CreateFromTask(() => NavigationService.NavigateAsync($"Vehicle_{C.BROWSE_VEHICLE_LIST_KEY}"));
@@ -110,6 +110,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 return;
             }
 
+            Core.FE.XAM.Utilities.Singleton<Core.FE.XAM.Managers.StateManager>.Instance.SetItem("MyVehicle", vehicle);
             await NavigationService.NavigateAsync($"Vehicle_{C.VEHICLE_DETAILS_KEY}", new NavigationParameters { { "VehicleCode", vehicle.VehicleCode } });
         }
     }

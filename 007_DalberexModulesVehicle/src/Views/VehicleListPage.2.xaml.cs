@@ -365,7 +365,7 @@ namespace Dalberex.Modules.Vehicle.Views
         /// </summary>
         private static ImageSource TranslateImage(string key)
         {
-            return (ImageSource)((IMarkupExtension)new CommonTranslateExtension { Text = key }).ProvideValue(null);
+            return (string)((IMarkupExtension)new CommonTranslateExtension { Text = key }).ProvideValue(null);
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Core.FE.XAM.ViewModels.Prism
             try
             {
                 NavigationMode mode = parameters?.GetNavigationMode() ?? NavigationMode.New;
-                if (mode == NavigationMode.New)
+                if (mode == NavigationMode.New && parameters?.TryGetValue("NavigationFromPush", out bool fromPush) == true && fromPush)
                 {
                     await OnNavigationFromPush(parameters);
                 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
+using System.Reflection;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -11,6 +13,7 @@ using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
 using Core.FE.XAM.ViewModels.Abstractions.Interfaces;
+using Core.FE.XAM.ViewModels.Prism;
 using Core.FE.XAM.ViewModels.Reactive;
 using Prism.Navigation;
 using Prism.Services;
@@ -126,6 +129,29 @@ namespace Dalberex.Tests.CoreFeXam
             Assert.Equal(new[] { "a1", "b2", "c2" }, merged);
         }
 
+        [Fact]
+        public void Only_a_push_navigation_goes_through_OnNavigationFromPush()
+        {
+            var viewModel = new PushAwareViewModel();
+
+            viewModel.OnNavigatedTo(NewNavigation());
+            viewModel.OnNavigatedTo(NewNavigation(("NavigationFromPush", true)));
+
+            Assert.Equal(new[] { "navigation", "push" }, viewModel.Calls);
+        }
+
+        private static NavigationParameters NewNavigation(params (string Key, object Value)[] pairs)
+        {
+            var parameters = new NavigationParameters();
+            foreach (var (key, value) in pairs)
+            {
+                parameters.Add(key, value);
+            }
+
+            typeof(NavigationParameters).GetProperty("Mode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(parameters, NavigationMode.New);
+            return parameters;
+        }
+
         private static string Token(DateTime expires) =>
             new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(issuer: "test", claims: null, notBefore: expires.AddHours(-2), expires: expires));
 
@@ -170,6 +196,27 @@ namespace Dalberex.Tests.CoreFeXam
 
                 Runs++;
                 Done.TrySetResult(true);
+            }
+        }
+
+        private sealed class PushAwareViewModel : PageViewModel
+        {
+            public PushAwareViewModel() : base(null, null)
+            {
+            }
+
+            public List<string> Calls { get; } = new List<string>();
+
+            public override Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
+            {
+                Calls.Add("navigation");
+                return Task.CompletedTask;
+            }
+
+            public override Task OnNavigationFromPush(INavigationParameters parameters)
+            {
+                Calls.Add("push");
+                return Task.CompletedTask;
             }
         }
 

@@ -5,7 +5,7 @@ namespace Dalberex.Tests.Jobs
     [Collection(JobsCollection.Name)]
     public sealed class OwnerJobTests : JobTest
     {
-        private static readonly object _vehicle = new { VehicleCode = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, ManufactureYear = 2022 };
+        private static readonly object _vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
 
         [Fact]
         public void J18_listing_a_car_starts_with_its_make()
@@ -32,21 +32,23 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J20_the_owner_opens_a_car_calendar_from_its_details()
         {
-            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/vehicle_details", _vehicle), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
             See("VehicleDetailsPage");
 
-            Phone.Tap("availability");
+            Phone.Tap("Edit");
+            Phone.Tap("Availability");
 
-            See("VehicleAvailabilityPage");
+            See("OwnerCalendarAvailabilityPage");
+            Assert.Contains("V-9", Sent("GET", "vehicle/vehicle_details").Path);
         }
 
         [Fact]
         public void J21_the_owner_accepts_a_booking_request()
         {
-            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { BookingCode = "B-9", VehicleCode = "V-9", DriverName = "Nour Driver" }), ("POST vehicle/booking/accept_booking", Ok));
+            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" } }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
             See("Earnings caps");
             Push("BK-SNT", new { booking_code = "B-9" });
             Phone.Answer("Check");

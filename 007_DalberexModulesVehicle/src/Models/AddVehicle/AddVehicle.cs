@@ -75,6 +75,11 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
             IsDelivery = vehicle?.IsDelivery ?? false;
             CarDeliveryDistance = (int?)vehicle?.CarDeliveryDistance;
             DeliveryRange = vehicle?.SelectedDeliveryRange;
+            AutoCareInspection = new AutoCareInspection
+            {
+                ImageCode = vehicle?.AutoCareInspection?.ImageCode,
+                InspectionDate = new Core.FE.XAM.Utilities.DateTimeHandler(vehicle?.AutoCareInspection?.InspectionDate).Value
+            };
         }
     }
 

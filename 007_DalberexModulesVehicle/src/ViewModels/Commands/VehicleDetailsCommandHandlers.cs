@@ -20,7 +20,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Commands
         protected override async Task DoHandle()
         {
             Singleton<StateManager>.Instance.SetItem("MyVehicle", Context.Vehicle);
-            await Context.NavigationService.NavigateAsync($"Vehicle_{C.EDIT_MY_VEHICLE_MENU_KEY}", new NavigationParameters { { "VehicleCode", Context.Vehicle?.VehicleCode } });
+            await Context.NavigationService.NavigateAsync($"Vehicle_{C.EDIT_MY_VEHICLE_MENU_KEY}", new NavigationParameters { { "VehicleCode", Context.Vehicle?.VehicleCode }, { "AddVehicleMode", AddVehicleMode.EditVehicle } });
         }
     }
 
