@@ -7,7 +7,7 @@ namespace Dalberex.Common.Models
         public bool IsDriversLicenseRequired { get; set; }
         public bool IsPaymentRequired { get; set; }
         public bool IsExtraDocumentsActionRequired { get; set; }
-        public bool IsDocumentsActionRequired { get; set; }
+        public bool IsDocumentsActionRequired => IsProfileImageRequired || IsIdentificationDocumentRequired || IsDriversLicenseRequired || IsPaymentRequired;
         public bool IsExtraAvailable { get; set; }
         public bool IsOwnerOptionalStepCompleted { get; set; }
         public bool IsUseroOptionalStepCompleted { get; set; }

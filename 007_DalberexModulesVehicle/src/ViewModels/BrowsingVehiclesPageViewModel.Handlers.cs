@@ -150,7 +150,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 IsIdentificationDocumentRequired = identification,
                 IsDriversLicenseRequired = drivingLicense,
                 IsPaymentRequired = payment,
-                IsDocumentsActionRequired = required.Any(x => x),
                 IsExtraAvailable = userSettings.IsExtraAvailable,
                 IsUseroOptionalStepCompleted = !required.Any(x => x),
                 IsOwnerOptionalStepCompleted = !userSettings.IsExtraAvailable,

@@ -12,17 +12,16 @@ using Image = Core.FE.XAM.Models.Image;
 
 namespace Core.FE.XAM.Converters
 {
-    public class InverseBoolConverter : IValueConverter, IMarkupExtension
+    public class InverseBoolConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool flag && flag);
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool flag && flag);
-
-        public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 
-    public class ReverseBoolConverter : InverseBoolConverter
+    public class ReverseBoolConverter : InverseBoolConverter, IMarkupExtension
     {
+        public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 
     public class IsNotNullOrEmptyBoolConverter : IValueConverter

@@ -350,6 +350,44 @@ namespace Dalberex.Host
             }
         }
 
+        private static bool Touch(View view)
+        {
+            var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            if (taps?.Count > 0)
+            {
+                foreach (var tap in taps)
+                {
+                    tap.SendTapped(view);
+                }
+
+                return true;
+            }
+
+            if (view != null && ScreenReader.TouchCommand(view) != null)
+            {
+                ScreenReader.TouchTap(view);
+                return true;
+            }
+
+            return false;
+        }
+
+        internal static View Cover(View view)
+        {
+            if (!(view.Parent is Grid grid))
+            {
+                return null;
+            }
+
+            bool Covers(View other) =>
+                Grid.GetRow(other) <= Grid.GetRow(view) && Grid.GetRow(view) < Grid.GetRow(other) + Grid.GetRowSpan(other)
+                && Grid.GetColumn(other) <= Grid.GetColumn(view) && Grid.GetColumn(view) < Grid.GetColumn(other) + Grid.GetColumnSpan(other);
+
+            return grid.Children.Skip(grid.Children.IndexOf(view) + 1)
+                .LastOrDefault(other => other.IsVisible && !other.InputTransparent && Covers(other)
+                    && (other.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || ScreenReader.TouchCommand(other) != null));
+        }
+
         private static ScreenTarget Find(ScreenReader reader, string text, Func<ScreenTarget, bool> filter)
         {
             var candidates = reader.Targets.Where(t => t.Layer == reader.TopLayer && filter(t)).ToList();
@@ -422,24 +460,9 @@ namespace Dalberex.Host
                         return;
                 }
 
-                if (element is View view)
+                if (element is View view && (Touch(view) || Touch(Cover(view))))
                 {
-                    var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
-                    if (taps.Count > 0)
-                    {
-                        foreach (var tap in taps)
-                        {
-                            tap.SendTapped(view);
-                        }
-
-                        return;
-                    }
-
-                    if (ScreenReader.TouchCommand(view) != null)
-                    {
-                        ScreenReader.TouchTap(view);
-                        return;
-                    }
+                    return;
                 }
 
                 if (element is Cell tappedCell && reader.Cells.TryGetValue(tappedCell, out var row))

@@ -225,7 +225,7 @@ namespace Dalberex.Host
             }
 
             AddNames(element);
-            var tap = IsTappable(element);
+            var tap = IsTappable(element) || element is View view && HostSession.Cover(view) != null;
             var mark = (tappable || tap) && _item == null ? " (tap)" : string.Empty;
             var disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : string.Empty;
             tappable |= tap;

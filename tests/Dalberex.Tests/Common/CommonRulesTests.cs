@@ -118,6 +118,13 @@ namespace Dalberex.Tests.Common
             Assert.Equal(3, dataService.CallsTo("identity/countries"));
         }
 
+        [Fact]
+        public void Documents_action_is_required_while_any_document_is()
+        {
+            Assert.False(new UserVerificationStatus { IsExtraAvailable = true }.IsDocumentsActionRequired);
+            Assert.True(new UserVerificationStatus { IsPaymentRequired = true }.IsDocumentsActionRequired);
+        }
+
         private sealed class MemoryStorage : IStorageManager
         {
             private readonly Dictionary<string, string> _items = new Dictionary<string, string>();

@@ -151,12 +151,12 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
-            Start(Driver);
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");
 
-            See("GetApprovedPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
             Assert.Empty(Phone.Errors);
         }
     }

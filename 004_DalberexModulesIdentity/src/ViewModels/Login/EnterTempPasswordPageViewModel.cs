@@ -31,7 +31,7 @@ using static Core.FE.XAM.Resources.AppResource;
 
 namespace Dalberex.Modules.Identity.ViewModels.Login
 {
-    public sealed class EnterTempPasswordPageViewModel : Core.FE.XAM.ViewModels.Reactive.ReactivePageViewModel
+    public sealed partial class EnterTempPasswordPageViewModel : Core.FE.XAM.ViewModels.Reactive.ReactivePageViewModel
     {
         #region Fields
 

@@ -18,7 +18,7 @@ using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Identity.ViewModels.Login
 {
-    public sealed class SendForgotPasswordPopUpViewModel : ReactivePageViewModel, IResultPageViewModel<(bool, UserCountry, string)?>
+    public sealed partial class SendForgotPasswordPopUpViewModel : ReactivePageViewModel, IResultPageViewModel<(bool, UserCountry, string)?>
     {
         private readonly IPopUpService _popUpService;
         private readonly IExceptionHandler _exceptionHandler;

@@ -19,7 +19,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile.Regions
     /// Region that writes the chosen role into the shared parameters object passed by the hosting
     /// page.
     /// </summary>
-    public class SetUserRoleRegionViewModel : ReactiveRegionViewModel
+    public partial class SetUserRoleRegionViewModel : ReactiveRegionViewModel
     {
         #region Services
 
