@@ -1,5 +1,8 @@
 using Core.FE.XAM.Modules;
+using Core.FE.XAM.Utilities;
 using Prism.Ioc;
+using ReactiveUI;
+using Splat;
 
 namespace Core.FE.XAM
 {
@@ -7,6 +10,7 @@ namespace Core.FE.XAM
     {
         public override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            Locator.CurrentMutable.RegisterConstant(new TapGestureCommandBinder(), typeof(ICreatesCommandBinding));
         }
     }
 }

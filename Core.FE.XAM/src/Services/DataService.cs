@@ -223,7 +223,7 @@ namespace Core.FE.XAM.Services
 
         private static string CacheKey(string key) => "DataService:" + key;
 
-        private static JsonSerializerSettings SerializerSettings => new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() };
+        private static JsonSerializerSettings SerializerSettings => new JsonSerializerSettings { ContractResolver = new PublicPropertiesContractResolver() };
 
         private static BaseResponse<T> Deserialize<T>(string json, HttpStatusCode statusCode)
         {
@@ -313,5 +313,11 @@ namespace Core.FE.XAM.Services
 
         private static string ToQueryString(object parameters) =>
             string.Join("&", ToPairs(parameters).Select(pair => Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value ?? string.Empty)));
+
+        private sealed class PublicPropertiesContractResolver : DefaultContractResolver
+        {
+            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization) =>
+                base.CreateProperties(type, type.IsDefined(typeof(JsonObjectAttribute), true) ? memberSerialization : MemberSerialization.OptOut);
+        }
     }
 }

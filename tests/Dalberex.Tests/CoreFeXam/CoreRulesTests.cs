@@ -101,6 +101,7 @@ namespace Dalberex.Tests.CoreFeXam
         [Fact]
         public void Non_parallel_commands_drive_is_busy()
         {
+            ReactiveUI.RxApp.MainThreadScheduler = System.Reactive.Concurrency.ImmediateScheduler.Instance;
             var viewModel = new SampleViewModel();
             Assert.False(viewModel.IsBusy);
             viewModel.Running.OnNext(true);

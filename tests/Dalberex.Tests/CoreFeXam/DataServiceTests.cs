@@ -101,6 +101,22 @@ namespace Dalberex.Tests.CoreFeXam
             Assert.Equal("2020", second.Data.Single());
         }
 
+        [Fact]
+        public async Task Reactive_models_are_read_and_sent_with_every_public_property()
+        {
+            _answers["POST /api/vehicle/edit"] = (200, "{\"successCode\":0,\"data\":{\"Code\":\"V-7\"}}");
+
+            BaseResponse<Car> response = await _dataService.Post<Car>("vehicle", "edit", new Car { Code = "V-8" });
+
+            Assert.Equal("V-7", response.Data.Code);
+            Assert.Contains("V-8", _lastBody);
+        }
+
+        public sealed class Car : ReactiveUI.ReactiveObject
+        {
+            public string Code { get; set; }
+        }
+
         private string _lastBody;
 
         private async Task Serve()

@@ -33,7 +33,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J12_a_shared_car_link_opens_its_details()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7", Images = new { } }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
@@ -45,7 +45,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J13_booking_a_car_starts_with_its_availability()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7", Images = new { } }), Answer("GET vehicle/high_seasons", new object[0]));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -151,7 +151,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
-            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { }));
+            Start(Driver);
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");

@@ -24,7 +24,7 @@ namespace Dalberex.Tests.Jobs
             See("OnBoardingPage");
             for (var slide = 0; slide < 6 && !Phone.Screen().Contains("button \"Login\""); slide++)
             {
-                Phone.Tap("NextButton");
+                Phone.Tap("Next");
             }
 
             Phone.Tap("GoToLoginButton");

@@ -21,7 +21,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J29_a_car_reviews_come_from_the_server()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7" }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7", Images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -60,24 +60,25 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J32_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
         {
-            Start(Driver);
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
             See("Trips non caps");
 
-            Phone.Link("https://dalberex.example/link?type=promo&code=SPRING");
+            Phone.Link("https://dalberex.example/link?type=promo&promo_code=SPRING");
 
-            See("DriverPromotionsAndGiftsPage");
+            See("DriverPromotionsAndGiftsPage", "SPRING");
         }
 
         [Fact]
         public void J33_the_help_centre_offers_the_user_trips()
         {
-            Start(Driver, Answer("POST vehicle/trip/driver_trips", new object[0]));
+            Start(Driver);
             See("Trips non caps");
 
             Phone.Tap("More non caps");
-            Phone.Tap("ContactUsButton");
+            Phone.Tap("Faq");
+            Phone.Tap("Still need help contact us");
 
-            See("HelpCenterPage");
+            See("HelpCenterPage", "One of my trips");
             Assert.Empty(Phone.Errors);
         }
 

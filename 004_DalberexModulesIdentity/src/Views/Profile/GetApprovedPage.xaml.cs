@@ -34,36 +34,39 @@ namespace Dalberex.Modules.Identity.Views.Profile {
             // block, so a tap on either opens the same page. Every binding is disposed with the
             // activation, so leaving the page drops the links and coming back rebinds them.
             this.WhenActivated ( disposables => {
-                this.BindCommand ( ViewModel , vm => vm.GoToProfileEditPageCommand , v => v.GoToProfileEditPageButton.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToProfileEditPageCommand , v => v.GoToProfileEditPageButton )
                     .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToProfileEditPageCommand , v => v.GoToProfileEditPageImage.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToProfileEditPageCommand , v => v.GoToProfileEditPageImage )
                     .DisposeWith ( disposables );
 
-                // An Image or StackLayout has no Command property, so each command goes to the
-                // TapGestureRecognizer that CreateStepImage and CreateStepButton attach.
-                this.BindCommand ( ViewModel , vm => vm.GoToVerifyAccountPageCommand , v => v.GoToVerifyAccountPageImage.GestureRecognizers[0] )
+                // BindCommand on an Image or StackLayout relies on ReactiveUI finding a way to
+                // invoke the command from a control that has no Command property. The
+                // TapGestureRecognizer that CreateStepImage and CreateStepButton attach also binds
+                // the command through BindingContext, so a tap can reach the command by both
+                // paths.
+                this.BindCommand ( ViewModel , vm => vm.GoToVerifyAccountPageCommand , v => v.GoToVerifyAccountPageImage )
                     .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToVerifyAccountPageCommand , v => v.GoToVerifyAccountPageButton.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToVerifyAccountPageCommand , v => v.GoToVerifyAccountPageButton )
                             .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToDrivingLicensePageCommand , v => v.GoToDrivingLicensePageImage.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToDrivingLicensePageCommand , v => v.GoToDrivingLicensePageImage )
                             .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToDrivingLicensePageCommand , v => v.GoToDrivingLicensePageButton.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToDrivingLicensePageCommand , v => v.GoToDrivingLicensePageButton )
                             .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToPreferredPaymentMethodPageCommand , v => v.GoToPreferredPaymentMethodPageImage.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToPreferredPaymentMethodPageCommand , v => v.GoToPreferredPaymentMethodPageImage )
                     .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToPreferredPaymentMethodPageCommand , v => v.GoToPreferredPaymentMethodPageButton.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToPreferredPaymentMethodPageCommand , v => v.GoToPreferredPaymentMethodPageButton )
                             .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToExtraInfoPageCommand , v => v.GoToExtraInfoPageImage.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToExtraInfoPageCommand , v => v.GoToExtraInfoPageImage )
                     .DisposeWith ( disposables );
 
-                this.BindCommand ( ViewModel , vm => vm.GoToExtraInfoPageCommand , v => v.GoToExtraInfoPageButton.GestureRecognizers[0] )
+                this.BindCommand ( ViewModel , vm => vm.GoToExtraInfoPageCommand , v => v.GoToExtraInfoPageButton )
                             .DisposeWith ( disposables );
             });
         }

@@ -8,13 +8,11 @@ using Dalberex.Modules.Vehicle.Models.Features;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.Specs.Accessories;
 using Dalberex.Modules.Vehicle.Models.Specs.Features;
-using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
 {
-    [JsonObject(MemberSerialization.OptOut)]
     public class BrowseVehicleDetails : ReactiveObject
     {
         [Reactive] public string VehicleCode { get; set; }
