@@ -27,7 +27,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         {
             this.SetParameters(parameters);
 
-            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 // Overlays start without being awaited, so they are shown while the search and
                 // list reloads run. They are awaited at the end, so the method does not finish
@@ -42,7 +42,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 
                 await retVal;
             }
-            else if (parameters.GetNavigationMode() == NavigationMode.New)
+            else if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
                 // Each flag records whether one navigation parameter changed the search. The list
                 // is reloaded once at the end if any flag is set.

@@ -41,6 +41,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
         [Reactive] public int UpperBoundTripDurationForBonusInDays { get; set; }
 
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            {
+                Initialize(parameters);
+            }
+        }
+
         public void OnResume()
         {
             if (IsActive)

@@ -21,7 +21,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J29_a_car_reviews_come_from_the_server()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-7", Images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");

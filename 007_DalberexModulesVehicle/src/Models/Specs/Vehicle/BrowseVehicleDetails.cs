@@ -8,11 +8,14 @@ using Dalberex.Modules.Vehicle.Models.Features;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.Specs.Accessories;
 using Dalberex.Modules.Vehicle.Models.Specs.Features;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
 {
+    [JsonObject(MemberSerialization.OptOut, NamingStrategyType = typeof(SnakeCaseNamingStrategy))]
     public class BrowseVehicleDetails : ReactiveObject
     {
         [Reactive] public string VehicleCode { get; set; }
