@@ -44,7 +44,7 @@ namespace Dalberex.Modules.Vehicle
         public static void TrackStartTrip(object invoice)
         {
             Segment.Analytics.Client?.Track(null, "Trip Started",
-                new Dictionary<string, object> { { "Invoice", invoice?.ToString() } }, null);
+                new Dictionary<string, object> { { "Invoice", invoice?.ToString() } }, Dalberex.Common.Settings.Settings.SegmentContext);
         }
     }
 }

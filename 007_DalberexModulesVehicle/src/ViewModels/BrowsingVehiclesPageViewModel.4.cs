@@ -39,6 +39,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 await this.SetDeepLinkSearchFromStorageIfAvailable();
                 await this.RefreshCurrentLocationCommand.Execute().GetAwaiter();
                 await this.RefreshVehiclesCommand.Execute().GetAwaiter();
+                await this.CheckOngoingTripCommand.Execute().GetAwaiter();
                 
                 await retVal;
             }

@@ -88,6 +88,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
         private async Task<bool> ExecuteCheckOngoingTripCommand()
         {
+            UserRole ??= (await _userSettingsManager.GetSettings()).UserRole;
             if (IsGuestRole)
             {
                 return false;

@@ -97,18 +97,23 @@ namespace Dalberex.Tests.Jobs
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
         }
 
-        [Fact(Skip = "Not yet: the accident report opens from OnGoingTripPage, which nothing opens yet")]
+        [Fact]
         public void J17_the_driver_reports_an_accident_from_the_trip()
         {
-            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7" }), Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }));
+            var trip = new { trip_code = "T-7", trip_status = 3, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]));
             See("Trips non caps");
-            Push("BR-CNF-D", new { trip_code = "T-7" });
-            Phone.Answer(Phone.Dialogs[0].Choices[0]);
-            See("TripDetailsPage");
+            Phone.Tap("Trips non caps");
+            Phone.Tap("UpcomingTripsButton");
+            See("Omar Owner");
+            Phone.Tap("Omar Owner");
+            See("OnGoingTripPage");
 
-            Phone.Tap("accident");
+            Phone.Tap("ReportAccidentButton");
 
             See("DriverReportAccidentPage");
+            Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
         }
 
         [Fact]

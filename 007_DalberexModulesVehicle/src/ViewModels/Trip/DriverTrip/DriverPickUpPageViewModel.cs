@@ -1466,10 +1466,8 @@ public sealed partial class DriverPickUpPageViewModel : ReactivePageViewModel
                 {"Revenue", commissionRevenue}
             }.Flatten());
         
-        // The absolute path starting with "/" replaces the navigation stack, so going back does
-        // not return to this page.
         await NavigationService.NavigateAsync(
-            "/NavigationPage/Trip_PickUpSuccessful",
+            "Trip_PickUpSuccessful",
             new NavigationParameters
             {
                 {nameof(TripDetails), TripDetails},

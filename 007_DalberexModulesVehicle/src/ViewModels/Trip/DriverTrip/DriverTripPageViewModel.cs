@@ -194,7 +194,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
         {
             if (selectedTrip != null)
             {
-                await NavigationService.NavigateAsync("Trip_TripDetails", new NavigationParameters { { "TripDetails", selectedTrip } });
+                await (selectedTrip.TripStatus == (int)TripStatus.Ongoing
+                    ? NavigationService.NavigateAsync(C.ONGOING_TRIP_PAGE, new NavigationParameters { { "Trip", _tripsCache.Lookup(selectedTrip.TripCode).Value } })
+                    : NavigationService.NavigateAsync("Trip_TripDetails", new NavigationParameters { { "TripDetails", selectedTrip } }));
             }
         }
     }

@@ -8,11 +8,21 @@ using Dalberex.Common.Models.Profile;
 using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
+using Prism.Navigation;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 {
     public sealed partial class TripDetailsPageViewModel
     {
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            {
+                Initialize(parameters);
+            }
+        }
+
         private IObservable<MyPaymentMethods> CreateUserPaymentMethodObservables() => Load(() => _creditCardService.GetMyPaymentMethods(), nameof(MyPaymentMethods));
 
         private IObservable<DriverTripDetails> CreateTripDetailsObservable(string tripCode) => Load(() => _tripService.DriverTripDetails(tripCode), tripCode);

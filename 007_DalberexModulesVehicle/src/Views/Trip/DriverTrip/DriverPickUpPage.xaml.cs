@@ -9,6 +9,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         {
             // Loads the XAML layout; named elements stay null until this runs.
             InitializeComponent();
+            BindInspectionData();
         }
     }
 }

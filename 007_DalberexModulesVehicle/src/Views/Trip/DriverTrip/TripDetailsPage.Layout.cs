@@ -31,7 +31,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         private readonly CarouselView ExteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
         private readonly TapGestureRecognizer InteriorAtCompleteTapGesture = new TapGestureRecognizer();
         private readonly CarouselView InteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
-        private readonly Button MainButton = new Button();
+        private readonly Button MainButton = new Button { StyleId = nameof(MainButton) };
         private readonly TapGestureRecognizer ContactUsTapGesture = new TapGestureRecognizer();
         private IndicatorView IndicatorView;
         private Label OpenVehicleDetailsNameButton;
