@@ -733,7 +733,7 @@ namespace Dalberex
                             break;
                         case "add-criminal-record":
                             route = "Payment_PreferredPaymentMethod";
-                            deepLinkType = DeepLinkingScreen.AddCriminalRecord;
+                            deepLinkType = DeepLinkingScreen.AddSupportingDocument;
                             break;
                         case "add-driver-license":
                             route = "Identity_DrivingLicense";

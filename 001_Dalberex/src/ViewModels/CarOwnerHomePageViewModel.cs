@@ -100,35 +100,36 @@ namespace Dalberex.ViewModels
                 {
                     // The car owner home opens nothing for these screens. The uri stays null, so
                     // the stored link is kept rather than cleared.
-                    case DeepLinkingScreen.GetApproved:
-                    case DeepLinkingScreen.PreferredPaymentMethod:
-                    case DeepLinkingScreen.DrivingLicense:
+                    case DeepLinkingScreen.GetVerified:
+                    case DeepLinkingScreen.AddSupportingDocument:
+                    case DeepLinkingScreen.AddDriverLicense:
                     case DeepLinkingScreen.Wallet:
-                    case DeepLinkingScreen.RentACar:
+                    case DeepLinkingScreen.ViewCar:
+                    case DeepLinkingScreen.Search:
                         {
                             break;
                         }
-                    case DeepLinkingScreen.DriverReferralCode:
+                    case DeepLinkingScreen.ReferralCodeViewing:
                         {
                             uri = "Payment_DriverReferralCode";
                             break;
                         }
-                    case DeepLinkingScreen.DriverPromotionsAndGifts:
+                    case DeepLinkingScreen.PromoCode:
                         {
                             uri = "Payment_DriverPromotionsAndGifts";
                             break;
                         }
-                    case DeepLinkingScreen.VerifyAccount:
+                    case DeepLinkingScreen.AddNationalId:
                         {
                             uri = "Identity_VerifyAccount";
                             break;
                         }
-                    case DeepLinkingScreen.ImageAndEmail:
+                    case DeepLinkingScreen.AddProfilePicture:
                         {
                             uri = "Identity_ImageAndEmail";
                             break;
                         }
-                    case DeepLinkingScreen.AddVehicleInfo:
+                    case DeepLinkingScreen.CarListing:
                         {
                             uri = "Vehicle_AddVehicleInfo";
                             break;
@@ -163,6 +164,13 @@ namespace Dalberex.ViewModels
                         {
                             uri = "Dalberex_TermsAndConditionsAggregate";
                             deepLinkData.Add("DeepLinkType", DeepLinkingScreen.InsurancePolicy);
+                            break;
+                        }
+                    case DeepLinkingScreen.OwnerSupp:
+                    case DeepLinkingScreen.DriverSupp:
+                        {
+                            uri = "Dalberex_TermsAndConditionsAggregate";
+                            deepLinkData.Add("DeepLinkType", deepLinkingScreen);
                             break;
                         }
                     // A stored value outside the enum makes the command fail, and the exception

@@ -101,48 +101,48 @@ namespace Dalberex.ViewModels
                     // The driver home opens nothing for these two screens. The uri stays null, so
                     // the stored link is kept for another screen to handle.
                     case DeepLinkingScreen.Wallet:
-                    case DeepLinkingScreen.AddVehicleInfo:
+                    case DeepLinkingScreen.CarListing:
                         {
                             break;
                         }
-                    case DeepLinkingScreen.DriverReferralCode:
+                    case DeepLinkingScreen.ReferralCodeViewing:
                         {
                             uri = "Payment_DriverReferralCode";
                             break;
                         }
-                    case DeepLinkingScreen.DriverPromotionsAndGifts:
+                    case DeepLinkingScreen.PromoCode:
                         {
                             uri = "Payment_DriverPromotionsAndGifts";
                             break;
                         }
-                    case DeepLinkingScreen.GetApproved:
+                    case DeepLinkingScreen.GetVerified:
                         {
                             uri = "Identity_GetApproved";
                             break;
                         }
-                    case DeepLinkingScreen.VerifyAccount:
+                    case DeepLinkingScreen.AddNationalId:
                         {
                             uri = "Identity_VerifyAccount";
                             break;
                         }
-                    case DeepLinkingScreen.PreferredPaymentMethod:
+                    case DeepLinkingScreen.AddSupportingDocument:
                         {
                             uri = "Payment_PreferredPaymentMethod";
                             break;
                         }
-                    case DeepLinkingScreen.DrivingLicense:
+                    case DeepLinkingScreen.AddDriverLicense:
                         {
                             uri = "Identity_DrivingLicense";
                             break;
                         }
-                    case DeepLinkingScreen.ImageAndEmail:
+                    case DeepLinkingScreen.AddProfilePicture:
                         {
                             uri = "Identity_ImageAndEmail";
                             break;
                         }
                     // The vehicle details page serves more than one purpose, so the mode is passed
                     // explicitly. If the stored data already holds this key, Add throws.
-                    case DeepLinkingScreen.RentACar:
+                    case DeepLinkingScreen.ViewCar:
                         {
                             uri = "Vehicle_BrowseVehicleDetails";
                             deepLinkData.Add("BrowseVehicleDetailsMode", Dalberex.Modules.Vehicle.Enums.BrowseVehicleDetailsMode.FromBrowseMode);
@@ -178,6 +178,19 @@ namespace Dalberex.ViewModels
                         {
                             uri = "Dalberex_TermsAndConditionsAggregate";
                             deepLinkData.Add("DeepLinkType", DeepLinkingScreen.InsurancePolicy);
+                            break;
+                        }
+                    case DeepLinkingScreen.OwnerSupp:
+                    case DeepLinkingScreen.DriverSupp:
+                        {
+                            uri = "Dalberex_TermsAndConditionsAggregate";
+                            deepLinkData.Add("DeepLinkType", deepLinkingScreen);
+                            break;
+                        }
+                    case DeepLinkingScreen.Search:
+                        {
+                            uri = "Vehicle_BrowseVehicle";
+                            deepLinkData.Add("BrowseVehicleListPages", Dalberex.Modules.Vehicle.Enums.BrowseVehicleListPages.DeepLink);
                             break;
                         }
                     // A stored value outside the enum makes the command fail, and the exception

@@ -112,7 +112,7 @@ namespace Dalberex.Common.Controls
         public static readonly BindableProperty TapCommandProperty =
             BindableProperty.Create(
                 nameof(TapCommand),
-                typeof(DelegateCommand),
+                typeof(System.Windows.Input.ICommand),
                 typeof(ImageRichLabel),
                 null,
                 BindingMode.Default);
@@ -190,9 +190,9 @@ namespace Dalberex.Common.Controls
             set => SetValue(TextProperty, value);
         }
 
-        public DelegateCommand TapCommand
+        public System.Windows.Input.ICommand TapCommand
         {
-            get => (DelegateCommand) GetValue(TapCommandProperty);
+            get => (System.Windows.Input.ICommand) GetValue(TapCommandProperty);
             set => SetValue(TapCommandProperty, value);
         }
 

@@ -35,7 +35,7 @@ namespace Dalberex.Common.Models
         public VerificationStatus DrivingLicenseStatus { get; set; }
         public VerificationStatus SupportingDocumentStatus { get; set; }
         public bool IsFirstTime { get; set; } = true;
-        public bool IsLoggedIn { get; set; }
+        public bool IsLoggedIn => !string.IsNullOrEmpty(UserId);
         public bool IsIdentificationSubmitted { get; set; }
         public bool IsIdentificationVerified { get; set; }
         public bool IsDriverLicenseSubmitted { get; set; }

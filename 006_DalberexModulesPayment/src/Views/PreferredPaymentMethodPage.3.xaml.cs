@@ -149,9 +149,9 @@ namespace Dalberex.Modules.Payment.Views
             removeLabel.SetBinding(TouchEffect.CommandProperty, new Binding(
                 "RemoveCreditCardCommand",
                 source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(PreferredPaymentMethodPageViewModel))));
-            // Passes the whole card item as the parameter, so the command gets the card to remove
-            // and not just its name.
-            removeLabel.SetBinding(TouchEffect.CommandParameterProperty, new Binding("."));
+            // Passes the card's lookup as the parameter, so the command gets the card's code to
+            // remove.
+            removeLabel.SetBinding(TouchEffect.CommandParameterProperty, new Binding("Data"));
             // The tap goes through TouchEffect rather than a gesture recognizer, and this turns on
             // the platform press feedback for the label.
             removeLabel.SetValue(TouchEffect.NativeAnimationProperty, true);

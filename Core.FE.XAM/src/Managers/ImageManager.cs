@@ -17,7 +17,7 @@ namespace Core.FE.XAM.Managers
         public static ImageSource GetImageSource(string codeOrUrl, string placeholder = null, ImageSize size = ImageSize.Original)
         {
             Uri uri = GetImageUri(codeOrUrl, size);
-            return uri != null ? ImageSource.FromUri(uri) : ImageSource.FromFile(placeholder ?? DefaultPlaceholder);
+            return uri != null ? ImageSource.FromUri(uri) : placeholder == null ? null : ImageSource.FromFile(placeholder);
         }
 
         public static ImageSource GetBlobImageSource(Image image, ImageSize size = ImageSize.Original)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -458,6 +459,9 @@ namespace Dalberex.Host
                     case Picker picker:
                         OpenPicker(picker);
                         return;
+                    case DatePicker datePicker:
+                        OpenDatePicker(datePicker);
+                        return;
                 }
 
                 if (element is View view && (Touch(view) || Touch(Cover(view))))
@@ -569,6 +573,25 @@ namespace Dalberex.Host
                 }
 
                 return answer == null || string.Equals(answer, "Cancel", StringComparison.OrdinalIgnoreCase);
+            }));
+        }
+
+        private void OpenDatePicker(DatePicker picker)
+        {
+            _dialogs.Add(new PendingDialog("date", null, picker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), new[] { "Cancel" }, answer =>
+            {
+                if (answer == null || string.Equals(answer, "Cancel", StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+
+                if (!DateTime.TryParseExact(answer, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+                {
+                    return false;
+                }
+
+                ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date);
+                return true;
             }));
         }
 

@@ -53,7 +53,7 @@ namespace Prism.Plugin.Popups
 
         protected override async Task GoBackInternal(INavigationParameters parameters, bool? useModalNavigation, bool animated)
         {
-            if (!(GetCurrentPage() is PopupPage popupPage) || !PopupNavigation.PopupStack.Contains(popupPage))
+            if (!(PopupNavigation.PopupStack.LastOrDefault() is PopupPage popupPage))
             {
                 await base.GoBackInternal(parameters, useModalNavigation, animated);
                 return;

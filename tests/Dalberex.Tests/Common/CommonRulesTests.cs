@@ -78,7 +78,6 @@ namespace Dalberex.Tests.Common
             var manager = new UserSettingsManager(storage);
             var settings = await manager.GetSettings();
             settings.UserId = "u-1";
-            settings.IsLoggedIn = true;
             settings.IsFirstTime = false;
             await manager.UpdateProfile(settings);
 

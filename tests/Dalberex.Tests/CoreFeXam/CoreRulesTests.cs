@@ -101,7 +101,6 @@ namespace Dalberex.Tests.CoreFeXam
         [Fact]
         public void Non_parallel_commands_drive_is_busy()
         {
-            ReactiveUI.RxApp.MainThreadScheduler = System.Reactive.Concurrency.ImmediateScheduler.Instance;
             var viewModel = new SampleViewModel();
             Assert.False(viewModel.IsBusy);
             viewModel.Running.OnNext(true);
@@ -128,6 +127,13 @@ namespace Dalberex.Tests.CoreFeXam
             var merged = CollectionHandler.UpdateMergedList(new[] { "a1", "b1" }, new[] { "b2", "c2" }, (old, item) => old[0] == item[0]);
 
             Assert.Equal(new[] { "a1", "b2", "c2" }, merged);
+        }
+
+        [Fact]
+        public void A_missing_image_has_a_source_only_when_a_placeholder_is_asked_for()
+        {
+            Assert.Null(ImageManager.GetImageSource((Image)null));
+            Assert.NotNull(ImageManager.GetImageSource((Image)null, "profile.png"));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reactive.Concurrency;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -14,6 +15,7 @@ using Dalberex.Host;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Ioc;
+using ReactiveUI;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -34,6 +36,7 @@ namespace Dalberex.Tests.Jobs
 
         private static readonly int _port = FreePort();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "dalberex-job-" + Guid.NewGuid().ToString("N"));
+        private readonly IScheduler _mainThreadScheduler = RxApp.MainThreadScheduler;
 
         protected static readonly object Ok = new { SuccessCode = 0, Data = true };
 
@@ -71,7 +74,7 @@ namespace Dalberex.Tests.Jobs
             if (user != null)
             {
                 var loggedIn = user != Guest;
-                Store(device, "preferences.json", "UserSettings", new { IsFirstTime = false, IsLoggedIn = loggedIn });
+                Store(device, "preferences.json", "UserSettings", new { IsFirstTime = false, UserId = loggedIn ? "u-1001" : null });
                 if (loggedIn)
                 {
                     Store(device, "securestorage.json", "UserSession", new { UserId = "u-1001", Token = Token(user), UserCountry = "EG" });
@@ -133,6 +136,7 @@ namespace Dalberex.Tests.Jobs
             }
             finally
             {
+                RxApp.MainThreadScheduler = _mainThreadScheduler;
                 Server?.Dispose();
                 try
                 {

@@ -381,7 +381,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             var model = new UpdateExtraInfoModel
             {
                 MaritalStatus = (int?)(userSettings.MaritalStatus ?? MaritalStatusType.NotMentioned),
-                ProfessionStatus = (int?)(userSettings.ProfessionStatus ?? ProfessionStatusType.NotMentioned),
+                ProfessionStatus = SelectedEmploymentStatusTypeIndex,
                 StudentInstitute = studentInstitute,
                 ProofOfStudyDocument = proofOfStudyDocument,
                 EmploymentJobTitle = jobTitle,
