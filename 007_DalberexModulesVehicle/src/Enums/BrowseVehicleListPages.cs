@@ -10,6 +10,6 @@ namespace Dalberex.Modules.Vehicle.Enums
         SearchPage = 2,
         OngoingTripPage = 3,
         DeepLink = 4,
-        BrowseMapPage = 5
+        BrowseMapPage = SearchPage
     }
 }

@@ -4,9 +4,11 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models.Booking;
+using Dalberex.Modules.Vehicle.Interfaces;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Prism.Navigation;
 using ReactiveUI;
@@ -14,7 +16,7 @@ using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Vehicle.ViewModels
 {
-    public sealed class FavoriteVehiclesPageViewModel : ReactivePageViewModel
+    public sealed class FavoriteVehiclesPageViewModel : ReactivePageViewModel, IToggleFavoriteCommander
     {
         private readonly IVehicleService _vehicleService;
 
@@ -25,6 +27,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             RefreshFavoriteVehiclesCommand = ReactiveCommand.CreateFromTask(LoadFavoriteVehiclesAsync);
             GoToVehiclesDetailsCommand = ReactiveCommand.CreateFromTask<VehicleSummary>(GoToVehicleDetailsAsync);
+            ToggleFavoriteCommand = ReactiveCommand.CreateFromTask<VehicleSummary>(ToggleFavoriteAsync);
 
             RefreshFavoriteVehiclesCommand.IsExecuting.Subscribe(executing => IsRefreshing = executing);
         }
@@ -38,6 +41,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         public ReactiveCommand<Unit, Unit> RefreshFavoriteVehiclesCommand { get; }
 
         public ReactiveCommand<VehicleSummary, Unit> GoToVehiclesDetailsCommand { get; }
+
+        public ICommand ToggleFavoriteCommand { get; }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
@@ -54,6 +59,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             }
 
             HasFavoriteVehicles = FavoriteVehicles.Count > 0;
+        }
+
+        private async Task ToggleFavoriteAsync(VehicleSummary vehicle)
+        {
+            var response = await _vehicleService.FavoriteUnfavorite(vehicle.Code);
+            if (response?.SuccessCode == 0 && !response.Data)
+            {
+                FavoriteVehicles.Remove(vehicle);
+                HasFavoriteVehicles = FavoriteVehicles.Count > 0;
+            }
         }
 
         private async Task GoToVehicleDetailsAsync(VehicleSummary vehicle)

@@ -143,7 +143,7 @@ namespace Core.FE.XAM.Utilities
         public static string FromTimeSpan(TimeSpan timeSpan) => timeSpan.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
 
         public static bool IsIntersected(DateTime firstStart, DateTime firstEnd, DateTime secondStart, DateTime secondEnd) =>
-            firstStart <= secondEnd && secondStart <= firstEnd;
+            firstStart < secondEnd && secondStart < firstEnd;
 
         public static IEnumerable<DateTime> RangeToListDateTime(DateTime from, DateTime to, DaysRangeType type = DaysRangeType.ZeroStart)
         {

@@ -117,7 +117,8 @@ namespace Dalberex.Tests.CoreFeXam
             var handler = new DateTimeHandler("2024-03-05T14:30:00", Core.FE.XAM.Enums.DateFormat.Iso, Core.FE.XAM.Enums.DateFormat.DateOnly);
             Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 0), handler.Date);
             Assert.Equal("2024-03-05", handler.Value);
-            Assert.True(DateTimeHandler.IsIntersected(new DateTime(2024, 1, 1), new DateTime(2024, 1, 5), new DateTime(2024, 1, 5), new DateTime(2024, 1, 9)));
+            Assert.False(DateTimeHandler.IsIntersected(new DateTime(2024, 1, 1), new DateTime(2024, 1, 5), new DateTime(2024, 1, 5), new DateTime(2024, 1, 9)));
+            Assert.True(DateTimeHandler.IsIntersected(new DateTime(2024, 1, 1), new DateTime(2024, 1, 5), new DateTime(2024, 1, 4), new DateTime(2024, 1, 9)));
             Assert.Equal(3, DateTimeHandler.GetDaysCount(new DateTime(2024, 1, 1), new DateTime(2024, 1, 4)));
         }
 

@@ -4,13 +4,18 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
+using Dalberex.Common.Events;
+using Dalberex.Common.Events.Models;
 using Dalberex.Modules.Vehicle.Events;
+using Dalberex.Modules.Vehicle.Interfaces;
+using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Prism.Events;
@@ -20,10 +25,11 @@ using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
 {
-    public sealed class BrowseVehicleDetailsPageViewModel : ReactivePageViewModel
+    public sealed class BrowseVehicleDetailsPageViewModel : ReactivePageViewModel, IToggleFavoriteCommander
     {
         private readonly IVehicleService _vehicleService;
         private readonly IEventAggregator _eventAggregator;
+        private BrowseVehicleDetails _vehicleDetails;
 
         public BrowseVehicleDetailsPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
             IVehicleService vehicleService, IEventAggregator eventAggregator)
@@ -42,6 +48,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             ShowMapDialogCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteShowMapDialogCommand, hasVehicle, Exceptions);
             ShowOtherFeaturesCommand = ReactiveCommand.Create(() => { IsOtherFeaturesVisible = !IsOtherFeaturesVisible; }, hasVehicle);
             ViewItemsDetailsCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteViewItemsDetailsCommand, hasVehicle, Exceptions);
+            ToggleFavoriteCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteToggleFavoriteCommand, hasVehicle, Exceptions);
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
             RegisterNonParallelCommands(BookCarCommand.IsExecuting, OpenOwnerProfileCommand.IsExecuting, OpenReviewsPageCommand.IsExecuting,
@@ -64,6 +71,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
 
         public ReactiveCommand<Unit, Unit> ViewItemsDetailsCommand { get; }
 
+        public ICommand ToggleFavoriteCommand { get; }
+
         public override async Task InitializeAsync(INavigationParameters parameters)
         {
             var vehicleCode = parameters?.GetValue<string>("VehicleCode");
@@ -81,6 +90,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                     return;
                 }
 
+                _vehicleDetails = response.Data;
                 VehicleDetail = new BrowseVehicleDetail(response.Data);
                 Title = VehicleDetail.Type;
                 Singleton<StateManager>.Instance.SetItem("BrowseVehicleDetails", response.Data);
@@ -93,7 +103,17 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
         }
 
         private Task ExecuteBookCarCommand() =>
-            NavigationService.NavigateAsync($"Booking_{C.BOOKING_AVAILABILITY_KEY}", new NavigationParameters { { "VehicleDetails", VehicleDetail } });
+            NavigationService.NavigateAsync($"Booking_{C.BOOKING_AVAILABILITY_KEY}", new NavigationParameters { { "VehicleDetails", _vehicleDetails } });
+
+        private async Task ExecuteToggleFavoriteCommand()
+        {
+            var response = await _vehicleService.ToggleUserFavoriteCar(VehicleDetail.VehicleCode);
+            if (response?.SuccessCode == 0)
+            {
+                VehicleDetail.IsFavorite = response.Data;
+                _eventAggregator.GetEvent<FavoriteStatusForVehicleChangedEvent>().Publish(new FavoriteVehicleStatus(VehicleDetail.VehicleCode, response.Data));
+            }
+        }
 
         private Task ExecuteShowMapDialogCommand()
         {

@@ -115,6 +115,9 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             };
             vehicleDetailsContent.SetBinding(IsVisibleProperty, nameof(BrowseFiltersPageViewModel.IsVehicleDetailsOpen));
 
+            var applyButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.applyUpperHeader };
+            applyButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.ApplyFilterCommand));
+
             // Child order is the on-screen order. The scroll view keeps expanded sections
             // reachable when they exceed the screen height.
             Content = new ScrollView
@@ -127,7 +130,8 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
                         sortLayout,
                         pricingContent,
                         locationContent,
-                        vehicleDetailsContent
+                        vehicleDetailsContent,
+                        applyButton
                     }
                 }
             };

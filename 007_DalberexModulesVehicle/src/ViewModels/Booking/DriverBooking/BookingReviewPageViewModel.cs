@@ -4,20 +4,24 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.Enums;
+using Core.FE.XAM.Managers;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Enums.Payment;
+using Dalberex.Common.Models.Address;
 using Dalberex.Common.Models.Booking;
 using Dalberex.Common.Models.Payment.BookingInvoice;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
+using Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Services.Booking;
 using Dalberex.Modules.Vehicle.Services.Payment;
 using Prism.Navigation;
+using Prism.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
@@ -27,13 +31,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
     {
         private readonly IBookingService _bookingService;
         private readonly IPaymentService _paymentService;
+        private readonly IPageDialogService _pageDialogService;
+        private BaseNormalBooking _bookingToBeExtended;
 
         public BookingReviewPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
-            IBookingService bookingService, IPaymentService paymentService)
+            IBookingService bookingService, IPaymentService paymentService, IPageDialogService pageDialogService)
             : base(navigationService, cultureManager)
         {
             _bookingService = bookingService;
             _paymentService = paymentService;
+            _pageDialogService = pageDialogService;
             Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
 
             ChangePickUpLocationCommand = ReactiveHelpers.CreateCommandFromTask(() => OpenDeliveryLocationAsync(CarDeliveryType.Pickup, PickupDeliveryLocation), NoCommandsIsExecuting, Exceptions);
@@ -101,6 +108,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 VehicleDetails = vehicleDetails;
                 StartDate = parameters.GetValue<DateTime>("StartDate");
                 EndDate = parameters.GetValue<DateTime>("EndDate");
+                _bookingToBeExtended = parameters.GetValue<object>("BookingToBeModified") as BaseNormalBooking;
                 CurrentPaymentText = PaymentMethod.ToString();
                 await RefreshInvoiceAsync();
             }
@@ -154,9 +162,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             var duration = Math.Max(1, (int)Math.Ceiling((EndDate - StartDate).TotalDays));
             var response = await _paymentService.GetExpectedBookingInvoiceDetails(VehicleDetails.VehicleCode, duration, StartDate.TimeOfDay,
                 PickupDeliveryLocation?.Distance, DropOffDeliveryLocation?.Distance,
-                new DateTimeHandler(StartDate, DateFormat.RFC_3501).Value, new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value, SelectedKmPackage);
+                new DateTimeHandler(StartDate, DateFormat.RFC_3501).Value, new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value, SelectedKmPackage, _bookingToBeExtended != null);
             ExpectedBookingInvoices = response?.Data;
-            InvoiceTitleValue = string.Format(AppResource.currencyPerDay, ExpectedBookingInvoices?.TotalPerDay);
+            InvoiceTitleValue = string.Format(AppResource.currencyPerDay, (Singleton<StateManager>.Instance.GetItem("Country") as Country)?.CurrencyName, ExpectedBookingInvoices?.TotalPerDay);
         }
 
         private Task OpenDeliveryLocationAsync(CarDeliveryType type, DeliveryLocation current) =>
@@ -181,6 +189,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
         private async Task ExecuteBookCommand()
         {
+            if (_bookingToBeExtended != null)
+            {
+                var extension = await _bookingService.ExtendBooking(new ExtendBookCommand
+                {
+                    BookingCode = _bookingToBeExtended.BookingCode,
+                    BookTo = new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value,
+                    KmPackageId = SelectedKmPackage?.PackageId
+                });
+                await ShowResultAsync(extension?.SuccessCode, extension?.Message);
+                return;
+            }
+
             var response = await _bookingService.BookCar(new BookCommand
             {
                 VehicleCode = VehicleDetails.VehicleCode,
@@ -193,9 +213,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 CardCode = CreditCardCode
             });
 
-            if (response?.Data != null)
+            await ShowResultAsync(response?.SuccessCode, response?.Message);
+        }
+
+        private async Task ShowResultAsync(int? successCode, string message)
+        {
+            if (successCode == 0)
             {
                 await NavigationService.NavigateAsync($"/NavigationPage/Dalberex_DriverHome?selectedTab=Vehicle_{C.DRIVER_TRIP_KEY}");
+            }
+            else if (successCode != null)
+            {
+                await _pageDialogService.DisplayAlertAsync(null, message, Core.FE.XAM.Resources.AppResource.ok);
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
@@ -14,6 +15,7 @@ using Prism.Navigation;
 using Prism.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Messages;
 using Core.FE.XAM.Models;
 using Core.FE.XAM.Resources;
@@ -46,6 +48,73 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         readonly ILocationService _locationService;
 
         readonly ReadOnlyObservableCollection<AddressDetail> _suggestedLocations;
+
+        public ChooseDeliveryLocationsPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
+            IPageDialogService pageDialogService, ILocationService locationService, IBookingService bookingService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _pageDialogService = pageDialogService;
+            _locationService = locationService;
+            _locationsCache = new SourceCache<AddressDetail, string>(address => address.PlaceId ?? string.Empty);
+            _locationsCache.Connect().ObserveOn(RxApp.MainThreadScheduler).Bind(out _suggestedLocations).Subscribe().DisposeWith(Disposal);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+
+            this.WhenAnyValue(vm => vm.LocationType)
+                .Select(type => type == CarDeliveryType.DropOff ? AppResource.dropOff : AppResource.choosePickupLocation)
+                .ToPropertyEx(this, vm => vm.PickupScreenTitle)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SuggestedLocations.Count)
+                .Select(count => count > 0)
+                .ToPropertyEx(this, vm => vm.HasSuggestedLocations)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SelectedLocation)
+                .Select(location => location != null)
+                .ToPropertyEx(this, vm => vm.IsSearchLocationSelected)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SearchLocation)
+                .ToPropertyEx(this, vm => vm.EditableAddress)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SelectedLocation, vm => vm.VehicleCode)
+                .SelectMany(async changed => changed.Item1?.GpsArea?.Center?.IsValid == true && changed.Item2 != null
+                    ? (await bookingService.CalculateEarningsForDistance(changed.Item2, changed.Item1.GpsArea.Center.Lat.Value, changed.Item1.GpsArea.Center.Lon.Value))?.Data
+                    : null)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .ToPropertyEx(this, vm => vm.SelectedDistanceAndEarnings)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SelectedDistanceAndEarnings)
+                .Select(earnings => earnings?.Earnings?.ToString("0.##"))
+                .ToPropertyEx(this, vm => vm.DeliveryPrice)
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SelectedDistanceAndEarnings)
+                .Select(earnings => earnings != null)
+                .ToPropertyEx(this, vm => vm.IsDeliveryEnabled)
+                .DisposeWith(Disposal);
+
+            UpdateSuggestedLocationsCommand = ReactiveCommand.CreateFromTask<string, IEnumerable<AddressDetail>>(ExecuteUpdateSuggestedLocationsCommand);
+            UpdateSuggestedLocationsCommand.ThrownExceptions.Subscribe(Exceptions).DisposeWith(Disposal);
+            UpdateSuggestedLocationsCommand
+                .Subscribe(locations => _locationsCache.Edit(cache =>
+                {
+                    cache.Clear();
+                    cache.AddOrUpdate(locations);
+                }))
+                .DisposeWith(Disposal);
+            this.WhenAnyValue(vm => vm.SearchLocation)
+                .Skip(1)
+                .InvokeCommand(UpdateSuggestedLocationsCommand)
+                .DisposeWith(Disposal);
+
+            SetLocationCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteSetLocationCommand,
+                NoCommandsIsExecuting.CombineLatest(this.WhenAnyValue(vm => vm.IsDeliveryEnabled)).Select(ReactiveHelpers.CanExecuteCombiner), Exceptions);
+            UseCurrentLocationCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteUseCurrentLocationCommand, NoCommandsIsExecuting, Exceptions);
+            AddressSelectedCommand = ReactiveHelpers.CreateCommandFromTask<AddressDetail>(ExecuteAddressSelectedCommand, NoCommandsIsExecuting, Exceptions);
+            MapSpanSelectedCommand = ReactiveHelpers.CreateCommandFromTask<Plugin.Geolocator.Abstractions.Position>(ExecuteMapSpanSelectedCommand, Observable.Return(true), Exceptions);
+            XCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteXCommand, NoCommandsIsExecuting, Exceptions);
+
+            SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
+            RegisterNonParallelCommands(SetLocationCommand.IsExecuting, UseCurrentLocationCommand.IsExecuting, AddressSelectedCommand.IsExecuting, XCommand.IsExecuting);
+        }
 
 
         [Reactive]

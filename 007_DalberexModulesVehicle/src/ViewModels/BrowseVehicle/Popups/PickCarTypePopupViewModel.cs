@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Pages.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models.VehicleLookupsModels;
@@ -33,6 +36,25 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
         private readonly List<CheckedModel>      vehicleTypesOptionsHelper;
         private          List<VehicleType>       allVehicleTypesHelper;
         private          ObservableAsPropertyHelper<List<CheckedModel>> vehicleTypesOptionsHelper1;
+
+        public PickCarTypePopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _cultureManager = cultureManager;
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            _selectedVehicleTypesSource = new SourceList<VehicleType>();
+            vehicleTypesOptionsHelper1 = this.WhenAnyValue(vm => vm.AllVehicleTypes)
+                .Select(TransformAllVehicleTypesToOptions)
+                .ToProperty(this, nameof(VehicleTypesOptions));
+            _selectedVehicleTypesSource.Connect()
+                .Where(_ => AllVehicleTypes != null)
+                .Subscribe(OnSelectedVehicleTypesChanged)
+                .DisposeWith(Disposal);
+            ChangeSelectedVehicleTypeCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedVehicleTypeCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
         #endregion
 

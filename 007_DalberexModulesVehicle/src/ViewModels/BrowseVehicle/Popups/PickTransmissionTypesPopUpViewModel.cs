@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.ViewModels.Reactive;
@@ -26,6 +27,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
     {
         private readonly IExceptionHandler _exceptionHandler;
         private readonly IPopUpService _popUpService;
+
+        public PickTransmissionTypesPopUpViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            ChangeTransmissionSelectionCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedPriceDisplayCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
 
         [Reactive]

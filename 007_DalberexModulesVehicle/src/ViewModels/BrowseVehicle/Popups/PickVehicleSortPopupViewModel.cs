@@ -1,4 +1,6 @@
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Pages.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Services.Abstractions.Interfaces;
@@ -12,6 +14,7 @@ using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Threading.Tasks;
 
 
@@ -25,6 +28,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
     {
         private readonly IExceptionHandler _exceptionHandler;
         private readonly IPopUpService _popUpService;
+
+        public PickVehicleSortPopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            ChangeSelectedSortByCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedSortByCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
         [Reactive]
         public VehicleSortBy? SelectedSortBy { get; set; }
