@@ -51,7 +51,7 @@ namespace Dalberex.Modules.Vehicle
         public const string REPAIR_CENTERS_KEY = "RepairCenters";
         public const string DRIVER_VIEW_SELF = "DriverViewSelf";
         public const string RENTERS_INFORMATION_KEY = "RentersInfo";
-        public const string DROP_OFF_INSTRUCTIONS_PAGE_KEY = "DropOffInstructionsPage";
+        public const string DROP_OFF_INSTRUCTIONS_PAGE_KEY = "DropOffInstructions";
         public const string PICKUP_INSTRUCTIONS_PAGE_KEY = "PickupInstructionsPage";
         public const string DRIVER_DROP_OFF_INSTRUCTIONS_KEY = "DriverDropOffInstructionsPage";
         public const string EDIT_MY_VEHICLE_MENU_KEY = "EditMyVehicleMenu";

@@ -2,9 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.Managers.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
@@ -19,10 +21,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels
     {
         private readonly IVehicleService _vehicleService;
 
-        public VehicleListPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IVehicleService vehicleService)
+        public VehicleListPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IVehicleService vehicleService, IExceptionHandler exceptionHandler)
             : base(navigationService, cultureManager)
         {
             _vehicleService = vehicleService;
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
 
             RefreshVehiclesCommand = ReactiveCommand.CreateFromTask(LoadVehiclesAsync);
             SelectedVehicleCommand = ReactiveCommand.CreateFromTask<Models.MyVehicle.MyVehicle>(OpenVehicleAsync);
@@ -36,6 +39,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             DismissTripsPendingOverlayCommand = ReactiveCommand.Create(() => { IsTripsPendingOverlayVisible = false; });
 
             RefreshVehiclesCommand.IsExecuting.Subscribe(executing => IsVehiclesListRefreshing = executing);
+            RefreshVehiclesCommand.ThrownExceptions.Subscribe(Exceptions);
             this.WhenAnyValue(vm => vm.VerifyingPercentage).Subscribe(percentage => PercentageString = $"{percentage}%");
         }
 

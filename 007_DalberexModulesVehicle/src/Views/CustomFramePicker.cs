@@ -30,7 +30,7 @@ namespace Dalberex.Modules.Vehicle.Views
         public static readonly BindableProperty ArrowColorProperty =
             BindableProperty.Create(nameof(ArrowColor), typeof(Color), typeof(CustomFramePicker), Color.Default);
 
-        private readonly Picker _picker = new Picker();
+        private readonly Picker _picker = new Picker { ItemDisplayBinding = new Binding("Name") };
 
         public CustomFramePicker()
         {

@@ -37,11 +37,11 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
 
         public DeliveryRange DeliveryRange { get; set; }
 
-        public Address Address { get; set; }
+        public Address Address { get; set; } = new Address();
 
-        public VehicleImages Images { get; set; }
+        public VehicleImages Images { get; set; } = new VehicleImages();
 
-        public License License { get; set; }
+        public License License { get; set; } = new License();
 
         public Insurance Insurance { get; set; }
 
@@ -108,9 +108,9 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
 
         public string ProfileImageCode { get; set; }
 
-        public List<string> ExteriorImagesCodes { get; set; }
+        public List<string> ExteriorImagesCodes { get; set; } = new List<string>();
 
-        public List<string> InteriorImagesCodes { get; set; }
+        public List<string> InteriorImagesCodes { get; set; } = new List<string>();
     }
 
     public sealed class License

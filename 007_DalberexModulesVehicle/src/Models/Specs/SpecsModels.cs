@@ -27,6 +27,7 @@ namespace Dalberex.Modules.Vehicle.Models.Specs
         public OdometerRange(string odometerRangeCode)
         {
             OdometerRangeCode = odometerRangeCode;
+            Name = odometerRangeCode;
         }
     }
 

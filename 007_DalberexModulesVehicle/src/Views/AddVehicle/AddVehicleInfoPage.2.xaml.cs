@@ -1,3 +1,4 @@
+using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.CommunityToolkit.Converters;
@@ -26,52 +27,64 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
                 {
                     backButton,
                     CreateLookupPicker(
+                        AppResource.make,
                         nameof(AddVehicleInfoPageViewModel.SelectedMakeCommand),
                         nameof(AddVehicleInfoPageViewModel.Makes),
                         nameof(AddVehicleInfoPageViewModel.SelectedMake),
                         true),
                     CreateValidatedEntry(
+                        AppResource.make,
                         nameof(AddVehicleInfoPageViewModel.SelectedMakeCommand),
                         nameof(AddVehicleInfoPageViewModel.SelectedMakeName),
                         true),
                     CreateLookupPicker(
+                        AppResource.model,
                         nameof(AddVehicleInfoPageViewModel.SelectedModelCommand),
                         nameof(AddVehicleInfoPageViewModel.Models),
                         nameof(AddVehicleInfoPageViewModel.SelectedModel),
                         true),
                     CreateValidatedEntry(
+                        AppResource.model,
                         nameof(AddVehicleInfoPageViewModel.SelectedModelCommand),
                         nameof(AddVehicleInfoPageViewModel.SelectedModelName),
                         true),
                     CreateLookupPicker(
+                        AppResource.year,
                         nameof(AddVehicleInfoPageViewModel.ValidateYearCommand),
                         nameof(AddVehicleInfoPageViewModel.Years),
                         nameof(AddVehicleInfoPageViewModel.SelectedYear),
                         true),
                     CreateValidatedEntry(
+                        AppResource.year,
                         nameof(AddVehicleInfoPageViewModel.ValidateYearCommand),
                         nameof(AddVehicleInfoPageViewModel.SelectedYearValue),
                         true),
                     CreateValidatedEntry(
+                        AppResource.cc,
                         nameof(AddVehicleInfoPageViewModel.ValidateCcCommand),
                         nameof(AddVehicleInfoPageViewModel.Cc),
                         false),
                     CreateValidatedEntry(
+                        AppResource.cc,
                         nameof(AddVehicleInfoPageViewModel.ValidateCcCommand),
                         nameof(AddVehicleInfoPageViewModel.Cc),
                         true),
                     CreateLookupPicker(
+                        AppResource.range,
                         nameof(AddVehicleInfoPageViewModel.ValidateRangeCommand),
                         nameof(AddVehicleInfoPageViewModel.Ranges),
                         nameof(AddVehicleInfoPageViewModel.SelectedRange),
-                        false)
+                        false),
+                    CreateTransmissionPicker(),
+                    CreateSubmitButton(AppResource.next, nameof(AddVehicleInfoPageViewModel.OpenAddVehicleImagesCommand), ViewModels.AddVehicleInfoPageMode.Edit),
+                    CreateSubmitButton(AppResource.SaveChanges, nameof(AddVehicleInfoPageViewModel.UpdateVehicleInfoCommand), ViewModels.AddVehicleInfoPageMode.New)
                 }
             };
         }
 
-        private Picker CreateLookupPicker(string commandPath, string itemsPath, string selectedPath, bool hideWhenNotListed)
+        private Picker CreateLookupPicker(string title, string commandPath, string itemsPath, string selectedPath, bool hideWhenNotListed)
         {
-            var picker = new Picker();
+            var picker = new Picker { Title = title, ItemDisplayBinding = new Binding("Name") };
             picker.Behaviors.Add(CreateCommandBehavior("SelectedIndexChanged", commandPath));
             picker.SetBinding(Picker.ItemsSourceProperty, itemsPath);
             // TwoWay lets the view model preselect or clear the choice.
@@ -85,9 +98,28 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             return picker;
         }
 
-        private View CreateValidatedEntry(string commandPath, string valuePath, bool visibleWhenNotListed)
+        private Picker CreateTransmissionPicker()
         {
-            var entry = new Entry();
+            var picker = new Picker { Title = AppResource.transmission, ItemDisplayBinding = new Binding("Name") };
+            picker.Behaviors.Add(CreateCommandBehavior("SelectedIndexChanged", nameof(AddVehicleInfoPageViewModel.ValidateTransmissionCommand)));
+            picker.SetBinding(Picker.ItemsSourceProperty, nameof(AddVehicleInfoPageViewModel.TransmissionTypes));
+            picker.SetBinding(Picker.SelectedIndexProperty, nameof(AddVehicleInfoPageViewModel.SelectedTransmissionTypeIndex), BindingMode.TwoWay);
+            return picker;
+        }
+
+        private static Button CreateSubmitButton(string text, string commandPath, ViewModels.AddVehicleInfoPageMode hiddenIn)
+        {
+            var button = new Button { Text = text };
+            button.SetBinding(Button.CommandProperty, commandPath);
+            var hidden = new DataTrigger(typeof(Button)) { Binding = new Binding(nameof(AddVehicleInfoPageViewModel.FormMode)), Value = hiddenIn };
+            hidden.Setters.Add(new Setter { Property = IsVisibleProperty, Value = false });
+            button.Triggers.Add(hidden);
+            return button;
+        }
+
+        private View CreateValidatedEntry(string placeholder, string commandPath, string valuePath, bool visibleWhenNotListed)
+        {
+            var entry = new Entry { Placeholder = placeholder };
             // Validation runs when the field loses focus, not on every keystroke.
             entry.Behaviors.Add(CreateCommandBehavior("Unfocused", commandPath));
             // The entry's context becomes the bound value object, so valuePath must name an object

@@ -20,12 +20,12 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             var previousNavImage = new Image();
             previousNavImage.GestureRecognizers.Add(previousNavTap);
 
-            var finishLaterButton = new Button();
+            var finishLaterButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.finishLaterText };
             finishLaterButton.SetBinding(Button.CommandProperty, "FinishLaterCommand");
 
             var addCarLocationImageTap = new TapGestureRecognizer();
             addCarLocationImageTap.SetBinding(TapGestureRecognizer.CommandProperty, "OpenChooseCarLocationCommand");
-            var addCarLocationImage = new Image();
+            var addCarLocationImage = new Image { Source = "pin.png" };
             addCarLocationImage.GestureRecognizers.Add(addCarLocationImageTap);
 
             var addCarLocationEntry = new Entry { HorizontalOptions = LayoutOptions.FillAndExpand };
@@ -72,13 +72,13 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             var tieredPriceView = new CollectionView();
             tieredPriceView.SetBinding(ItemsView.ItemsSourceProperty, "DeliveryTiers");
 
-            var nextButton = new Button();
+            var nextButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.next };
             // Next and Update are bound to the same IsUserEditing flag, one inverted, so exactly
             // one of them is visible: Next while adding a vehicle, Update while editing one.
             nextButton.SetBinding(VisualElement.IsVisibleProperty, "IsUserEditing", converter: new InvertedBoolConverter());
             nextButton.SetBinding(Button.CommandProperty, "NextCommand");
 
-            var updateButton = new Button();
+            var updateButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.update };
             updateButton.SetBinding(VisualElement.IsVisibleProperty, "IsUserEditing");
             updateButton.SetBinding(Button.CommandProperty, "UpdateCommand");
 
