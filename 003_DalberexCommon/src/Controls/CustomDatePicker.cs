@@ -16,11 +16,11 @@ namespace Dalberex.Common.Controls
 
         public static readonly BindableProperty MinimumDateProperty =
             BindableProperty.Create(nameof(MinimumDate), typeof(DateTime), typeof(CustomDatePicker), new DateTime(1900, 1, 1),
-                propertyChanged: (bindable, oldValue, newValue) => ((CustomDatePicker)bindable)._datePicker.MinimumDate = (DateTime)newValue);
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomDatePicker)bindable).Forward(DatePicker.MinimumDateProperty, (DateTime)newValue));
 
         public static readonly BindableProperty MaximumDateProperty =
             BindableProperty.Create(nameof(MaximumDate), typeof(DateTime), typeof(CustomDatePicker), new DateTime(2100, 12, 31),
-                propertyChanged: (bindable, oldValue, newValue) => ((CustomDatePicker)bindable)._datePicker.MaximumDate = (DateTime)newValue);
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomDatePicker)bindable).Forward(DatePicker.MaximumDateProperty, (DateTime)newValue));
 
         public static readonly BindableProperty SelectedDateChangedProperty =
             BindableProperty.Create(nameof(SelectedDateChanged), typeof(ICommand), typeof(CustomDatePicker));
@@ -88,6 +88,16 @@ namespace Dalberex.Common.Controls
         }
 
         public Style PlaceholderStyle { get; set; }
+
+        private void Forward(BindableProperty property, DateTime value)
+        {
+            if (property == DatePicker.MinimumDateProperty ? value.Date <= _datePicker.MaximumDate : value.Date >= _datePicker.MinimumDate)
+            {
+                _showing = true;
+                _datePicker.SetValue(property, value);
+                _showing = false;
+            }
+        }
 
         private void ShowDate()
         {

@@ -150,9 +150,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                     HideLoading();
                 }
 
-                await PageDialogService.DisplayAlertAsync(AppResource.accidentReport, AppResource.accidentReportMessage, Core.FE.XAM.Resources.AppResource.ok);
-                await NavigationService.GoBackAsync();
-                await NavigationService.GoBackAsync();
+                await PageDialogService.DisplayAlertAsync(AppResource.accidentReport, string.Format(AppResource.accidentReportMessage, center?.Name), Core.FE.XAM.Resources.AppResource.ok);
+                await NavigationService.GoBackToRouteAsync("OnGoingTripPage");
             }
         }
     }

@@ -78,6 +78,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             RequestSelectedCommand = ReactiveHelpers.CreateCommandFromTask<BookingDriver>(ExecuteRequestSelectedCommand, NoCommandsIsExecuting, Exceptions);
             RefreshTripsCommand = ReactiveHelpers.CreateResultCommandFromTask(ExecuteRefreshTripsCommand, NoCommandsIsExecuting, Exceptions);
             TripSelectedCommand = ReactiveHelpers.CreateCommandFromTask<BaseTripsObservable>(ExecuteTripSelectedCommand, NoCommandsIsExecuting, Exceptions);
+            GoToLoginCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteGoToLoginCommand, NoCommandsIsExecuting, Exceptions);
+            GoToRegistrationCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteGoToRegistrationCommand, NoCommandsIsExecuting, Exceptions);
 
             RefreshRequestsCommand
                 .Subscribe(list => _requestsCache.EditDiff(list ?? Enumerable.Empty<NormalBookingDriver>(), (first, second) => first.BookingCode == second.BookingCode))
@@ -88,7 +90,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
             RegisterNonParallelCommands(ChangeSelectedTabCommand.IsExecuting, RefreshRequestsCommand.IsExecuting, RefreshTripsCommand.IsExecuting,
-                RequestSelectedCommand.IsExecuting, TripSelectedCommand.IsExecuting);
+                RequestSelectedCommand.IsExecuting, TripSelectedCommand.IsExecuting, GoToLoginCommand.IsExecuting, GoToRegistrationCommand.IsExecuting);
         }
 
         [Reactive] public UserRole UserRole { get; set; }
@@ -124,6 +126,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
         public ReactiveCommand<Unit, List<TripsDriver>> RefreshTripsCommand { get; }
 
         public ReactiveCommand<BaseTripsObservable, Unit> TripSelectedCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> GoToLoginCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> GoToRegistrationCommand { get; }
 
         public override async Task InitializeAsync(INavigationParameters parameters)
         {
@@ -199,5 +205,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                     : NavigationService.NavigateAsync("Trip_TripDetails", new NavigationParameters { { "TripDetails", selectedTrip } }));
             }
         }
+
+        private Task ExecuteGoToLoginCommand() => NavigationService.NavigateAsync("Identity_Login", new NavigationParameters { { "HasBackButton", true } });
+
+        private Task ExecuteGoToRegistrationCommand() => NavigationService.NavigateAsync("Identity_ContinueSignUpPage");
     }
 }
