@@ -69,7 +69,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J33_the_help_centre_offers_the_user_trips()
+        public void J33_the_help_centre_offers_the_user_trips_and_sends_an_inquiry()
         {
             Start(Driver);
             See("Trips non caps");
@@ -79,6 +79,13 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Still need help contact us");
 
             See("HelpCenterPage", "One of my trips");
+            Phone.Tap("General inquiry");
+            Phone.Tap("Something else");
+            Phone.Type("TextEditor", "Where is my refund");
+            Phone.Tap("Message us");
+            Phone.Answer("OK");
+
+            Assert.Contains("Where is my refund", Sent("POST", "identity/contact_us").Body);
             Assert.Empty(Phone.Errors);
         }
 

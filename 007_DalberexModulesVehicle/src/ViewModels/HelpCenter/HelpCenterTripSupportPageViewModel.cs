@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
+using Dalberex.Common.Enums.HelpCenter;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.Resources;
@@ -12,6 +13,7 @@ using Dalberex.Modules.Vehicle.Services.Trips;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
+using EnumsNET;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -66,9 +68,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
 
         public List<BaseLookup> TripsType { get; } = new List<BaseLookup>
         {
-            new BaseLookup(AppResource.onGoingTrip, "ONGOING_TRIP"),
-            new BaseLookup(AppResource.upComingTrip, "UPCOMING_TRIP"),
-            new BaseLookup(AppResource.completed, "COMPLETED_TRIP")
+            new BaseLookup(AppResource.onGoingTrip, HelpCenterEnum.OngoingTrips.AsString(EnumFormat.Description)),
+            new BaseLookup(AppResource.upComingTrip, HelpCenterEnum.UpcommingTrips.AsString(EnumFormat.Description)),
+            new BaseLookup(AppResource.completed, HelpCenterEnum.CompletedTrips.AsString(EnumFormat.Description))
         };
 
         public ObservableCollection<BaseTripsObservable> Trips

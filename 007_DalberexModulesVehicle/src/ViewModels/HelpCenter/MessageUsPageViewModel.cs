@@ -3,12 +3,15 @@ using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Utilities;
+using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
 using Core.FE.XAM.ViewModels.Prism;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.Resources;
+using Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands;
 using Prism.Commands;
+using Prism.Ioc;
 using Prism.Navigation;
 using Prism.Services;
 
@@ -20,7 +23,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
         private ValidatableObject<string> _imagePath = new ValidatableObject<string>();
         private int _addIndex = -1;
         private bool _isAddingImage;
-        private bool _isFirstTime = true;
+        private bool _isFirstTime;
         private bool _isMin;
         private string _categoryName;
 
@@ -83,16 +86,24 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
 
         public DelegateCommand MessageValidationCommand => new RequiredValidationCommand<string>(Message, AppResource.message);
 
-        public DelegateCommand AddImage => new DelegateCommand(() =>
+        public DelegateCommand AddImage => new DelegateCommand(async () =>
         {
-            ImageList.Add(new ImagesIssue { Index = ImageList.Count });
+            var file = await ContainerLocator.Container.Resolve<ICameraService>().PickPhotoAsync();
+            if (file == null)
+            {
+                return;
+            }
+
+            var image = new ImagesIssue { Index = ImageList.Count, MediaFile = file, ImageSource = Xamarin.Forms.ImageSource.FromFile(file.Path) };
+            image.ImageSourcePath.Value = file.Path;
+            ImageList.Add(image);
             AddIndex = ImageList.Count - 1;
             IsAddingImage = true;
             IsFirstTime = true;
             IsMin = ImageList.Count < 5;
         });
 
-        public virtual DelegateCommand SendMessage => new DelegateCommand(() => MessageValidationCommand.Execute());
+        public virtual DelegateCommand SendMessage => new MessageUsSendMessageCommandHandler(this).Subscribe();
 
         public override Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
         {

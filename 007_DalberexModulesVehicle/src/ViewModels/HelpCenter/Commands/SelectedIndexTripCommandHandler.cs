@@ -56,10 +56,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
             switch (Context.SelectedTripTypeIndex)
             {
                 case 0:
-                    // A missing role is read as 1 before the cast; a role matching neither Admin
-                    // nor Driver leaves Trips, OwnerTrips and NoTrip as they were.
+                    // A missing role is read as 1 before the cast; a role matching neither CarOwner,
+                    // Admin nor Driver leaves Trips, OwnerTrips and NoTrip as they were.
                     switch ((UserRole)Context.userRole.GetValueOrDefault(1))
                     {
+                        case UserRole.CarOwner:
                         case UserRole.Admin:
                             // The current count is passed as the paging offset with a page size of
                             // 3, so a forced refresh asks for the page after the trips already
@@ -105,6 +106,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                 case 1:
                     switch ((UserRole)Context.userRole.GetValueOrDefault(1))
                     {
+                        case UserRole.CarOwner:
                         case UserRole.Admin:
                             if (Context.OwnerUpComing.Count == 0 || _forceRefresh)
                             {
@@ -142,6 +144,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                 case 2:
                     switch ((UserRole)Context.userRole.GetValueOrDefault(1))
                     {
+                        case UserRole.CarOwner:
                         case UserRole.Admin:
                             if (Context.OwnerCompleted.Count == 0 || _forceRefresh)
                             {
