@@ -24,6 +24,13 @@ namespace Core.FE.XAM.Converters
         public object ProvideValue(IServiceProvider serviceProvider) => this;
     }
 
+    public class ItemToListConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value == null ? null : new[] { value };
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
+    }
+
     public class IsNotNullOrEmptyBoolConverter : IValueConverter
     {
         internal static bool HasContent(object value)

@@ -1,6 +1,7 @@
 using Dalberex.Common.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
+using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle;
 
 namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
@@ -101,10 +102,25 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             EndYear = new LimitlessEntryExtension { Keyboard = Keyboard.Numeric };
             RangeYearSlider = new RangeSlider();
 
+            var makesButton = new Button();
+            makesButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenMakesCommand));
+            makesButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.MakeTitle));
+
+            var modelsButton = new Button();
+            modelsButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenModelsCommand));
+            modelsButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.ModelTitle));
+
+            var typesButton = new Button();
+            typesButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenTypesCommand));
+            typesButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.TypeTitle));
+
             var vehicleDetailsContent = new StackLayout
             {
                 Children =
                 {
+                    makesButton,
+                    modelsButton,
+                    typesButton,
                     new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
@@ -128,13 +144,20 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
                     {
                         resetButton,
                         sortLayout,
-                        pricingContent,
-                        locationContent,
-                        vehicleDetailsContent,
+                        Section(AppResource.pricing, pricingContent, nameof(BrowseFiltersPageViewModel.IsPricingOpen)),
+                        Section(AppResource.carLocation, locationContent, nameof(BrowseFiltersPageViewModel.IsLocationDetailsOpen)),
+                        Section(AppResource.carDetails, vehicleDetailsContent, nameof(BrowseFiltersPageViewModel.IsVehicleDetailsOpen)),
                         applyButton
                     }
                 }
             };
+        }
+
+        private static Expander Section(string title, Xamarin.Forms.View content, string isOpenPath)
+        {
+            var section = new Expander { Header = new Label { Text = title }, Content = content };
+            section.SetBinding(Expander.IsExpandedProperty, isOpenPath, BindingMode.TwoWay);
+            return section;
         }
     }
 }

@@ -44,7 +44,6 @@ namespace Dalberex.Modules.Vehicle.Views.Regions
                 { "IsNotNullOrEmptyBoolConverter", isNotNullOrEmptyBoolConverter }
             };
             this.Padding = new Thickness(0);
-            this.Behaviors.Add(new CalendarBehavior());
 
             var datesGrid = new Grid
             {
@@ -322,6 +321,7 @@ namespace Dalberex.Modules.Vehicle.Views.Regions
                 Padding = new Thickness(0),
                 Children = { datesGrid, this.MainCalendar, noticesGrid }
             };
+            this.Behaviors.Add(new CalendarBehavior());
         }
 
         private static Label CreateNoticeLabel(string path, IValueConverter visibilityConverter)

@@ -1,5 +1,7 @@
 using System;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Pages.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models;
@@ -10,6 +12,7 @@ using DynamicData;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
@@ -36,6 +39,25 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
         private readonly IPopUpService _popUpService;
 
         private readonly SourceList<CityAreas> _selectedCitiesSource;
+
+        public PickCarCitiesPopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            _selectedCitiesSource = new SourceList<CityAreas>();
+            this.WhenAnyValue(vm => vm.AllCities)
+                .Select(CreateCitiesOptions)
+                .ToPropertyEx(this, vm => vm.CitiesOptions)
+                .DisposeWith(Disposal);
+            _selectedCitiesSource.Connect()
+                .Where(_ => AllCities != null)
+                .Subscribe(OnSelectedVehicleMakesChanged)
+                .DisposeWith(Disposal);
+            ChangeSelectedCityCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedCityCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
         #endregion
         

@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Pages.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Models.VehicleLookupsModels;
@@ -29,6 +33,25 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
         private readonly IPopUpService     _popUpService;
         
         private readonly SourceList<BaseMake> _selectedVehicleMakesSource;
+
+        public PickCarMakesPopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            _selectedVehicleMakesSource = new SourceList<BaseMake>();
+            this.WhenAnyValue(vm => vm.AllVehicleMakes)
+                .Select(allVehicleMakes => TransformVehicleMakesToOptions(allVehicleMakes, _selectedVehicleMakesSource.Items))
+                .ToPropertyEx(this, vm => vm.VehicleMakesOptions)
+                .DisposeWith(Disposal);
+            _selectedVehicleMakesSource.Connect()
+                .Where(_ => AllVehicleMakes != null)
+                .Subscribe(OnSelectedVehicleMakesChanged)
+                .DisposeWith(Disposal);
+            ChangeSelectedVehicleMakeCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedVehicleMakeCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
         [Reactive] public List<BaseMake> AllVehicleMakes { get; set; }
 

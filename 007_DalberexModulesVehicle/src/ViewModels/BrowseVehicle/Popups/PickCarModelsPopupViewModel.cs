@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Core.FE.XAM.Managers.Abstractions.Interfaces;
 using Core.FE.XAM.Pages.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using DynamicData;
@@ -36,6 +39,25 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
         private List<BaseMake> _selectedVehicleMakes;
         private List<VehicleModel> _allVehicleModels;
+
+        public PickCarModelsPopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
+            : base(navigationService, cultureManager)
+        {
+            _exceptionHandler = exceptionHandler;
+            _popUpService = popUpService;
+            _selectedVehicleModelsSource = new SourceList<VehicleModel>();
+            this.WhenAnyValue(vm => vm.SelectedVehicleMakes, vm => vm.AllVehicleModels)
+                .Select(changed => TransformVehicleModelsToOptions(changed.Item1, changed.Item2, _selectedVehicleModelsSource.Items))
+                .ToPropertyEx(this, vm => vm.VehicleModelsOptions)
+                .DisposeWith(Disposal);
+            _selectedVehicleModelsSource.Connect()
+                .Where(_ => AllVehicleModels != null)
+                .Subscribe(OnSelectedVehicleMakesChanged)
+                .DisposeWith(Disposal);
+            ChangeSelectedVehicleModelCommand = ReactiveCommand.Create<CheckedModel, Unit>(ExecuteChangeSelectedVehicleModelCommand);
+            ApplyCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteApplyCommand, NoCommandsIsExecuting, Exceptions);
+            Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+        }
 
         [Reactive] public List<BaseMake> SelectedVehicleMakes { get => _selectedVehicleMakes; set => this.RaiseAndSetIfChanged(ref _selectedVehicleMakes, value); }
 
