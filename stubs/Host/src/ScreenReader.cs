@@ -38,6 +38,7 @@ namespace Dalberex.Host
     internal sealed class ScreenReader
     {
         private static readonly FieldInfo _nameScopeValues = typeof(NameScope).GetField("_values", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo _getContext = typeof(BindableObject).GetMethod("GetContext", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
         private readonly StringBuilder _text = new StringBuilder();
@@ -99,7 +100,18 @@ namespace Dalberex.Host
             }
 
             var e = element as Element;
+            if (string.IsNullOrEmpty(e?.AutomationId) && string.IsNullOrEmpty(e?.StyleId) && e is InputView input && string.IsNullOrEmpty(input.Placeholder))
+            {
+                return BoundPath(input, InputView.TextProperty);
+            }
+
             return string.IsNullOrEmpty(e?.AutomationId) ? (string.IsNullOrEmpty(e?.StyleId) ? null : e.StyleId) : e.AutomationId;
+        }
+
+        private static string BoundPath(BindableObject bindable, BindableProperty property)
+        {
+            var context = _getContext?.Invoke(bindable, new object[] { property });
+            return (context?.GetType().GetField("Binding")?.GetValue(context) as Binding)?.Path;
         }
 
         private static Type TouchEffectType()

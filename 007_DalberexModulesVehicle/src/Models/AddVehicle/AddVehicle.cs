@@ -41,7 +41,7 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
 
         public VehicleImages Images { get; set; } = new VehicleImages();
 
-        public License License { get; set; } = new License();
+        public License License { get; set; } = new License { OwnerCarLicense = true };
 
         public Insurance Insurance { get; set; }
 

@@ -29,7 +29,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 		#region Properties
 
 		internal readonly AccidentService AccidentService;
-		internal readonly IPageDialogService PageDialogService;
 
 		private RepairLocationsPageMode _formMode;
 

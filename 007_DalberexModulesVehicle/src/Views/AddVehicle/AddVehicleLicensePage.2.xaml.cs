@@ -1,3 +1,5 @@
+using Dalberex.Common.Models;
+using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.CommunityToolkit.Converters;
@@ -5,6 +7,8 @@ using Xamarin.Forms;
 
 namespace Dalberex.Modules.Vehicle.Views.AddVehicle
 {
+    using LicensePageMode = Dalberex.Modules.Vehicle.ViewModels.AddVehicleLicensePageMode;
+
     public sealed partial class AddVehicleLicensePage : ContentPage
     {
 
@@ -22,18 +26,16 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
                 Children = { backButton, finishLaterButton }
             };
 
-            var cityPicker = new Picker();
+            var cityPicker = new Picker { StyleId = "CityPicker", ItemDisplayBinding = new Binding(nameof(City.Name)) };
             cityPicker.SetBinding(Picker.ItemsSourceProperty, nameof(AddVehicleLicensePageViewModel.Cities));
             cityPicker.SetBinding(Picker.SelectedItemProperty, nameof(AddVehicleLicensePageViewModel.SelectedCity), BindingMode.TwoWay);
             cityPicker.Behaviors.Add(CreateValidationBehavior("SelectedIndexChanged", nameof(AddVehicleLicensePageViewModel.ValidateCityCommand)));
             var cityError = CreateErrorLabel(nameof(AddVehicleLicensePageViewModel.SelectedCityName));
 
-            var expiryDateLabel = new Label();
-            expiryDateLabel.SetBinding(Label.TextProperty, nameof(AddVehicleLicensePageViewModel.SelectedExpiryDate), stringFormat: "{0:dd/MM/yyyy}");
-            var selectDateTap = new TapGestureRecognizer();
-            selectDateTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(AddVehicleLicensePageViewModel.SelectDateCommand));
-            expiryDateLabel.GestureRecognizers.Add(selectDateTap);
-            expiryDateLabel.Behaviors.Add(CreateValidationBehavior("PropertyChanged", nameof(AddVehicleLicensePageViewModel.ValidateExpiryDateCommand)));
+            var expiryDatePicker = new DatePicker { StyleId = "ExpiryDatePicker", Format = "dd/MM/yyyy" };
+            expiryDatePicker.SetBinding(DatePicker.DateProperty, nameof(AddVehicleLicensePageViewModel.SelectedExpiryDate), BindingMode.TwoWay);
+            expiryDatePicker.Behaviors.Add(CreateValidationBehavior("DateSelected", nameof(AddVehicleLicensePageViewModel.SelectDateCommand)));
+            expiryDatePicker.Behaviors.Add(CreateValidationBehavior("DateSelected", nameof(AddVehicleLicensePageViewModel.ValidateExpiryDateCommand)));
             var expiryDateError = CreateErrorLabel(nameof(AddVehicleLicensePageViewModel.ExpiryDateValue));
 
             var licenseNumberEntry = new Entry();
@@ -48,7 +50,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             chassisNumberEntry.Behaviors.Add(CreateValidationBehavior("TextChanged", nameof(AddVehicleLicensePageViewModel.ValidateChassisNumberCommand)));
             var chassisNumberError = CreateErrorLabel(nameof(AddVehicleLicensePageViewModel.ChassisNumber));
 
-            var licenseOwnerPicker = new Picker();
+            var licenseOwnerPicker = new Picker { StyleId = "LicenseOwnerPicker", ItemDisplayBinding = new Binding(nameof(BaseLookup.Name)) };
             licenseOwnerPicker.SetBinding(Picker.ItemsSourceProperty, nameof(AddVehicleLicensePageViewModel.CarLicenseOwnerOptions));
             licenseOwnerPicker.SetBinding(Picker.SelectedIndexProperty, nameof(AddVehicleLicensePageViewModel.CarLicenseOwnerOptionsIndex), BindingMode.TwoWay);
             licenseOwnerPicker.Behaviors.Add(CreateValidationBehavior("SelectedIndexChanged", nameof(AddVehicleLicensePageViewModel.ValidateCarLicenseOwnerCommand)));
@@ -60,7 +62,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             var frontLicenseMandatoryMark = new Label { Text = "*" };
             frontLicenseMandatoryMark.SetBinding(VisualElement.IsVisibleProperty, nameof(AddVehicleLicensePageViewModel.ShouldMandatoryDocuments));
 
-            var frontLicenseImage = new Image { Aspect = Aspect.AspectFill, HeightRequest = 160 };
+            var frontLicenseImage = new Image { StyleId = "FrontLicenseImage", Aspect = Aspect.AspectFill, HeightRequest = 160 };
             var captureFrontLicenseTap = new TapGestureRecognizer();
             captureFrontLicenseTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(AddVehicleLicensePageViewModel.CaptureFrontLicenseCommand));
             frontLicenseImage.GestureRecognizers.Add(captureFrontLicenseTap);
@@ -68,13 +70,20 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             frontLicenseImage.Behaviors.Add(CreateValidationBehavior("PropertyChanged", nameof(AddVehicleLicensePageViewModel.ValidateFrontLicenseCommand)));
             var frontLicenseError = CreateErrorLabel(nameof(AddVehicleLicensePageViewModel.FrontLicensePath));
 
+            var nextButton = new Button { Text = AppResource.next, IsVisible = false };
+            nextButton.SetBinding(Button.CommandProperty, nameof(AddVehicleLicensePageViewModel.OpenNextStepCommand));
+            nextButton.Triggers.Add(ShowIn(LicensePageMode.New));
+            var updateButton = new Button { Text = AppResource.update, IsVisible = false };
+            updateButton.SetBinding(Button.CommandProperty, nameof(AddVehicleLicensePageViewModel.UpdateVehicleLicenseCommand));
+            updateButton.Triggers.Add(ShowIn(LicensePageMode.Edit));
+
             var form = new StackLayout
             {
                 Children =
                 {
                     cityPicker,
                     cityError,
-                    expiryDateLabel,
+                    expiryDatePicker,
                     expiryDateError,
                     licenseNumberEntry,
                     licenseNumberError,
@@ -88,7 +97,14 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
                         Orientation = StackOrientation.Horizontal,
                         Children = { frontLicenseImage, frontLicenseMandatoryMark }
                     },
-                    frontLicenseError
+                    frontLicenseError,
+                    CreateCaptureImage("BackLicenseImage", nameof(AddVehicleLicensePageViewModel.CaptureBackLicenseCommand), null),
+                    CreateErrorLabel(nameof(AddVehicleLicensePageViewModel.BackLicensePath)),
+                    CreateCaptureImage("FrontIdImage", nameof(AddVehicleLicensePageViewModel.CaptureFrontIdCommand), nameof(AddVehicleLicensePageViewModel.ShouldShowFrontId)),
+                    CreateCaptureImage("BackIdImage", nameof(AddVehicleLicensePageViewModel.CaptureBackIdCommand), nameof(AddVehicleLicensePageViewModel.ShouldShowBackId)),
+                    CreateCaptureImage("CommercialRegisterImage", nameof(AddVehicleLicensePageViewModel.CaptureCommercialRegisterCommand), nameof(AddVehicleLicensePageViewModel.ShouldShowCommercialRegister)),
+                    nextButton,
+                    updateButton
                 }
             };
 
@@ -99,6 +115,31 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
                     header,
                     new ScrollView { Content = form, VerticalOptions = LayoutOptions.FillAndExpand }
                 }
+            };
+        }
+
+        private static Image CreateCaptureImage(string source, string commandPath, string visiblePath)
+        {
+            var image = new Image { StyleId = source, Aspect = Aspect.AspectFill, HeightRequest = 160 };
+            var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, commandPath);
+            image.GestureRecognizers.Add(tap);
+            image.SetBinding(Image.SourceProperty, source);
+            if (visiblePath != null)
+            {
+                image.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
+            }
+
+            return image;
+        }
+
+        private static DataTrigger ShowIn(LicensePageMode mode)
+        {
+            return new DataTrigger(typeof(Button))
+            {
+                Binding = new Binding(nameof(AddVehicleLicensePageViewModel.FormMode)),
+                Value = mode,
+                Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
             };
         }
 

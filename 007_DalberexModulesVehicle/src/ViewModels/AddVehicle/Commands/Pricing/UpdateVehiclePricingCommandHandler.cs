@@ -250,7 +250,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands.Pricing
         /// </summary>
         private void CreateTripPreferences()
         {
-            Context.TripPreferences ??= new Models.AddVehicle.TripPreferences();
+            Context.TripPreferences ??= Context.AddVehicle.TripPreferences ??= new Models.AddVehicle.TripPreferences();
 
             // The market sale price is copied only when pricing data is available. Otherwise the
             // previous value stays.
