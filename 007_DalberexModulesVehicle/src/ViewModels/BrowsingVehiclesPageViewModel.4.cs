@@ -153,6 +153,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                     await CheckPriceBoostCommand.Execute().ToTask();
                 }
 
+                await CheckCartCommand.Execute().GetAwaiter();
+
                 // The tab is switched last, after the filters and list are up to date.
                 if (parameters.TryGetValue("SelectedTab", out string nameOfSelectedTab))
                 {
