@@ -95,7 +95,7 @@ namespace Core.FE.XAM.Services
                     }
 
                     break;
-                case DataSource.LocalStorage:
+                case DataSource.LocalStorage when cache:
                     string stored = await _storageManager.GetItemAsync<string>(CacheKey(key));
                     if (stored != null)
                     {

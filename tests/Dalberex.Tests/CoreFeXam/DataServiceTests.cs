@@ -102,6 +102,21 @@ namespace Dalberex.Tests.CoreFeXam
         }
 
         [Fact]
+        public async Task Local_storage_source_answers_from_storage_only_when_caching()
+        {
+            _answers["GET /api/vehicle/my_vehicles"] = (200, "{\"successCode\":0,\"data\":[\"V-1\"]}");
+            _answers["GET /api/vehicle/specs"] = (200, "{\"successCode\":0,\"data\":[\"S-1\"]}");
+
+            await _dataService.Get<List<string>>("vehicle", "my_vehicles", null, null, false, DataSource.LocalStorage);
+            await _dataService.Get<List<string>>("vehicle", "my_vehicles", null, null, false, DataSource.LocalStorage);
+            await _dataService.Get<List<string>>("vehicle", "specs", null, null, true, DataSource.LocalStorage);
+            BaseResponse<List<string>> stored = await _dataService.Get<List<string>>("vehicle", "specs", null, null, true, DataSource.LocalStorage);
+
+            Assert.Equal(3, _requests.Count);
+            Assert.Equal("S-1", stored.Data.Single());
+        }
+
+        [Fact]
         public async Task Reactive_models_are_read_and_sent_with_every_public_property()
         {
             _answers["POST /api/vehicle/edit"] = (200, "{\"successCode\":0,\"data\":{\"Code\":\"V-7\"}}");

@@ -15,14 +15,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Commands
 
         protected override async Task DoHandle()
         {
+            var editable = Context.IsUserAllowedToEdit || !Context.IsUserEditing;
             var imagePreview = new ImagePreview
             {
                 Image = Context.InspectionResultsImage,
                 Stream = Context.InspectionResultsStream,
-                EnableEdit = Context.IsUserAllowedToEdit
+                EnableEdit = editable
             };
 
-            if (Context.IsUserAllowedToEdit)
+            if (editable)
             {
                 imagePreview.RetakeAction = async () =>
                 {
