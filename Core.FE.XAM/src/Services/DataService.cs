@@ -223,7 +223,7 @@ namespace Core.FE.XAM.Services
 
         private static string CacheKey(string key) => "DataService:" + key;
 
-        private static JsonSerializerSettings SerializerSettings => new JsonSerializerSettings { ContractResolver = new PublicPropertiesContractResolver() };
+        private static readonly JsonSerializerSettings SerializerSettings = new JsonSerializerSettings { ContractResolver = new PublicPropertiesContractResolver() };
 
         private static BaseResponse<T> Deserialize<T>(string json, HttpStatusCode statusCode)
         {
