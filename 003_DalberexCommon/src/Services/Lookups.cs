@@ -176,9 +176,9 @@ namespace Dalberex.Common.Services
 
             try
             {
-                // A new HttpClient is created on every uncached call, using the fixed URL from
-                // AppResource.
-                var client = new HttpClient();
+                // A new HttpClient is created on every uncached call, using the URL from
+                // AppResource; a relative one is read from the app's server.
+                var client = new HttpClient { BaseAddress = new Uri(Core.FE.XAM.Services.DataService.BuildUrl(null, null) + "/") };
 
                 var resultResponse =
                     await client.GetAsync(AppResource.howDalberexWorksUrl).ConfigureAwait(false);

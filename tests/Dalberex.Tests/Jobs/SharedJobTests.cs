@@ -105,13 +105,16 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J35_how_it_works_opens_from_the_more_tab()
         {
-            Start(Driver);
+            Start(Driver, ("GET how_dalberex_works", new[] { new { Role = "Renter", Topics = new[] { new { Title = "Find a car", Description = "Search by place and dates" }, new { Title = "Pick it up", Description = "Meet the owner" } } } }));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
             Phone.Tap("HowItWorksButton");
+            See("HowDalberexWorksPage", "Search by place and dates");
 
-            See("HowDalberexWorksPage");
+            Phone.Tap("Pick it up");
+
+            See("Meet the owner");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
@@ -10,6 +11,8 @@ namespace Dalberex.Common.Models.HowDalberexWorks
         public List<HowDalberexWorksTopic> Topics { get; set; }
     }
 
+    // ReactiveObject is a data contract; JsonObject lets the lookup's JSON fill every property.
+    [JsonObject]
     public class HowDalberexWorksTopic : ReactiveObject
     {
         public string Title { get; set; }
