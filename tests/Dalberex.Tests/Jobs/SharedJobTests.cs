@@ -90,6 +90,32 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J33_a_complaint_about_a_completed_trip_is_sent_with_its_type_and_trip()
+        {
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { new { trip_code = "T-5", trip_from = "2026-11-01T10:00:00", trip_to = "2026-11-03T10:00:00" } }), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
+            See("Trips non caps");
+            Phone.Tap("More non caps");
+            Phone.Tap("Faq");
+            Phone.Tap("Still need help contact us");
+            Phone.Tap("One of my trips");
+
+            Phone.Tap("TripTypePicker");
+            Phone.Answer("Completed");
+            Phone.Tap("TripPicker");
+            Phone.Answer("T-5");
+            Phone.Tap("ComplainTypePicker");
+            Phone.Answer("Completed trip complain");
+            Phone.Type("MessageEditor", "The car was late");
+            Phone.Tap("Send message");
+            Phone.Answer("OK");
+
+            var body = Sent("POST", "identity/contact_us").Body;
+            Assert.Contains("TsComC", body);
+            Assert.Contains("T-5", body);
+            Assert.Contains("The car was late", body);
+        }
+
+        [Fact]
         public void J34_the_terms_open_from_the_more_tab()
         {
             Start(Driver);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Core.FE.XAM.Services.Abstractions.Interfaces;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.Validations;
 using Core.FE.XAM.Validations.Commands;
 using Dalberex.Common.Enums.HelpCenter;
@@ -33,7 +34,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
         private string _noTrip;
         private ObservableCollection<BaseTripsObservable> _trips = new ObservableCollection<BaseTripsObservable>();
         private ObservableCollection<OwnerTripsObservable> _ownerTrips = new ObservableCollection<OwnerTripsObservable>();
-        private ObservableCollection<BaseLookup> _complainTypes = new ObservableCollection<BaseLookup>();
+        private ObservableCollection<BaseLookup> _complainTypes = new ObservableCollection<BaseLookup>
+        {
+            new BaseLookup(AppResource.reportTrafficFine, HelpCenterEnum.ReportTrafficFine.AsString(EnumFormat.Description)),
+            new BaseLookup(AppResource.completedTripComplain, HelpCenterEnum.CompletedTripComplain.AsString(EnumFormat.Description)),
+            new BaseLookup(AppResource.completedTripDispute, HelpCenterEnum.CompletedTripDispute.AsString(EnumFormat.Description))
+        };
+        private DateTime _selectedDate;
+        private int? _userRole;
 
         public HelpCenterTripSupportPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService,
             ITripService tripService, IVehicleService vehicleService, IBlobService blobService, IUserSettingsManager userSettingsManager)
@@ -44,6 +52,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
             BlobService = blobService;
             _userSettingsManager = userSettingsManager;
             FineAmountValidationCommand = new RequiredValidationCommand<string>(FineAmount, AppResource.fineAmount);
+            SelectedDate = DateTime.Today;
         }
 
         public ITripService TripService { get; }
@@ -52,7 +61,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
 
         public IBlobService BlobService { get; }
 
-        public int? userRole { get; private set; }
+        public int? userRole
+        {
+            get => _userRole;
+            private set => SetProperty(ref _userRole, value);
+        }
 
         public List<BaseTripsObservable> Ongoing { get; set; } = new List<BaseTripsObservable>();
 
@@ -151,7 +164,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
 
         public ValidatableObject<string> DateValue { get; } = new ValidatableObject<string>();
 
-        public DateTime SelectedDate { get; set; } = DateTime.Today;
+        public DateTime SelectedDate
+        {
+            get => _selectedDate;
+            set
+            {
+                SetProperty(ref _selectedDate, value);
+                DateValue.Value = new DateTimeHandler(value).Value;
+            }
+        }
 
         public DelegateCommand FineAmountValidationCommand { get; }
 
@@ -169,7 +190,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
         {
             Message.Value = null;
             FineAmount.Value = null;
-            DateValue.Value = null;
+            SelectedDate = DateTime.Today;
             ImageList.Clear();
             ImageValidation = false;
         }
