@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -54,6 +55,21 @@ namespace Dalberex.Tests.Jobs
 
             See("BookingAvailabilityPage");
             Sent("GET", "vehicle/high_seasons");
+        }
+
+        [Fact]
+        public void J13_a_cart_card_opens_its_car_details()
+        {
+            var item = new { Id = Guid.NewGuid(), Vehicle = new { vehicle_code = "V-7", images = new { } }, Invoice = new { } };
+            Start(Driver, Answer("GET vehicle/booking-cart/current-transaction/items", new { code = "C-1", transaction = new { items = new[] { item } } }), Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }));
+            See("Trips non caps");
+            Phone.Tap("Cart label");
+            See("CartPage", "Booking invoice");
+
+            Phone.Tap("Total cost");
+
+            See("BrowseVehicleDetailsPage");
+            Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
         }
 
         [Fact]

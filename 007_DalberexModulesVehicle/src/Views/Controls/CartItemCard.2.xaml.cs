@@ -18,7 +18,6 @@ using TranslateExtension = Dalberex.Modules.Vehicle.Resources.TranslateExtension
 
 namespace Dalberex.Modules.Vehicle.Views.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class CartItemCard : ReactiveContentView<CartItem>
     {
         /// <summary>
@@ -29,11 +28,6 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
 
         private Expander MainExpander;
         private Image RemoveItemFromCartButton;
-
-		public CartItemCard()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -313,14 +307,14 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
                 Spacing = 0
             };
 
-            var invoice = new InvoiceComponent2
+            var invoice = new InvoiceGroupComponent2
             {
                 Padding = new Thickness(15),
                 HorizontalOptions = LayoutOptions.Fill,
                 VerticalOptions = LayoutOptions.Center
             };
-            invoice.SetValue(InvoiceComponent2.HasTitleProperty, false);
-            invoice.SetBinding(InvoiceComponent2.ItemsSourceProperty, new Binding("Invoice"));
+            invoice.SetValue(InvoiceGroupComponent2.HasTitleProperty, false);
+            invoice.SetBinding(InvoiceGroupComponent2.ItemsSourceProperty, new Binding("Invoice"));
             var hideInvoiceTrigger = new DataTrigger(typeof(VisualElement))
             {
                 Binding = new Binding("IsSuccessfullyBooked"),
