@@ -29,6 +29,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             if (parameters.GetNavigationMode() == NavigationMode.New)
             {
+                // The documents status loads the user's role, which the commands below read.
+                await this.GetUserDocumentsStatusCommand.Execute().GetAwaiter();
+
                 // Overlays start without being awaited, so they are shown while the search and
                 // list reloads run. They are awaited at the end, so the method does not finish
                 // before they do.

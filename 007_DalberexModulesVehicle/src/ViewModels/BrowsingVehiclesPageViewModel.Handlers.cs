@@ -88,7 +88,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
         private async Task<bool> ExecuteCheckOngoingTripCommand()
         {
-            UserRole ??= (await _userSettingsManager.GetSettings()).UserRole;
             if (IsGuestRole)
             {
                 return false;

@@ -171,6 +171,17 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J27_the_browse_page_offers_get_approved_while_documents_are_missing()
+        {
+            Start(Driver);
+            See("Get approved title", "0%");
+
+            Phone.Tap("Get approved title");
+
+            See("ImageAndEmailPage");
+        }
+
+        [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
             Start(Driver);
