@@ -58,6 +58,28 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J13_a_delivery_address_is_found_by_search_and_priced()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]), Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }),
+                ("GET /maps/api/place/autocomplete/json", new { status = "OK", predictions = new[] { new { place_id = "P-1", description = "Cairo Tower, Zamalek", structured_formatting = new { main_text = "Cairo Tower" } } } }),
+                ("GET /maps/api/place/details/json", new { status = "OK", result = new { formatted_address = "Cairo Tower", geometry = new { location = new { lat = 30.0459, lng = 31.2243 } }, address_components = new object[0] } }),
+                Answer("POST vehicle/booking/earnings_with_distance", new { Earnings = 50 }));
+            See("Trips non caps");
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+            Phone.Tap("BookCarButton");
+            Phone.Tap("Continue");
+            Phone.Tap("Change pick up location");
+
+            Phone.Type("EditableSelectedAddress", "Cairo Towe");
+            Phone.Type("EditableSelectedAddress", "Cairo Tower");
+            Phone.Tap("Cairo Tower, Zamalek");
+
+            Assert.Contains("30.0459", Sent("POST", "vehicle/booking/earnings_with_distance").Body);
+            Phone.Tap("Set location");
+            See("BookingReviewPage");
+        }
+
+        [Fact]
         public void J13_a_cart_card_opens_its_car_details()
         {
             var item = new { Id = Guid.NewGuid(), Vehicle = new { vehicle_code = "V-7", images = new { } }, Invoice = new { } };

@@ -61,7 +61,8 @@ namespace Dalberex.Tests.Jobs
             foreach (var (call, answer) in seeds)
             {
                 var space = call.IndexOf(' ');
-                data[call.Substring(0, space) + " /api/" + call.Substring(space + 1)] = JToken.FromObject(answer);
+                var path = call.Substring(space + 1);
+                data[call.Substring(0, space) + (path.StartsWith("/") ? " " : " /api/") + path] = JToken.FromObject(answer);
             }
 
             Directory.CreateDirectory(_folder);
