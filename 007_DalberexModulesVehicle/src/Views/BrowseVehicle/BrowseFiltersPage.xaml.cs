@@ -102,25 +102,13 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             EndYear = new LimitlessEntryExtension { Keyboard = Keyboard.Numeric };
             RangeYearSlider = new RangeSlider();
 
-            var makesButton = new Button();
-            makesButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenMakesCommand));
-            makesButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.MakeTitle));
-
-            var modelsButton = new Button();
-            modelsButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenModelsCommand));
-            modelsButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.ModelTitle));
-
-            var typesButton = new Button();
-            typesButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.OpenTypesCommand));
-            typesButton.SetBinding(Button.TextProperty, nameof(BrowseFiltersPageViewModel.TypeTitle));
-
             var vehicleDetailsContent = new StackLayout
             {
                 Children =
                 {
-                    makesButton,
-                    modelsButton,
-                    typesButton,
+                    PickerButton(nameof(BrowseFiltersPageViewModel.OpenMakesCommand), nameof(BrowseFiltersPageViewModel.MakeTitle)),
+                    PickerButton(nameof(BrowseFiltersPageViewModel.OpenModelsCommand), nameof(BrowseFiltersPageViewModel.ModelTitle)),
+                    PickerButton(nameof(BrowseFiltersPageViewModel.OpenTypesCommand), nameof(BrowseFiltersPageViewModel.TypeTitle)),
                     new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
@@ -131,7 +119,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             };
             vehicleDetailsContent.SetBinding(IsVisibleProperty, nameof(BrowseFiltersPageViewModel.IsVehicleDetailsOpen));
 
-            var applyButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.applyUpperHeader };
+            var applyButton = new Button { Text = AppResource.applyUpperHeader };
             applyButton.SetBinding(Button.CommandProperty, nameof(BrowseFiltersPageViewModel.ApplyFilterCommand));
 
             // Child order is the on-screen order. The scroll view keeps expanded sections
@@ -151,6 +139,14 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
                     }
                 }
             };
+        }
+
+        private static Button PickerButton(string commandPath, string titlePath)
+        {
+            var button = new Button();
+            button.SetBinding(Button.CommandProperty, commandPath);
+            button.SetBinding(Button.TextProperty, titlePath);
+            return button;
         }
 
         private static Expander Section(string title, Xamarin.Forms.View content, string isOpenPath)
