@@ -30,6 +30,27 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step()
+        {
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
+                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            Phone.Tap("Edit");
+            Phone.Tap("Vehicle insurance");
+
+            Phone.Tap("Standard insurance #2");
+            Phone.Tap("Continue");
+            See("AddInsurancePolicyPage", "Misr Insurance");
+            Phone.Tap("Update vehicle insurance");
+
+            var sent = Sent("PUT", "vehicle/add_vehicle_insurance").Body;
+            Assert.Contains("\"IsStandardInsurance\":false", sent);
+            Assert.Contains("I-1", sent);
+        }
+
+        [Fact]
         public void J20_the_owner_opens_a_car_calendar_from_its_details()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }));
