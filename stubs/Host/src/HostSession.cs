@@ -187,6 +187,51 @@ namespace Dalberex.Host
             });
         }
 
+        /// <summary>
+        /// Drags a list (by name, or the first on the screen) to its end: each of its rows appears
+        /// in turn, as on a phone, so a list that loads more on its last row does so.
+        /// </summary>
+        public string Scroll(string name)
+        {
+            return Command(() =>
+            {
+                RefuseWhileDialog();
+                var reader = new ScreenReader();
+                reader.Read(App, Popups());
+                var rows = reader.Cells.Where(c => name.Length == 0 || c.Value.List.StyleId == name).ToList();
+                if (rows.Count == 0)
+                {
+                    throw new InvalidOperationException($"no list with rows called '{name}' is on the screen");
+                }
+
+                var list = rows[0].Value.List;
+                foreach (var row in rows.Where(r => r.Value.List == list))
+                {
+                    list.SendCellAppearing(row.Key);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Drags a map (by name, or the first on the screen) until its centre is at the given
+        /// position, keeping its zoom; the map then shows that region, as its renderer would report.
+        /// </summary>
+        public string Drag(string name, double latitude, double longitude)
+        {
+            return Command(() =>
+            {
+                RefuseWhileDialog();
+                var reader = new ScreenReader();
+                reader.Read(App, Popups());
+                var map = (Xamarin.Forms.Maps.Map)(name.Length == 0
+                    ? reader.Targets.FirstOrDefault(t => t.Layer == reader.TopLayer && t.Element is Xamarin.Forms.Maps.Map)?.Element
+                      ?? throw new InvalidOperationException("no map is on the screen")
+                    : Find(reader, name, t => t.Element is Xamarin.Forms.Maps.Map).Element);
+                var region = map.VisibleRegion;
+                map.MoveToRegion(new Xamarin.Forms.Maps.MapSpan(new Xamarin.Forms.Maps.Position(latitude, longitude), region?.LatitudeDegrees ?? 0.1, region?.LongitudeDegrees ?? 0.1));
+            });
+        }
+
         public string Back()
         {
             return Command(() =>
@@ -392,6 +437,13 @@ namespace Dalberex.Host
         private static ScreenTarget Find(ScreenReader reader, string text, Func<ScreenTarget, bool> filter)
         {
             var candidates = reader.Targets.Where(t => t.Layer == reader.TopLayer && filter(t)).ToList();
+            var nth = 1;
+            var mark = text.LastIndexOf(" #", StringComparison.Ordinal);
+            if (mark > 0 && int.TryParse(text.Substring(mark + 2), out var number) && number > 0)
+            {
+                nth = number;
+                text = text.Substring(0, mark);
+            }
             var tests = new Func<string, bool>[]
             {
                 s => s == text,
@@ -400,7 +452,7 @@ namespace Dalberex.Host
             };
             foreach (var test in tests)
             {
-                var match = candidates.FirstOrDefault(t => test(t.Text?.Trim()) || test(t.Name));
+                var match = candidates.Where(t => test(t.Text?.Trim()) || test(t.Name)).Skip(nth - 1).FirstOrDefault();
                 if (match != null)
                 {
                     return match;
@@ -541,6 +593,17 @@ namespace Dalberex.Host
                     return Type(Unquote(rest.Substring(0, end)), Unquote(rest.Substring(end)));
                 case "back":
                     return Back();
+                case "scroll":
+                    return Scroll(Unquote(rest));
+                case "drag":
+                    var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var place = words.Length == 0 ? Array.Empty<string>() : words[words.Length - 1].Split(',');
+                    if (place.Length != 2 || !double.TryParse(place[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude) || !double.TryParse(place[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
+                    {
+                        throw new InvalidOperationException("drag takes [MAP] LATITUDE,LONGITUDE");
+                    }
+
+                    return Drag(Unquote(string.Join(" ", words.Take(words.Length - 1))), latitude, longitude);
                 case "link":
                     return Link(rest);
                 case "push":
@@ -552,7 +615,7 @@ namespace Dalberex.Host
                 case "resume":
                     return Resume();
                 default:
-                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, link, push, answer, sleep, resume, quit)");
+                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, scroll, drag, link, push, answer, sleep, resume, quit)");
             }
         }
 

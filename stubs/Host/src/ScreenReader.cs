@@ -313,6 +313,10 @@ namespace Dalberex.Host
                 case WebView web:
                     Emit("web", null, element, $"web {(web.Source as UrlWebViewSource)?.Url}", null);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    var centre = map.VisibleRegion?.Center;
+                    Emit("map", null, element, $"map {shown}{(centre == null ? string.Empty : FormattableString.Invariant($" at {centre.Value.Latitude},{centre.Value.Longitude}"))}", null);
+                    break;
             }
 
             if (element is View && !(element is Layout) && element.GetType().GetProperty("Text")?.GetValue(element) is string other && other.Length > 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -16,6 +17,23 @@ namespace Dalberex.Tests.Jobs
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+        }
+
+        [Fact]
+        public void J10_the_list_loads_its_next_page_at_the_end_and_the_map_searches_the_area_it_shows()
+        {
+            object Car(string code, double latitude) => new { code, make_and_model = code, address = new { gps = new { latitude, longitude = 31.24 } } };
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { Car("V-7", 30.05), Car("V-8", 30.06) }, TotalCount = 4, HasMoreToLoad = true }));
+            See("V-8");
+
+            Phone.Tap("ViewListImage");
+            Phone.Scroll("VehiclesListView");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"PageNumber\":2"), 10000));
+
+            Phone.Tap("ViewMapImage");
+            Phone.Drag("MapControl", 30.1, 31.3);
+            Phone.Tap("Search this area");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"Center\":{\"Lat\":30.1,\"Lon\":31.3"), 10000));
         }
 
         [Fact]
