@@ -43,6 +43,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 await this.RefreshCurrentLocationCommand.Execute().GetAwaiter();
                 await this.RefreshVehiclesCommand.Execute().GetAwaiter();
                 await this.CheckOngoingTripCommand.Execute().GetAwaiter();
+                await this.CheckUnratedTripsCommand.Execute().GetAwaiter();
                 await this.CheckCartCommand.Execute().GetAwaiter();
                 
                 await retVal;

@@ -154,9 +154,19 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J16_a_completed_trip_left_unrated_asks_for_its_rating_on_the_first_tab()
+        {
+            var trip = new { trip_code = "T-5", vehicle_rated = false, owner_rated = true, vehicle_summary = new { code = "V-7", make_and_model = "Kia Rio" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
+
+            See("DriverRateCarPage", "Kia Rio");
+            Assert.Contains("T-5", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+        }
+
+        [Fact]
         public void J17_the_driver_reports_an_accident_from_the_trip()
         {
-            var trip = new { trip_code = "T-7", trip_status = 3, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
                 Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]));
             See("Trips non caps");

@@ -92,7 +92,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J33_a_complaint_about_a_completed_trip_is_sent_with_its_type_and_trip()
         {
-            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { new { trip_code = "T-5", trip_from = "2026-11-01T10:00:00", trip_to = "2026-11-03T10:00:00" } }), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { new { trip_code = "T-5", trip_from = "2026-11-01T10:00:00", trip_to = "2026-11-03T10:00:00", vehicle_rated = true, owner_rated = true } }), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
             See("Trips non caps");
             Phone.Tap("More non caps");
             Phone.Tap("Faq");
