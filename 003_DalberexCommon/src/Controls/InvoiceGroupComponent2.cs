@@ -80,19 +80,19 @@ namespace Dalberex.Common.Controls
 
                         foreach (var line in invoice.Lines ?? Enumerable.Empty<InvoiceLine>())
                         {
-                            AddRow(line.Title, line.NetTotal, line);
+                            AddRow(line.Title, line.NetTotal, line.Description);
                         }
 
-                        AddRow(null, invoice.Total ?? invoice.TotalDue, invoice, true);
+                        AddRow(null, invoice.Total ?? invoice.TotalDue, null, true);
                         break;
                     case InvoiceLine line:
-                        AddRow(line.Title, line.NetTotal, line);
+                        AddRow(line.Title, line.NetTotal, line.Description);
                         break;
                 }
             }
         }
 
-        private void AddRow(string title, decimal? amount, object item, bool isTotal = false)
+        private void AddRow(string title, decimal? amount, string description, bool isTotal = false)
         {
             var sign = IsPayingSide ? string.Empty : "+";
             var row = new Grid { ColumnDefinitions = { new ColumnDefinition(), new ColumnDefinition { Width = GridLength.Auto } } };
@@ -102,16 +102,19 @@ namespace Dalberex.Common.Controls
                 Text = amount.HasValue ? sign + amount.Value.ToString("N2", CultureInfo.CurrentCulture) : string.Empty,
                 FontAttributes = isTotal ? FontAttributes.Bold : FontAttributes.None
             }, 1, 0);
-            row.GestureRecognizers.Add(new TapGestureRecognizer
+            if (!string.IsNullOrWhiteSpace(description))
             {
-                Command = new Command(() =>
+                row.GestureRecognizers.Add(new TapGestureRecognizer
                 {
-                    if (ToolTipCommand?.CanExecute(item) == true)
+                    Command = new Command(() =>
                     {
-                        ToolTipCommand.Execute(item);
-                    }
-                })
-            });
+                        if (ToolTipCommand?.CanExecute(description) == true)
+                        {
+                            ToolTipCommand.Execute(description);
+                        }
+                    })
+                });
+            }
             Children.Add(row);
         }
     }

@@ -86,6 +86,23 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void J21_the_booking_invoice_shows_and_explains_its_lines()
+        {
+            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" } }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }),
+                Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", lines = new[] { new { title = "Three days", description = "Daily rate times days", net_total = 900 } }, total = 900 } } }));
+            See("Earnings caps");
+            Push("BK-SNT", new { booking_code = "B-9" });
+            Phone.Answer("Check");
+            See("OwnerBookingDetailsPage");
+
+            Phone.Tap("Invoice");
+            Phone.Tap("Three days");
+
+            Assert.Contains("B-9", Sent("GET", "payment/transactions/booking_invoices").Path);
+            Assert.Equal("Daily rate times days", Phone.Dialogs[0].Message);
+        }
+
+        [Fact]
         public void J22_a_confirmed_booking_push_opens_the_owner_trip()
         {
             Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { TripCode = "T-9", DriverName = "Nour Driver" }));
