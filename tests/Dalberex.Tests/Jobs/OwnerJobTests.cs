@@ -30,7 +30,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step()
+        public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
                 Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok));
@@ -43,6 +43,13 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Standard insurance #2");
             Phone.Tap("Continue");
             See("AddInsurancePolicyPage", "Misr Insurance");
+            Phone.Tap("Select date");
+            Phone.Type("InsuranceProviderEntry", "");
+            Phone.Tap("Update vehicle insurance");
+            See("Insurance provider is required");
+            Assert.DoesNotContain(Server.Requests, r => r.Path.EndsWith("add_vehicle_insurance"));
+
+            Phone.Type("InsuranceProviderEntry", "Misr Insurance");
             Phone.Tap("Update vehicle insurance");
 
             var sent = Sent("PUT", "vehicle/add_vehicle_insurance").Body;
