@@ -173,7 +173,13 @@ namespace Dalberex.Host
                 RefuseWhileDialog();
                 var reader = new ScreenReader();
                 reader.Read(App, Popups());
-                var target = Find(reader, name, t => t.Element is InputView);
+                var target = Find(reader, name, t => t.Element is InputView || ScreenReader.ValueProperty(t.Element as Element) != null);
+                if (ScreenReader.ValueProperty(target.Element as Element) is BindableProperty valueProperty)
+                {
+                    ((Element)target.Element).SetValue(valueProperty, double.Parse(text, CultureInfo.InvariantCulture));
+                    return;
+                }
+
                 var input = (InputView)target.Element;
                 if (!input.IsEnabled || input.IsReadOnly)
                 {

@@ -319,6 +319,11 @@ namespace Dalberex.Host
                     break;
             }
 
+            if (!(element is Slider) && ValueProperty(element) is BindableProperty valueProperty)
+            {
+                Emit("slider", null, element, $"slider {shown} = {Convert.ToString(element.GetValue(valueProperty), CultureInfo.InvariantCulture)}", null);
+            }
+
             if (element is View && !(element is Layout) && element.GetType().GetProperty("Text")?.GetValue(element) is string other && other.Length > 0)
             {
                 Emit("text", other, element, $"{element.GetType().Name} {Quote(other)}{mark}", other);
@@ -328,6 +333,15 @@ namespace Dalberex.Host
             {
                 Walk(child, tappable);
             }
+        }
+
+        /// <summary>
+        /// The number a control such as a slider or a rating bar holds, which `type` sets.
+        /// </summary>
+        internal static BindableProperty ValueProperty(Element element)
+        {
+            return element?.GetType().GetField("ValueProperty", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null) is BindableProperty property
+                   && property.ReturnType == typeof(double) ? property : null;
         }
 
         private void ReadList(ListView list, string name)

@@ -154,13 +154,23 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J16_a_completed_trip_left_unrated_asks_for_its_rating_on_the_first_tab()
+        public void J29_a_completed_trip_left_unrated_is_rated_on_the_first_tab_car_then_owner()
         {
-            var trip = new { trip_code = "T-5", vehicle_rated = false, owner_rated = true, vehicle_summary = new { code = "V-7", make_and_model = "Kia Rio" } };
-            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
+            var trip = new { trip_code = "T-5", vehicle_rated = false, owner_rated = false, owner_id = "O-1", owner_name = "Omar Owner", vehicle_summary = new { code = "V-7", make_and_model = "Kia Rio" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                ("POST vehicle/driver_rate_vehicle", Ok), ("POST identity/rate_review_user", Ok));
 
             See("DriverRateCarPage", "Kia Rio");
-            Assert.Contains("T-5", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            Phone.Type("RatingView", "4");
+            Phone.Type("TextEditor", "Clean car");
+            Phone.Tap("Continue");
+            See("RatingPage", "Omar Owner");
+            Phone.Type("Rating", "5");
+            Phone.Type("TextEditor", "On time");
+            Phone.Tap("Submit");
+
+            Assert.Contains("\"Rate\":\"4\"", Sent("POST", "vehicle/driver_rate_vehicle").Body);
+            Assert.Contains("On time", Sent("POST", "identity/rate_review_user").Body);
         }
 
         [Fact]
