@@ -287,9 +287,6 @@ namespace Dalberex.Host
                 case TimePicker time:
                     Emit("time", null, element, $"time {shown} = {time.Time}{disabled}", $"{shown}={time.Time}");
                     return;
-                case Slider slider:
-                    Emit("slider", null, element, $"slider {shown} = {slider.Value.ToString(CultureInfo.InvariantCulture)}", null);
-                    return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                     {
@@ -319,7 +316,7 @@ namespace Dalberex.Host
                     break;
             }
 
-            if (!(element is Slider) && ValueProperty(element) is BindableProperty valueProperty)
+            if (ValueProperty(element) is BindableProperty valueProperty)
             {
                 Emit("slider", null, element, $"slider {shown} = {Convert.ToString(element.GetValue(valueProperty), CultureInfo.InvariantCulture)}", null);
             }
