@@ -38,7 +38,7 @@ namespace Dalberex.Host
             Device.SetFlags(Array.Empty<string>());
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesStore());
-            RxApp.MainThreadScheduler = new SynchronizationContextScheduler(loop.Context);
+            RxApp.MainThreadScheduler = new SynchronizationContextScheduler(loop.Context, false);
         }
 
         internal static void Record(string call)

@@ -238,7 +238,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Get approved title");
 
-            See("ImageAndEmailPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
         }
 
         [Fact]
