@@ -173,7 +173,18 @@ namespace Dalberex.Host
                 RefuseWhileDialog();
                 var reader = new ScreenReader();
                 reader.Read(App, Popups());
-                var target = Find(reader, name, t => t.Element is InputView || ScreenReader.ValueProperty(t.Element as Element) != null);
+                var target = Find(reader, name, t => t.Element is InputView || t.Element is Switch || ScreenReader.ValueProperty(t.Element as Element) != null);
+                if (target.Element is Switch toggle)
+                {
+                    if (!toggle.IsEnabled || text != "on" && text != "off")
+                    {
+                        throw new InvalidOperationException($"'{name}' is {(toggle.IsEnabled ? "a switch: type NAME on|off" : "disabled")}");
+                    }
+
+                    ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, text == "on");
+                    return;
+                }
+
                 if (ScreenReader.ValueProperty(target.Element as Element) is BindableProperty valueProperty)
                 {
                     ((Element)target.Element).SetValue(valueProperty, double.Parse(text, CultureInfo.InvariantCulture));

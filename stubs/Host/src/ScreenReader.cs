@@ -100,18 +100,53 @@ namespace Dalberex.Host
             }
 
             var e = element as Element;
-            if (string.IsNullOrEmpty(e?.AutomationId) && string.IsNullOrEmpty(e?.StyleId) && e is InputView input && string.IsNullOrEmpty(input.Placeholder))
-            {
-                return BoundPath(input, InputView.TextProperty);
-            }
+            return string.IsNullOrEmpty(e?.AutomationId) ? (string.IsNullOrEmpty(e?.StyleId) ? BoundName(e) : e.StyleId) : e.AutomationId;
+        }
 
-            return string.IsNullOrEmpty(e?.AutomationId) ? (string.IsNullOrEmpty(e?.StyleId) ? null : e.StyleId) : e.AutomationId;
+        /// <summary>
+        /// A view with no name and no text is named by what it is bound to: an entry by its text's property, a switch
+        /// by its value's, a button by its command, an image with no source by the tap command of it or its container.
+        /// </summary>
+        private static string BoundName(Element element)
+        {
+            switch (element)
+            {
+                case InputView input when string.IsNullOrEmpty(input.Placeholder):
+                    return BoundPath(input, InputView.TextProperty);
+                case Switch toggle:
+                    return BoundPath(toggle, Switch.IsToggledProperty);
+                case Button button when string.IsNullOrEmpty(button.Text):
+                    return BoundPath(button, Button.CommandProperty);
+                case ImageButton imageButton when imageButton.Source == null:
+                    return BoundPath(imageButton, ImageButton.CommandProperty);
+                case Image image when image.Source == null:
+                    for (var view = image as View; view != null; view = view.Parent as View)
+                    {
+                        var path = view.GestureRecognizers.OfType<TapGestureRecognizer>().Select(tap => BoundPath(tap, TapGestureRecognizer.CommandProperty)).FirstOrDefault(p => p != null)
+                                   ?? (TouchEffectProperty(view) is BindableProperty touch ? BoundPath(view, touch) : null);
+                        if (path != null)
+                        {
+                            return path;
+                        }
+                    }
+
+                    return null;
+                default:
+                    return null;
+            }
         }
 
         private static string BoundPath(BindableObject bindable, BindableProperty property)
         {
             var context = _getContext?.Invoke(bindable, new object[] { property });
-            return (context?.GetType().GetField("Binding")?.GetValue(context) as Binding)?.Path;
+            var binding = context?.GetType().GetField("Binding")?.GetValue(context);
+            if (binding is Binding plain)
+            {
+                return plain.Path;
+            }
+
+            var parts = binding?.GetType().GetField("_handlers", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(binding) as Array;
+            return parts == null || parts.Length == 0 ? null : string.Join(".", parts.Cast<object>().Select(part => part.GetType().GetProperty("PropertyName")?.GetValue(part)));
         }
 
         private static Type TouchEffectType()
@@ -257,7 +292,7 @@ namespace Dalberex.Host
                     Emit("button", button.Text, element, $"button {(string.IsNullOrEmpty(button.Text) ? name : Quote(button.Text))}{disabled}", $"[{button.Text ?? name}]");
                     return;
                 case ImageButton imageButton:
-                    Emit("button", null, element, $"imagebutton {name ?? Source(imageButton.Source)}{disabled}", $"[{shown}]");
+                    Emit("button", Source(imageButton.Source), element, $"imagebutton {name ?? Source(imageButton.Source)}{disabled}", $"[{shown}]");
                     return;
                 case Entry entry:
                     Emit("entry", entry.Placeholder, element, $"entry {shown} = {Quote(entry.Text)}{Placeholder(entry.Placeholder)}{disabled}", $"{shown}={Quote(entry.Text)}");

@@ -203,6 +203,9 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+            Phone.Tap("Cash");
+            Phone.Tap("CaptureSupportedDocumentsCommand");
+            Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
         }
 
         [Fact]

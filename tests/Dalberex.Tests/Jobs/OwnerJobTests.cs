@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -33,7 +34,8 @@ namespace Dalberex.Tests.Jobs
         public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
-                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok));
+                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok),
+                Answer("GET vehicle/distance_earnings_example", new[] { new { DeliveryDistance = 10, DeliveryFees = 50 }, new { DeliveryDistance = 40, DeliveryFees = 150 } }));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
@@ -55,6 +57,11 @@ namespace Dalberex.Tests.Jobs
             var sent = Sent("PUT", "vehicle/add_vehicle_insurance").Body;
             Assert.Contains("\"IsStandardInsurance\":false", sent);
             Assert.Contains("I-1", sent);
+
+            Phone.Answer("OK");
+            Phone.Tap("Car delivery");
+            Phone.Type("IsDeliveryEnabled", "on");
+            See("10 Kms", "40 Kms", "20 per km");
         }
 
         [Fact]
@@ -71,6 +78,8 @@ namespace Dalberex.Tests.Jobs
 
             See("OwnerCalendarAvailabilityPage");
             Assert.Contains("V-9", Sent("GET", "vehicle/vehicle_details").Path);
+            Phone.Tap("arrow_right_red_3");
+            See(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"));
         }
 
         [Fact]
