@@ -531,6 +531,9 @@ namespace Dalberex.Host
                     case DatePicker datePicker:
                         OpenDatePicker(datePicker);
                         return;
+                    case TimePicker timePicker:
+                        OpenTimePicker(timePicker);
+                        return;
                 }
 
                 if (element is View view && (Touch(view) || Touch(Cover(view))))
@@ -658,13 +661,8 @@ namespace Dalberex.Host
 
         private void OpenDatePicker(DatePicker picker)
         {
-            _dialogs.Add(new PendingDialog("date", null, picker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), new[] { "Cancel" }, answer =>
+            OpenValueDialog("date", picker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), answer =>
             {
-                if (answer == null || string.Equals(answer, "Cancel", StringComparison.OrdinalIgnoreCase))
-                {
-                    return true;
-                }
-
                 if (!DateTime.TryParseExact(answer, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
                 {
                     return false;
@@ -672,7 +670,27 @@ namespace Dalberex.Host
 
                 ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date);
                 return true;
-            }));
+            });
+        }
+
+        private void OpenTimePicker(TimePicker picker)
+        {
+            OpenValueDialog("time", picker.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture), answer =>
+            {
+                if (!TimeSpan.TryParseExact(answer, new[] { @"h\:mm", @"hh\:mm" }, CultureInfo.InvariantCulture, out var time))
+                {
+                    return false;
+                }
+
+                ((IElementController)picker).SetValueFromRenderer(TimePicker.TimeProperty, time);
+                return true;
+            });
+        }
+
+        private void OpenValueDialog(string kind, string value, Func<string, bool> set)
+        {
+            _dialogs.Add(new PendingDialog(kind, null, value, new[] { "Cancel" }, answer =>
+                answer == null || string.Equals(answer, "Cancel", StringComparison.OrdinalIgnoreCase) || set(answer)));
         }
 
         private void Subscribe()

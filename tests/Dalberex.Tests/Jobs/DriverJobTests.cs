@@ -190,6 +190,9 @@ namespace Dalberex.Tests.Jobs
 
             See("DriverReportAccidentPage");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            Phone.Tap("AccidentTimePicker");
+            Phone.Answer("14:30");
+            See("time AccidentTimePicker = 14:30:00");
         }
 
         [Fact]
