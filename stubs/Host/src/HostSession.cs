@@ -249,6 +249,30 @@ namespace Dalberex.Host
             });
         }
 
+        /// <summary>
+        /// Sends the shown web view to a URL as a page's redirect or link would: the view tells of the navigation
+        /// (which the app may cancel) and, when it goes ahead, of its end, and then shows that URL.
+        /// </summary>
+        public string Web(string url)
+        {
+            return Command(() =>
+            {
+                RefuseWhileDialog();
+                var reader = new ScreenReader();
+                reader.Read(App, Popups());
+                var web = (WebView)(reader.Targets.FirstOrDefault(t => t.Layer == reader.TopLayer && t.Element is WebView)?.Element
+                                    ?? throw new InvalidOperationException("no web view is on the screen"));
+                var source = new UrlWebViewSource { Url = url };
+                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+                ((IWebViewController)web).SendNavigating(navigating);
+                if (!navigating.Cancel)
+                {
+                    ((IElementController)web).SetValueFromRenderer(WebView.SourceProperty, source);
+                    ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+                }
+            });
+        }
+
         public string Back()
         {
             return Command(() =>
@@ -624,6 +648,8 @@ namespace Dalberex.Host
                     }
 
                     return Drag(Unquote(string.Join(" ", words.Take(words.Length - 1))), latitude, longitude);
+                case "web":
+                    return Web(rest);
                 case "link":
                     return Link(rest);
                 case "push":
@@ -635,7 +661,7 @@ namespace Dalberex.Host
                 case "resume":
                     return Resume();
                 default:
-                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, scroll, drag, link, push, answer, sleep, resume, quit)");
+                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, scroll, drag, web, link, push, answer, sleep, resume, quit)");
             }
         }
 

@@ -198,7 +198,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J23_payment_methods_are_read_from_the_server()
         {
-            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { Cards = new { Cards = new object[0] } }));
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { Cards = new { Cards = new object[0] } }),
+                Answer("GET payment/configurations/settings", new[] { new { Key = "FawryPaySuccessUrl", Value = "https://pay.example/success" } }), Answer("GET payment/credit_cards/plugin_url", "https://pay.example/card"), ("POST payment/credit_cards/sync_my_cards", Ok));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
@@ -209,6 +210,10 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Cash");
             Phone.Tap("CaptureSupportedDocumentsCommand");
             Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
+            Phone.Tap("Credit card");
+            Phone.Tap("Egyptian credit card");
+            Phone.Web("https://pay.example/success?card=1");
+            Sent("POST", "payment/credit_cards/sync_my_cards");
         }
 
         [Fact]
