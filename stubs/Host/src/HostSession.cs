@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
+using CarouselView.FormsPlugin.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -240,10 +241,7 @@ namespace Dalberex.Host
                 RefuseWhileDialog();
                 var reader = new ScreenReader();
                 reader.Read(App, Popups());
-                var map = (Xamarin.Forms.Maps.Map)(name.Length == 0
-                    ? reader.Targets.FirstOrDefault(t => t.Layer == reader.TopLayer && t.Element is Xamarin.Forms.Maps.Map)?.Element
-                      ?? throw new InvalidOperationException("no map is on the screen")
-                    : Find(reader, name, t => t.Element is Xamarin.Forms.Maps.Map).Element);
+                var map = (Xamarin.Forms.Maps.Map)FindOrFirst(reader, name, t => t.Element is Xamarin.Forms.Maps.Map, "map");
                 var region = map.VisibleRegion;
                 map.MoveToRegion(new Xamarin.Forms.Maps.MapSpan(new Xamarin.Forms.Maps.Position(latitude, longitude), region?.LatitudeDegrees ?? 0.1, region?.LongitudeDegrees ?? 0.1));
             });
@@ -260,8 +258,7 @@ namespace Dalberex.Host
                 RefuseWhileDialog();
                 var reader = new ScreenReader();
                 reader.Read(App, Popups());
-                var web = (WebView)(reader.Targets.FirstOrDefault(t => t.Layer == reader.TopLayer && t.Element is WebView)?.Element
-                                    ?? throw new InvalidOperationException("no web view is on the screen"));
+                var web = (WebView)FindOrFirst(reader, string.Empty, t => t.Element is WebView, "web view");
                 var source = new UrlWebViewSource { Url = url };
                 var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
                 ((IWebViewController)web).SendNavigating(navigating);
@@ -269,6 +266,37 @@ namespace Dalberex.Host
                 {
                     ((IElementController)web).SetValueFromRenderer(WebView.SourceProperty, source);
                     ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+                }
+            });
+        }
+
+        /// <summary>
+        /// Swipes a carousel (by name, or the first on the screen) to its item at a number from 1, as a finger does:
+        /// its renderer reports the new position and current item, and the carousel shows that item.
+        /// </summary>
+        public string Swipe(string name, int number)
+        {
+            return Command(() =>
+            {
+                RefuseWhileDialog();
+                var reader = new ScreenReader();
+                reader.Read(App, Popups());
+                var carousel = (View)FindOrFirst(reader, name, t => t.Element is Xamarin.Forms.CarouselView || t.Element is CarouselViewControl, "carousel");
+                var items = ((carousel as Xamarin.Forms.CarouselView)?.ItemsSource ?? (carousel as CarouselViewControl)?.ItemsSource)?.Cast<object>().ToList() ?? new List<object>();
+                if (!((carousel as Xamarin.Forms.CarouselView)?.IsSwipeEnabled ?? ((CarouselViewControl)carousel).IsSwipeEnabled) || number < 1 || number > items.Count)
+                {
+                    throw new InvalidOperationException($"the carousel does not swipe to item {number} of {items.Count}");
+                }
+
+                var controller = (IElementController)carousel;
+                if (carousel is Xamarin.Forms.CarouselView)
+                {
+                    controller.SetValueFromRenderer(Xamarin.Forms.CarouselView.CurrentItemProperty, items[number - 1]);
+                    controller.SetValueFromRenderer(Xamarin.Forms.CarouselView.PositionProperty, number - 1);
+                }
+                else
+                {
+                    controller.SetValueFromRenderer(CarouselViewControl.PositionProperty, number - 1);
                 }
             });
         }
@@ -475,6 +503,13 @@ namespace Dalberex.Host
                     && (other.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || ScreenReader.TouchCommand(other) != null));
         }
 
+        private static object FindOrFirst(ScreenReader reader, string name, Func<ScreenTarget, bool> filter, string kind)
+        {
+            return (name.Length == 0
+                ? reader.Targets.FirstOrDefault(t => t.Layer == reader.TopLayer && filter(t)) ?? throw new InvalidOperationException($"no {kind} is on the screen")
+                : Find(reader, name, filter)).Element;
+        }
+
         private static ScreenTarget Find(ScreenReader reader, string text, Func<ScreenTarget, bool> filter)
         {
             var candidates = reader.Targets.Where(t => t.Layer == reader.TopLayer && filter(t)).ToList();
@@ -648,6 +683,14 @@ namespace Dalberex.Host
                     }
 
                     return Drag(Unquote(string.Join(" ", words.Take(words.Length - 1))), latitude, longitude);
+                case "swipe":
+                    var last = rest.LastIndexOf(' ');
+                    if (!int.TryParse(rest.Substring(last + 1), out var number))
+                    {
+                        throw new InvalidOperationException("swipe takes [CAROUSEL] NUMBER");
+                    }
+
+                    return Swipe(last < 0 ? string.Empty : Unquote(rest.Substring(0, last)), number);
                 case "web":
                     return Web(rest);
                 case "link":
@@ -661,7 +704,7 @@ namespace Dalberex.Host
                 case "resume":
                     return Resume();
                 default:
-                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, scroll, drag, web, link, push, answer, sleep, resume, quit)");
+                    throw new InvalidOperationException($"unknown command '{verb}' (screen, tap, type, back, scroll, drag, swipe, web, link, push, answer, sleep, resume, quit)");
             }
         }
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Input;
+using CarouselView.FormsPlugin.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -105,7 +106,8 @@ namespace Dalberex.Host
 
         /// <summary>
         /// A view with no name and no text is named by what it is bound to: an entry by its text's property, a switch
-        /// by its value's, a button by its command, an image with no source by the tap command of it or its container.
+        /// by its value's, a button by its command, a carousel by its items', an image with no source by the tap
+        /// command of it or its container.
         /// </summary>
         private static string BoundName(Element element)
         {
@@ -119,6 +121,10 @@ namespace Dalberex.Host
                     return BoundPath(button, Button.CommandProperty);
                 case ImageButton imageButton when imageButton.Source == null:
                     return BoundPath(imageButton, ImageButton.CommandProperty);
+                case CarouselViewControl carousel:
+                    return BoundPath(carousel, CarouselViewControl.ItemsSourceProperty);
+                case Xamarin.Forms.CarouselView carousel:
+                    return BoundPath(carousel, ItemsView.ItemsSourceProperty);
                 case Image image when image.Source == null:
                     for (var view = image as View; view != null; view = view.Parent as View)
                     {
@@ -339,6 +345,13 @@ namespace Dalberex.Host
                 case ListView list:
                     ReadList(list, name);
                     return;
+                case CarouselViewControl carousel:
+                    EmitCarousel(carousel, shown, carousel.Position, carousel.ItemsSource);
+                    break;
+                case Xamarin.Forms.CarouselView carousel:
+                    EmitCarousel(carousel, shown, carousel.Position, carousel.ItemsSource);
+                    ReadItems(carousel, name);
+                    return;
                 case ItemsView items:
                     ReadItems(items, name);
                     return;
@@ -527,6 +540,12 @@ namespace Dalberex.Host
             {
                 _text.AppendLine("  " + line);
             }
+        }
+
+        private void EmitCarousel(View carousel, string shown, int position, IEnumerable items)
+        {
+            var count = items?.Cast<object>().Count() ?? 0;
+            Emit("carousel", null, carousel, $"carousel {shown} = {(count == 0 ? 0 : position + 1)} of {count}");
         }
 
         private static string Placeholder(string placeholder)

@@ -51,7 +51,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         protected static string Token(string role, string name = "Sam") =>
-            $"{Encode(new { alg = "none", typ = "JWT" })}.{Encode(new { sub = "u-1001", name, last_name = "Tester", email = "sam@example.com", phone_number = "+201000000001", phone_number_verified = "true", country_code = "EG", terms_acceptance_date = "1/15/2026 10:00:00 AM", role, exp = 4102444800 })}.";
+            $"{Encode(new { alg = "none", typ = "JWT" })}.{Encode(new { sub = "u-1001", name, last_name = "Tester", email = "sam@example.com", phone_number = "+201000000001", phone_number_verified = "true", country_code = "EG", terms_acceptance_date = "1/15/2026 10:00:00 AM", role, exp = 4102444800, owner_tiers = JsonConvert.SerializeObject(new[] { new { tier_category = 0, required_trips = 5, award = 100 }, new { tier_category = 1, required_trips = 10, award = 200 } }) })}.";
 
         protected static (string, object) Answer(string call, object data) => (call, new { SuccessCode = 0, Data = data });
 

@@ -141,6 +141,9 @@ namespace Dalberex.Tests.Jobs
 
             See("OwnerIncentivePage");
             Sent("GET", "vehicle/get_vehicles_depreciation");
+            Phone.Tap("Tiers");
+            Phone.Swipe("AllTiers", 3);
+            See("Silver membership", "Silver memberships include 200");
         }
     }
 }
