@@ -106,8 +106,8 @@ namespace Dalberex.Host
 
         /// <summary>
         /// A view with no name and no text is named by what it is bound to: an entry by its text's property, a switch
-        /// by its value's, a button by its command, a carousel by its items', an image with no source by the tap
-        /// command of it or its container.
+        /// by its value's, a button by its command, a carousel by its items', an image with no file or address by the
+        /// tap command of it or its container.
         /// </summary>
         private static string BoundName(Element element)
         {
@@ -119,13 +119,13 @@ namespace Dalberex.Host
                     return BoundPath(toggle, Switch.IsToggledProperty);
                 case Button button when string.IsNullOrEmpty(button.Text):
                     return BoundPath(button, Button.CommandProperty);
-                case ImageButton imageButton when imageButton.Source == null:
+                case ImageButton imageButton when Source(imageButton.Source) == null:
                     return BoundPath(imageButton, ImageButton.CommandProperty);
                 case CarouselViewControl carousel:
                     return BoundPath(carousel, CarouselViewControl.ItemsSourceProperty);
                 case Xamarin.Forms.CarouselView carousel:
                     return BoundPath(carousel, ItemsView.ItemsSourceProperty);
-                case Image image when image.Source == null:
+                case Image image when Source(image.Source) == null:
                     for (var view = image as View; view != null; view = view.Parent as View)
                     {
                         var path = view.GestureRecognizers.OfType<TapGestureRecognizer>().Select(tap => BoundPath(tap, TapGestureRecognizer.CommandProperty)).FirstOrDefault(p => p != null)
