@@ -131,13 +131,16 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J15_the_trips_tab_lists_the_driver_bookings()
         {
-            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]));
+            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 4, cancelled_by = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }));
             See("Trips non caps");
 
             Phone.Tap("Trips non caps");
 
             See("DriverTripPage", "Omar Owner");
             Sent("POST", "vehicle/booking/driver_bookings");
+            Phone.Tap("Omar Owner");
+            See("BookingDetailsPage \"Cancelled request\"", "You have cancelled", "12/22/2026");
         }
 
         [Fact]
