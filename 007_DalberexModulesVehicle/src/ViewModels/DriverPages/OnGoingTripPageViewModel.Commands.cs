@@ -20,12 +20,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
         private Task ExecuteOpenPaymentAreaCommand()
         {
             ShowPaymentArea = true;
+            ShowInspectionArea = false;
             return Task.CompletedTask;
         }
 
         private Task ExecuteOpenInspectionAreaCommand()
         {
             ShowPaymentArea = false;
+            ShowInspectionArea = true;
             return Task.CompletedTask;
         }
 
