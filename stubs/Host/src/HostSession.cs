@@ -548,6 +548,12 @@ namespace Dalberex.Host
 
                 if (reader.Items.TryGetValue(element, out var item))
                 {
+                    if (item.View is Xamarin.Forms.CarouselView carousel)
+                    {
+                        ((IElementController)carousel).SetValueFromRenderer(Xamarin.Forms.CarouselView.PositionProperty, carousel.ItemsSource.Cast<object>().ToList().IndexOf(item.Item));
+                        continue;
+                    }
+
                     if (item.View is SelectableItemsView selectable && selectable.SelectionMode == SelectionMode.Single)
                     {
                         selectable.SelectedItem = item.Item;

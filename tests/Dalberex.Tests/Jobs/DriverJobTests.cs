@@ -146,7 +146,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J16_a_confirmed_trip_push_opens_the_trip_details()
         {
-            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner" }));
+            object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }));
             See("Trips non caps");
 
             Push("BR-CNF-D", new { trip_code = "T-7" });
@@ -154,6 +155,12 @@ namespace Dalberex.Tests.Jobs
 
             See("TripDetailsPage");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+
+            Push("TRP-CMP", new { trip_code = "T-7" });
+            Phone.Answer("Check");
+            See("DriverEndTripDetailsPage", "12400", "Extra kilometers 40");
+            Phone.Tap("Scuff");
+            See("ImagePreviewPage");
         }
 
         [Fact]
