@@ -147,14 +147,18 @@ namespace Dalberex.Tests.Jobs
         public void J16_a_confirmed_trip_push_opens_the_trip_details()
         {
             object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
-            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }));
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500 } } }), ("POST vehicle/trip/cancel_trip", Ok));
             See("Trips non caps");
 
             Push("BR-CNF-D", new { trip_code = "T-7" });
             Phone.Answer(Phone.Dialogs[0].Choices[0]);
 
-            See("TripDetailsPage");
+            See("TripDetailsPage", "Rental", "Pick up");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            Phone.Tap("Cancel trip");
+            Phone.Answer("Confirm");
+            Assert.Contains("T-7", Sent("POST", "vehicle/trip/cancel_trip").Body);
 
             Push("TRP-CMP", new { trip_code = "T-7" });
             Phone.Answer("Check");

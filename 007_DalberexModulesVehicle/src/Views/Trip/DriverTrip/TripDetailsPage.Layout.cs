@@ -1,3 +1,5 @@
+using Core.FE.XAM.Converters;
+using Dalberex.Common.Controls;
 using SkiaRate;
 using Xamarin.Forms;
 
@@ -31,7 +33,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         private readonly CarouselView ExteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
         private readonly TapGestureRecognizer InteriorAtCompleteTapGesture = new TapGestureRecognizer();
         private readonly CarouselView InteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
-        private readonly Button MainButton = new Button { StyleId = nameof(MainButton) };
+        private readonly Button MainButton = new Button { StyleId = nameof(MainButton), Text = "Pick up" };
         private readonly TapGestureRecognizer ContactUsTapGesture = new TapGestureRecognizer();
         private IndicatorView IndicatorView;
         private Label OpenVehicleDetailsNameButton;
@@ -56,6 +58,31 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
             InteriorAtStartCarousel.GestureRecognizers.Add(InteriorAtStartTapGesture);
             ExteriorAtCompleteCarousel.GestureRecognizers.Add(ExteriorAtCompleteTapGesture);
             InteriorAtCompleteCarousel.GestureRecognizers.Add(InteriorAtCompleteTapGesture);
+            foreach (var carousel in new[] { ExteriorAtStartCarousel, InteriorAtStartCarousel, ExteriorAtCompleteCarousel, InteriorAtCompleteCarousel })
+            {
+                carousel.ItemTemplate = new DataTemplate(() =>
+                {
+                    var image = new Image { HeightRequest = 100 };
+                    image.SetBinding(Image.SourceProperty, "Image", converter: new ImageConverter());
+                    var description = new Label();
+                    description.SetBinding(Label.TextProperty, "Description");
+                    return new StackLayout { Children = { image, description } };
+                });
+            }
+
+            BindableLayout.SetItemTemplate(InvoiceLinesLayout, new DataTemplate(() =>
+            {
+                var invoice = new InvoiceGroupComponent2();
+                invoice.SetBinding(InvoiceGroupComponent2.ItemsSourceProperty, ".");
+                invoice.SetBinding(InvoiceGroupComponent2.ToolTipCommandProperty, new Binding("BindingContext.ShowDescriptionCommand", source: this));
+                return invoice;
+            }));
+            BindableLayout.SetItemTemplate(PaymentMethodLayout, new DataTemplate(() =>
+            {
+                var method = new Label();
+                method.SetBinding(Label.TextProperty, new MultiBinding { Bindings = { new Binding("PaymentMethod"), new Binding("PaymentValue") }, StringFormat = "{0}  {1}" });
+                return method;
+            }));
             KmPackageLayout.Children.Add(TotalKmsLabel);
             KmPackageLayout.Children.Add(ExtraKmsLabel);
             StartInspectionLayout.Children.Add(FuelLevelAtStartValue);
@@ -66,7 +93,10 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
             EndInspectionLayout.Children.Add(OdometerAtCompleteValue);
             EndInspectionLayout.Children.Add(ExteriorAtCompleteCarousel);
             EndInspectionLayout.Children.Add(InteriorAtCompleteCarousel);
-            var contactUs = new Label { Text = "Contact us" };
+            var contactUs = new Label { Text = "Contact support" };
+            var contactUsButton = new Button { Text = "Contact us" };
+            var cancelTripButton = new Button { Text = "Cancel trip" };
+            BindTripCommands(contactUsButton, cancelTripButton);
             contactUs.GestureRecognizers.Add(ContactUsTapGesture);
             InitializeTripBindings();
             Content = new ScrollView
@@ -76,7 +106,8 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
                     Children =
                     {
                         details, OwnerRating, callOwner, AutoCareInspectionLayout, AutoCareInspectionSeparator, KmPackageLayout,
-                        InvoiceLinesLayout, PaymentMethodLayout, StartInspectionLayout, EndInspectionLayout, MainButton, contactUs
+                        InvoiceLinesLayout, PaymentMethodLayout, StartInspectionLayout, EndInspectionLayout, MainButton, contactUs,
+                        contactUsButton, cancelTripButton
                     }
                 }
             };
