@@ -148,7 +148,7 @@ namespace Dalberex.Tests.Jobs
         {
             object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
             Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }),
-                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500 } } }), ("POST vehicle/trip/cancel_trip", Ok));
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500, payment_method = 6 } } }), ("POST vehicle/trip/cancel_trip", Ok));
             See("Trips non caps");
 
             Push("BR-CNF-D", new { trip_code = "T-7" });
@@ -159,6 +159,8 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Cancel trip");
             Phone.Answer("Confirm");
             Assert.Contains("T-7", Sent("POST", "vehicle/trip/cancel_trip").Body);
+            See("Credit card cancellation five days");
+            Phone.Answer("OK");
 
             Push("TRP-CMP", new { trip_code = "T-7" });
             Phone.Answer("Check");

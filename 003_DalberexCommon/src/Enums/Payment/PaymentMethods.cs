@@ -13,6 +13,7 @@ namespace Dalberex.Common.Enums.Payment
         Cash = 4,
         Unknown = -2,
         NotAssigned = -3,
-        Package = 5
+        Package = 5,
+        DebitCard = 6
     }
 }

@@ -117,7 +117,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 await _tripService.CancelTrip(TripDetails.TripCode);
                 // All returns true on an empty sequence, so a booking with no invoice lines also
                 // shows the card refund notice.
-                if (InvoiceLines.All(invoiceDetail => invoiceDetail.PaymentMethod is PaymentMethods.CreditCard or PaymentMethods.CreditCard))
+                if (InvoiceLines.All(invoiceDetail => invoiceDetail.PaymentMethod is PaymentMethods.CreditCard or PaymentMethods.DebitCard))
                     await _pageDialogService.DisplayAlertAsync(null, AppResource.creditCardCancellationFiveDays, Core.FE.XAM.Resources.AppResource.ok);
             }
 
