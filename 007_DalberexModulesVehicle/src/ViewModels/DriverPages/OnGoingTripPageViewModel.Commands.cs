@@ -13,6 +13,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 
         public List<TripInspectionsStartTrip> TripCarInspectionsAtEnd { get; private set; }
 
+        private string _accidentCode;
+
         private Task ExecuteCallOwnerCommand() => Dial(OwnerContact);
 
         private Task ExecuteCallServiceCenterContactCommand() => Dial(ServiceCenterContact);
@@ -65,10 +67,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
         private Task ExecuteContactSupportCommand() => NavigationService.NavigateAsync("Identity_ContactLinks");
 
         private Task ExecuteReportAccidentCommand() =>
-            NavigationService.NavigateAsync($"Accident_{C.DRIVER_REPORT_CAR_ACCIDENT_KEY}", new NavigationParameters
+            NavigationService.NavigateAsync(_accidentCode is null ? $"Accident_{C.DRIVER_REPORT_CAR_ACCIDENT_KEY}" : $"Vehicle_{C.DRIVER_REVIEWING_REPORT_PAGE_KEY}", new NavigationParameters
             {
                 { "TripDetails", TripDetails },
-                { "VehicleDetails", VehicleDetails }
+                { "VehicleDetails", VehicleDetails },
+                { "AccidentCode", _accidentCode }
             });
 
         private Task ExecuteExtendTripCommandCommand() =>

@@ -26,6 +26,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                 Show(tripDetails.SelectMany(details => Load(() => _paymentService.GetBookingInvoices(GetExtendedBookingCode(details)), GetExtendedBookingCode(details))), invoices => ExtendedInvoiceDetails = invoices));
         }
 
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+            if (parameters.TryGetValue("AccidentCode", out string accidentCode))
+            {
+                _accidentCode = accidentCode;
+            }
+        }
+
         private static Task Show<T>(IObservable<T> source, Action<T> set) => source.ObserveOn(RxApp.MainThreadScheduler).Do(set).ToTask();
 
         private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) => ServiceObservables.Load(request, key, Exceptions);

@@ -139,11 +139,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             if (_parameters.TryGetValue("ReportTripAccidentModel", out ReportTripAccident report))
             {
+                ReportResponse reported;
                 ShowLoading();
                 try
                 {
                     report.ServiceCenterBranchCode = branch.BranchCode;
-                    await _accidentService.ReportTripAccident(report);
+                    reported = (await _accidentService.ReportTripAccident(report))?.Data;
                 }
                 finally
                 {
@@ -151,7 +152,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 }
 
                 await PageDialogService.DisplayAlertAsync(AppResource.accidentReport, string.Format(AppResource.accidentReportMessage, center?.Name), Core.FE.XAM.Resources.AppResource.ok);
-                await NavigationService.GoBackToRouteAsync("OnGoingTripPage");
+                await NavigationService.GoBackToRouteAsync("OnGoingTripPage", new NavigationParameters { { "AccidentCode", reported?.AccidentCode } });
             }
         }
     }

@@ -945,7 +945,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                                        cancelButton: Core.FE.XAM.Resources.AppResource.ok);
             
                 // Go back to OnGoingTripPage
-                await NavigationService.GoBackToRouteAsync(routeName: "OnGoingTripPage");
+                await NavigationService.GoBackToRouteAsync(routeName: "OnGoingTripPage", parameters: new NavigationParameters { { "AccidentCode", taskResult.Data?.AccidentCode } });
             }
         }
 

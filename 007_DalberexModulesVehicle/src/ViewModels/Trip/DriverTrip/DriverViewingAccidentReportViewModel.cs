@@ -455,6 +455,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             }
         }
 
+        public override async Task InitializeAsync(INavigationParameters parameters)
+        {
+            await base.InitializeAsync(parameters);
+            if (parameters.TryGetValue("AccidentCode", out string accidentCode))
+            {
+                TripAccidentReport = await ServiceObservables.Load(() => AccidentService.GetAccidentDetails(accidentCode), accidentCode, Exceptions);
+            }
+        }
+
         #endregion
     }
 }

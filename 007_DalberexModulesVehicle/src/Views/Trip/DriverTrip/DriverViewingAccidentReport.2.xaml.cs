@@ -1,3 +1,5 @@
+using Core.FE.XAM.Converters;
+using Dalberex.Common.Models;
 using Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip;
 using ReactiveUI.XamForms;
 using Rg.Plugins.Popup.Services;
@@ -55,6 +57,12 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
             damageImagesTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(DriverViewingAccidentReportViewModel.DamageImageCommand));
 
             var damageImagesCarousel = new CarouselView();
+            damageImagesCarousel.ItemTemplate = new DataTemplate(() =>
+            {
+                var damageImage = new Image();
+                damageImage.SetBinding(Image.SourceProperty, nameof(ImageObservable.Image), converter: new ImageConverter());
+                return damageImage;
+            });
             damageImagesCarousel.SetBinding(ItemsView.ItemsSourceProperty, nameof(DriverViewingAccidentReportViewModel.DamageImages));
             // Position binds two ways by default, so swiping the carousel updates
             // DamageImageIndex.
