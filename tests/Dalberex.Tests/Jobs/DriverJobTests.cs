@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using Xunit;
 
@@ -12,11 +13,18 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }));
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]));
 
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+
+            Phone.Tap("Booking time label");
+            Phone.Tap("Set date text");
+            Phone.Tap("RightButton");
+            Phone.Tap("10");
+            var start = DateTime.Today.AddMonths(1).AddDays(10 - DateTime.Today.AddMonths(1).Day);
+            See($"label \"{start.ToString("MMM yyyy", CultureInfo.InvariantCulture)}\"", $"label \"{start.ToString("dddd", CultureInfo.InvariantCulture)}\"");
         }
 
         [Fact]

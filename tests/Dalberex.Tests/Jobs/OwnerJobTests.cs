@@ -76,7 +76,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J21_the_owner_accepts_a_booking_request()
         {
-            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" } }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
+            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" }, book_from = "2027-01-10T10:30:00" }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
             See("Earnings caps");
             Push("BK-SNT", new { booking_code = "B-9" });
             Phone.Answer("Check");
@@ -90,6 +90,7 @@ namespace Dalberex.Tests.Jobs
 
             Assert.Contains("B-9", Sent("POST", "vehicle/booking/accept_booking").Body);
             See("AcceptRequestSuccessfulPage");
+            See("label \"Sun 10 Jan\"", "label \"10:30 AM\"");
         }
 
         [Fact]
