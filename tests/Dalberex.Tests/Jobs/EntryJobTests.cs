@@ -1,4 +1,5 @@
 using System.IO;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -128,20 +129,26 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J09_changing_the_language_rebuilds_the_landing_page_in_that_language()
+        public void J09_choosing_arabic_shows_the_onboarding_and_more_pages_in_arabic_and_english_brings_them_back()
         {
-            Start(Guest);
-            See("LandingPage");
+            Start();
+            See("OnBoardingPage", "Intro title 1");
 
             Phone.Tap("العربية");
             Phone.Answer("العربية");
-            See("LandingPage");
-            var stored = File.ReadAllText(Path.Combine(Phone.DataDirectory, "preferences.json"));
-            Phone.Tap("English");
-            Phone.Answer("English");
+            See("عنوان المقدمة 1", "التالي");
+            Assert.Contains("\"ar\"", File.ReadAllText(Path.Combine(Phone.DataDirectory, "preferences.json")));
 
-            Assert.Contains("ar", stored);
-            See("LandingPage");
+            Phone.Tap("gray_close_icon");
+            Phone.Tap("المزيد");
+            See("DriverMorePage \"المزيد\"", "السيارات المفضلة", "تغيير اللغة");
+            Assert.True(((IVisualElementController)Phone.CurrentPage).EffectiveFlowDirection.IsRightToLeft());
+
+            Phone.Tap("تغيير اللغة");
+            Phone.Answer("English");
+            Phone.Tap("More non caps");
+            See("Favorite vehicles", "Change language");
+            Assert.False(((IVisualElementController)Phone.CurrentPage).EffectiveFlowDirection.IsRightToLeft());
         }
     }
 }
