@@ -86,7 +86,7 @@ namespace Core.FE.XAM.Commands
         {
         }
 
-        protected abstract Task DoHandle();
+        protected virtual Task DoHandle() => Task.CompletedTask;
 
         public DelegateCommand Subscribe()
         {
