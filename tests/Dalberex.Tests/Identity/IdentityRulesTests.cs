@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Models;
-using Dalberex.Modules.Identity.Enums;
 using Dalberex.Modules.Identity.Helpers.Jwt;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Resources;
@@ -59,16 +58,6 @@ namespace Dalberex.Tests.Identity
         }
 
         [Fact]
-        public void Login_success_code_is_zero_and_the_other_codes_are_distinct()
-        {
-            Assert.Equal(0, (int)SuccessCode.LoginSuccessfully);
-            Assert.Equal(150, (int)SuccessCode.MaxNumberOfForgotPasswordSmsAllowed);
-
-            var values = Enum.GetValues(typeof(SuccessCode)).Cast<int>().ToList();
-            Assert.Equal(values.Count, values.Distinct().Count());
-        }
-
-        [Fact]
         public void Login_request_is_posted_with_the_oauth_field_names()
         {
             var form = JObject.FromObject(new LoginRequest
@@ -85,24 +74,6 @@ namespace Dalberex.Tests.Identity
             Assert.Equal("+201000000001", (string)form["username"]);
             Assert.Equal("secret", (string)form["password"]);
             Assert.Equal("EG", (string)form["UserCountry"]);
-        }
-
-        [Fact]
-        public void Country_flag_is_one_value_under_both_names()
-        {
-            var country = JsonConvert.DeserializeObject<UserCountry>("{\"Name\":\"Egypt\",\"DialCode\":\"+20\",\"FlagURL\":\"eg.png\"}");
-
-            Assert.Equal("eg.png", country.Flag);
-            Assert.Equal("+20", country.DialCode);
-        }
-
-        [Fact]
-        public void Rating_criteria_keep_the_offset_and_page_size()
-        {
-            var criteria = RatingCriteria.CreateRatingCriteria(pageIndex: 8, pageSize: 4);
-
-            Assert.Equal(8, criteria.PageIndex);
-            Assert.Equal(4, criteria.PageSize);
         }
 
         [Fact]

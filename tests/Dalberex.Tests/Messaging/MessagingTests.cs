@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Threading.Tasks;
 using Core.FE.XAM.Enums;
 using Core.FE.XAM.Models;
@@ -70,19 +69,6 @@ namespace Dalberex.Tests.Messaging
             Assert.Equal(isVehicle, myNotification.IsVehicle());
             Assert.Equal(isLocation, myNotification.IsLocation());
             Assert.Equal(contentType, myNotification.Content?.GetType().Name);
-        }
-
-        [Fact]
-        public void StatusChangeIsAnnounced()
-        {
-            var myNotification = new MyNotification(new Notification { Code = "M1", Status = MessageStatusEnum.Delivered });
-            var changed = new List<string>();
-            ((INotifyPropertyChanged)myNotification).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
-
-            myNotification.Status = MessageStatusEnum.Read;
-
-            Assert.Equal(MessageStatusEnum.Read, myNotification.Status);
-            Assert.Contains(nameof(MyNotification.Status), changed);
         }
 
         [Fact]

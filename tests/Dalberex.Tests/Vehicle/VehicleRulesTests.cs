@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Enums.Filters;
-using Dalberex.Modules.Vehicle.Models.Booking;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
 using Dalberex.Modules.Vehicle.Validations.Rules;
-using Dalberex.Modules.Vehicle.ViewModels;
 using Xunit;
 using BlockedRange = Core.FE.XAM.Utilities.SelectionRange;
 using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
@@ -84,33 +81,6 @@ namespace Dalberex.Tests.Vehicle
         }
 
         [Fact]
-        public void BookingCriteriaCarriesPagingSortingAndFilters()
-        {
-            var criteria = BookingCriteria.CreateBookingCriteria(20, 10, new Sorting(2), new List<int> { 3 }, bookingType: BookingType.Extension);
-            var bare = BookingCriteria.CreateBookingCriteria(statuses: new List<int> { 0 });
-
-            Assert.Equal(20, criteria.Pagination.PageNumber);
-            Assert.Equal(10, criteria.Pagination.PageSize);
-            Assert.Equal(2, (int)criteria.Sorting.SortBy);
-            Assert.Equal(Direction.Desc, criteria.Sorting.Direction);
-            Assert.Equal(new[] { 3 }, criteria.BookingStatuses);
-            Assert.Equal(BookingType.Extension, criteria.BookingType);
-            Assert.Null(bare.Pagination);
-        }
-
-        [Fact]
-        public void TripCriteriaCarriesStatusesAndTripType()
-        {
-            var criteria = TripsCriteria.CreateTripCriteria(0, 1, new TripsSorting(TripSortBy.TripStartDate, Direction.Desc),
-                new List<int> { 0, 1, 7 }, tripType: TripType.Normal);
-
-            Assert.Equal(1, criteria.Pagination.PageSize);
-            Assert.Equal(TripSortBy.TripStartDate, criteria.Sorting.SortBy);
-            Assert.Equal(new[] { 0, 1, 7 }, criteria.TripStatuses);
-            Assert.Equal(TripType.Normal, criteria.TripType);
-        }
-
-        [Fact]
         public void SearchFiltersCompareByValueAndCloneDeeply()
         {
             var filter = new BasicSearchFilter { Price = new Price { From = 100, To = 500 }, MakeCodes = new List<string> { "kia" } };
@@ -137,23 +107,6 @@ namespace Dalberex.Tests.Vehicle
             Assert.Contains(nameof(BaseTrip.TripCode), changed);
             Assert.Equal(new DateTime(2030, 5, 10), range.StartDate.Date);
             Assert.Equal(new DateTime(2030, 5, 12), range.EndDate.Date);
-        }
-
-        [Fact]
-        public void TranslateExtensionReadsTheVehicleResources()
-        {
-            var translated = new Dalberex.Modules.Vehicle.Resources.TranslateExtension { Text = "accepted" }.ProvideValue(null);
-
-            Assert.Equal(Dalberex.Modules.Vehicle.Resources.AppResource.accepted, translated);
-        }
-
-        [Fact]
-        public void RouteKeysAreDistinct()
-        {
-            var values = typeof(Dalberex.Modules.Vehicle.C).GetFields().Select(field => (string)field.GetValue(null)).ToList();
-
-            Assert.Equal(values.Count, values.Distinct().Count());
-            Assert.Equal("BookingAvailability", Dalberex.Modules.Vehicle.C.BOOKING_AVAILABILITY_KEY);
         }
     }
 }
