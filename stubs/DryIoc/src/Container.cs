@@ -66,17 +66,12 @@ namespace DryIoc
                 throw new ContainerException($"Unable to register abstract {implementationType} for {serviceType}.");
             }
 
-            Set(serviceType, serviceKey, new Registration(implementationType, reuse ?? Reuse.Transient, null, null));
-        }
-
-        public void RegisterDelegate(Type serviceType, Func<Container, object> factory, IReuse reuse = null, object serviceKey = null)
-        {
-            Set(serviceType, serviceKey, new Registration(null, reuse ?? Reuse.Transient, factory, null));
+            Set(serviceType, serviceKey, new Registration(implementationType, reuse ?? Reuse.Transient, null));
         }
 
         public void RegisterInstance(Type serviceType, object instance, object serviceKey = null)
         {
-            Set(serviceType, serviceKey, new Registration(instance.GetType(), Reuse.Singleton, null, instance));
+            Set(serviceType, serviceKey, new Registration(instance.GetType(), Reuse.Singleton, instance));
         }
 
         public bool IsRegistered(Type serviceType, object serviceKey = null)
@@ -136,7 +131,7 @@ namespace DryIoc
 
                 if (!_dynamic.TryGetValue(serviceType, out registration))
                 {
-                    registration = new Registration(serviceType, Reuse.Transient, null, null);
+                    registration = new Registration(serviceType, Reuse.Transient, null);
                     _dynamic[serviceType] = registration;
                 }
 
@@ -159,11 +154,6 @@ namespace DryIoc
 
         private object Create(Registration registration, (Type Type, object Instance)[] overrides, Stack<Type> path)
         {
-            if (registration.Factory != null)
-            {
-                return registration.Factory(this);
-            }
-
             Type type = registration.ImplementationType;
             if (path.Contains(type))
             {
@@ -257,19 +247,16 @@ namespace DryIoc
 
         private sealed class Registration
         {
-            public Registration(Type implementationType, IReuse reuse, Func<Container, object> factory, object instance)
+            public Registration(Type implementationType, IReuse reuse, object instance)
             {
                 ImplementationType = implementationType;
                 Reuse = reuse;
-                Factory = factory;
                 Instance = instance;
             }
 
             public Type ImplementationType { get; }
 
             public IReuse Reuse { get; }
-
-            public Func<Container, object> Factory { get; }
 
             public object Instance { get; set; }
         }

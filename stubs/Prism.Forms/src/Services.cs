@@ -35,8 +35,6 @@ namespace Prism.Services
 
         public static IActionSheetButton CreateCancelButton(string text, Action action = null) => new ActionSheetButton { Text = text, IsCancel = true, _action = action };
 
-        public static IActionSheetButton CreateDestroyButton(string text, Action action = null) => new ActionSheetButton { Text = text, IsDestroy = true, _action = action };
-
         public Task PressButton()
         {
             _action?.Invoke();

@@ -138,8 +138,6 @@ namespace Rg.Plugins.Popup.Pages
         public static readonly BindableProperty HasSystemPaddingProperty = BindableProperty.Create(nameof(HasSystemPadding), typeof(bool), typeof(PopupPage), true);
         public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty = BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
 
-        public event EventHandler BackgroundClicked;
-
         public bool IsAnimationEnabled
         {
             get => (bool)GetValue(IsAnimationEnabledProperty);
@@ -162,18 +160,6 @@ namespace Rg.Plugins.Popup.Pages
         {
             get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
             set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
-        }
-
-        public async Task<bool> SendBackgroundClick()
-        {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
-            bool close = OnBackgroundClicked();
-            if (close && PopupNavigation.Instance.PopupStack.Contains(this))
-            {
-                await PopupNavigation.Instance.RemovePageAsync(this);
-            }
-
-            return close;
         }
 
         protected override bool OnBackButtonPressed() => false;

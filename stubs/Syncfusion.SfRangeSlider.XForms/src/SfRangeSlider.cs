@@ -31,8 +31,6 @@ namespace Syncfusion.SfRangeSlider.XForms
             get => (double)GetValue(ValueProperty);
             set => SetValue(ValueProperty, value);
         }
-
-        public void MoveThumb(double value) => Value = System.Math.Max(Minimum, System.Math.Min(Maximum, value));
     }
 
     public class Items

@@ -32,8 +32,6 @@ namespace Xamarin.Essentials
 
         public static double KilometersToMiles(double kilometers) => kilometers / KilometersPerMile;
 
-        public static double MilesToKilometers(double miles) => miles * KilometersPerMile;
-
         public static double CoordinatesToKilometers(double lat1, double lon1, double lat2, double lon2)
         {
             if (lat1 == lat2 && lon1 == lon2)

@@ -65,8 +65,6 @@ namespace Xamarin.Essentials
         private static readonly string[] _photoTypes = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" };
         private static readonly string[] _videoTypes = { ".mp4", ".mov" };
 
-        public static bool IsCaptureSupported => true;
-
         public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) =>
             Task.FromResult(FileResult.FromHost("MediaPicker.PickPhotoAsync", _photoTypes));
 
@@ -92,8 +90,6 @@ namespace Xamarin.Essentials
         public static FilePickerFileType Images { get; } = new FilePickerFileType(".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp");
 
         public static FilePickerFileType Videos { get; } = new FilePickerFileType(".mp4", ".mov");
-
-        public static FilePickerFileType Pdf { get; } = new FilePickerFileType(".pdf");
 
         public IEnumerable<string> Value => _extensions;
     }

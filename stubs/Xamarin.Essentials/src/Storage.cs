@@ -159,9 +159,6 @@ namespace Xamarin.Essentials
 
         public static string CacheDirectory => Folder("cache");
 
-        public static Task<Stream> OpenAppPackageFileAsync(string filename) =>
-            Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
-
         private static string Folder(string name)
         {
             var path = Path.Combine(DeviceHost.AppDataFolder, name);

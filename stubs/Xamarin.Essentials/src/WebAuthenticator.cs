@@ -34,10 +34,6 @@ namespace Xamarin.Essentials
 
         public string AccessToken => Get("access_token");
 
-        public string RefreshToken => Get("refresh_token");
-
-        public string IdToken => Get("id_token");
-
         public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
 
         public void Put(string key, string value) => Properties[key] = value;

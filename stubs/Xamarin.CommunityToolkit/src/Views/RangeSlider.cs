@@ -109,21 +109,6 @@ namespace Xamarin.CommunityToolkit.UI.Views
             set => SetValue(TrackHighlightColorProperty, value);
         }
 
-        public void MoveThumbs(double lowerValue, double upperValue)
-        {
-            var step = StepValue;
-            if (step > 0)
-            {
-                lowerValue = MinimumValue + System.Math.Round((lowerValue - MinimumValue) / step) * step;
-                upperValue = MinimumValue + System.Math.Round((upperValue - MinimumValue) / step) * step;
-            }
-
-            upperValue = System.Math.Min(MaximumValue, upperValue);
-            lowerValue = System.Math.Max(MinimumValue, System.Math.Min(lowerValue, upperValue));
-            LowerValue = lowerValue;
-            UpperValue = upperValue;
-        }
-
         private static BindableProperty Create(string name, System.Type type, object defaultValue, BindingMode mode = BindingMode.OneWay) =>
             BindableProperty.Create(name, type, typeof(RangeSlider), defaultValue, mode);
     }
