@@ -211,6 +211,9 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+            Phone.Tap("Cash");
+            Phone.Tap("CaptureSupportedDocumentsCommand");
+            Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
         }
 
         [Fact]
@@ -246,7 +249,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Get approved title");
 
-            See("ImageAndEmailPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
         }
 
         [Fact]
