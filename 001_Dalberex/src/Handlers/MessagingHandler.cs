@@ -86,7 +86,7 @@ namespace Dalberex.Handlers
         {
             if (userSession != null && !userSession.IsAnonymous)
             {
-                Analytics.Client.Track(Common.Helpers.UserSessionHelper.GetSanitizedUserSettingsSegmentId(userSettings), eventName, ModelToSegmentPropertiesConverter.GetUserDataProperties(userSettings).Flatten(), Settings.SegmentContext);
+                Analytics.Client.Track(Common.Helpers.UserSessionHelper.GetSanitizedUserSettingsSegmentId(userSettings), eventName, ModelToSegmentPropertiesConverter.GetUserDataProperties(userSettings).Flatten(), Dalberex.Common.Settings.Settings.SegmentContext);
             }
             return Task.CompletedTask;
         }

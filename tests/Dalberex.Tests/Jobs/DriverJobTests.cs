@@ -52,13 +52,17 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J12_a_shared_car_link_opens_its_details()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", owner_id = "u-2002", images = new { } }), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner" }), Answer("GET vehicle/user_vehicles", new object[0]));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
 
             See("BrowseVehicleDetailsPage");
             Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
+
+            Phone.Tap("OpenOwnerProfileButton");
+            See("OwnerProfilePage", "Omar Owner");
+            Assert.Contains("u-2002", Sent("GET", "identity/owner_profile").Path);
         }
 
         [Fact]

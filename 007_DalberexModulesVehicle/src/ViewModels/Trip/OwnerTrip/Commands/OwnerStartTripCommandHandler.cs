@@ -61,7 +61,7 @@ public sealed class OwnerStartTripCommandHandler : BaseCommandHandler<OwnerStart
         {
             { "Accepted By", settings.GetUserDataProperties() },
             { "Trip Accepted", Context.OwnerTripDetails.GetOwnerDetailsProperties() },
-        }.Flatten(), Settings.SegmentContext);
+        }.Flatten(), Dalberex.Common.Settings.Settings.SegmentContext);
 
         await NavigationService.NavigateAsync("/NavigationPage/Trip_OwnerTripStartedSuccessfully");
 

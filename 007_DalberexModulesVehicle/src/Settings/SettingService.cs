@@ -1,0 +1,7 @@
+namespace Dalberex.Settings
+{
+    public static class SettingService
+    {
+        public const string Bold = "CircularStdBold";
+    }
+}
