@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Common;
+using Prism.Ioc;
+using Prism.Mvvm;
+using Prism.Services.Dialogs.Xaml;
 using Xamarin.Forms;
 
 namespace Prism.Services
@@ -157,12 +160,99 @@ namespace Prism.Services
 
 namespace Prism.Services.Dialogs
 {
+    public interface IDialogParameters : IParameters
+    {
+    }
+
+    public class DialogParameters : ParametersBase, IDialogParameters
+    {
+    }
+
+    public interface IDialogResult
+    {
+        IDialogParameters Parameters { get; }
+    }
+
+    public interface IDialogAware
+    {
+        event Action<IDialogParameters> RequestClose;
+
+        bool CanCloseDialog();
+
+        void OnDialogClosed();
+
+        void OnDialogOpened(IDialogParameters parameters);
+    }
+
     public interface IDialogService
     {
+        void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback);
+    }
+
+    public static class IDialogServiceExtensions
+    {
+        public static void ShowDialog(this IDialogService dialogService, string name) => dialogService.ShowDialog(name, null, null);
     }
 
     public class DialogService : IDialogService
     {
+        private readonly IContainerProvider _containerProvider;
+        private readonly IApplicationProvider _applicationProvider;
+
+        public DialogService(IContainerProvider containerProvider, IApplicationProvider applicationProvider)
+        {
+            _containerProvider = containerProvider;
+            _applicationProvider = applicationProvider;
+        }
+
+        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
+        {
+            var view = (View)_containerProvider.Resolve(typeof(object), name);
+            if (view.GetValue(ViewModelLocator.AutowireViewModelProperty) == null)
+            {
+                ViewModelLocator.SetAutowireViewModel(view, true);
+            }
+
+            var dialogAware = view.BindingContext as IDialogAware ?? throw new ArgumentException("The ViewModel of a Dialog must implement IDialogAware");
+            var page = (ContentPage)PageUtilities.GetCurrentPage(_applicationProvider.MainPage);
+            var content = page.Content;
+            var mask = new BoxView { BackgroundColor = Color.Black, Opacity = 0.75 };
+            page.Content = null;
+            var layout = new Grid { Children = { content, mask, view } };
+            page.Content = layout;
+
+            void Close(IDialogParameters result)
+            {
+                if (!dialogAware.CanCloseDialog())
+                {
+                    return;
+                }
+
+                dialogAware.RequestClose -= Close;
+                layout.Children.Clear();
+                page.Content = content;
+                dialogAware.OnDialogClosed();
+                callback?.Invoke(new DialogResult(result ?? new DialogParameters()));
+            }
+
+            dialogAware.RequestClose += Close;
+            if (DialogLayout.GetCloseOnBackgroundTapped(view))
+            {
+                mask.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => Close(null)) });
+            }
+
+            dialogAware.OnDialogOpened(parameters ?? new DialogParameters());
+        }
+
+        private sealed class DialogResult : IDialogResult
+        {
+            public DialogResult(IDialogParameters parameters)
+            {
+                Parameters = parameters;
+            }
+
+            public IDialogParameters Parameters { get; }
+        }
     }
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
@@ -13,6 +14,8 @@ using Core.FE.XAM.Utilities.Abstractions.Interfaces;
 using Core.FE.XAM.ViewModels.Reactive;
 using Dalberex.Common.Events;
 using Dalberex.Common.Events.Models;
+using Dalberex.Common.Models.Profile;
+using Dalberex.Modules.Identity.Helpers;
 using Dalberex.Modules.Vehicle.Events;
 using Dalberex.Modules.Vehicle.Interfaces;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
@@ -20,6 +23,7 @@ using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Prism.Events;
 using Prism.Navigation;
+using Prism.Services.Dialogs;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
@@ -29,15 +33,24 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
     {
         private readonly IVehicleService _vehicleService;
         private readonly IEventAggregator _eventAggregator;
+        private readonly IDialogService _dialogService;
         private BrowseVehicleDetails _vehicleDetails;
 
         public BrowseVehicleDetailsPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
-            IVehicleService vehicleService, IEventAggregator eventAggregator)
+            IVehicleService vehicleService, IEventAggregator eventAggregator, IDialogService dialogService)
             : base(navigationService, cultureManager)
         {
             _vehicleService = vehicleService;
             _eventAggregator = eventAggregator;
+            _dialogService = dialogService;
             Exceptions.Subscribe(exceptionHandler.Handle).DisposeWith(Disposal);
+
+            var whenOwnerDataChanged = this.WhenAnyValue(vm => vm.OwnerData);
+            whenOwnerDataChanged.Select(owner => MathUtilities.Ceiling(owner?.RatingAverage ?? 0f, 5f)).ToPropertyEx(this, vm => vm.OwnerRate).DisposeWith(Disposal);
+            whenOwnerDataChanged.Select(owner => ImageManager.GetImageSource(owner?.Image, "profile.png", Core.FE.XAM.Enums.ImageSize.Small)).ToPropertyEx(this, vm => vm.OwnerImage).DisposeWith(Disposal);
+            whenOwnerDataChanged.Select(owner => UserHelpers.CreateFullName(owner?.FirstName, owner?.LastName)).ToPropertyEx(this, vm => vm.UserName).DisposeWith(Disposal);
+            whenOwnerDataChanged.Select(owner => TimeSpan.FromHours(double.TryParse(owner?.AverageResponseHours, NumberStyles.Float, CultureInfo.InvariantCulture, out var hours) ? hours : 0))
+                .ToPropertyEx(this, vm => vm.ResponseDuration).DisposeWith(Disposal);
 
             var hasVehicle = this.WhenAnyValue(vm => vm.VehicleDetail).Select(vehicle => vehicle != null);
             BookCarCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteBookCarCommand, hasVehicle, Exceptions);
@@ -58,6 +71,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
         [Reactive] public BrowseVehicleDetail VehicleDetail { get; private set; }
 
         [Reactive] public bool IsOtherFeaturesVisible { get; private set; }
+
+        [Reactive] public OwnerProfile OwnerData { get; private set; }
+
+        [ObservableAsProperty] public float OwnerRate { get; }
+
+        [ObservableAsProperty] public Xamarin.Forms.ImageSource OwnerImage { get; }
+
+        [ObservableAsProperty] public string UserName { get; }
+
+        [ObservableAsProperty] public TimeSpan ResponseDuration { get; }
 
         public ReactiveCommand<Unit, Unit> BookCarCommand { get; }
 
@@ -95,6 +118,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                 Title = VehicleDetail.Type;
                 Singleton<StateManager>.Instance.SetItem("BrowseVehicleDetails", response.Data);
                 _eventAggregator.GetEvent<CarLocationUpdatedEvent>().Publish(VehicleDetail.Address);
+                OwnerData = (await _vehicleService.GetOwnerData(VehicleDetail.OwnerId))?.Data;
             }
             finally
             {
@@ -117,6 +141,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
 
         private Task ExecuteShowMapDialogCommand()
         {
+            _dialogService.ShowDialog(C.MapDialog);
             _eventAggregator.GetEvent<CarLocationUpdatedEvent>().Publish(VehicleDetail.Address);
             return Task.CompletedTask;
         }

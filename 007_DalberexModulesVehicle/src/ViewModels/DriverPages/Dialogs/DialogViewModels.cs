@@ -1,7 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using Prism.Commands;
 using Prism.Mvvm;
+using Prism.Services.Dialogs;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages.Dialogs
 {
@@ -37,10 +39,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages.Dialogs
         public ObservableCollection<object> FeaturesAndAccessories { get; } = new ObservableCollection<object>();
     }
 
-    public sealed class MapDialogViewModel : BindableBase
+    public sealed class MapDialogViewModel : BindableBase, IDialogAware
     {
         private double _latitude;
         private double _longitude;
+
+        public event Action<IDialogParameters> RequestClose;
 
         public double Latitude
         {
@@ -52,6 +56,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages.Dialogs
         {
             get => _longitude;
             set => SetProperty(ref _longitude, value);
+        }
+
+        public bool CanCloseDialog() => true;
+
+        public void OnDialogClosed()
+        {
+        }
+
+        public void OnDialogOpened(IDialogParameters parameters)
+        {
         }
     }
 }
