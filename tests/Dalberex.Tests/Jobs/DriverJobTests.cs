@@ -12,11 +12,22 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }));
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }),
+                Answer("GET vehicle/makes", new object[0]), Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]));
 
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+
+            Phone.Tap("Filters button text");
+            Phone.Tap("Pricing");
+            Phone.Tap("Car details");
+            Phone.Tap("Manual");
+            Phone.Type("MinYearEntryValue", "2015");
+            Assert.Contains("image selected_radio_button (tap)\n  label \"Week header\"", Phone.Tap("Week header"));
+            Phone.Tap("Apply upper header");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"year_from\":2015"), 10000));
+            Assert.Contains("\"transmission_type\":1", Sent("POST", "vehicle/filter").Body);
         }
 
         [Fact]

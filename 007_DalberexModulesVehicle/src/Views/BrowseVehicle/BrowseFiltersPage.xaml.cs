@@ -43,6 +43,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             sortLayout.GestureRecognizers.Add(sortTap);
 
             var pricingOptions = new StackLayout();
+            BindableLayout.SetItemTemplate(pricingOptions, CreatePricingDisplayItemTemplate());
             BindableLayout.SetItemsSource(pricingOptions, null);
             pricingOptions.SetBinding(BindableLayout.ItemsSourceProperty, nameof(BrowseFiltersPageViewModel.PricingDisplayOptions));
 
@@ -55,12 +56,12 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             EndPrice.SetBinding(Entry.TextProperty, nameof(BrowseFiltersPageViewModel.MaxPriceEntryValue), BindingMode.TwoWay);
 
             RangeSlider = new RangeSlider();
-            RangeSlider.SetBinding(RangeSlider.LowerValueProperty, nameof(BrowseFiltersPageViewModel.MinPriceSliderValue), BindingMode.TwoWay);
-            RangeSlider.SetBinding(RangeSlider.UpperValueProperty, nameof(BrowseFiltersPageViewModel.MaxPriceSliderValue), BindingMode.TwoWay);
-            // The slider's bounds follow MinPrice and MaxPrice one way. The lower and upper values
-            // are expected to stay within them.
-            RangeSlider.SetBinding(RangeSlider.MinimumValueProperty, nameof(BrowseFiltersPageViewModel.MinPrice));
-            RangeSlider.SetBinding(RangeSlider.MaximumValueProperty, nameof(BrowseFiltersPageViewModel.MaxPrice));
+            RangeSlider.SetBinding(RangeSlider.LowerValueProperty, nameof(BrowseFiltersPageViewModel.MinPrice), BindingMode.TwoWay);
+            RangeSlider.SetBinding(RangeSlider.UpperValueProperty, nameof(BrowseFiltersPageViewModel.MaxPrice), BindingMode.TwoWay);
+            // The slider's bounds follow MinPriceSliderValue and MaxPriceSliderValue one way. The
+            // lower and upper values are expected to stay within them.
+            RangeSlider.SetBinding(RangeSlider.MinimumValueProperty, nameof(BrowseFiltersPageViewModel.MinPriceSliderValue));
+            RangeSlider.SetBinding(RangeSlider.MaximumValueProperty, nameof(BrowseFiltersPageViewModel.MaxPriceSliderValue));
 
             var pricingContent = new StackLayout
             {
@@ -99,8 +100,18 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
             locationContent.SetBinding(IsVisibleProperty, nameof(BrowseFiltersPageViewModel.IsLocationDetailsOpen));
 
             StartYear = new LimitlessEntryExtension { Keyboard = Keyboard.Numeric };
+            StartYear.SetBinding(Entry.TextProperty, nameof(BrowseFiltersPageViewModel.MinYearEntryValue), BindingMode.TwoWay);
             EndYear = new LimitlessEntryExtension { Keyboard = Keyboard.Numeric };
+            EndYear.SetBinding(Entry.TextProperty, nameof(BrowseFiltersPageViewModel.MaxYearEntryValue), BindingMode.TwoWay);
             RangeYearSlider = new RangeSlider();
+            RangeYearSlider.SetBinding(RangeSlider.LowerValueProperty, nameof(BrowseFiltersPageViewModel.MinYear), BindingMode.TwoWay);
+            RangeYearSlider.SetBinding(RangeSlider.UpperValueProperty, nameof(BrowseFiltersPageViewModel.MaxYear), BindingMode.TwoWay);
+            RangeYearSlider.SetBinding(RangeSlider.MinimumValueProperty, nameof(BrowseFiltersPageViewModel.MinYearSliderValue));
+            RangeYearSlider.SetBinding(RangeSlider.MaximumValueProperty, nameof(BrowseFiltersPageViewModel.MaxYearSliderValue));
+
+            var transmissionOptions = new StackLayout();
+            BindableLayout.SetItemTemplate(transmissionOptions, (DataTemplate)Resources["LoadDataTemplate"]);
+            transmissionOptions.SetBinding(BindableLayout.ItemsSourceProperty, nameof(BrowseFiltersPageViewModel.TransmissionTypeOptions));
 
             var vehicleDetailsContent = new StackLayout
             {
@@ -109,6 +120,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle
                     PickerButton(nameof(BrowseFiltersPageViewModel.OpenMakesCommand), nameof(BrowseFiltersPageViewModel.MakeTitle)),
                     PickerButton(nameof(BrowseFiltersPageViewModel.OpenModelsCommand), nameof(BrowseFiltersPageViewModel.ModelTitle)),
                     PickerButton(nameof(BrowseFiltersPageViewModel.OpenTypesCommand), nameof(BrowseFiltersPageViewModel.TypeTitle)),
+                    transmissionOptions,
                     new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
