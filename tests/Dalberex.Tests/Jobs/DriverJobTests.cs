@@ -114,8 +114,12 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Cairo Tower, Zamalek");
 
             Assert.Contains("30.0459", Sent("POST", "vehicle/booking/earnings_with_distance").Body);
+            Phone.Type("StreetNumber", "12");
+            Phone.Type("BuildingNumber", "4B");
             Phone.Tap("Set location");
             See("BookingReviewPage");
+            Phone.Tap("Book");
+            Assert.Contains("\"BuildingNumber\":\"4B\",\"StreetNumber\":\"12\"", Sent("POST", "vehicle/booking/book").Body);
         }
 
         [Fact]
