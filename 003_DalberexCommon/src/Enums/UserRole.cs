@@ -35,8 +35,6 @@ namespace Dalberex.Common.Enums
         [Description("Accountant")]
         Accountant = 10,
         DriverProxy = 11,
-        GuestAndUserMode = 12,
-        User = 13,
         GuestMode = 14,
         BothViaOwner = 15,
         EmailNotVerified = 16

@@ -78,9 +78,9 @@ namespace Dalberex.Modules.Payment.ViewModels
             // back to Guest.
             var userRole = userSettings.UserRole switch
             {
-                UserRole.GuestAndUserMode => DomainUserRole.User,
-                UserRole.User => DomainUserRole.User,
-                UserRole.GuestMode => DomainUserRole.Guest,
+                UserRole.Driver => DomainUserRole.User,
+                UserRole.CarOwner => DomainUserRole.User,
+                UserRole.GuestOwner => DomainUserRole.Guest,
                 UserRole.Guest => DomainUserRole.Guest,
                 //Default guest
                 _ => DomainUserRole.Guest

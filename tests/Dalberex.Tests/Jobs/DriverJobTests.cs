@@ -85,7 +85,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J13_booking_a_car_starts_with_its_availability()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST payment/booking_events/activate_user_promo_code", true));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -94,6 +95,12 @@ namespace Dalberex.Tests.Jobs
 
             See("BookingAvailabilityPage");
             Sent("GET", "vehicle/high_seasons");
+
+            Phone.Tap("Continue");
+            Phone.Tap("Go to add promo");
+            Phone.Type("Promo code", "SPRING");
+            Phone.Tap("Redeem caps");
+            Assert.Contains("\"UserType\":3", Sent("POST", "payment/booking_events/activate_user_promo_code").Body);
         }
 
         [Fact]
