@@ -145,19 +145,28 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J14_an_accepted_booking_can_be_extended()
+        public void J14_an_ongoing_trip_is_extended_for_its_booking()
         {
-            Start(Driver, Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }),
-                Answer("GET payment/transactions/booking_invoices", new { }), Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }), Answer("GET vehicle/high_seasons", new object[0]));
+            var trip = new { trip_code = "T-7", booking_code = "B-7", trip_from = DateTime.Now.AddDays(-1).ToString("s"), trip_to = DateTime.Now.AddDays(1).ToString("s"), trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST vehicle/booking/extend_booking", "B-8"),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { }));
             See("Trips non caps");
-            Push("BK-ACP", new { booking_code = "B-7" });
-            Phone.Answer("Check");
-            See("BookingDetailsPage");
+            Phone.Tap("Trips non caps");
+            Phone.Tap("UpcomingTripsButton");
+            Phone.Tap("Omar Owner");
+            See("OnGoingTripPage");
 
             Phone.Tap("ExtendTripButton");
-
             See("BookingAvailabilityPage");
-            Assert.Contains("B-7", Sent("GET", "vehicle/booking/driver_booking_details").Path);
+            Phone.Tap("Continue");
+            See("BookingReviewPage");
+            Phone.Tap("Book");
+
+            Assert.Contains("\"BookingCode\":\"B-7\"", Sent("POST", "vehicle/booking/extend_booking").Body);
+            Assert.Contains("isExtended=true", Sent("GET", "payment/transactions/booking_expected_invoice").Path);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "/api/vehicle/booking/book");
         }
 
         [Fact]

@@ -17,6 +17,7 @@ using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Models.Booking.DriverBooking;
 using Dalberex.Modules.Vehicle.Models.Booking.OwnerBooking;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
+using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Resources;
 using Dalberex.Modules.Vehicle.Services.Booking;
 using Dalberex.Modules.Vehicle.Services.Payment;
@@ -32,7 +33,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         private readonly IBookingService _bookingService;
         private readonly IPaymentService _paymentService;
         private readonly IPageDialogService _pageDialogService;
-        private BaseNormalBooking _bookingToBeExtended;
+        private string _extendedBookingCode;
 
         public BookingReviewPageViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler,
             IBookingService bookingService, IPaymentService paymentService, IPageDialogService pageDialogService)
@@ -108,7 +109,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 VehicleDetails = vehicleDetails;
                 StartDate = parameters.GetValue<DateTime>("StartDate");
                 EndDate = parameters.GetValue<DateTime>("EndDate");
-                _bookingToBeExtended = parameters.GetValue<object>("BookingToBeModified") as BaseNormalBooking;
+                _extendedBookingCode = (parameters.GetValue<object>("BookingToBeModified") as BaseNormalBooking)?.BookingCode
+                    ?? (parameters.GetValue<object>("TripToBeModified") as DriverTripDetails)?.BookingCode;
                 CurrentPaymentText = PaymentMethod.ToString();
                 await RefreshInvoiceAsync();
             }
@@ -162,7 +164,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             var duration = Math.Max(1, (int)Math.Ceiling((EndDate - StartDate).TotalDays));
             var response = await _paymentService.GetExpectedBookingInvoiceDetails(VehicleDetails.VehicleCode, duration, StartDate.TimeOfDay,
                 PickupDeliveryLocation?.Distance, DropOffDeliveryLocation?.Distance,
-                new DateTimeHandler(StartDate, DateFormat.RFC_3501).Value, new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value, SelectedKmPackage, _bookingToBeExtended != null);
+                new DateTimeHandler(StartDate, DateFormat.RFC_3501).Value, new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value, SelectedKmPackage, _extendedBookingCode != null);
             ExpectedBookingInvoices = response?.Data;
             InvoiceTitleValue = string.Format(AppResource.currencyPerDay, (Singleton<StateManager>.Instance.GetItem("Country") as Country)?.CurrencyName, ExpectedBookingInvoices?.TotalPerDay);
         }
@@ -189,11 +191,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
         private async Task ExecuteBookCommand()
         {
-            if (_bookingToBeExtended != null)
+            if (_extendedBookingCode != null)
             {
                 var extension = await _bookingService.ExtendBooking(new ExtendBookCommand
                 {
-                    BookingCode = _bookingToBeExtended.BookingCode,
+                    BookingCode = _extendedBookingCode,
                     BookTo = new DateTimeHandler(EndDate, DateFormat.RFC_3501).Value,
                     KmPackageId = SelectedKmPackage?.PackageId
                 });
