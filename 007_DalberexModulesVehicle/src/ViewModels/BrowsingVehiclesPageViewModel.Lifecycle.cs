@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Core.FE.XAM.Managers;
 using Core.FE.XAM.Utilities;
 using Dalberex.Modules.Vehicle.Enums.Filters;
+using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -92,10 +96,28 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         private async Task SetDeepLinkSearchFromStorageIfAvailable()
         {
             var stateManager = Singleton<StateManager>.Instance;
-            if (stateManager.GetItem(DeepLinkSearchKey) is IDictionary<string, string>)
+            if (stateManager.GetItem(DeepLinkSearchKey) is IDictionary<string, string> link)
             {
                 stateManager.SetItem(DeepLinkSearchKey, null);
+                // The link names the search's fields as the filter request does (year_from,
+                // booking_dates, gps_area...); a value that is not JSON is taken as text.
+                var filters = VehicleSearchFilters?.Clone() as VehicleSearchFilters ?? new VehicleSearchFilters();
+                var values = new JObject(link.Select(pair => new JProperty(pair.Key, ToJson(pair.Value))));
+                JsonSerializer.Create(new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace }).Populate(values.CreateReader(), filters);
+                VehicleSearchFilters = filters;
                 await RefreshVehiclesCommand.Execute().ToTask();
+            }
+        }
+
+        private static JToken ToJson(string value)
+        {
+            try
+            {
+                return JToken.Parse(value);
+            }
+            catch (JsonReaderException)
+            {
+                return value;
             }
         }
 

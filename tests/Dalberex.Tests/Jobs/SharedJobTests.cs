@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -58,10 +60,18 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J32_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
+        public void J32_a_search_link_applies_its_search_and_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
             See("Trips non caps");
+
+            var search = "gps_area=" + Uri.EscapeDataString("{\"Center\":{\"Lat\":30.05,\"Lon\":31.24},\"City\":\"Zamalek\"}")
+                + "&booking_dates=" + Uri.EscapeDataString("{\"StartDate\":\"2026-12-20T10:00:00\",\"EndDate\":\"2026-12-22T10:00:00\"}");
+            Phone.Link("https://dalberex.example/link?type=search&transmission_type=1&" + search);
+            See("Zamalek", "Sun 20 Dec");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"transmission_type\":1"), 10000));
+            Assert.Contains("\"StartDate\":\"2026-12-20T10:00:00\"", Sent("POST", "vehicle/filter").Body);
+            Assert.Contains("\"Lat\":30.05", Sent("POST", "vehicle/filter").Body);
 
             Phone.Link("https://dalberex.example/link?type=promo&promo_code=SPRING");
 
