@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using Xunit;
 
@@ -12,7 +13,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }),
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]),
                 Answer("GET vehicle/makes", new object[0]), Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]));
 
             See("BrowseVehicleListPage");
@@ -28,6 +29,13 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Apply upper header");
             Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"year_from\":2015"), 10000));
             Assert.Contains("\"transmission_type\":1", Sent("POST", "vehicle/filter").Body);
+
+            Phone.Tap("Booking time label");
+            Phone.Tap("Set date text");
+            Phone.Tap("RightButton");
+            Phone.Tap("10");
+            var start = DateTime.Today.AddMonths(1).AddDays(10 - DateTime.Today.AddMonths(1).Day);
+            See($"label \"{start.ToString("MMM yyyy", CultureInfo.InvariantCulture)}\"", $"label \"{start.ToString("dddd", CultureInfo.InvariantCulture)}\"");
         }
 
         [Fact]
@@ -244,6 +252,9 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+            Phone.Tap("Cash");
+            Phone.Tap("CaptureSupportedDocumentsCommand");
+            Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
         }
 
         [Fact]
@@ -279,7 +290,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Get approved title");
 
-            See("ImageAndEmailPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
         }
 
         [Fact]
