@@ -77,7 +77,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
 
-            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 30", "Clean car");
+            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 00:30", "Clean car");
             Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
             Assert.DoesNotContain("Sunroof", Phone.Screen());
             Phone.Tap("ShowOtherFeaturesButton");
