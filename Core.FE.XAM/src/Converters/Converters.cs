@@ -87,6 +87,11 @@ namespace Core.FE.XAM.Converters
             }
 
             string format = parameter as string ?? "{0}";
+            if (format.StartsWith("{}"))
+            {
+                format = format.Substring(2);
+            }
+
             return string.Format(CultureInfo.CurrentCulture, format.Contains("{0") ? format : "{0:" + format + "}", date).ConvertToCurrentCulture();
         }
 

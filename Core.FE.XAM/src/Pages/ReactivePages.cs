@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
@@ -217,12 +218,21 @@ namespace Core.FE.XAM.Pages.Reactive
 
 namespace Core.FE.XAM.Pages
 {
+    [ContentProperty(nameof(Children))]
     public class TabbedContentPage : ContentPage
     {
         public static readonly BindableProperty TitleSegmentProperty = BindableProperty.Create(nameof(TitleSegment), typeof(View), typeof(TabbedContentPage), null,
             propertyChanged: (bindable, oldValue, newValue) => NavigationPage.SetTitleView(bindable, (View)newValue));
 
+        private readonly Grid _children = new Grid();
         private TabbedPage _tabbedParent;
+
+        public TabbedContentPage()
+        {
+            Content = _children;
+        }
+
+        public IList<View> Children => _children.Children;
 
         public View TitleSegment
         {
