@@ -81,7 +81,7 @@ namespace Dalberex.Tests.Jobs
             See("Earnings caps");
             Phone.Tap("Trip caps");
             Phone.Tap("Nour Driver");
-            See("OwnerBookingDetailsPage", "Nour Driver");
+            See("OwnerBookingDetailsPage", "Kia Rio", "Tuesday 10/03 10:00 AM", "Thursday 12/03 10:00 AM", "EGP 900");
 
             Phone.Tap("ConfirmBookingButton");
             if (Phone.Dialogs.Count > 0)
