@@ -111,7 +111,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J22_the_owner_opens_a_trip_from_the_trips_tab()
+        public void J22_the_owner_opens_a_trip_from_the_trips_tab_and_reviews_its_invoice_and_inspections()
         {
             Start(Owner, Answer("POST vehicle/booking/owner_bookings", new object[0]), Answer("POST vehicle/trip/owner_trips", new[] { new { trip_code = "T-9", driver_name = "Nour Driver", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9" } } }),
                 Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, inspection_trials_count = 1, inspections_at_start = new[] { new { VehicleView = 1, Description = "Scratch on the door" } } }),
@@ -122,8 +122,14 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Trips");
             Phone.Tap("Nour Driver");
 
-            See("OwnerTripDetailsPage");
+            See("OwnerTripDetailsPage", "Nour Driver", "Kia Rio", "ABC 123", "Tuesday 10/03 10:00 AM");
             Assert.Contains("T-9", Sent("GET", "vehicle/trip/owner_trip_details").Path);
+            Phone.Tap("Invoice");
+            See("Three days");
+            Assert.Contains("B-9", Sent("GET", "payment/transactions/booking_invoices").Path);
+
+            Phone.Tap("Check inspection");
+            See("OwnerStartTripPage", "Scratch on the door");
         }
 
         [Fact]
