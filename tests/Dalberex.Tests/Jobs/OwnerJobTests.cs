@@ -8,15 +8,30 @@ namespace Dalberex.Tests.Jobs
         private static readonly object _vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
 
         [Fact]
-        public void J18_listing_a_car_starts_with_its_make()
+        public void J18_listing_a_car_goes_from_its_make_through_the_expected_revenue_to_the_photos()
         {
-            Start(Owner, Answer("GET vehicle/makes", new[] { new { Code = "M-1", Name = "Kia" } }));
+            Start(Owner, Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2022" }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" } }),
+                Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015, ManufactureToYear = 2025 } } } }),
+                Answer("POST vehicle/add_vehicle_details", "V-9"), Answer("GET vehicle/recommended_price", new { TotalAverageDailyRate = 100 }));
             See("Earnings caps");
 
             Phone.Link("https://dalberex.example/link?type=list-car");
-
             See("AddVehicleInfoPage");
-            Sent("GET", "vehicle/makes");
+            Phone.Tap("Make");
+            Phone.Answer("Kia");
+            Phone.Tap("Model");
+            Phone.Answer("Rio");
+            Phone.Tap("Year");
+            Phone.Answer("2022");
+            Phone.Type("Cc", "1600");
+            Phone.Tap("Range");
+            Phone.Answer("0-10000");
+            Phone.Tap("Next");
+
+            See("AddVehicleExpectedRevenuePage", "EGP 18000");
+            Assert.Contains("R-1", Sent("GET", "vehicle/recommended_price").Path);
+            Phone.Tap("Continue");
+            See("AddVehicleImagesPage");
         }
 
         [Fact]
@@ -33,14 +48,20 @@ namespace Dalberex.Tests.Jobs
         public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
-                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok));
+                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok),
+                Answer("GET vehicle/distance_earnings_example", new[] { new { DeliveryDistance = 10, DeliveryFeess = 50 }, new { DeliveryDistance = 30, DeliveryFeess = 120 } }),
+                Answer("GET vehicle/insurance_packages", new[] { new { Name = "Dalberex cover", PercentageOfRentalRevenue = 65, DailyRate = 90 }, new { Name = "Your own policy", PercentageOfRentalRevenue = 80, DailyRate = 0 } }));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
             Phone.Tap("Edit");
+            Phone.Tap("Car delivery");
+            See("VehicleDeliveryPage", "Range 30 KM | 120");
+            Phone.Back();
             Phone.Tap("Vehicle insurance");
 
-            Phone.Tap("Standard insurance #2");
+            See("Dalberex cover", "Earn percent of rental 65", "Egp filter 90");
+            Phone.Tap("Your own policy");
             Phone.Tap("Continue");
             See("AddInsurancePolicyPage", "Misr Insurance");
             Phone.Tap("Select date");

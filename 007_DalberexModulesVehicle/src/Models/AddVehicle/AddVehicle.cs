@@ -244,10 +244,8 @@ namespace Dalberex.Modules.Vehicle.Models.AddVehicle
 
     public sealed class DeliveryTier
     {
-        public static readonly IReadOnlyList<double> DeliveryFeess = new[] { 0d, 50d, 100d, 150d };
-
         public double DeliveryDistance { get; set; }
 
-        public double DeliveryFees { get; set; }
+        public double DeliveryFeess { get; set; }
     }
 }

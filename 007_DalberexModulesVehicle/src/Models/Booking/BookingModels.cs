@@ -1,4 +1,7 @@
 using Dalberex.Modules.Vehicle.Enums;
+using Newtonsoft.Json;
+using Prism.Commands;
+using Xamarin.Essentials;
 
 namespace Dalberex.Modules.Vehicle.Models.Booking
 {
@@ -22,8 +25,25 @@ namespace Dalberex.Modules.Vehicle.Models.Booking
     {
         public string Name { get; set; }
 
+        public string TagLine { get; set; }
+
         public decimal DailyRate { get; set; }
 
+        public decimal WeeklyRate { get; set; }
+
+        public decimal MonthlyRate { get; set; }
+
         public decimal PercentageOfRentalRevenue { get; set; }
+
+        public string ImageName { get; set; }
+
+        public string HelpText { get; set; }
+
+        public string HelpLink { get; set; }
+
+        public bool HasHelpLine => !string.IsNullOrEmpty(HelpText);
+
+        [JsonIgnore]
+        public DelegateCommand LinkCommand => new DelegateCommand(async () => await Launcher.OpenAsync(HelpLink));
     }
 }

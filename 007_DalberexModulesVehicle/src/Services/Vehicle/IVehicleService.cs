@@ -100,6 +100,8 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
 
         Task<BaseResponse<Insurance>> GetInsuranceDocument(string vehicleCode);
 
+        Task<BaseResponse<List<Models.Booking.InsuranceRevenuePackage>>> GetInsurancePackages(string vehicleCode);
+
         Task<BaseResponse<List<VehicleType>>> GetVehiclesTypes();
 
         Task<BaseResponse<PriceRange>> GetVehiclePrice(string vehicleCode);

@@ -317,6 +317,11 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
             return DataService.Post<bool>(BaseServiceName, "update_vehicle_insurance", editInsurance);
         }
 
+        public Task<BaseResponse<List<Models.Booking.InsuranceRevenuePackage>>> GetInsurancePackages(string vehicleCode)
+        {
+            return DataService.Get<List<Models.Booking.InsuranceRevenuePackage>>(BaseServiceName, "insurance_packages", new {vehicleCode});
+        }
+
         public Task<BaseResponse<Insurance>> GetInsuranceDocument(string vehicleCode)
         {
             return DataService.Get<Insurance>(BaseServiceName, "get_insurance_document", new {vehicleCode}, null,

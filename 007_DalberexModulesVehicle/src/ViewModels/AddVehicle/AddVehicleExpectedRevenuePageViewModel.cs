@@ -77,7 +77,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
         #region Commands
 
         public DelegateCommand GoBack => new NavigationCommandHandler(NavigationService).GoBack();
-        public DelegateCommand OpenVehicleImagesCommand => new NavigationCommandHandler(NavigationService).OpenPage("Vehicle_AddVehicleImages");
+        public DelegateCommand OpenVehicleImagesCommand => new NavigationCommandHandler(NavigationService).OpenPage("Vehicle_AddVehicleImages", new NavigationParameters { { "AddVehicleImagesPageMode", AddVehicleImagesPageMode.New } });
 
         #endregion Commands
 

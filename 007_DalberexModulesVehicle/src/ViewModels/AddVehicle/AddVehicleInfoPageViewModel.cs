@@ -253,6 +253,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
         public DelegateCommand UpdateVehicleInfoCommand => new EditVehicleInfoCommandHandler(this).Subscribe();
 
+        public DelegateCommand OpenExpectedRevenueCommand => new OpenExpectedRevenueCommandHandler(this).Subscribe();
+
         public AddVehicleInfoPageViewModel(IVehicleService vehicleService, INavigationService navigationService, IPageDialogService pageDialogService,
             ILookups lookups)
             : base(navigationService, pageDialogService)
@@ -309,16 +311,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 AddVehicle.VehicleCode = vehicleBaseResponse.Data;
             }
 
-            // Saved before navigating so the photo step and a later return to this page see the
-            // same draft and the CarNotListed flag.
+            // Saved before navigating so the expected-revenue and photo steps and a later return to
+            // this page see the same draft and the CarNotListed flag.
             Singleton<StateManager>.Instance.SetItem("AddVehicle", AddVehicle);
             Singleton<StateManager>.Instance.SetItem("CARNOTLISTED", CarNotListed);
-            await NavigationService.NavigateAsync("Vehicle_AddVehicleImages",
-                new NavigationParameters
-                {
-                    { "AddVehicleImagesPageMode", AddVehicleImagesPageMode.New },
-                    { "Vehicle", AddVehicle }
-                });
+            OpenExpectedRevenueCommand.Execute();
             IsBusy = false;
             IsPageSubmitted = true;
         }

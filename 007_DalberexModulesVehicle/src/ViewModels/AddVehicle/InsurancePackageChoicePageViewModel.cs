@@ -2,7 +2,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.FE.XAM.Commands;
+using Core.FE.XAM.Managers;
+using Core.FE.XAM.Utilities;
 using Core.FE.XAM.ViewModels.Prism;
+using Dalberex.Modules.Vehicle.Models.Booking;
 using Dalberex.Modules.Vehicle.Services.Vehicle;
 using Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands;
 using Prism.Commands;
@@ -44,6 +47,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
         public bool IsSubstandard => Vehicle?.ManufactureYear < System.DateTime.Today.Year - 10;
 
+        public bool HasMarketPrice => InsurancePackageChoices.Any(choice => choice.Data?.DailyRate > 0);
+
+        public bool CarNotListed => Singleton<StateManager>.Instance.GetItem("CARNOTLISTED") is true;
+
         public DelegateCommand GoBackCommand => new NavigationCommandHandler(NavigationService).GoBack();
 
         public DelegateCommand NextStepCommand => new InsurancePackageChoiceNextStepCommandHandler(this).Subscribe();
@@ -58,11 +65,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             SelectedInsurancePackageType = choice;
         });
 
-        public override Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
+        public override async Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
         {
             if (parameters == null)
             {
-                return Task.CompletedTask;
+                return;
             }
 
             if (parameters.TryGetValue("InsurancePackageChoicePageMode", out InsurancePackageChoicePageMode formMode))
@@ -74,17 +81,29 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             {
                 Vehicle = vehicle;
                 RaisePropertyChanged(nameof(IsSubstandard));
-            }
+                var packages = await VehicleService.GetInsurancePackages(vehicle?.VehicleCode);
+                foreach (var choice in InsurancePackageChoices.Where(choice => choice.Id < packages?.Data?.Count))
+                {
+                    choice.Data = packages.Data[choice.Id];
+                }
 
-            return Task.CompletedTask;
+                RaisePropertyChanged(nameof(HasMarketPrice));
+            }
         }
     }
 
     public sealed class InsurancePackageChoice : Prism.Mvvm.BindableBase
     {
         private bool _isSelected;
+        private InsuranceRevenuePackage _data;
 
         public int Id { get; set; }
+
+        public InsuranceRevenuePackage Data
+        {
+            get => _data;
+            set => SetProperty(ref _data, value);
+        }
 
         public bool IsSelected
         {

@@ -69,7 +69,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             deliveryStack.Children.Add(priceLabel);
             deliveryStack.Children.Add(range);
 
-            var tieredPriceView = new CollectionView();
+            var tieredPriceView = new CollectionView { ItemTemplate = new DataTemplate(LoadDeliveryTierTemplate) };
             tieredPriceView.SetBinding(ItemsView.ItemsSourceProperty, "DeliveryTiers");
 
             var nextButton = new Button { Text = Dalberex.Modules.Vehicle.Resources.AppResource.next };
