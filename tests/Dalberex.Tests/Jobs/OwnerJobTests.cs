@@ -98,7 +98,7 @@ namespace Dalberex.Tests.Jobs
         public void J21_the_owner_accepts_a_booking_request()
         {
             var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, owner_total_amount = 900, book_from = "2026-03-10T10:00:00", book_to = "2026-03-12T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
-            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("POST vehicle/trip/owner_trips", new object[0]), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
+            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
             See("Earnings caps");
             Phone.Tap("Trip caps");
             Phone.Tap("Nour Driver");
@@ -134,7 +134,7 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J22_the_owner_opens_a_trip_from_the_trips_tab_and_reviews_its_invoice_and_inspections()
         {
-            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new object[0]), Answer("POST vehicle/trip/owner_trips", new[] { new { trip_code = "T-9", driver_name = "Nour Driver", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9" } } }),
+            Start(Owner, Answer("POST vehicle/trip/owner_trips", new[] { new { trip_code = "T-9", driver_name = "Nour Driver", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9" } } }),
                 Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, inspection_trials_count = 1, inspections_at_start = new[] { new { VehicleView = 1, Description = "Scratch on the door" } } }),
                 Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9" }), Answer("GET identity/driver_profile", new { FirstName = "Nour", LastName = "Driver", RegistrationDate = "2025-01-01" }), Answer("GET vehicle/vehicle_details", new { Images = new { profile_image = new { } }, License = new { PlateNumber = "ABC 123" } }),
                 Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", lines = new[] { new { title = "Three days", net_total = 900 } }, total = 900 } } }));
