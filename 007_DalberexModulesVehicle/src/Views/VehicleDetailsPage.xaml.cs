@@ -121,12 +121,10 @@ namespace Dalberex.Modules.Vehicle.Views
             rtlLabel.SetBinding(Label.TextProperty, "RTL");
 
             var featuresLayout = new StackLayout();
-            // Each feature is shown through its Text binding, so non-string items appear as their
-            // ToString() output.
             BindableLayout.SetItemTemplate(featuresLayout, new DataTemplate(() =>
             {
                 var featureLabel = new Label();
-                featureLabel.SetBinding(Label.TextProperty, ".");
+                featureLabel.SetBinding(Label.TextProperty, "Name");
                 return featureLabel;
             }));
             // BindableLayout creates one label per item up front with no virtualization, which

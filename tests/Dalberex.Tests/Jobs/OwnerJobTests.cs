@@ -35,13 +35,16 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J19_the_cars_tab_lists_the_owner_vehicles()
+        public void J19_the_cars_tab_lists_the_owner_vehicles_with_their_price_and_opens_their_features()
         {
-            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }));
+            var vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { DailyRate = 450 }, features = new[] { new { FeatureCode = "F-1" } } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { FeatureGroups = new[] { new { Features = new[] { new { FeatureCode = "F-1", Name = "Bluetooth" } } } } }));
 
             See("Earnings caps", "VehicleListPage");
             Sent("GET", "vehicle/my_vehicles");
-            See("Rio");
+            See("Kia Rio 2022 | 0 Bookings - 0 Reviews | Egp 450 | Per day");
+            Phone.Tap("Rio");
+            See("VehicleDetailsPage", "Bluetooth");
         }
 
         [Fact]
