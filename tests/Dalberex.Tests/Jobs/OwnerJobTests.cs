@@ -82,9 +82,12 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J20_the_owner_opens_a_car_calendar_from_its_details()
+        public void J20_saving_a_car_calendar_unchanged_keeps_its_unavailable_days_out_of_the_periods()
         {
-            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }));
+            string Day(int days) => System.DateTime.Today.AddDays(days).ToString("yyyy-MM-ddTHH:mm:ss");
+            var schedule = new { ScheduleType = 3, CustomSchedulePeriods = new[] { new { FromDate = Day(5), ToDate = Day(7) }, new { FromDate = Day(15), ToDate = Day(16) } } };
+            var vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Schedule = schedule }), ("POST vehicle/update_schedule", Ok));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
@@ -92,9 +95,14 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Edit");
             Phone.Tap("Availability");
-
             See("OwnerCalendarAvailabilityPage");
             Assert.Contains("V-9", Sent("GET", "vehicle/vehicle_details").Path);
+            Phone.Tap("Save changes");
+
+            var periods = Newtonsoft.Json.Linq.JObject.Parse(Sent("POST", "vehicle/update_schedule").Body)["CustomSchedulePeriods"];
+            Assert.Equal(System.DateTime.Today, (System.DateTime)periods[0]["FromDate"]);
+            Assert.Equal(System.DateTime.Today.AddDays(7), ((System.DateTime)periods[0]["ToDate"]).Date);
+            Assert.Equal(System.DateTime.Today.AddDays(15), (System.DateTime)periods[1]["FromDate"]);
         }
 
         [Fact]

@@ -19,12 +19,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands.OwnerCalendarA
         {
         }
 
-        internal static List<CustomSchedulePeriods> ToPeriods(IEnumerable<DateTime> dates)
+        /// <summary>
+        /// The calendar selects the days the car is unavailable, while a custom period holds days
+        /// it is available (as UpdateAllVehiclesTripPreferences writes them), so the periods are
+        /// the year from today without the selected days.
+        /// </summary>
+        internal static List<CustomSchedulePeriods> ToPeriods(IEnumerable<DateTime> unavailableDates)
         {
+            var unavailable = new HashSet<DateTime>(unavailableDates.Select(day => day.Date));
             var periods = new List<CustomSchedulePeriods>();
             DateTime? start = null;
             DateTime? previous = null;
-            foreach (var date in dates.Select(day => day.Date).Distinct().OrderBy(day => day))
+            foreach (var date in DateTimeHandler.RangeToListDateTime(DateTime.Today, DateTime.Today.AddDays(365)).Where(day => !unavailable.Contains(day)))
             {
                 if (previous.HasValue && date != previous.Value.AddDays(1))
                 {
