@@ -165,15 +165,22 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J25_the_earnings_tab_shows_the_owner_incentives()
+        public void J25_the_earnings_tab_shows_the_next_goal_and_the_tiers_show_the_owner_tier_card()
         {
-            Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new object[0]));
+            Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new[] { new { TotalEarning = 85000, MarketValue = 1250000, VehicleSummary = new { make_and_model = "Kia Rio" } } }),
+                Answer("GET identity/owner_profile", new { Email = "sam@example.com", CurrentTier = 0 }));
             See("Earnings caps");
 
             Phone.Tap("Earnings caps");
 
-            See("OwnerIncentivePage");
+            See("OwnerIncentivePage", "Your current goal 125,000");
             Sent("GET", "vehicle/get_vehicles_depreciation");
+            Assert.DoesNotContain("%", Phone.Screen());
+
+            Phone.Tap("Tiers");
+            See("IncentiveHelpPage");
+            var card = Phone.OnMain(() => ((CarouselView.FormsPlugin.Abstractions.CarouselViewControl)Phone.CurrentPage.FindByName("TiersCarousel")).Content);
+            Assert.Equal(Xamarin.Forms.Color.FromHex("#F1CAA3"), card.BackgroundColor);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace Dalberex.Views.SideMenu
             // it has to run in the constructor before any code reads those elements or their
             // bindings.
             InitializeComponent();
+            TiersCarousel.ItemTemplate = new Xamarin.Forms.DataTemplate(new an().LoadDataTemplate);
         }
     }
 }

@@ -71,14 +71,15 @@ namespace Dalberex.Modules.Payment.ViewModels.Owner
         {
             get
             {
-                // Goals are fractions of market value. The cast to double? makes the case where no
-                // goal is above the progress come back as null rather than 0, and that null falls
-                // back to 1, the full market value.
+                // Goals are fractions of market value; the current one is the lowest not yet
+                // reached. The cast to double? makes the case where no goal is above the progress
+                // come back as null rather than 0, and that null falls back to 1, the full market
+                // value.
                 var currentGoal =
                     Goals?
                         .Cast<double?>()
                         .OrderBy(goal => goal)
-                        .LastOrDefault(goal => OverallProgress < goal);
+                        .FirstOrDefault(goal => OverallProgress < goal);
 
                 return currentGoal ?? 1;
             }
