@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using Xunit;
 
@@ -12,11 +13,18 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }));
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]));
 
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+
+            Phone.Tap("Booking time label");
+            Phone.Tap("Set date text");
+            Phone.Tap("RightButton");
+            Phone.Tap("10");
+            var start = DateTime.Today.AddMonths(1).AddDays(10 - DateTime.Today.AddMonths(1).Day);
+            See($"label \"{start.ToString("MMM yyyy", CultureInfo.InvariantCulture)}\"", $"label \"{start.ToString("dddd", CultureInfo.InvariantCulture)}\"");
         }
 
         [Fact]
@@ -131,26 +139,42 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J15_the_trips_tab_lists_the_driver_bookings()
         {
-            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]));
+            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 4, cancelled_by = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }));
             See("Trips non caps");
 
             Phone.Tap("Trips non caps");
 
             See("DriverTripPage", "Omar Owner");
             Sent("POST", "vehicle/booking/driver_bookings");
+            Phone.Tap("Omar Owner");
+            See("BookingDetailsPage \"Cancelled request\"", "You have cancelled", "12/22/2026");
         }
 
         [Fact]
         public void J16_a_confirmed_trip_push_opens_the_trip_details()
         {
-            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner" }));
+            object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500, payment_method = 6 } } }), ("POST vehicle/trip/cancel_trip", Ok));
             See("Trips non caps");
 
             Push("BR-CNF-D", new { trip_code = "T-7" });
             Phone.Answer(Phone.Dialogs[0].Choices[0]);
 
-            See("TripDetailsPage");
+            See("TripDetailsPage", "Rental", "Pick up");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            Phone.Tap("Cancel trip");
+            Phone.Answer("Confirm");
+            Assert.Contains("T-7", Sent("POST", "vehicle/trip/cancel_trip").Body);
+            See("Credit card cancellation five days");
+            Phone.Answer("OK");
+
+            Push("TRP-CMP", new { trip_code = "T-7" });
+            Phone.Answer("Check");
+            See("DriverEndTripDetailsPage", "12400", "Extra kilometers 40");
+            Phone.Tap("Scuff");
+            See("ImagePreviewPage");
         }
 
         [Fact]
@@ -176,20 +200,40 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J17_the_driver_reports_an_accident_from_the_trip()
         {
-            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
-            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
-                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]));
+            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", booking_code = "B-7", odometer_at_start = 12000, vehicle_summary = new { code = "V-7" } };
+            var egypt = new { CountryCode = "EG", Cities = new[] { new { CityCode = "C1", Name = "Cairo", Areas = new[] { new { area_code = "A1", area_name_en = "Zamalek" } } } } };
+            Start(Guest, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]),
+                Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { Title = "Rental", Total = 500 } } }), Answer("GET vehicle/booking/driver_booking_details", _booking),
+                Answer("GET identity/countries", new[] { egypt }), Answer("POST vehicle/trip/accident/report_trip_accident", new { AccidentCode = "ACC-1" }), Answer("GET vehicle/trip/accident/accident_details", new { Description = "Rear bump" }));
+            Phone.Tap("GoToLoginButton");
+            Phone.Type("UsernameEntry", "1000000001");
+            Phone.Type("PasswordEntry", "Secret123!");
+            Phone.Tap("LoginButton");
             See("Trips non caps");
             Phone.Tap("Trips non caps");
             Phone.Tap("UpcomingTripsButton");
             See("Omar Owner");
             Phone.Tap("Omar Owner");
-            See("OnGoingTripPage");
+            See("OnGoingTripPage", "Rental");
+            Phone.Tap("Open inspection area");
+            Assert.DoesNotContain("Rental", See("12000"));
 
             Phone.Tap("ReportAccidentButton");
 
             See("DriverReportAccidentPage");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            foreach (var (picker, choice) in new[] { ("AccidentDatePicker", "2026-12-21"), ("CityPicker", "Cairo"), ("AreaPicker", "Zamalek"), ("ReportReasonPicker", "Collision"), ("WasReportedToPolicePicker", "No"), ("WasDamageToOtherCarsPicker", "No") })
+            {
+                Phone.Tap(picker);
+                Phone.Answer(choice);
+            }
+
+            Phone.Tap("Next");
+            Phone.Answer("OK");
+            Phone.Tap("ReportAccidentButton");
+            See("DriverViewingAccidentReport", "Rear bump");
+            Assert.Contains("ACC-1", Sent("GET", "vehicle/trip/accident/accident_details").Path);
         }
 
         [Fact]
@@ -203,6 +247,9 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+            Phone.Tap("Cash");
+            Phone.Tap("CaptureSupportedDocumentsCommand");
+            Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
         }
 
         [Fact]
@@ -238,7 +285,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Get approved title");
 
-            See("ImageAndEmailPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
         }
 
         [Fact]

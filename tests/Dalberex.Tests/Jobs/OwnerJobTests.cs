@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -28,7 +29,7 @@ namespace Dalberex.Tests.Jobs
             Phone.Answer("0-10000");
             Phone.Tap("Next");
 
-            See("AddVehicleExpectedRevenuePage", "EGP 18000");
+            See("AddVehicleExpectedRevenuePage", "EGP 18,000");
             Assert.Contains("R-1", Sent("GET", "vehicle/recommended_price").Path);
             Phone.Tap("Continue");
             See("AddVehicleImagesPage");
@@ -52,18 +53,18 @@ namespace Dalberex.Tests.Jobs
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
                 Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok),
-                Answer("GET vehicle/distance_earnings_example", new[] { new { DeliveryDistance = 10, DeliveryFeess = 50 }, new { DeliveryDistance = 30, DeliveryFeess = 120 } }),
+                Answer("GET vehicle/distance_earnings_example", new[] { new { DeliveryDistance = 10, DeliveryFeess = 50 }, new { DeliveryDistance = 40, DeliveryFeess = 150 } }),
                 Answer("GET vehicle/insurance_packages", new[] { new { Name = "Dalberex cover", PercentageOfRentalRevenue = 65, DailyRate = 90 }, new { Name = "Your own policy", PercentageOfRentalRevenue = 80, DailyRate = 0 } }));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
             Phone.Tap("Edit");
             Phone.Tap("Car delivery");
-            See("VehicleDeliveryPage", "Range 30 KM | 120");
+            See("VehicleDeliveryPage", "Up to 40 km | 150");
             Phone.Back();
             Phone.Tap("Vehicle insurance");
 
-            See("Dalberex cover", "Earn percent of rental 65", "Egp filter 90");
+            See("Dalberex cover", "Earn 65% of the rental revenue", "EGP 90");
             Phone.Tap("Your own policy");
             Phone.Tap("Continue");
             See("AddInsurancePolicyPage", "Misr Insurance");
@@ -79,6 +80,11 @@ namespace Dalberex.Tests.Jobs
             var sent = Sent("PUT", "vehicle/add_vehicle_insurance").Body;
             Assert.Contains("\"IsStandardInsurance\":false", sent);
             Assert.Contains("I-1", sent);
+
+            Phone.Answer("OK");
+            Phone.Tap("Car delivery");
+            Phone.Type("IsDeliveryEnabled", "on");
+            See("10 Kms", "40 Kms", "20 per km");
         }
 
         [Fact]
@@ -97,6 +103,8 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Availability");
             See("OwnerCalendarAvailabilityPage");
             Assert.Contains("V-9", Sent("GET", "vehicle/vehicle_details").Path);
+            Phone.Tap("arrow_right_red_3");
+            See(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"));
             Phone.Tap("Save changes");
 
             var periods = Newtonsoft.Json.Linq.JObject.Parse(Sent("POST", "vehicle/update_schedule").Body)["CustomSchedulePeriods"];
@@ -108,12 +116,12 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J21_the_owner_accepts_a_booking_request()
         {
-            var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, owner_total_amount = 900, book_from = "2026-03-10T10:00:00", book_to = "2026-03-12T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
+            var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, owner_total_amount = 900, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
             Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
             See("Earnings caps");
             Phone.Tap("Trip caps");
             Phone.Tap("Nour Driver");
-            See("OwnerBookingDetailsPage", "Kia Rio", "Tuesday 10/03 10:00 AM", "Thursday 12/03 10:00 AM", "EGP 900");
+            See("OwnerBookingDetailsPage", "Kia Rio", "Sunday 10/01 10:30 AM", "Tuesday 12/01 10:30 AM", "EGP 900");
 
             Phone.Tap("ConfirmBookingButton");
             if (Phone.Dialogs.Count > 0)
@@ -123,6 +131,7 @@ namespace Dalberex.Tests.Jobs
 
             Assert.Contains("B-9", Sent("POST", "vehicle/booking/accept_booking").Body);
             See("AcceptRequestSuccessfulPage");
+            See("label \"Sun 10 Jan\"", "label \"10:30 AM\"");
         }
 
         [Fact]
@@ -173,7 +182,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Earnings caps");
 
-            See("OwnerIncentivePage", "Your current goal 125,000");
+            See("OwnerIncentivePage", "Your current goal: EGP 125,000");
             Sent("GET", "vehicle/get_vehicles_depreciation");
             Assert.DoesNotContain("%", Phone.Screen());
 
