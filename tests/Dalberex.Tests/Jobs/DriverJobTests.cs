@@ -13,11 +13,22 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET vehicle/makes", new object[0]), Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]));
 
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+
+            Phone.Tap("Filters button text");
+            Phone.Tap("Pricing");
+            Phone.Tap("Car details");
+            Phone.Tap("Manual");
+            Phone.Type("MinYearEntryValue", "2015");
+            Assert.Contains("image selected_radio_button (tap)\n  label \"Week header\"", Phone.Tap("Week header"));
+            Phone.Tap("Apply upper header");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"year_from\":2015"), 10000));
+            Assert.Contains("\"transmission_type\":1", Sent("POST", "vehicle/filter").Body);
 
             Phone.Tap("Booking time label");
             Phone.Tap("Set date text");
@@ -60,19 +71,30 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J12_a_shared_car_link_opens_its_details()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }));
+            var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
+            Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }), Answer("GET vehicle/user_vehicles", new object[0]));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
 
-            See("BrowseVehicleDetailsPage");
+            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 00:30", "Clean car");
             Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
+            Assert.DoesNotContain("Sunroof", Phone.Screen());
+            Phone.Tap("ShowOtherFeaturesButton");
+            See("Sunroof");
+            Assert.Equal(3, Phone.Tap("ShowMapDialogButton").Split("map LocMap at 30.05,31.24").Length);
+            Assert.Equal(2, Phone.Tap("Omar Owner").Split("map LocMap at 30.05,31.24").Length);
+
+            Phone.Tap("OpenOwnerProfileButton");
+            See("OwnerProfilePage", "Omar Owner");
+            Assert.Contains("u-2002", Sent("GET", "identity/owner_profile").Path);
         }
 
         [Fact]
         public void J13_booking_a_car_starts_with_its_availability()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST payment/booking_events/activate_user_promo_code", true));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -81,6 +103,12 @@ namespace Dalberex.Tests.Jobs
 
             See("BookingAvailabilityPage");
             Sent("GET", "vehicle/high_seasons");
+
+            Phone.Tap("Continue");
+            Phone.Tap("Go to add promo");
+            Phone.Type("Promo code", "SPRING");
+            Phone.Tap("Redeem caps");
+            Assert.Contains("\"UserType\":3", Sent("POST", "payment/booking_events/activate_user_promo_code").Body);
         }
 
         [Fact]
@@ -101,8 +129,12 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Cairo Tower, Zamalek");
 
             Assert.Contains("30.0459", Sent("POST", "vehicle/booking/earnings_with_distance").Body);
+            Phone.Type("StreetNumber", "12");
+            Phone.Type("BuildingNumber", "4B");
             Phone.Tap("Set location");
             See("BookingReviewPage");
+            Phone.Tap("Book");
+            Assert.Contains("\"BuildingNumber\":\"4B\",\"StreetNumber\":\"12\"", Sent("POST", "vehicle/booking/book").Body);
         }
 
         [Fact]
@@ -121,19 +153,28 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J14_an_accepted_booking_can_be_extended()
+        public void J14_an_ongoing_trip_is_extended_for_its_booking()
         {
-            Start(Driver, Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }),
-                Answer("GET payment/transactions/booking_invoices", new { }), Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }), Answer("GET vehicle/high_seasons", new object[0]));
+            var trip = new { trip_code = "T-7", booking_code = "B-7", trip_from = DateTime.Now.AddDays(-1).ToString("s"), trip_to = DateTime.Now.AddDays(1).ToString("s"), trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST vehicle/booking/extend_booking", "B-8"),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { }));
             See("Trips non caps");
-            Push("BK-ACP", new { booking_code = "B-7" });
-            Phone.Answer("Check");
-            See("BookingDetailsPage");
+            Phone.Tap("Trips non caps");
+            Phone.Tap("UpcomingTripsButton");
+            Phone.Tap("Omar Owner");
+            See("OnGoingTripPage");
 
             Phone.Tap("ExtendTripButton");
-
             See("BookingAvailabilityPage");
-            Assert.Contains("B-7", Sent("GET", "vehicle/booking/driver_booking_details").Path);
+            Phone.Tap("Continue");
+            See("BookingReviewPage");
+            Phone.Tap("Book");
+
+            Assert.Contains("\"BookingCode\":\"B-7\"", Sent("POST", "vehicle/booking/extend_booking").Body);
+            Assert.Contains("isExtended=true", Sent("GET", "payment/transactions/booking_expected_invoice").Path);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "/api/vehicle/booking/book");
         }
 
         [Fact]
