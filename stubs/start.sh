@@ -28,4 +28,5 @@ until grep -q "^Listening on" "$log" 2>/dev/null; do
 done
 echo "Backend stand-in: http://127.0.0.1:$port, data $data, requests logged to $log" >&2
 
-DALBEREX_SERVER="127.0.0.1:$port" dotnet run --project "$here/Host"
+dotnet build "$here/Host/Dalberex.Host.csproj" -nologo -v q >&2
+DALBEREX_SERVER="127.0.0.1:$port" dotnet run --no-build --project "$here/Host"
