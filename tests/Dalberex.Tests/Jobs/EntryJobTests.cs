@@ -124,7 +124,7 @@ namespace Dalberex.Tests.Jobs
             Phone.Answer("Ok");
 
             Assert.Contains("NewRole=CarOwner", Sent("GET", "identity/switch_role").Path);
-            See("LoginPage");
+            See("LoginPage", "UsernameEntry = \"1000000001\"");
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         protected static string Token(string role, string name = "Sam") =>
-            $"{Encode(new { alg = "none", typ = "JWT" })}.{Encode(new { sub = "u-1001", name, last_name = "Tester", email = "sam@example.com", phone_number = "+201000000001", phone_number_verified = "true", country_code = "EG", terms_acceptance_date = "1/15/2026 10:00:00 AM", role, exp = 4102444800 })}.";
+            $"{Encode(new { alg = "none", typ = "JWT" })}.{Encode(new { sub = "u-1001", preferred_username = "+201000000001", name, last_name = "Tester", email = "sam@example.com", phone_number = "+201000000001", phone_number_verified = "true", country_code = "EG", terms_acceptance_date = "1/15/2026 10:00:00 AM", role, exp = 4102444800 })}.";
 
         protected static (string, object) Answer(string call, object data) => (call, new { SuccessCode = 0, Data = data });
 

@@ -456,7 +456,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Login
             }
 
             // Trims a stored full number back to the local part so the dial code is not added
-            // twice at login. For example, "+447700900123" with dial code "44" becomes
+            // twice at login. For example, "+447700900123" with dial code "+44" becomes
             // "447700900123" after removing "+", then "7700900123". Only the leading "+" and a
             // dial-code prefix are removed. Text that starts with neither is left unchanged.
             if (!string.IsNullOrWhiteSpace(UsernameOrPhoneNumberOrEmail.Value))
@@ -467,9 +467,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Login
                     UsernameOrPhoneNumberOrEmail.Value = UsernameOrPhoneNumberOrEmail.Value[1..UsernameOrPhoneNumberOrEmail.Value.Length];
                 }
 
-                if (UsernameOrPhoneNumberOrEmail.Value.StartsWith(UserCountry.DialCode, StringComparison.Ordinal))
+                var dialCode = UserCountry.DialCode.TrimStart('+');
+                if (UsernameOrPhoneNumberOrEmail.Value.StartsWith(dialCode, StringComparison.Ordinal))
                 {
-                    UsernameOrPhoneNumberOrEmail.Value = UsernameOrPhoneNumberOrEmail.Value[UserCountry.DialCode.Length..UsernameOrPhoneNumberOrEmail.Value.Length];
+                    UsernameOrPhoneNumberOrEmail.Value = UsernameOrPhoneNumberOrEmail.Value[dialCode.Length..UsernameOrPhoneNumberOrEmail.Value.Length];
                 }
             }
 
