@@ -244,12 +244,12 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
-            Start(Driver);
+            Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, NationalId = new { VerificationStatus = 3, RejectionReason = "Blurry photo" } }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");
 
-            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
+            Assert.DoesNotContain("!! alert", See("VerifyAccountPage", "Step 1 of 3", "Reason", "Blurry photo"));
             Assert.Empty(Phone.Errors);
         }
     }
