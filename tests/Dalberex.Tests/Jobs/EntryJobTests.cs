@@ -49,6 +49,8 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("GoToRegistrationButton");
             See("ContinueSignUpInfoPage");
 
+            Phone.Type("FirstNameEntry", "Sam1");
+            See("First name must contain letters only");
             Phone.Type("PhoneNumberEntry", "1000000001");
             Phone.Type("FirstNameEntry", "Sam");
             Phone.Type("LastNameEntry", "Tester");

@@ -18,6 +18,10 @@ namespace Dalberex.Modules.Identity.Views.Signup
         public ContinueSignUpInfoPage()
         {
             InitializeComponent();
+            this.BindCommand(ViewModel, vm => vm.ValidateFirstNameCommand, v => v.FirstNameEntry, nameof(Entry.Unfocused));
+            this.BindCommand(ViewModel, vm => vm.ValidateLastNameCommand, v => v.LastNameEntry, nameof(Entry.Unfocused));
+            this.BindCommand(ViewModel, vm => vm.ValidatePasswordCommand, v => v.PasswordEntry, nameof(Entry.Unfocused));
+            this.BindCommand(ViewModel, vm => vm.ValidatePasswordRetypeCommand, v => v.PasswordRetypeEntry, nameof(Entry.Unfocused));
             var inactiveOpacity = (double) Application.Current.Resources["InactiveOpacity"];
 
             // StartWith(false) gives the checkbox its active look before the view model emits.
