@@ -10,7 +10,6 @@ namespace Dalberex.Common.Managers
         private const string StorageKey = nameof(UserSettings);
 
         private readonly IStorageManager _storageManager;
-        private UserSettings _userSettings;
 
         public UserSettingsManager(IStorageManager storageManager)
         {
@@ -19,25 +18,18 @@ namespace Dalberex.Common.Managers
 
         public async Task<UserSettings> GetSettings()
         {
-            if (_userSettings == null)
-            {
-                _userSettings = await _storageManager.GetItemAsync<UserSettings>(StorageKey).ConfigureAwait(false) ?? new UserSettings();
-            }
-
-            return _userSettings;
+            return await _storageManager.GetItemAsync<UserSettings>(StorageKey).ConfigureAwait(false) ?? new UserSettings();
         }
 
         public async Task UpdateProfile(UserSettings userSettings)
         {
-            _userSettings = userSettings ?? new UserSettings();
-            await _storageManager.SetItemAsync(StorageKey, _userSettings).ConfigureAwait(false);
+            await _storageManager.SetItemAsync(StorageKey, userSettings ?? new UserSettings()).ConfigureAwait(false);
         }
 
         public async Task Logout()
         {
             var previous = await GetSettings().ConfigureAwait(false);
-            _userSettings = new UserSettings { IsFirstTime = previous.IsFirstTime };
-            await _storageManager.SetItemAsync(StorageKey, _userSettings).ConfigureAwait(false);
+            await _storageManager.SetItemAsync(StorageKey, new UserSettings { IsFirstTime = previous.IsFirstTime }).ConfigureAwait(false);
         }
     }
 }

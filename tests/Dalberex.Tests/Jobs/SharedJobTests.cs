@@ -16,6 +16,13 @@ namespace Dalberex.Tests.Jobs
 
             See("DriverProfilePage", "sam@example.com");
             Sent("GET", "identity/driver_profile");
+
+            Phone.Tap("Add text");
+            Phone.Tap("ProfessionStatusPicker");
+            Phone.Answer("Unemployed");
+            Phone.Tap("Submit");
+            Assert.Contains("\"ProfessionStatus\":2", Sent("POST", "identity/set_extra_info").Body);
+            See("DriverProfilePage", "Unemployed");
         }
 
         [Fact]
