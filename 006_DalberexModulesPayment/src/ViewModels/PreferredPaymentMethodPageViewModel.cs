@@ -853,10 +853,11 @@ namespace Dalberex.Modules.Payment.ViewModels
             }
             else if (IsCreditSelected)
             {
-                // Check if it's a process of registration or a profile editing.
+                // Outside registration the card to prefer is chosen on the payment methods page,
+                // which sets it when opened without a booking, invoice or method to report back.
                 if (!IsPartOfProcess)
                 {
-                    await NavigationService.GoBackAsync();
+                    await NavigationService.NavigateAsync("Dalberex_ManagePaymentMethods");
                 }
                 else
                 {

@@ -195,7 +195,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J23_payment_methods_are_read_from_the_server()
         {
-            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { Cards = new { Cards = new object[0] } }));
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 1, Cards = new { PreferredCardCode = "C-1", Cards = new[] { new { Code = "C-1", LastFourDigits = "1111" }, new { Code = "C-2", LastFourDigits = "2222" } } } }),
+                Answer("GET identity/driver_profile", new { CriminalRecord = new { VerificationStatus = 0 } }), Answer("GET identity/update_user_payment_method", true));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
@@ -203,6 +204,12 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+
+            Phone.Tap("Submit");
+            See("ManagePaymentMethodsPage");
+            Phone.Tap("2222");
+            Phone.Tap("Change");
+            Assert.Contains("PaymentMethod=1&CreditCardCode=C-2", Sent("GET", "identity/update_user_payment_method").Path);
         }
 
         [Fact]
