@@ -215,13 +215,20 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J24_the_payments_tab_shows_the_driver_transactions()
         {
-            Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new object[0] }));
+            Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new[] { new { title = "Trip invoice", amount = 300, transaction_number = "INV-1", host_number = "B-7", transaction_type = 0, transaction_status = 2, transaction_pending_action = 2 } } }),
+                Answer("GET payment/transactions/invoice_details", new { invoice_number = "INV-1", host_number = "B-7" }),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", payment_method = 1, credit_card_code = "C-1" }), ("POST payment/credit_cards/charge_credit_card", Ok));
             See("Trips non caps");
 
             Phone.Tap("My payment non caps");
 
             See("DrarinoPaymentsPage");
             Assert.Contains("MobilePhoneNumber", Sent("GET", "payment/transactions/account_transactions").Path);
+
+            Phone.Tap("Trip invoice");
+            See("DrarinoInvoiceTransactionDetailsPage", "Retry payment");
+            Phone.Tap("Retry payment");
+            Assert.Contains("\"CreditCardCode\":\"C-1\"", Sent("POST", "payment/credit_cards/charge_credit_card").Body);
         }
 
         [Fact]

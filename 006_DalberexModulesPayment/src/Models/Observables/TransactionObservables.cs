@@ -22,7 +22,7 @@ namespace Dalberex.Modules.Payment.Models.Observables
             ExpiryDate = transaction.ExpiryDate is null ? null : FormatDate(transaction.ExpiryDate.Value);
             TransactionStatus = (int)transaction.TransactionStatus;
             TransactionType = (TransactionType)(int)transaction.TransactionType;
-            TransactionMode = TransactionType == TransactionType.Invoice ? 0 : 1;
+            TransactionMode = transaction.TransactionPendingAction == PendingActionType.InvoicePayment ? (int)PaymentMode.Offline : TransactionType == TransactionType.Invoice ? 0 : 1;
             TransactionNumber = transaction.TransactionNumber;
             HostNumber = transaction.HostNumber;
         }
