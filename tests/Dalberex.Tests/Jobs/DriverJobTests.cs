@@ -234,7 +234,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J26_promotions_show_the_driver_invitation_code()
         {
-            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
+                Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", DescriptionEn = "20% off your next trip", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 3, AllAmounts = new[] { 20 } } }));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
@@ -242,6 +243,9 @@ namespace Dalberex.Tests.Jobs
 
             See("DriverPromotionsAndGiftsPage");
             Sent("GET", "payment/booking_events/get_user_invitation_code");
+
+            Phone.Tap("All promo codes");
+            See("Spring deal", "20% off your next trip", "SPRING20");
         }
 
         [Fact]
