@@ -173,7 +173,18 @@ namespace Dalberex.Host
                 RefuseWhileDialog();
                 var reader = new ScreenReader();
                 reader.Read(App, Popups());
-                var target = Find(reader, name, t => t.Element is InputView || ScreenReader.ValueProperty(t.Element as Element) != null);
+                var target = Find(reader, name, t => t.Element is InputView || t.Element is Switch || ScreenReader.ValueProperty(t.Element as Element) != null);
+                if (target.Element is Switch toggle)
+                {
+                    if (!toggle.IsEnabled || text != "on" && text != "off")
+                    {
+                        throw new InvalidOperationException($"'{name}' is {(toggle.IsEnabled ? "a switch: type NAME on|off" : "disabled")}");
+                    }
+
+                    ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, text == "on");
+                    return;
+                }
+
                 if (ScreenReader.ValueProperty(target.Element as Element) is BindableProperty valueProperty)
                 {
                     ((Element)target.Element).SetValue(valueProperty, double.Parse(text, CultureInfo.InvariantCulture));
@@ -548,6 +559,12 @@ namespace Dalberex.Host
 
                 if (reader.Items.TryGetValue(element, out var item))
                 {
+                    if (item.View is Xamarin.Forms.CarouselView carousel)
+                    {
+                        ((IElementController)carousel).SetValueFromRenderer(Xamarin.Forms.CarouselView.PositionProperty, carousel.ItemsSource.Cast<object>().ToList().IndexOf(item.Item));
+                        continue;
+                    }
+
                     if (item.View is SelectableItemsView selectable && selectable.SelectionMode == SelectionMode.Single)
                     {
                         selectable.SelectedItem = item.Item;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using Xunit;
 
@@ -12,11 +13,29 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J10_the_driver_browses_vehicles_from_the_first_tab()
         {
-            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }));
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET vehicle/makes", new object[0]), Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]));
 
             See("BrowseVehicleListPage");
             Sent("POST", "vehicle/filter");
             See("Kia Rio");
+
+            Phone.Tap("Filters button text");
+            Phone.Tap("Pricing");
+            Phone.Tap("Car details");
+            Phone.Tap("Manual");
+            Phone.Type("MinYearEntryValue", "2015");
+            Assert.Contains("image selected_radio_button (tap)\n  label \"Week header\"", Phone.Tap("Week header"));
+            Phone.Tap("Apply upper header");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"year_from\":2015"), 10000));
+            Assert.Contains("\"transmission_type\":1", Sent("POST", "vehicle/filter").Body);
+
+            Phone.Tap("Booking time label");
+            Phone.Tap("Set date text");
+            Phone.Tap("RightButton");
+            Phone.Tap("10");
+            var start = DateTime.Today.AddMonths(1).AddDays(10 - DateTime.Today.AddMonths(1).Day);
+            See($"label \"{start.ToString("MMM yyyy", CultureInfo.InvariantCulture)}\"", $"label \"{start.ToString("dddd", CultureInfo.InvariantCulture)}\"");
         }
 
         [Fact]
@@ -52,19 +71,30 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J12_a_shared_car_link_opens_its_details()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }));
+            var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
+            Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }), Answer("GET vehicle/user_vehicles", new object[0]));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
 
-            See("BrowseVehicleDetailsPage");
+            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 00:30", "Clean car");
             Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
+            Assert.DoesNotContain("Sunroof", Phone.Screen());
+            Phone.Tap("ShowOtherFeaturesButton");
+            See("Sunroof");
+            Assert.Equal(3, Phone.Tap("ShowMapDialogButton").Split("map LocMap at 30.05,31.24").Length);
+            Assert.Equal(2, Phone.Tap("Omar Owner").Split("map LocMap at 30.05,31.24").Length);
+
+            Phone.Tap("OpenOwnerProfileButton");
+            See("OwnerProfilePage", "Omar Owner");
+            Assert.Contains("u-2002", Sent("GET", "identity/owner_profile").Path);
         }
 
         [Fact]
         public void J13_booking_a_car_starts_with_its_availability()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST payment/booking_events/activate_user_promo_code", true));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -73,6 +103,12 @@ namespace Dalberex.Tests.Jobs
 
             See("BookingAvailabilityPage");
             Sent("GET", "vehicle/high_seasons");
+
+            Phone.Tap("Continue");
+            Phone.Tap("Go to add promo");
+            Phone.Type("Promo code", "SPRING");
+            Phone.Tap("Redeem caps");
+            Assert.Contains("\"UserType\":3", Sent("POST", "payment/booking_events/activate_user_promo_code").Body);
         }
 
         [Fact]
@@ -93,8 +129,12 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Cairo Tower, Zamalek");
 
             Assert.Contains("30.0459", Sent("POST", "vehicle/booking/earnings_with_distance").Body);
+            Phone.Type("StreetNumber", "12");
+            Phone.Type("BuildingNumber", "4B");
             Phone.Tap("Set location");
             See("BookingReviewPage");
+            Phone.Tap("Book");
+            Assert.Contains("\"BuildingNumber\":\"4B\",\"StreetNumber\":\"12\"", Sent("POST", "vehicle/booking/book").Body);
         }
 
         [Fact]
@@ -113,44 +153,69 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J14_an_accepted_booking_can_be_extended()
+        public void J14_an_ongoing_trip_is_extended_for_its_booking()
         {
-            Start(Driver, Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }),
-                Answer("GET payment/transactions/booking_invoices", new { }), Answer("GET payment/credit_cards/my_payment_methods", new { CreditCards = new object[0] }), Answer("GET vehicle/high_seasons", new object[0]));
+            var trip = new { trip_code = "T-7", booking_code = "B-7", trip_from = DateTime.Now.AddDays(-1).ToString("s"), trip_to = DateTime.Now.AddDays(1).ToString("s"), trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST vehicle/booking/extend_booking", "B-8"),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { }));
             See("Trips non caps");
-            Push("BK-ACP", new { booking_code = "B-7" });
-            Phone.Answer("Check");
-            See("BookingDetailsPage");
+            Phone.Tap("Trips non caps");
+            Phone.Tap("UpcomingTripsButton");
+            Phone.Tap("Omar Owner");
+            See("OnGoingTripPage");
 
             Phone.Tap("ExtendTripButton");
-
             See("BookingAvailabilityPage");
-            Assert.Contains("B-7", Sent("GET", "vehicle/booking/driver_booking_details").Path);
+            Phone.Tap("Continue");
+            See("BookingReviewPage");
+            Phone.Tap("Book");
+
+            Assert.Contains("\"BookingCode\":\"B-7\"", Sent("POST", "vehicle/booking/extend_booking").Body);
+            Assert.Contains("isExtended=true", Sent("GET", "payment/transactions/booking_expected_invoice").Path);
+            Assert.DoesNotContain(Server.Requests, r => r.Path == "/api/vehicle/booking/book");
         }
 
         [Fact]
         public void J15_the_trips_tab_lists_the_driver_bookings()
         {
-            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]));
+            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 4, cancelled_by = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }));
             See("Trips non caps");
 
             Phone.Tap("Trips non caps");
 
             See("DriverTripPage", "Omar Owner");
             Sent("POST", "vehicle/booking/driver_bookings");
+            Phone.Tap("Omar Owner");
+            See("BookingDetailsPage \"Cancelled request\"", "You have cancelled", "12/22/2026");
         }
 
         [Fact]
         public void J16_a_confirmed_trip_push_opens_the_trip_details()
         {
-            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { TripCode = "T-7", OwnerName = "Omar Owner" }));
+            object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }),
+                Answer("GET vehicle/booking/driver_booking_details", _booking), Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500, payment_method = 6 } } }), ("POST vehicle/trip/cancel_trip", Ok));
             See("Trips non caps");
 
             Push("BR-CNF-D", new { trip_code = "T-7" });
             Phone.Answer(Phone.Dialogs[0].Choices[0]);
 
-            See("TripDetailsPage");
+            See("TripDetailsPage", "Rental", "Pick up");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            Phone.Tap("Cancel trip");
+            Phone.Answer("Confirm");
+            Assert.Contains("T-7", Sent("POST", "vehicle/trip/cancel_trip").Body);
+            See("Credit card cancellation five days");
+            Phone.Answer("OK");
+
+            Push("TRP-CMP", new { trip_code = "T-7" });
+            Phone.Answer("Check");
+            See("DriverEndTripDetailsPage", "12400", "Extra kilometers 40");
+            Phone.Tap("Scuff");
+            See("ImagePreviewPage");
         }
 
         [Fact]
@@ -176,20 +241,40 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J17_the_driver_reports_an_accident_from_the_trip()
         {
-            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
-            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
-                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]));
+            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", booking_code = "B-7", odometer_at_start = 12000, vehicle_summary = new { code = "V-7" } };
+            var egypt = new { CountryCode = "EG", Cities = new[] { new { CityCode = "C1", Name = "Cairo", Areas = new[] { new { area_code = "A1", area_name_en = "Zamalek" } } } } };
+            Start(Guest, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
+                Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]),
+                Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { Title = "Rental", Total = 500 } } }), Answer("GET vehicle/booking/driver_booking_details", _booking),
+                Answer("GET identity/countries", new[] { egypt }), Answer("POST vehicle/trip/accident/report_trip_accident", new { AccidentCode = "ACC-1" }), Answer("GET vehicle/trip/accident/accident_details", new { Description = "Rear bump" }));
+            Phone.Tap("GoToLoginButton");
+            Phone.Type("UsernameEntry", "1000000001");
+            Phone.Type("PasswordEntry", "Secret123!");
+            Phone.Tap("LoginButton");
             See("Trips non caps");
             Phone.Tap("Trips non caps");
             Phone.Tap("UpcomingTripsButton");
             See("Omar Owner");
             Phone.Tap("Omar Owner");
-            See("OnGoingTripPage");
+            See("OnGoingTripPage", "Rental");
+            Phone.Tap("Open inspection area");
+            Assert.DoesNotContain("Rental", See("12000"));
 
             Phone.Tap("ReportAccidentButton");
 
             See("DriverReportAccidentPage");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
+            foreach (var (picker, choice) in new[] { ("AccidentDatePicker", "2026-12-21"), ("CityPicker", "Cairo"), ("AreaPicker", "Zamalek"), ("ReportReasonPicker", "Collision"), ("WasReportedToPolicePicker", "No"), ("WasDamageToOtherCarsPicker", "No") })
+            {
+                Phone.Tap(picker);
+                Phone.Answer(choice);
+            }
+
+            Phone.Tap("Next");
+            Phone.Answer("OK");
+            Phone.Tap("ReportAccidentButton");
+            See("DriverViewingAccidentReport", "Rear bump");
+            Assert.Contains("ACC-1", Sent("GET", "vehicle/trip/accident/accident_details").Path);
         }
 
         [Fact]
@@ -210,6 +295,9 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("2222");
             Phone.Tap("Change");
             Assert.Contains("PaymentMethod=1&CreditCardCode=C-2", Sent("GET", "identity/update_user_payment_method").Path);
+            Phone.Tap("Cash");
+            Phone.Tap("CaptureSupportedDocumentsCommand");
+            Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
         }
 
         [Fact]
@@ -256,7 +344,7 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Get approved title");
 
-            See("ImageAndEmailPage");
+            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
         }
 
         [Fact]

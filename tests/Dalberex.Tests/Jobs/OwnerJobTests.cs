@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -8,39 +9,63 @@ namespace Dalberex.Tests.Jobs
         private static readonly object _vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
 
         [Fact]
-        public void J18_listing_a_car_starts_with_its_make()
+        public void J18_listing_a_car_goes_from_its_make_through_the_expected_revenue_to_the_photos()
         {
-            Start(Owner, Answer("GET vehicle/makes", new[] { new { Code = "M-1", Name = "Kia" } }));
+            Start(Owner, Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2022" }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" } }),
+                Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015, ManufactureToYear = 2025 } } } }),
+                Answer("POST vehicle/add_vehicle_details", "V-9"), Answer("GET vehicle/recommended_price", new { TotalAverageDailyRate = 100 }));
             See("Earnings caps");
 
             Phone.Link("https://dalberex.example/link?type=list-car");
-
             See("AddVehicleInfoPage");
-            Sent("GET", "vehicle/makes");
+            Phone.Tap("Make");
+            Phone.Answer("Kia");
+            Phone.Tap("Model");
+            Phone.Answer("Rio");
+            Phone.Tap("Year");
+            Phone.Answer("2022");
+            Phone.Type("Cc", "1600");
+            Phone.Tap("Range");
+            Phone.Answer("0-10000");
+            Phone.Tap("Next");
+
+            See("AddVehicleExpectedRevenuePage", "EGP 18,000");
+            Assert.Contains("R-1", Sent("GET", "vehicle/recommended_price").Path);
+            Phone.Tap("Continue");
+            See("AddVehicleImagesPage");
         }
 
         [Fact]
-        public void J19_the_cars_tab_lists_the_owner_vehicles()
+        public void J19_the_cars_tab_lists_the_owner_vehicles_with_their_price_and_opens_their_features()
         {
-            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }));
+            var vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { DailyRate = 450 }, features = new[] { new { FeatureCode = "F-1" } } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { FeatureGroups = new[] { new { Features = new[] { new { FeatureCode = "F-1", Name = "Bluetooth" } } } } }));
 
             See("Earnings caps", "VehicleListPage");
             Sent("GET", "vehicle/my_vehicles");
-            See("Rio");
+            See("Kia Rio 2022 | 0 Bookings - 0 Reviews | Egp 450 | Per day");
+            Phone.Tap("Rio");
+            See("VehicleDetailsPage", "Bluetooth");
         }
 
         [Fact]
         public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
-                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok));
+                Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok),
+                Answer("GET vehicle/distance_earnings_example", new[] { new { DeliveryDistance = 10, DeliveryFeess = 50 }, new { DeliveryDistance = 40, DeliveryFeess = 150 } }),
+                Answer("GET vehicle/insurance_packages", new[] { new { Name = "Dalberex cover", PercentageOfRentalRevenue = 65, DailyRate = 90 }, new { Name = "Your own policy", PercentageOfRentalRevenue = 80, DailyRate = 0 } }));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
             Phone.Tap("Edit");
+            Phone.Tap("Car delivery");
+            See("VehicleDeliveryPage", "Up to 40 km | 150");
+            Phone.Back();
             Phone.Tap("Vehicle insurance");
 
-            Phone.Tap("Standard insurance #2");
+            See("Dalberex cover", "Earn 65% of the rental revenue", "EGP 90");
+            Phone.Tap("Your own policy");
             Phone.Tap("Continue");
             See("AddInsurancePolicyPage", "Misr Insurance");
             Phone.Tap("Select date");
@@ -55,12 +80,20 @@ namespace Dalberex.Tests.Jobs
             var sent = Sent("PUT", "vehicle/add_vehicle_insurance").Body;
             Assert.Contains("\"IsStandardInsurance\":false", sent);
             Assert.Contains("I-1", sent);
+
+            Phone.Answer("OK");
+            Phone.Tap("Car delivery");
+            Phone.Type("IsDeliveryEnabled", "on");
+            See("10 Kms", "40 Kms", "20 per km");
         }
 
         [Fact]
-        public void J20_the_owner_opens_a_car_calendar_from_its_details()
+        public void J20_saving_a_car_calendar_unchanged_keeps_its_unavailable_days_out_of_the_periods()
         {
-            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }));
+            string Day(int days) => System.DateTime.Today.AddDays(days).ToString("yyyy-MM-ddTHH:mm:ss");
+            var schedule = new { ScheduleType = 3, CustomSchedulePeriods = new[] { new { FromDate = Day(5), ToDate = Day(7) }, new { FromDate = Day(15), ToDate = Day(16) } } };
+            var vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Schedule = schedule }), ("POST vehicle/update_schedule", Ok));
             See("Earnings caps");
             Push("CAR-ACT", new { vehicle_code = "V-9" });
             Phone.Answer("Check");
@@ -68,19 +101,27 @@ namespace Dalberex.Tests.Jobs
 
             Phone.Tap("Edit");
             Phone.Tap("Availability");
-
             See("OwnerCalendarAvailabilityPage");
             Assert.Contains("V-9", Sent("GET", "vehicle/vehicle_details").Path);
+            Phone.Tap("arrow_right_red_3");
+            See(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"));
+            Phone.Tap("Save changes");
+
+            var periods = Newtonsoft.Json.Linq.JObject.Parse(Sent("POST", "vehicle/update_schedule").Body)["CustomSchedulePeriods"];
+            Assert.Equal(System.DateTime.Today, (System.DateTime)periods[0]["FromDate"]);
+            Assert.Equal(System.DateTime.Today.AddDays(7), ((System.DateTime)periods[0]["ToDate"]).Date);
+            Assert.Equal(System.DateTime.Today.AddDays(15), (System.DateTime)periods[1]["FromDate"]);
         }
 
         [Fact]
         public void J21_the_owner_accepts_a_booking_request()
         {
-            Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" } }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
+            var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, owner_total_amount = 900, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
+            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
             See("Earnings caps");
-            Push("BK-SNT", new { booking_code = "B-9" });
-            Phone.Answer("Check");
-            See("OwnerBookingDetailsPage", "Nour Driver");
+            Phone.Tap("Trip caps");
+            Phone.Tap("Nour Driver");
+            See("OwnerBookingDetailsPage", "Kia Rio", "Sunday 10/01 10:30 AM", "Tuesday 12/01 10:30 AM", "EGP 900");
 
             Phone.Tap("ConfirmBookingButton");
             if (Phone.Dialogs.Count > 0)
@@ -90,6 +131,7 @@ namespace Dalberex.Tests.Jobs
 
             Assert.Contains("B-9", Sent("POST", "vehicle/booking/accept_booking").Body);
             See("AcceptRequestSuccessfulPage");
+            See("label \"Sun 10 Jan\"", "label \"10:30 AM\"");
         }
 
         [Fact]
@@ -110,28 +152,44 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J22_a_confirmed_booking_push_opens_the_owner_trip()
+        public void J22_the_owner_opens_a_trip_from_the_trips_tab_and_reviews_its_invoice_and_inspections()
         {
-            Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { TripCode = "T-9", DriverName = "Nour Driver" }));
+            Start(Owner, Answer("POST vehicle/trip/owner_trips", new[] { new { trip_code = "T-9", driver_name = "Nour Driver", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9" } } }),
+                Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, inspection_trials_count = 1, inspections_at_start = new[] { new { VehicleView = 1, Description = "Scratch on the door" } } }),
+                Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9" }), Answer("GET identity/driver_profile", new { FirstName = "Nour", LastName = "Driver", RegistrationDate = "2025-01-01" }), Answer("GET vehicle/vehicle_details", new { Images = new { profile_image = new { } }, License = new { PlateNumber = "ABC 123" } }),
+                Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", lines = new[] { new { title = "Three days", net_total = 900 } }, total = 900 } } }));
             See("Earnings caps");
+            Phone.Tap("Trip caps");
+            Phone.Tap("Trips");
+            Phone.Tap("Nour Driver");
 
-            Push("BR-CNF-O", new { trip_code = "T-9" });
-            Phone.Answer(Phone.Dialogs[0].Choices[0]);
-
-            See("OwnerTripDetailsPage");
+            See("OwnerTripDetailsPage", "Nour Driver", "Kia Rio", "ABC 123", "Tuesday 10/03 10:00 AM");
             Assert.Contains("T-9", Sent("GET", "vehicle/trip/owner_trip_details").Path);
+            Phone.Tap("Invoice");
+            See("Three days");
+            Assert.Contains("B-9", Sent("GET", "payment/transactions/booking_invoices").Path);
+
+            Phone.Tap("Check inspection");
+            See("OwnerStartTripPage", "Scratch on the door");
         }
 
         [Fact]
-        public void J25_the_earnings_tab_shows_the_owner_incentives()
+        public void J25_the_earnings_tab_shows_the_next_goal_and_the_tiers_show_the_owner_tier_card()
         {
-            Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new object[0]));
+            Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new[] { new { TotalEarning = 85000, MarketValue = 1250000, VehicleSummary = new { make_and_model = "Kia Rio" } } }),
+                Answer("GET identity/owner_profile", new { Email = "sam@example.com", CurrentTier = 0 }));
             See("Earnings caps");
 
             Phone.Tap("Earnings caps");
 
-            See("OwnerIncentivePage");
+            See("OwnerIncentivePage", "Your current goal: EGP 125,000");
             Sent("GET", "vehicle/get_vehicles_depreciation");
+            Assert.DoesNotContain("%", Phone.Screen());
+
+            Phone.Tap("Tiers");
+            See("IncentiveHelpPage");
+            var card = Phone.OnMain(() => ((CarouselView.FormsPlugin.Abstractions.CarouselViewControl)Phone.CurrentPage.FindByName("TiersCarousel")).Content);
+            Assert.Equal(Xamarin.Forms.Color.FromHex("#F1CAA3"), card.BackgroundColor);
         }
     }
 }
