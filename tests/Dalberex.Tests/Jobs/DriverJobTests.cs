@@ -284,7 +284,8 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J23_payment_methods_are_read_from_the_server()
         {
-            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { Cards = new { Cards = new object[0] } }),
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 1, Cards = new { PreferredCardCode = "C-1", Cards = new[] { new { Code = "C-1", LastFourDigits = "1111" }, new { Code = "C-2", LastFourDigits = "2222" } } } }),
+                Answer("GET identity/driver_profile", new { CriminalRecord = new { VerificationStatus = 0 } }), Answer("GET identity/update_user_payment_method", true),
                 Answer("GET payment/configurations/settings", new[] { new { Key = "FawryPaySuccessUrl", Value = "https://pay.example/success" } }), Answer("GET payment/credit_cards/plugin_url", "https://pay.example/card"), ("POST payment/credit_cards/sync_my_cards", Ok));
             See("Trips non caps");
 
@@ -293,10 +294,17 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage");
             Sent("GET", "payment/credit_cards/my_payment_methods");
+
+            Phone.Tap("Submit");
+            See("ManagePaymentMethodsPage");
+            Phone.Tap("2222");
+            Phone.Tap("Change");
+            Assert.Contains("PaymentMethod=1&CreditCardCode=C-2", Sent("GET", "identity/update_user_payment_method").Path);
             Phone.Tap("Cash");
             Phone.Tap("CaptureSupportedDocumentsCommand");
             Assert.Contains(Phone.Notes, note => note.Contains("CapturePhotoAsync"));
             Phone.Tap("Credit card");
+            Phone.Tap("Add new card");
             Phone.Tap("Egyptian credit card");
             Phone.Web("https://pay.example/success?card=1");
             Sent("POST", "payment/credit_cards/sync_my_cards");
@@ -305,19 +313,27 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J24_the_payments_tab_shows_the_driver_transactions()
         {
-            Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new object[0] }));
+            Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new[] { new { title = "Trip invoice", amount = 300, transaction_number = "INV-1", host_number = "B-7", transaction_type = 0, transaction_status = 2, transaction_pending_action = 2 } } }),
+                Answer("GET payment/transactions/invoice_details", new { invoice_number = "INV-1", host_number = "B-7" }),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", payment_method = 1, credit_card_code = "C-1" }), ("POST payment/credit_cards/charge_credit_card", Ok));
             See("Trips non caps");
 
             Phone.Tap("My payment non caps");
 
             See("DrarinoPaymentsPage");
             Assert.Contains("MobilePhoneNumber", Sent("GET", "payment/transactions/account_transactions").Path);
+
+            Phone.Tap("Trip invoice");
+            See("DrarinoInvoiceTransactionDetailsPage", "Retry payment");
+            Phone.Tap("Retry payment");
+            Assert.Contains("\"CreditCardCode\":\"C-1\"", Sent("POST", "payment/credit_cards/charge_credit_card").Body);
         }
 
         [Fact]
         public void J26_promotions_show_the_driver_invitation_code()
         {
-            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
+                Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", DescriptionEn = "20% off your next trip", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 3, AllAmounts = new[] { 20 } } }));
             See("Trips non caps");
 
             Phone.Tap("More non caps");
@@ -325,6 +341,9 @@ namespace Dalberex.Tests.Jobs
 
             See("DriverPromotionsAndGiftsPage");
             Sent("GET", "payment/booking_events/get_user_invitation_code");
+
+            Phone.Tap("All promo codes");
+            See("Spring deal", "20% off your next trip", "SPRING20");
         }
 
         [Fact]
@@ -341,12 +360,12 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
-            Start(Driver);
+            Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, NationalId = new { VerificationStatus = 3, RejectionReason = "Blurry photo" } }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");
 
-            Assert.DoesNotContain("!! alert", See("ImageAndEmailPage"));
+            Assert.DoesNotContain("!! alert", See("VerifyAccountPage", "Step 1 of 3", "Reason", "Blurry photo"));
             Assert.Empty(Phone.Errors);
         }
     }
