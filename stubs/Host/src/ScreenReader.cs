@@ -338,7 +338,7 @@ namespace Dalberex.Host
                 case Image image:
                     if (tappable)
                     {
-                        Emit("image", Source(image.Source), element, $"image {name ?? Source(image.Source)}{mark}", null);
+                        Emit("image", Source(image.Source), element, $"image {name ?? Source(image.Source)}{mark}", name ?? Source(image.Source));
                     }
 
                     return;

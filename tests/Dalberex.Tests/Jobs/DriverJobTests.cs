@@ -71,13 +71,13 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J12_a_shared_car_link_opens_its_details()
         {
-            var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
+            var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { profile_image = new { url = "https://img.example/front.jpg" }, exterior_images = new[] { new { url = "https://img.example/side.jpg" } } }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
             Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }), Answer("GET vehicle/user_vehicles", new object[0]));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
 
-            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 00:30", "Clean car");
+            See("BrowseVehicleDetailsPage", "Omar Owner", "\"4.5\"", "Response within 00:30", "Clean car", "- https://img.example/front.jpg\n  - https://img.example/side.jpg");
             Assert.Contains("V-7", Sent("GET", "vehicle/vehicle_details").Path);
             Assert.DoesNotContain("Sunroof", Phone.Screen());
             Phone.Tap("ShowOtherFeaturesButton");
