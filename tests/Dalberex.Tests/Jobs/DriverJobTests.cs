@@ -116,7 +116,7 @@ namespace Dalberex.Tests.Jobs
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]), Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }),
                 ("GET /maps/api/place/autocomplete/json", new { status = "OK", predictions = new[] { new { place_id = "P-1", description = "Cairo Tower, Zamalek", structured_formatting = new { main_text = "Cairo Tower" } } } }),
-                ("GET /maps/api/place/details/json", new { status = "OK", result = new { formatted_address = "Cairo Tower", geometry = new { location = new { lat = 30.0459, lng = 31.2243 } }, address_components = new object[0] } }),
+                ("GET /maps/api/place/details/json", new { status = "OK", result = new { formatted_address = "Cairo Tower", geometry = new { location = new { lat = 30.0459, lng = 31.2243 } }, address_components = new[] { new { long_name = "Cairo", types = new[] { "locality" } } } } }),
                 Answer("POST vehicle/booking/earnings_with_distance", new { Earnings = 50 }));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
@@ -134,7 +134,7 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("Set location");
             See("BookingReviewPage");
             Phone.Tap("Book");
-            Assert.Contains("\"BuildingNumber\":\"4B\",\"StreetNumber\":\"12\"", Sent("POST", "vehicle/booking/book").Body);
+            Assert.Contains("\"AddressDetails\":\"Cairo\",\"DeliveryPrice\":50.0,\"BuildingNumber\":\"4B\",\"StreetNumber\":\"12\"", Sent("POST", "vehicle/booking/book").Body);
         }
 
         [Fact]
