@@ -319,6 +319,10 @@ namespace Dalberex.Host
                 {
                     System.Type.GetType("Rg.Plugins.Popup.Popup, Rg.Plugins.Popup").GetMethod("SendBackPressed").Invoke(null, new object[] { null });
                 }
+                else if (Prism.Common.PageUtilities.GetCurrentPage(App.MainPage) is ContentPage { Content: Prism.Services.Dialogs.DialogContainer dialog })
+                {
+                    dialog.Dismiss.Execute(null);
+                }
                 else if (modals.Count > 0)
                 {
                     if (!modals[modals.Count - 1].SendBackButtonPressed())

@@ -192,6 +192,11 @@ namespace Prism.Services.Dialogs
         public static void ShowDialog(this IDialogService dialogService, string name) => dialogService.ShowDialog(name, null, null);
     }
 
+    public sealed class DialogContainer : Grid
+    {
+        public System.Windows.Input.ICommand Dismiss { get; set; }
+    }
+
     public class DialogService : IDialogService
     {
         private readonly IContainerProvider _containerProvider;
@@ -216,7 +221,7 @@ namespace Prism.Services.Dialogs
             var content = page.Content;
             var mask = new BoxView { BackgroundColor = Color.Black, Opacity = 0.75 };
             page.Content = null;
-            var layout = new Grid { Children = { content, mask, view } };
+            var layout = new DialogContainer { Children = { content, mask, view } };
             page.Content = layout;
 
             void Close(IDialogParameters result)
@@ -234,9 +239,10 @@ namespace Prism.Services.Dialogs
             }
 
             dialogAware.RequestClose += Close;
+            layout.Dismiss = new Command(() => Close(null));
             if (DialogLayout.GetCloseOnBackgroundTapped(view))
             {
-                mask.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => Close(null)) });
+                mask.GestureRecognizers.Add(new TapGestureRecognizer { Command = layout.Dismiss });
             }
 
             dialogAware.OnDialogOpened(parameters ?? new DialogParameters());

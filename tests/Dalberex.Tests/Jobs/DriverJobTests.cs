@@ -84,6 +84,8 @@ namespace Dalberex.Tests.Jobs
             See("Sunroof");
             Assert.Equal(3, Phone.Tap("ShowMapDialogButton").Split("map LocMap at 30.05,31.24").Length);
             Assert.Equal(2, Phone.Tap("Omar Owner").Split("map LocMap at 30.05,31.24").Length);
+            Phone.Tap("ShowMapDialogButton");
+            Assert.Equal(2, Phone.Back().Split("map LocMap at 30.05,31.24").Length);
 
             Phone.Tap("OpenOwnerProfileButton");
             See("OwnerProfilePage", "Omar Owner");
