@@ -244,11 +244,10 @@ namespace Dalberex.Tests.Jobs
         public void J17_the_driver_reports_an_accident_from_the_trip()
         {
             var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", booking_code = "B-7", odometer_at_start = 12000, vehicle_summary = new { code = "V-7" } };
-            var egypt = new { CountryCode = "EG", Cities = new[] { new { CityCode = "C1", Name = "Cairo", Areas = new[] { new { area_code = "A1", area_name_en = "Zamalek" } } } } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
                 Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/booking/driver_bookings", new object[0]),
                 Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { Title = "Rental", Total = 500 } } }), Answer("GET vehicle/booking/driver_booking_details", _booking),
-                Answer("GET identity/countries", new[] { egypt }), Answer("POST vehicle/trip/accident/report_trip_accident", new { AccidentCode = "ACC-1" }), Answer("GET vehicle/trip/accident/accident_details", new { Description = "Rear bump" }));
+                Answer("POST vehicle/trip/accident/report_trip_accident", new { AccidentCode = "ACC-1" }), Answer("GET vehicle/trip/accident/accident_details", new { Description = "Rear bump" }));
             See("Trips non caps");
             Phone.Tap("Trips non caps");
             Phone.Tap("UpcomingTripsButton");
