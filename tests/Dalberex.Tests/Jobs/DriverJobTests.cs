@@ -203,7 +203,7 @@ namespace Dalberex.Tests.Jobs
             Push("BR-CNF-D", new { trip_code = "T-7" });
             Phone.Answer(Phone.Dialogs[0].Choices[0]);
 
-            See("TripDetailsPage", "Rental", "Pick up");
+            See("TripDetailsPage", "Rental", "Pickup");
             Assert.Contains("T-7", Sent("GET", "vehicle/trip/driver_trip_details").Path);
             Phone.Tap("Cancel trip");
             Phone.Answer("Confirm");

@@ -1,5 +1,6 @@
 using Core.FE.XAM.Converters;
 using Dalberex.Common.Controls;
+using Dalberex.Modules.Vehicle.Resources;
 using SkiaRate;
 using Xamarin.Forms;
 
@@ -33,7 +34,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         private readonly CarouselView ExteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
         private readonly TapGestureRecognizer InteriorAtCompleteTapGesture = new TapGestureRecognizer();
         private readonly CarouselView InteriorAtCompleteCarousel = new CarouselView { HeightRequest = 120 };
-        private readonly Button MainButton = new Button { StyleId = nameof(MainButton), Text = "Pick up" };
+        private readonly Button MainButton = new Button { StyleId = nameof(MainButton), Text = AppResource.pickup };
         private readonly TapGestureRecognizer ContactUsTapGesture = new TapGestureRecognizer();
         private IndicatorView IndicatorView;
         private Label OpenVehicleDetailsNameButton;
@@ -49,9 +50,9 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         public TripDetailsPage()
         {
             var details = CreateTripDetailsContent();
-            var callOwner = new Label { Text = "Call owner" };
+            var callOwner = new Label { Text = AppResource.callOwner };
             callOwner.GestureRecognizers.Add(CallOwnerTapGesture);
-            var alredor = new Label { Text = "Auto-care inspection" };
+            var alredor = new Label { Text = AppResource.autoCareInspection };
             alredor.GestureRecognizers.Add(AlredorTapGesture);
             AutoCareInspectionLayout.Children.Add(alredor);
             ExteriorAtStartCarousel.GestureRecognizers.Add(ExteriorAtStartTapGesture);
@@ -93,9 +94,9 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
             EndInspectionLayout.Children.Add(OdometerAtCompleteValue);
             EndInspectionLayout.Children.Add(ExteriorAtCompleteCarousel);
             EndInspectionLayout.Children.Add(InteriorAtCompleteCarousel);
-            var contactUs = new Label { Text = "Contact support" };
-            var contactUsButton = new Button { Text = "Contact us" };
-            var cancelTripButton = new Button { Text = "Cancel trip" };
+            var contactUs = new Label { Text = AppResource.contactSupport };
+            var contactUsButton = new Button { Text = AppResource.contactUs };
+            var cancelTripButton = new Button { Text = AppResource.cancelTrip };
             BindTripCommands(contactUsButton, cancelTripButton);
             contactUs.GestureRecognizers.Add(ContactUsTapGesture);
             InitializeTripBindings();
