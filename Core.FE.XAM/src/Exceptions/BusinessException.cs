@@ -1,4 +1,5 @@
 using System;
+using Core.FE.XAM.Resources;
 
 namespace Core.FE.XAM.Exceptions
 {
@@ -8,7 +9,7 @@ namespace Core.FE.XAM.Exceptions
         {
         }
 
-        public BusinessException(int errorCode, string message) : base(message ?? $"Business error {errorCode}")
+        public BusinessException(int errorCode, string message) : base(message ?? string.Format(AppResource.businessError, errorCode))
         {
             ErrorCode = errorCode;
         }
