@@ -50,6 +50,8 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("GoToRegistrationButton");
             See("ContinueSignUpInfoPage");
 
+            Phone.Type("FirstNameEntry", "Sam1");
+            See("First name must contain letters only");
             Phone.Type("PhoneNumberEntry", "1000000001");
             Phone.Type("FirstNameEntry", "Sam");
             Phone.Type("LastNameEntry", "Tester");
@@ -125,7 +127,7 @@ namespace Dalberex.Tests.Jobs
             Phone.Answer("Ok");
 
             Assert.Contains("NewRole=CarOwner", Sent("GET", "identity/switch_role").Path);
-            See("LoginPage");
+            See("LoginPage", "UsernameEntry = \"1000000001\"");
         }
 
         [Fact]

@@ -190,6 +190,8 @@ namespace Dalberex.Tests.Jobs
             See("IncentiveHelpPage");
             var card = Phone.OnMain(() => ((CarouselView.FormsPlugin.Abstractions.CarouselViewControl)Phone.CurrentPage.FindByName("TiersCarousel")).Content);
             Assert.Equal(Xamarin.Forms.Color.FromHex("#F1CAA3"), card.BackgroundColor);
+            Phone.Swipe("TiersCarousel", 3);
+            See("Gold membership");
         }
     }
 }
