@@ -3,6 +3,7 @@ using System.Globalization;
 using Core.FE.XAM.Utilities;
 using Dalberex.Modules.Payment.Enums.Promos;
 using Dalberex.Modules.Payment.Models.Booking;
+using Dalberex.Modules.Payment.Resources;
 
 namespace Dalberex.Modules.Payment.Models.Observables
 {
@@ -25,7 +26,7 @@ namespace Dalberex.Modules.Payment.Models.Observables
 
         public int NumberOfDaysLeft => Math.Max(0, (ExpiryDate.Date - DateTime.Today).Days);
 
-        public string FirstRewardString => RewardType == RewardType.UpTo ? "Get up to " : "Get ";
+        public string FirstRewardString => RewardType == RewardType.UpTo ? AppResource.rewardGetUpTo : AppResource.rewardGet;
 
         public string SecondRewardString
         {
@@ -36,12 +37,12 @@ namespace Dalberex.Modules.Payment.Models.Observables
                 return NumbersHandler.ConvertToCurrentCulture(PromoCodeType switch
                 {
                     PromoCodeType.Percentage => amount + "%",
-                    PromoCodeType.FreeDays => amount + " days",
-                    _ => amount + " EGP"
+                    PromoCodeType.FreeDays => string.Format(AppResource.rewardDays, amount),
+                    _ => string.Format(AppResource.rewardEgp, amount)
                 });
             }
         }
 
-        public string ThirdRewardString => PromoCodeType == PromoCodeType.FreeDays ? " free" : " off";
+        public string ThirdRewardString => PromoCodeType == PromoCodeType.FreeDays ? AppResource.rewardFree : AppResource.rewardOff;
     }
 }
