@@ -360,12 +360,12 @@ namespace Dalberex.Tests.Jobs
         [Fact]
         public void J27_get_verified_lists_the_documents_to_send()
         {
-            Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, NationalId = new { VerificationStatus = 3, RejectionReason = "Blurry photo" } }));
+            Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, DateOfBirth = "15/03/1990", NationalId = new { VerificationStatus = 3, RejectionReason = "Blurry photo", DocumentType = 0, ExpiryDate = "2030-05-01T00:00:00" } }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");
 
-            Assert.DoesNotContain("!! alert", See("VerifyAccountPage", "Step 1 of 3", "Reason", "Blurry photo"));
+            Assert.DoesNotContain("!! alert", See("VerifyAccountPage", "Step 1 of 3", "Reason", "Blurry photo", "15/03/1990", "01/05/2030"));
             Assert.Empty(Phone.Errors);
         }
     }
