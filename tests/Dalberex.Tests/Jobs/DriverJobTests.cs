@@ -343,7 +343,7 @@ namespace Dalberex.Tests.Jobs
             Sent("GET", "payment/booking_events/get_user_invitation_code");
 
             Phone.Tap("All promo codes");
-            See("Spring deal", "20% off your next trip", "SPRING20");
+            See("Spring deal", "20% off your next trip", "Code: SPRING20");
         }
 
         [Fact]

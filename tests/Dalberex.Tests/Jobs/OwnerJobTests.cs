@@ -43,7 +43,7 @@ namespace Dalberex.Tests.Jobs
 
             See("Earnings caps", "VehicleListPage");
             Sent("GET", "vehicle/my_vehicles");
-            See("Kia Rio 2022 | 0 Bookings - 0 Reviews | Egp 450 | Per day");
+            See("Kia Rio 2022 | 0 Bookings - 0 Reviews | EGP 450 | Per day");
             Phone.Tap("Rio");
             See("VehicleDetailsPage", "Bluetooth");
         }
