@@ -853,8 +853,7 @@ namespace Dalberex.Modules.Payment.ViewModels
             }
             else if (IsCreditSelected)
             {
-                // Outside registration the card to prefer is chosen on the payment methods page,
-                // which sets it when opened without a booking, invoice or method to report back.
+                // Check if it's a process of registration or a profile editing.
                 if (!IsPartOfProcess)
                 {
                     await NavigationService.NavigateAsync("Dalberex_ManagePaymentMethods");
