@@ -28,9 +28,11 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J29_a_car_reviews_come_from_the_server()
+        public void J29_a_car_and_its_owner_reviews_come_from_the_server()
         {
-            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }));
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", owner_id = "u-2002", images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }),
+                Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner" }), Answer("GET vehicle/user_vehicles", new object[0]),
+                Answer("POST identity/reviewee_ratings_and_reviews", new { Count = 1, RatingsAndReviews = new[] { new { Code = "R-1", ReviewerName = "Dina", Rate = 4, RatingDate = "12/01/2026", Review = "Kind owner" } } }));
             See("Trips non caps");
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
             See("BrowseVehicleDetailsPage");
@@ -39,6 +41,11 @@ namespace Dalberex.Tests.Jobs
 
             See("VehicleReviewsPage");
             Assert.Contains("V-7", Sent("POST", "vehicle/vehicle_ratings_and_reviews").Body);
+
+            Phone.Back();
+            Phone.Tap("OpenOwnerProfileButton");
+            Phone.Tap("0 reviews Reviews");
+            See("OwnerProfilePage", "1 reviews Reviews", "Dina", "12/01/2026", "Kind owner");
         }
 
         [Fact]
