@@ -13,7 +13,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
     {
         private IObservable<OwnerProfile> CreateOwnerProfileObservable(string userId) => Load(() => _vehicleService.GetOwnerData(userId), userId);
 
-        private IObservable<Dalberex.Common.Models.Profile.OwnerVehicle> CreateOwnerVehicleObservable(string userId) => Load(() => _vehicleService.GetOwnerVehicles(userId), userId);
+        private IObservable<OwnerVehicle> CreateOwnerVehicleObservable(string userId) => Load(() => _vehicleService.GetOwnerVehicles(userId), userId);
 
         private IObservable<T> Load<T>(Func<Task<BaseResponse<T>>> request, string key) => ServiceObservables.Load(request, key, Exceptions);
     }

@@ -72,7 +72,8 @@ namespace Dalberex.Tests.Jobs
         public void J12_a_shared_car_link_opens_its_details()
         {
             var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { profile_image = new { url = "https://img.example/front.jpg" }, exterior_images = new[] { new { url = "https://img.example/side.jpg" } } }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
-            Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }), Answer("GET vehicle/user_vehicles", new object[0]));
+            Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }),
+                Answer("GET vehicle/user_vehicles", new[] { new { vehicle_code = "V-8", make = new { Name = "Kia" }, model = new { Name = "Picanto" }, manufacture_year = 2021, trip_preferences = new { DailyRate = 300 } } }));
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
@@ -88,8 +89,12 @@ namespace Dalberex.Tests.Jobs
             Assert.Equal(2, Phone.Back().Split("map LocMap at 30.05,31.24").Length);
 
             Phone.Tap("OpenOwnerProfileButton");
-            See("OwnerProfilePage", "Omar Owner");
+            See("OwnerProfilePage", "Omar Owner", "Kia Picanto 2021 | 0 Bookings - 0 Reviews | EGP 300 | Per day");
             Assert.Contains("u-2002", Sent("GET", "identity/owner_profile").Path);
+
+            Phone.Tap("Kia Picanto 2021");
+            See("NavigationPage(4) > BrowseVehicleDetailsPage");
+            Assert.Contains("V-8", Sent("GET", "vehicle/vehicle_details").Path);
         }
 
         [Fact]

@@ -18,20 +18,4 @@ namespace Dalberex.Common.Models.Profile
         public int Count { get; set; }
         public Rating.Rating[] RatingsAndReviews { get; set; } = new Rating.Rating[0];
     }
-
-    public class OwnerVehicle : System.Collections.Generic.List<OwnerVehicleItem>
-    {
-    }
-
-    public class OwnerVehicleItem
-    {
-        public string Code { get; set; }
-        public string MakeAndModel { get; set; }
-        public OwnerVehicleProfile Profile { get; set; }
-    }
-
-    public class OwnerVehicleProfile
-    {
-        public int? TripsCount { get; set; }
-    }
 }

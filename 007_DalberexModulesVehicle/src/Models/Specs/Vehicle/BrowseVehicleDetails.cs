@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using Core.FE.XAM.Utilities;
 using Dalberex.Common.Models;
 using Dalberex.Common.Models.MyVehicle;
 using Dalberex.Common.Models.VehicleLookupsModels;
@@ -8,6 +10,7 @@ using Dalberex.Modules.Vehicle.Models.Features;
 using Dalberex.Modules.Vehicle.Models.MyVehicle;
 using Dalberex.Modules.Vehicle.Models.Specs.Accessories;
 using Dalberex.Modules.Vehicle.Models.Specs.Features;
+using Dalberex.Modules.Vehicle.Resources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using ReactiveUI;
@@ -51,6 +54,9 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
         [Reactive] public List<Common.Models.Specs.VehicleRatesAndReviews> VehicleRatesAndReviews { get; set; }
         [Reactive] public float VehicleRatingAverage { get; set; }
         [Reactive] public int VehicleRate { get; set; }
+        public string VehicleBookingsAndReviews =>
+            (Profile?.TripsCount ?? 0).ToString(CultureInfo.InvariantCulture).ConvertToCurrentCulture() + " " + AppResource.bookings + " - " +
+            (VehicleRatesAndReviews?.Count ?? 0).ToString(CultureInfo.InvariantCulture).ConvertToCurrentCulture() + " " + AppResource.reviews;
         [Reactive] public bool IsSmokingAllowed { get; set; }
         [Reactive] public bool IsDelivery { get; set; }
         [Reactive] public double? DeliveryDistance { get; set; }
@@ -69,6 +75,10 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
         [Reactive] public string SuspensionReason { get; set; }
         [Reactive] public string SuspensionByName { get; set; }
         [Reactive] public DateTime? SuspensionDate { get; set; }
+    }
+
+    public class OwnerVehicle : List<BrowseVehicleDetails>
+    {
     }
 
     public sealed class ModelPriceCategory
