@@ -193,6 +193,13 @@ namespace Dalberex.Views.Helpers
             var modalPagesToAdd = page.Navigation.ModalStack;
             foreach (var modalPageToAdd in modalPagesToAdd)
             {
+                if (navigationInstances.ContainsKey(modalPageToAdd))
+                {
+                    continue;
+                }
+
+                navigationInstances.Add(modalPageToAdd, modalPageToAdd.Navigation);
+
                 // Modals opened from a modal are followed before that modal's own navigation stack
                 // is walked.
                 AddNavigationInstancesForModalPagesToDictionary(modalPageToAdd, navigationInstances,
