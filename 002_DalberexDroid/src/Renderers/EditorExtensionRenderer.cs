@@ -26,9 +26,9 @@ namespace Dalberex.Droid.Renderers
             if (Control == null)
                 return;
 
-            // This scroll setup runs only when the renderer moves from an earlier element to a new
-            // one.
-            if (e.OldElement != null)
+            // This scroll setup runs only when the renderer is first attached, with no earlier
+            // element.
+            if (e.OldElement == null)
             {
                 Control.OverScrollMode = OverScrollMode.Always;
                 Control.ScrollBarStyle = ScrollbarStyles.InsideInset;
