@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Dalberex.Common.Extensions;
@@ -14,6 +15,8 @@ namespace Dalberex.Droid.Renderers
     /// </summary>
     public sealed class ViewCellExtensionRenderer : ViewCellRenderer
     {
+        private static readonly ConditionalWeakTable<View, Drawable> OriginalBackgrounds = new ConditionalWeakTable<View, Drawable>();
+
         private View _cellCore;
         private Drawable _unselectedBackground;
         private bool _selected;
@@ -26,7 +29,10 @@ namespace Dalberex.Droid.Renderers
             _selected = false;
 
             if(_cellCore != null)
-                _unselectedBackground = _cellCore.Background;
+            {
+                _unselectedBackground = OriginalBackgrounds.GetValue(_cellCore, v => v.Background);
+                _cellCore.SetBackground(_unselectedBackground);
+            }
 
             return _cellCore;
         }
