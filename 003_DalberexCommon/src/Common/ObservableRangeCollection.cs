@@ -532,6 +532,10 @@ namespace Dalberex.Common.Common
             {
                 // Take(count) ignores any source items beyond count.
                 cloneItems = collection.Take(count).ToArray();
+                if (cloneItems.Length < count)
+                {
+                    throw new ArgumentException("The collection holds fewer items than count.", nameof(collection));
+                }
             }
 
             var collectionWasModified = !_skipRaisingEvents;
