@@ -134,10 +134,10 @@ namespace Dalberex.Common.Controls
                 var yCoordinate = ringViewSize / 2 + yCoordinateToImageCenter;
 
                 AbsoluteLayout.SetLayoutBounds(LabelPancakeView, new Rectangle(
-                    xCoordinate - elementSize / 2,
-                    yCoordinate - elementSize / 2,
-                    LabelPancakeView.Width + RingWidth,
-                    LabelPancakeView.Height + RingWidth));
+                    xCoordinate - LabelPancakeView.Width / 2,
+                    yCoordinate - LabelPancakeView.Height / 2,
+                    AbsoluteLayout.AutoSize,
+                    AbsoluteLayout.AutoSize));
                 AbsoluteLayout.SetLayoutFlags(LabelPancakeView, AbsoluteLayoutFlags.None);
             }
         }
