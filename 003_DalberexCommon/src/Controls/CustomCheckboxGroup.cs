@@ -231,6 +231,7 @@ namespace Dalberex.Common.Controls
             if (SelectedItems == null)
             {
                 SelectedItems = new ObservableCollection<bool>();
+                SelectedItems.CollectionChanged += OnSelectedItemsCollectionChanged;
             }
 
             if (SelectedItems == null)
@@ -272,7 +273,7 @@ namespace Dalberex.Common.Controls
 
         void SelectedItemsChanged()
         {
-            if (!EnsureSelectedItemsSizeFromItemsSource())
+            if (ItemsSource == null || !EnsureSelectedItemsSizeFromItemsSource())
             {
                 return;
             }
@@ -288,6 +289,7 @@ namespace Dalberex.Common.Controls
                 if (Children[i] is CustomCheckbox d && d.Checked != checked_)
                 {
                     d.Checked = checked_;
+                    d.ImageSource = checked_ ? SelectedImage : DeselectedImage;
                 }
             }
         }
