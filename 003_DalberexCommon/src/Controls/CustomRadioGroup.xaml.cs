@@ -346,10 +346,13 @@ namespace Dalberex.Common.Controls
                 return;
             }
 
+            thisControl._isChangingChildCheckedFromParent = true;
             foreach (var checkbox in thisControl._checkboxes)
             {
                 checkbox.Checked = checkbox.Index == intValue;
             }
+            thisControl._isChangingChildCheckedFromParent = false;
+            thisControl.UpdateImages();
         }
 
 
