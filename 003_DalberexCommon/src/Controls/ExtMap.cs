@@ -29,7 +29,7 @@ namespace Dalberex.Common.Controls
         public static readonly BindableProperty UnSelectedPinColorProperty = BindableProperty.Create(nameof(UnSelectedPinColor),
             typeof(Color), typeof(ExtMap), Color.Red);
         public static readonly BindableProperty CustomPinsProperty = BindableProperty.Create(nameof(CustomPins),
-            typeof(System.Collections.Generic.IList<ExtPin>), typeof(ExtMap));
+            typeof(System.Collections.Generic.IEnumerable<ExtPin>), typeof(ExtMap));
         /// <summary>
         /// TwoWay, like MapSpan, so a selection set on the control reaches the bound source.
         /// </summary>
