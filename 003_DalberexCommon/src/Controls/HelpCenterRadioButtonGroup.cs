@@ -25,7 +25,23 @@ namespace Dalberex.Common.Controls
         }
 
         public static readonly BindableProperty RadioGroupThemeProperty =
-            BindableProperty.Create(nameof(RadioGroupTheme), typeof(RadioGroupTheme), typeof(HelpCenterRadioButtonGroup), RadioGroupTheme.Colored);
+            BindableProperty.Create(nameof(RadioGroupTheme), typeof(RadioGroupTheme), typeof(HelpCenterRadioButtonGroup), RadioGroupTheme.Colored, propertyChanged: OnRadioGroupThemeChanged);
+
+        private static void OnRadioGroupThemeChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (!(bindable is HelpCenterRadioButtonGroup control))
+            {
+                return;
+            }
+
+            var colored = (RadioGroupTheme)newValue == RadioGroupTheme.Colored;
+            control.SelectedImage = colored ? SelectedColored : SelectedGrayscale;
+            control.DeselectedImage = colored ? DeselectedColored : DeselectedGrayscale;
+            foreach (var item in control.Items)
+            {
+                item.ImageSource = item.Index == control.SelectedIndex ? control.SelectedImage : control.DeselectedImage;
+            }
+        }
         
         public RadioGroupTheme RadioGroupTheme
         {
