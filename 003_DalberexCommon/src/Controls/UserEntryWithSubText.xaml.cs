@@ -97,7 +97,7 @@ namespace Dalberex.Common.Controls
 
         public UserEntryWithSubText NextFocus
         {
-            get => (UserEntryWithSubText) TextEntry?.Parent;
+            get => FindOwner(TextEntry?.NextFocus as Element);
             // Links the inner entries, so focus moves on to the next control's text box. Null
             // clears the link.
             set => TextEntry.NextFocus = value?.TextEntry;
@@ -172,6 +172,13 @@ namespace Dalberex.Common.Controls
             // grid gets this context, so the view itself keeps the page's context for bindings
             // placed on it.
             LayoutContent.BindingContext = this;
+        }
+
+        private static UserEntryWithSubText FindOwner(Element element)
+        {
+            while (element != null && !(element is UserEntryWithSubText))
+                element = element.Parent;
+            return (UserEntryWithSubText) element;
         }
 
         private static void OnImageSourceChanged(BindableObject bindable, object oldvalue, object newvalue)
