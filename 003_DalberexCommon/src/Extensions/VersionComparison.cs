@@ -22,7 +22,7 @@ namespace Dalberex.Common.Extensions
             for (int index = 0; index < currentVersions.Length; index++)
             {
                 // Extra parts in currentVersion make it newer. "1.2.1" against "1.2" gives true;
-                // "1.2" against "1.2.1" and "1.2" against "1.2" both give false.
+                // "1.2" against "1.2.1" gives false, and "1.2" against "1.2" gives true.
                 if (index > newVersions.Length - 1) return true;
 
                 // A part that fails to parse counts as 0, so "1.x" compares as 1.0.
@@ -33,7 +33,7 @@ namespace Dalberex.Common.Extensions
                 else if (newSubVersion > currentSubVersion) return false;
             }
 
-            return false;
+            return currentVersions.Length >= newVersions.Length;
         }
     }
 }
