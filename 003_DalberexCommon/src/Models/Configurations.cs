@@ -1399,7 +1399,7 @@ namespace Dalberex.Common.Models
             /// key.
             /// </summary>
             public int EndOfActiveHours =>
-                GetValueAsInt("StartOfActiveHours",
+                GetValueAsInt("EndOfActiveHours",
                     _endOfActiveHours, SettingsList, out int value)
                     ? (_endOfActiveHours = value).Value
                     : value;
