@@ -20,7 +20,7 @@ namespace Dalberex.Common.Models.Payment
         /// </summary>
         public bool IsPaymentFailed()
         {
-            return InvoicesDetails?.Count > 1 && InvoicesDetails.Any(invoiceDetail => invoiceDetail.IsPaymentFailed());
+            return InvoicesDetails?.Count > 0 && InvoicesDetails.Any(invoiceDetail => invoiceDetail.IsPaymentFailed());
         }
 
         #endregion
