@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Dalberex.Common.Helpers;
@@ -93,15 +95,14 @@ namespace Dalberex.Common.Services
         public async Task<AddressDetail> GetNearestAddress(Position position)
         {
             using var response = await _mapsHttpClient.GetAsync(
-                string.Format("search/address/reverse/{0}&query={1},{2}", _requiredParameters, position.Lat,
+                string.Format(CultureInfo.InvariantCulture, "search/address/reverse/{0}&query={1},{2}", _requiredParameters, position.Lat,
                     position.Lon));
 
             var results = await ConvertResponseToObject<ReverseAddress>(response);
-            // Takes the first address only; an empty Addresses array throws here, and a null reply
-            // leaves address null before ToAddress is called.
-            var address = results?.Addresses?[0];
+            // Takes the first address only; an empty Addresses array or a null reply gives null.
+            var address = results?.Addresses?.FirstOrDefault();
 
-            return address.ToAddress();
+            return address?.ToAddress();
         }
 
 
