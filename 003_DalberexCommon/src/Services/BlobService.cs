@@ -95,7 +95,7 @@ namespace Dalberex.Common.Services
 
             _dalberexAzureBlobContainer ??= _configurationsManager.Configurations.Identity.DalberexAzureBlobContainer;
 
-            _dalberexAzureBlobBaseUrl ??= _configurationsManager.Configurations.Identity.DalberexAzureBlobBaseUrl;
+            _dalberexAzureBlobBaseUrl ??= DalberexAzureBlobBaseUrl;
 
             _dalberexAzureBlobVehicleLogicalFolder ??=
                 _configurationsManager.Configurations.Identity.DalberexAzureBlobVehicleLogicalFolder;
