@@ -38,6 +38,9 @@ namespace Dalberex.Common.Services
         public BaseResponse<List<HighSeason>>  HighSeasons        { get; set; }
         public List<HowDalberexWork>  HowDalberexWorks        { get; set; }
 
+        private bool?  _vehicleMakesCarsOnly;
+        private string _vehicleMakesCountryCode;
+
         #endregion Properties
 
         #region Constructors
@@ -99,12 +102,13 @@ namespace Dalberex.Common.Services
         }
 
         /// <summary>
-        /// The cache ignores the arguments. After the first successful call, later calls get the
-        /// same list whatever makesWithCarsOnly or countryCode they pass, until ClearLookups runs.
+        /// The cache holds the list for the last arguments. A call with a different
+        /// makesWithCarsOnly or countryCode fetches again.
         /// </summary>
         public async Task<BaseResponse<List<BaseMake>>> GetVehicleMakes(bool? makesWithCarsOnly, string countryCode)
         {
-            if (VehicleMakes is not {SuccessCode: 0} || VehicleMakes.Data == null)
+            if (VehicleMakes is not {SuccessCode: 0} || VehicleMakes.Data == null
+                || _vehicleMakesCarsOnly != makesWithCarsOnly || _vehicleMakesCountryCode != countryCode)
             {
                 var makes = await DataService.Get<List<BaseMake>>(
                                                     VehicleServiceName, "makes",
@@ -115,7 +119,9 @@ namespace Dalberex.Common.Services
                                                    )
                                                    .ConfigureAwait(false);
 
-                VehicleMakes = makes;
+                VehicleMakes             = makes;
+                _vehicleMakesCarsOnly    = makesWithCarsOnly;
+                _vehicleMakesCountryCode = countryCode;
             }
 
             return VehicleMakes;
