@@ -70,7 +70,7 @@ namespace Dalberex.Common.Settings
         public readonly string RefundFeesItemLineDescriptionAr = "RefundFeesItemLineDescriptionAr";
 
         public readonly string RefundInvoiceDescriptionEn = "RefundInvoiceDescriptionEn";
-        public readonly string RefundInvoiceDescriptionAr = "RefundFeesItemLineDescriptionAr";
+        public readonly string RefundInvoiceDescriptionAr = "RefundInvoiceDescriptionAr";
 
     }
 }
