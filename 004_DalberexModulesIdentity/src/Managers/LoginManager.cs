@@ -317,9 +317,9 @@ namespace Dalberex.Modules.Identity.Managers
 			// set the driver license data
 			var driverProfileResponse = await driverProfileTask;
 
-			if (!(driverProfileResponse is null))
+			if (!(driverProfileResponse?.Data is null))
 			{
-				// A non-null response is assumed to carry Data; a null Data here would throw.
+				// Only a response that carries Data is used here.
 				SetDrivingLicenseDataInSettings(userSettings, driverProfileResponse.Data.DrivingLicense);
 				SetSupportingDocumentDataInSettings(userSettings, driverProfileResponse.Data.CriminalRecord);
 			}
@@ -328,7 +328,7 @@ namespace Dalberex.Modules.Identity.Managers
 			// set the owner incentive data
 			var ownerProfileResponse = await ownerProfileTask;
 
-			if (!(ownerProfileResponse is null))
+			if (!(ownerProfileResponse?.Data is null))
 			{
 				SetOwnerIncentiveDataInSettings(userSettings, ownerProfileResponse.Data);
 			}
@@ -339,7 +339,7 @@ namespace Dalberex.Modules.Identity.Managers
 
 			// Identity, email and image come from the driver profile first and fall back to the
 			// owner profile; with neither, email is null and the image URL empty.
-			if (!(driverProfileResponse is null))
+			if (!(driverProfileResponse?.Data is null))
 			{
 				// Set Identification Document Data
 				SetIdentificationDataInSettings(userSettings, driverProfileResponse.Data.NationalId);
@@ -351,7 +351,7 @@ namespace Dalberex.Modules.Identity.Managers
 				userEmail = driverProfileResponse.Data.Email;
 				userImage = driverProfileResponse.Data.Image;
 			}
-			else if (!(ownerProfileResponse is null))
+			else if (!(ownerProfileResponse?.Data is null))
 			{
 				// Set Identification Document Data
 				SetIdentificationDataInSettings(userSettings, ownerProfileResponse.Data.NationalId);
