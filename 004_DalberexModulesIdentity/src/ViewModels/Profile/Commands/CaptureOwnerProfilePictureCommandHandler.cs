@@ -116,8 +116,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile.Commands
 
                     await Context.UserSettingsManager.UpdateProfile(userSettings);
 
-                    // On this success path HideLoading is not called inside the action; the outer
-                    // call at the end of DoHandle hides it.
+                    // On this success path the action hides the loading it showed itself.
+                    Context.HideLoading();
+
                     return Context.OwnerImage;
                 }
 
