@@ -44,6 +44,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         private readonly IMediaHelper _mediaHelper;
         private readonly IBlobService _blobService;
         private readonly IIdentityService _identityService;
+        private readonly IExceptionHandler _exceptionHandler;
 
         private bool _isFacebookClicked;
 
@@ -148,6 +149,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             IIdentityService identityService) : base(navigationService, cultureManager)
         {
             _identityService = identityService;
+            _exceptionHandler = exceptionHandler;
             _pageDialogService = pageDialogService;
             _blobService = blobService;
             _userSettingsManager = userSettingsManager;
@@ -565,6 +567,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // null ImageCode, and finally clears ImageUrl in the settings.
             imagePreview.DeleteAction = new Action(async () =>
             {
+                try
+                {
                 imagePreview.Stream = null;
                 imagePreview.Image = null;
                 imagePreview.Url = null;
@@ -612,6 +616,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 UserSettings = newUserSettings;
                 var getMyAccount = await _identityService.GetDriverProfile(userSettings.UserId);
                 DriverProfile = getMyAccount.Data;
+                }
+                catch (Exception ex)
+                {
+                    _exceptionHandler.Handle(ex);
+                }
             });
             // With no current image there is nothing to preview, so the picker opens directly. The
             // returned image source is not used here, because the retake action already refreshes
@@ -829,9 +838,16 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             base.OnNavigatedTo(parameters);
             if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
-                UserSettings = await _userSettingsManager.GetSettings();
-                var getMyAccount = await _identityService.GetDriverProfile(UserSettings.UserId);
-                DriverProfile = getMyAccount.Data;
+                try
+                {
+                    UserSettings = await _userSettingsManager.GetSettings();
+                    var getMyAccount = await _identityService.GetDriverProfile(UserSettings.UserId);
+                    DriverProfile = getMyAccount.Data;
+                }
+                catch (Exception ex)
+                {
+                    _exceptionHandler.Handle(ex);
+                }
             }
         }
 
