@@ -191,8 +191,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
             #endregion
 
-            // Starts true so the first load-more can run. In this class it is only ever cleared,
-            // by a short page.
+            // Starts true so the first load-more can run. It is cleared by a short page and set
+            // again when a refresh returns a full first page.
             IsThereMoreRatings = true;
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
@@ -316,6 +316,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             {
                 IsThereMoreRatings = false;
             }
+            else
+            {
+                IsThereMoreRatings = true;
+            }
             return ratingsAndReviewsData.RatingsAndReviews;
         }
 
@@ -323,7 +327,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         {
             var ratingsAndReviewsResponse = await _identityService
                         .GetRevieweeRatingsAndReviews(RatingCriteria
-                        .CreateRatingCriteria(pageIndex: _ratingsAndReviewsCache.Items.Count(), pageSize: 4));
+                        .CreateRatingCriteria(pageIndex: _ratingsAndReviewsCache.Items.Count() / PageSize, pageSize: 4));
 
             var ratingsAndReviewsData = ratingsAndReviewsResponse.Data;
 
