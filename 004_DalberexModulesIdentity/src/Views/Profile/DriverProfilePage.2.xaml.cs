@@ -9,6 +9,8 @@ namespace Dalberex.Modules.Identity.Views.Profile
 {
     public sealed partial class DriverProfilePage : ReactiveContentPage<DriverProfilePageViewModel>
     {
+        private IDisposable _activationHandle;
+
         /// <summary>
         /// Each action control tracks its command's CanExecute while the page is active and is
         /// dimmed rather than hidden when the command cannot run.
@@ -23,7 +25,8 @@ namespace Dalberex.Modules.Identity.Views.Profile
             
             // Subscriptions made here are disposed when the page deactivates, so no control keeps
             // listening to a view model after the page leaves.
-            this.WhenActivated(disposable =>
+            if (_activationHandle == null)
+            _activationHandle = this.WhenActivated(disposable =>
             {
                 // WhenAnyObservable follows ViewModel, so replacing the view model resubscribes to
                 // the new command's CanExecute.
