@@ -57,6 +57,8 @@ namespace Dalberex.Modules.Messaging.ViewModels
 
         private readonly SourceCache<Notification, string> _notificationsCache;
 
+        private string _lastLoadedMessageCode;
+
         private readonly ReadOnlyObservableCollection<MyNotification> _notifications;
         public ReadOnlyObservableCollection<MyNotification> Notifications => _notifications;
 
@@ -144,6 +146,7 @@ namespace Dalberex.Modules.Messaging.ViewModels
                     // or a guest's empty list clears the cache.
                     _notificationsCache.EditDiff(refreshedList ?? Enumerable.Empty<Notification>(),
                                                  (first, second) => first.Code == second.Code);
+                    _lastLoadedMessageCode = refreshedList?.LastOrDefault()?.Code;
                 })
                 .DisposeWith(Disposal);
 
@@ -165,6 +168,7 @@ namespace Dalberex.Modules.Messaging.ViewModels
                 .Subscribe(refreshedList =>
                 {
                     _notificationsCache.AddOrUpdate(refreshedList ?? Enumerable.Empty<Notification>());
+                    _lastLoadedMessageCode = refreshedList?.LastOrDefault()?.Code ?? _lastLoadedMessageCode;
                 })
                 .DisposeWith(Disposal);
 
@@ -257,6 +261,8 @@ namespace Dalberex.Modules.Messaging.ViewModels
 
             await UpdateMessageStatuses(notificationsResponse.Data);
 
+            IsThereMoreNotifications = notificationsResponse.Data?.Count >= PageSize;
+
             return notificationsResponse.Data;
         }
 
@@ -268,12 +274,12 @@ namespace Dalberex.Modules.Messaging.ViewModels
                 _messagingService.GetNotifications(
                     NotificationCriteria.CreateNotificationCriteria(_notificationsCache.Items.Count(),
                                                            PageSize,
-                                                           lastLoadedMessageCode: _notificationsCache.Items.LastOrDefault()?.Code));
+                                                           lastLoadedMessageCode: _lastLoadedMessageCode));
 
             await UpdateMessageStatuses(notificationsResponse.Data);
 
             // A full page means more may follow: 20 returned keeps load-more enabled, 19 disables
-            // it. Only load-more changes this flag; refresh leaves it as it is.
+            // it. Refresh sets this flag the same way for the first page.
             IsThereMoreNotifications = notificationsResponse.Data.Count >= PageSize;
 
             return notificationsResponse.Data;
