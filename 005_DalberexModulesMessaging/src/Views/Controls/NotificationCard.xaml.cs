@@ -77,6 +77,9 @@ namespace Dalberex.Modules.Messaging.Views.Controls
                         Intro => locationCardTemplateSelector.Intro,
                         _ => locationCardTemplateSelector.Ended
                     };
+                    ((NotificationCard)bindable).ContentPresenter.RemoveBinding(ContentPresenter.ContentProperty);
+                    ((NotificationCard)bindable).ContentPresenter.ClearValue(ContentPresenter.ContentProperty);
+                    ((NotificationCard)bindable).ContentPresenter.ContentTemplate = null;
                     ((NotificationCard)bindable).MainContentPresenter.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(Notification), source: bindable));
                     ((NotificationCard)bindable).MainContentPresenter.ContentTemplate = currentItemTemplate;
                 }
