@@ -11,12 +11,13 @@ public sealed class CalculateProfitsCommandHandler : BaseCommandHandler<OwnerInc
 
     protected override Task DoHandle()
     {
-        // When there is no current financial summary, the early return skips HideLoading and
-        // loading stays shown.
+        // When there is no current financial summary, loading is hidden before the early
+        // return.
         Context.ShowLoading();
 
         if (this.Context.CurrentFinancialSummary == null)
         {
+            Context.HideLoading();
             return Task.CompletedTask;
         }
 
