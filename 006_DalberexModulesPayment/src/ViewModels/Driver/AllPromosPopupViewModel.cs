@@ -222,7 +222,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
 
             promoListObservable
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(AddOrUpdatePromosFromResponse);
+                .Subscribe(AddOrUpdatePromosFromResponse, _ => { });
 
             await promoListObservable;
         }
@@ -278,7 +278,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 PromoCodeType = promo.PromoCodeTypeId is not null && EnumsNET.Enums.TryParse(promo.PromoCodeTypeId.Value.ToString(CultureInfo.InvariantCulture), false, out PromoCodeType promoCodeType, EnumFormat.UnderlyingValue)
                     ? promoCodeType
                     : PromoCodeType.None,
-                RewardAmount = promo.AllAmounts?.Max() ?? 0,
+                RewardAmount = promo.AllAmounts?.DefaultIfEmpty().Max() ?? 0,
                 ImageUrl = ImageManager.GetImageUri(promo.Icon)?.OriginalString ?? string.Empty,
                 MaximumAmountOfPromo = promo.MaximumAmountOfPromo,
                 AmountDetails = promo.AmountDetails,
@@ -286,13 +286,12 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
             };
 
             // This chain overwrites the RewardAmount set in the initializer. Order of precedence:
-            // AllAmounts, then the largest AmountDetails amount (null entries count as 0), then
+            // a non-empty AllAmounts, then the largest AmountDetails amount (null entries count as 0), then
             // MaximumAmountOfPromo parsed as a decimal, else 0. For example, AmountDetails amounts
             // of 5 and 12 with no AllAmounts give 12.
-            if (promo.AllAmounts is not null)
+            if (promo.AllAmounts is not null && promo.AllAmounts.Any())
             {
-                // Max throws on an empty but non-null AllAmounts, and the throw escapes the
-                // Transform in the cache pipeline.
+                // An empty AllAmounts falls through to the next source.
                 promoCard.RewardAmount = promo.AllAmounts.Max();
             }
             else if (promo.AmountDetails is { Length: > 0 })
