@@ -332,7 +332,7 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                             new ObservableCollection<PaymentMethodObservable>
                             {
                                 new PaymentMethodObservable(PaymentMethods.CreditCard,
-                                    changed.Item1?.Cards?.Cards.FirstOrDefault(c => c.Code == changed.Item3),
+                                    changed.Item1?.Cards?.Cards?.FirstOrDefault(c => c.Code == changed.Item3),
                                     default)
                             },
 
