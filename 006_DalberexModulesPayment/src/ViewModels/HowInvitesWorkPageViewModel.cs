@@ -267,7 +267,8 @@ namespace Dalberex.Modules.Payment.ViewModels
                     }
 
                     return TransformDriverReferralConfigurationsToRows(changed.Item1, changed.Item2);
-                }).Subscribe(rowsForDriverAccount => RowsForDriverAccount = rowsForDriverAccount);
+                }).Subscribe(rowsForDriverAccount => RowsForDriverAccount = rowsForDriverAccount,
+                    error => _exceptionHandler.HandleExceptionAsync(nameof(HowInvitesWorkPageViewModel)));
                 
                 ownerReferralConfigurations.CombineLatest(priceCategories).Select(changed =>
                 {
@@ -277,7 +278,8 @@ namespace Dalberex.Modules.Payment.ViewModels
                     }
 
                     return TransformOwnerReferralConfigurationsToRows(changed.Item1, changed.Item2);
-                }).Subscribe(rowsForOwnerAccount => RowsForOwnerAccount = rowsForOwnerAccount);
+                }).Subscribe(rowsForOwnerAccount => RowsForOwnerAccount = rowsForOwnerAccount,
+                    error => _exceptionHandler.HandleExceptionAsync(nameof(HowInvitesWorkPageViewModel)));
 
             }
             catch (Exception exception)
