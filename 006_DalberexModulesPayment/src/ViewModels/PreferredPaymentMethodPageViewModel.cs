@@ -62,6 +62,7 @@ namespace Dalberex.Modules.Payment.ViewModels
         private readonly ICreditCardService _creditCardServices;
         private readonly IPaymentService _paymentService;
         private readonly IIdentityService _identityService;
+        private readonly IExceptionHandler _exceptionHandler;
 
         /// <summary>
         /// This property represents the authenticated user settings, the user name, Id, etc.
@@ -194,6 +195,7 @@ namespace Dalberex.Modules.Payment.ViewModels
             _creditCardServices = creditCardService;
             _paymentService = paymentService;
             _identityService = identityService;
+            _exceptionHandler = exceptionHandler;
 
             SupportingDocumentImagePath = new ValidatableObject<string>();
 
@@ -422,8 +424,8 @@ namespace Dalberex.Modules.Payment.ViewModels
 
                                                         case Common.Enums.Payment.PaymentMethods.Cash:
 
-                                                            IsCashSelected  = false;
-                                                            IsCreditSelected = true;
+                                                            IsCashSelected  = true;
+                                                            IsCreditSelected = false;
                                                             break;
 
                                                         default:
@@ -598,7 +600,14 @@ namespace Dalberex.Modules.Payment.ViewModels
 
             if (isFromAddNewCompany)
             {
-                await GetMyPaymentMethods();
+                try
+                {
+                    await GetMyPaymentMethods();
+                }
+                catch (Exception exception)
+                {
+                    _exceptionHandler.Handle(exception);
+                }
             }
         }
 
