@@ -17,6 +17,7 @@ namespace Dalberex.Modules.Payment.ViewModels
     internal class PromoDetailsPageViewModel : ReactivePageViewModel
     {
         private readonly IPaymentService _paymentService;
+        private readonly IExceptionHandler _exceptionHandler;
 
         [Reactive] public PromoCardViewModel Promo { get; set; }
 
@@ -31,6 +32,7 @@ namespace Dalberex.Modules.Payment.ViewModels
             : base(navigationService, cultureManager)
         {
             _paymentService = paymentService;
+            _exceptionHandler = exceptionHandler;
 
             // Two separator colors taken from application resources; a missing key throws here,
             // while the page is being built.
@@ -80,12 +82,15 @@ namespace Dalberex.Modules.Payment.ViewModels
         }
 
         /// <summary>
-        /// This is async void, so an exception from GetPriceCategories is not awaited by the caller
-        /// and is not routed to Exceptions.
+        /// This is async void, so an exception from GetPriceCategories is not awaited by the caller;
+        /// it is caught here and passed to the exception handler.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
+
+            try
+            {
 
             // Only fixed-amount-by-duration promos rebuild the tables; for any other type, or when
             // no promo was passed, the static default tables built in the constructor stay on
@@ -127,6 +132,11 @@ namespace Dalberex.Modules.Payment.ViewModels
                     .ToDictionary(x => x.Key, x => x.Value);
 
                 RowsForDriverAccount = rows;
+            }
+            }
+            catch (Exception ex)
+            {
+                _exceptionHandler.Handle(ex);
             }
         }
     }
