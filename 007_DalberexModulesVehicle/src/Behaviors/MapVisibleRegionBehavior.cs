@@ -107,6 +107,12 @@ namespace Dalberex.Modules.Vehicle.Behaviors
             AssociatedObject.PropertyChanging += Map_PropertyChanging;
             AssociatedObject.PropertyChanged += Map_PropertyChanged;
 
+            if (AssociatedObject.ItemsSource is INotifyCollectionChanged notifyCollectionChanged)
+                notifyCollectionChanged.CollectionChanged += NotifyCollectionChanged_CollectionChanged;
+
+            if (AssociatedObject.Pins is INotifyCollectionChanged notifyPinsChanged)
+                notifyPinsChanged.CollectionChanged += NotifyCollectionChanged_CollectionChanged;
+
             UpdateVisibleRegion();
         }
 
@@ -119,6 +125,12 @@ namespace Dalberex.Modules.Vehicle.Behaviors
             base.OnDetachingFrom(bindable);
             AssociatedObject.PropertyChanged -= Map_PropertyChanged;
             AssociatedObject.PropertyChanging -= Map_PropertyChanging;
+
+            if (AssociatedObject.ItemsSource is INotifyCollectionChanged notifyCollectionChanged)
+                notifyCollectionChanged.CollectionChanged -= NotifyCollectionChanged_CollectionChanged;
+
+            if (AssociatedObject.Pins is INotifyCollectionChanged notifyPinsChanged)
+                notifyPinsChanged.CollectionChanged -= NotifyCollectionChanged_CollectionChanged;
             AssociatedObject = null;
         }
 
