@@ -362,6 +362,11 @@ namespace Dalberex.Modules.Vehicle.Models.MyVehicle
         /// </summary>
         private void AllCalculatedPropertiesChanged()
         {
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsAllDocumentsVerified)));
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsCarReady)));
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsCarNotPublished)));
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsCarReadyButNotPublished)));
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsCarPublished)));
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsRatingVisible)));
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsBookingsAndReviewsVisible)));
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsSeparatorVisible)));
