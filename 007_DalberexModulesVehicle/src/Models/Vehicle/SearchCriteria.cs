@@ -47,11 +47,14 @@ namespace Dalberex.Modules.Vehicle.Models.Vehicle
         => x == null && y == null || x != null && y != null && x.Equals(y);
 
         /// <summary>
-        /// Uses the default reference-based hash, so two criteria that Equals reports as equal can
-        /// still hash differently in a dictionary or set.
+        /// Hashes the page number and size, which Equals always compares, so two criteria that
+        /// Equals reports as equal hash the same in a dictionary or set.
         /// </summary>
         public int GetHashCode(SearchCriteria obj)
-        => obj == null ? 0 : obj.GetHashCode();
+        => obj == null ? 0 : (HashOf(obj.Pagination?.PageNumber) * 397) ^ HashOf(obj.Pagination?.PageSize);
+
+        private static int HashOf(object value)
+        => value == null ? 0 : value.GetHashCode();
 
         /// <summary>
         /// Compares field by field and stops at the first difference; a missing nested object on
