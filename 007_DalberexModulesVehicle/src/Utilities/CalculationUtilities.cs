@@ -23,7 +23,7 @@ namespace Dalberex.Modules.Vehicle.Utilities
                 Core.FE.XAM.Enums.DateFormat.DataFormat).Date;
             // Both dates go through DateTimeHandler with the same formats, so only the parsed Date
             // values are compared here.
-            double numberOfDays = (tripFrom - tripTo).TotalDays;
+            double numberOfDays = (tripTo - tripFrom).TotalDays;
             if (!isStandardInsurance)
             {
                 // A non-standard booking takes a flat 20% whatever the tier; 500 gives 100.
