@@ -281,7 +281,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 InsuranceStatus = AppResource.notSubmitted;
                 IsUserAllowedToEdit = true;
                 var editInsurance = StateManager.Instance.GetItem("Insurance") as EditInsurance;
-                if (editInsurance != null && _insuranceVerificationStatus != VerificationStatus.Rejected)
+                if (editInsurance != null && editInsurance.VehicleCode == MyVehicle?.VehicleCode && _insuranceVerificationStatus != VerificationStatus.Rejected)
                 {
                     InsuranceProviderText.Value = editInsurance.InsuranceProvider;
                     SelectedExpiryDate = new DateTimeHandler(editInsurance.ExpiryDate).Date;
@@ -302,15 +302,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     PolicyScanPath.Value = null;
                 }
             }
-            if (MyVehicle.InsuranceDocument == null)
+            if (MyVehicle?.InsuranceDocument == null && AddVehicle?.Insurance == null)
             {
                 SetUpAsNew();
 
             }
             else
             {
-                var myVehicleInsuranceDocument = MyVehicle.InsuranceDocument;
-                var addVehicleInsuranceDocument = AddVehicle.Insurance;
+                var myVehicleInsuranceDocument = MyVehicle?.InsuranceDocument;
+                var addVehicleInsuranceDocument = AddVehicle?.Insurance;
 
                 if (myVehicleInsuranceDocument != null)
                 {
@@ -474,7 +474,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 var vehicleCode = parameters.GetValue<string>("VehicleCode");
 
                 var myVehicleListResponse = await VehicleService.GetMyVehicles();
-                MyVehicle = myVehicleListResponse.Data.FirstOrDefault(myVehicle => myVehicle.VehicleCode.Equals(vehicleCode));
+                MyVehicle = myVehicleListResponse?.Data?.FirstOrDefault(myVehicle => myVehicle.VehicleCode.Equals(vehicleCode));
+                if (MyVehicle == null)
+                {
+                    return;
+                }
                 AddVehicle = new Models.AddVehicle.AddVehicle(MyVehicle);
                 StateManager.Instance.SetItem("AddVehicle", AddVehicle);
                 StateManager.Instance.SetItem("MyVehicle", MyVehicle);
@@ -496,7 +500,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 StateManager.Instance.SetItem("Insurance", new EditInsurance()
                 {
                     IsStandardInsurance = false,
-                    VehicleCode = MyVehicle.VehicleCode,
+                    VehicleCode = MyVehicle?.VehicleCode,
                     ImageCode = PolicyScanCode,
                     InsuranceProvider = InsuranceProviderText.Value,
                     ExpiryDate = SelectedExpiryDate.HasValue ? new DateTimeHandler(SelectedExpiryDate.Value).Value : null,
