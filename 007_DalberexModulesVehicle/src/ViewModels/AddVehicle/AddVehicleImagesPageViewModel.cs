@@ -296,7 +296,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             if (MyVehicle?.Images?.InteriorImages?.Count >= 2 && MyVehicle.Images.InteriorImages[1] != null)
             {
                 CarInteriorImageB = ImageManager.GetImageSource(MyVehicle.Images.InteriorImages[1]);
-                InteriorImageBPath.Value = InteriorImagePath.Value;
+                InteriorImageBPath.Value = MyVehicle.Images.InteriorImages[1].ImageCode;
             }
 
 
