@@ -279,7 +279,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             AddVehicle.MakeCode = SelectedMake.MakeCode;
             // CarNotListed lets the command run with no model picked, and SelectedModel is then
             // null here.
-            AddVehicle.ModelCode = SelectedModel.ModelCode;
+            AddVehicle.ModelCode = SelectedModel?.ModelCode ?? default;
             AddVehicle.ManufactureYear = int.Parse(SelectedYear.Name);
             AddVehicle.OdometerRangeCode = SelectedRange.OdometerRangeCode;
             AddVehicle.TransmissionType = SelectedTransmissionTypeIndex;
@@ -408,14 +408,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 if (SelectedModel != null)
                 {
                     // Years keep only those within the model's
-                    // EligibleFromYear..ManufactureToYear; a missing bound counts as 0, so a
-                    // missing upper bound leaves the list empty. E.g. 2015..2020 keeps 2015 to
+                    // EligibleFromYear..ManufactureToYear; a missing lower bound counts as 0
+                    // and a missing upper bound as no limit. E.g. 2015..2020 keeps 2015 to
                     // 2020 inclusive.
                     Years = new ObservableCollection<BaseLookup>(this.AllYears.Where(year =>
                     {
                         var currentYear = int.Parse(year.Name);
                         var fromYear = SelectedModel.EligibleFromYear.GetValueOrDefault(0);
-                        var toYear = SelectedModel.ManufactureToYear.GetValueOrDefault(0);
+                        var toYear = SelectedModel.ManufactureToYear.GetValueOrDefault(int.MaxValue);
                         return currentYear >= fromYear && currentYear <= toYear;
                     }));
                 }
