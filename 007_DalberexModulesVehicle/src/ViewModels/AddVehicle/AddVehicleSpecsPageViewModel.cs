@@ -237,10 +237,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                     {
                         AddVehicle = (Models.AddVehicle.AddVehicle)parameters[nameof(Vehicle)];
                     }
-
-                    // In new mode the draft comes from the shared state manager, or a fresh draft
-                    // when nothing is stored.
-                    AddVehicle = Singleton<Core.FE.XAM.Managers.StateManager>.Instance.GetItem("AddVehicle") as Models.AddVehicle.AddVehicle ?? new Models.AddVehicle.AddVehicle();
+                    else
+                    {
+                        // In new mode the draft comes from the shared state manager, or a fresh draft
+                        // when nothing is stored.
+                        AddVehicle = Singleton<Core.FE.XAM.Managers.StateManager>.Instance.GetItem("AddVehicle") as Models.AddVehicle.AddVehicle ?? new Models.AddVehicle.AddVehicle();
+                    }
                     break;
                 case AddVehicleSpecsPageMode.Edit:
                     // In edit mode a MyVehicle passed as a parameter wins. Otherwise the stored
@@ -381,6 +383,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 {
                     // In None mode nothing is loaded, so Features and Accessories stay null.
                     case AddVehicleSpecsPageMode.None:
+                        TrySetAddVehicle(parameters);
                         break;
                     case AddVehicleSpecsPageMode.New:
                         TrySetAddVehicle(parameters);
