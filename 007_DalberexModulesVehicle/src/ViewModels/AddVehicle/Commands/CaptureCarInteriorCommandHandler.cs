@@ -137,15 +137,21 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                     
                     imagePreview.Image = Context.CarInteriorImageB;
                     
-                    // Only slot B shows a loading indicator around the upload. If the upload
-                    // throws, HideLoading is never reached.
+                    // Only slot B shows a loading indicator around the upload. It is hidden
+                    // whether or not the upload succeeds.
                     Context.ShowLoading(AppResource.uploadingImages);
+                    try
+                    {
                     
-                    var uploadedImage = await Context.BlobService.UploadImageBlobAsync(response, "car_anterior_b", AzureCloudStorageContainer.Vehicles);
-                    EnsureInteriorImagesCodesCapacity();
-                    Context.AddVehicle.Images.InteriorImagesCodes[1] = uploadedImage.ImageCode;
+                        var uploadedImage = await Context.BlobService.UploadImageBlobAsync(response, "car_anterior_b", AzureCloudStorageContainer.Vehicles);
+                        EnsureInteriorImagesCodesCapacity();
+                        Context.AddVehicle.Images.InteriorImagesCodes[1] = uploadedImage.ImageCode;
+                    }
                     
-                    Context.HideLoading();
+                    finally
+                    {
+                        Context.HideLoading();
+                    }
                     
                     return Context.CarInteriorImageB;
                 };
