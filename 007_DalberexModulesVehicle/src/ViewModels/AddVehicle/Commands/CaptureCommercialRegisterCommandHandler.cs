@@ -45,11 +45,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                 imagePreview.RetakeAction = async () =>
                 {
                     // Upload happens inside the picker call, and the returned image code is used
-                    // directly. A response whose MediaFile is set but whose Image is null would
-                    // throw at the code assignment.
+                    // directly. A response whose MediaFile is set but whose Image is null is
+                    // ignored, leaving the current state as it was.
                     var response = await Context.MediaHelper.MediaPickerAsync("CommercialRegister", AzureCloudStorageContainer.Vehicles);
                 
-                    if (response?.MediaFile is null)
+                    if (response?.MediaFile is null || response.Image is null)
                         return null;
                 
                     Context.CommercialRegisterStream = response.MediaFile;
