@@ -31,6 +31,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
             // loading is just shown and hidden.
             Context.ShowLoading();
 
+            try
+            {
             if (Context.SelectedInsurancePackageType is not null)
             {
                 var parameters = new NavigationParameters();
@@ -64,7 +66,6 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                     await Context.VehicleService.AddVehicleInsurance(addVehicleInsuranceRequest);
                     await NavigationService.NavigateAsync(pageName, parameters);
 
-                    Context.HideLoading();
                     return;
                 }
 
@@ -170,8 +171,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
                 }
             }
-
-            Context.HideLoading();
+            }
+            finally
+            {
+                Context.HideLoading();
+            }
         }
     }
 }
