@@ -28,7 +28,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
             // those fields.
             Context.AddVehicle.Cc = int.Parse(Context.Cc.Value);
             Context.AddVehicle.MakeCode = Context.SelectedMake.MakeCode;
-            Context.AddVehicle.ModelCode = Context.SelectedModel.ModelCode;
+            Context.AddVehicle.ModelCode = Context.SelectedModel?.ModelCode;
             Context.AddVehicle.ManufactureYear = int.Parse(Context.SelectedYear.Name);
             Context.AddVehicle.OdometerRangeCode = Context.SelectedRange.OdometerRangeCode;
             Context.AddVehicle.TransmissionType = Context.SelectedTransmissionTypeIndex;
