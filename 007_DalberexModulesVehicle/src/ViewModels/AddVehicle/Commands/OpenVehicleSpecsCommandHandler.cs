@@ -39,11 +39,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
             var addVehicleImagesResponse = await Context.VehicleService.AddVehicleImages(addVehicleImages);
 
-            // On a failed or empty response the method returns before HideLoading, so the loading
-            // indicator stays shown.
+            // On a failed or empty response the loading indicator is hidden and the method
+            // returns.
             if (addVehicleImagesResponse is not {SuccessCode: 0} ||
                 string.IsNullOrEmpty(addVehicleImagesResponse.Data))
+            {
+                Context.HideLoading();
                 return;
+            }
 
             Singleton<StateManager>.Instance.SetItem("AddVehicle", Context.AddVehicle);
 
