@@ -17,13 +17,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
         protected override Task DoHandle()
         {
-            // A missing bound counts as 0. For a range 2010 to 2015 only those years stay; a
-            // missing end year leaves the list empty.
+            // A missing start year counts as 0. For a range 2010 to 2015 only those years stay; a
+            // missing end year leaves the range open at the top.
             Context.Years = new ObservableCollection<Common.Models.BaseLookup>(from y in
                     Context.AllYears
                 let year = int.Parse(y.Name)
                 let fromYear = Context.SelectedModel.EligibleFromYear.GetValueOrDefault(0)
-                let toYear = Context.SelectedModel.ManufactureToYear.GetValueOrDefault(0)
+                let toYear = Context.SelectedModel.ManufactureToYear.GetValueOrDefault(int.MaxValue)
                 where (year >= fromYear && year <= toYear)
                 select y);
 
