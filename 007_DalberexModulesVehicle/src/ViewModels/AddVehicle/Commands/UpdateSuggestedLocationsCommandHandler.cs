@@ -35,7 +35,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
                 var suggestedLocations = await Context.LocationService.Search(new SearchQuery { Query = Context.SearchQuery, Limit = 5, Country = "eg" });
                 Context.SuggestedLocations = new System.Collections.ObjectModel.ObservableCollection<Common.Models.Address.AddressDetail>(suggestedLocations);
-            }); 
+            }, TaskScheduler.FromCurrentSynchronizationContext()); 
         }
     }
 }
