@@ -38,9 +38,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                     userSelectedServiceCenters.Add(Context.Workshops[i].ServiceCenterCode);
             }
 
-            // Needs three or more codes across dealers, sub-dealers and workshops combined. With
-            // fewer, only the alert is shown and nothing is saved or navigated.
-            if (userSelectedServiceCenters.Count < 3)
+            // Needs one or more codes across dealers, sub-dealers and workshops combined. With
+            // none, only the alert is shown and nothing is saved or navigated.
+            if (userSelectedServiceCenters.Count < 1)
             {
                 await Context.PageDialogService.DisplayAlertAsync(Dalberex.Common.Resources.AppResource.dalberex, AppResource.mustSelectOneBranch, AppResource.ok);
             }
