@@ -1219,6 +1219,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                         SetUserData();
                         break;
                     case PricingPageMode.Edit:
+                    case PricingPageMode.EditAll:
                         TrySetTripPreferences(parameters);
                         IsUserEditing = true;
                         await LoadData();
@@ -1276,6 +1277,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 case nameof(MinSliderValue):
                     RaisePropertyChanged(nameof(MinCurrencyPerDay));
                     RaisePropertyChanged(nameof(MaxCurrencyPerDay));
+                    RaisePropertyChanged(nameof(SelectedFortnightlyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedWeeklyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedMonthlyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedPricingRange));
@@ -1287,11 +1289,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 case nameof(MaxSliderValue):
                     RaisePropertyChanged(nameof(MaxCurrencyPerDay));
                     break;
+                case nameof(FortnightlyDiscountPercent):
                 case nameof(MinDiscountDailyRate):
+                    RaisePropertyChanged(nameof(SelectedFortnightlyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedWeeklyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedMonthlyDiscountPricingRange));
                     break;
                 case nameof(SliderValue):
+                    RaisePropertyChanged(nameof(SelectedFortnightlyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedWeeklyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedMonthlyDiscountPricingRange));
                     RaisePropertyChanged(nameof(SelectedPricingRange));
