@@ -278,20 +278,29 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 DeliveryRange = VehicleDetails.DeliveryRange,
                 CarDeliveryDistance = VehicleDetails.CarDeliveryDistance,
             };
-            var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+            try
+            {
+                var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+                if (response is null || response.SuccessCode != 0)
+                {
+                    return;
+                }
 
-            //Save Vehicle in Singleton 
-            Singleton<StateManager>.Instance.SetItem("AddVehicle", VehicleDetails);
-            // The specs page gets the same VehicleDetails instance that was just put into the
-            // state manager.
-            await NavigationService.NavigateAsync("Vehicle_AddVehicleSpecs", new NavigationParameters
-                    {
-                        { "AddVehicleSpecsPageMode", AddVehicleSpecsPageMode.New },
-                        { "Vehicle", VehicleDetails }
-                    });
-            // Loading is hidden only after navigation; if the save or navigation throws, the
-            // indicator stays up.
-            HideLoading();
+                //Save Vehicle in Singleton 
+                Singleton<StateManager>.Instance.SetItem("AddVehicle", VehicleDetails);
+                // The specs page gets the same VehicleDetails instance that was just put into the
+                // state manager.
+                await NavigationService.NavigateAsync("Vehicle_AddVehicleSpecs", new NavigationParameters
+                        {
+                            { "AddVehicleSpecsPageMode", AddVehicleSpecsPageMode.New },
+                            { "Vehicle", VehicleDetails }
+                        });
+            }
+            finally
+            {
+                // Loading is hidden once the save and navigation are done, whatever their outcome.
+                HideLoading();
+            }
         }
 
         /// <summary>
@@ -356,12 +365,20 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
 
             };
-            var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+            try
+            {
+                var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+                if (response is null || response.SuccessCode != 0)
+                {
+                    return;
+                }
 
-
-            await NavigationService.GoBackAsync();
-
-            HideLoading();
+                await NavigationService.GoBackAsync();
+            }
+            finally
+            {
+                HideLoading();
+            }
         }
         /// <summary>
         /// Loads delivery tiers and sets the slider range from the smallest and largest tier
@@ -379,11 +396,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             {
                 DeliveryTiers = r.Data;
             }
-            // If the call fails and no tiers were loaded before, DeliveryTiers is null here; an
-            // empty list makes Min throw.
-            List<double> t = DeliveryTiers.Select(x => x.DeliveryDistance).ToList();
-            MinDeliveryKMs = t.Min();
-            MaxDeliveryKMs = t.Max();
+            // If the call fails and no tiers were loaded before, the slider range keeps its
+            // current values.
+            if (DeliveryTiers != null && DeliveryTiers.Any())
+            {
+                List<double> t = DeliveryTiers.Select(x => x.DeliveryDistance).ToList();
+                MinDeliveryKMs = t.Min();
+                MaxDeliveryKMs = t.Max();
+            }
         }
         /// <summary>
         /// New navigation sets up the page from the vehicle passed in; Back navigation takes the
