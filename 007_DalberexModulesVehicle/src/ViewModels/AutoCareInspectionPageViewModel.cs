@@ -212,9 +212,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         {
             var myVehicles = await VehicleService.GetMyVehicles();
 
-            // FirstOrDefault gives null when no vehicle matches; the null check on the next lines
-            // would then throw.
-            MyVehicle = myVehicles.Data.FirstOrDefault(V => V.VehicleCode == MyVehicle.VehicleCode);
+            // FirstOrDefault gives null when no vehicle matches; the current vehicle is then kept.
+            MyVehicle = myVehicles.Data.FirstOrDefault(V => V.VehicleCode == MyVehicle.VehicleCode) ?? MyVehicle;
             StateManager.Instance.SetItem(AppConstants.MyVehicle, MyVehicle);
 
             AddVehicle = new Dalberex.Modules.Vehicle.Models.AddVehicle.AddVehicle(MyVehicle);
