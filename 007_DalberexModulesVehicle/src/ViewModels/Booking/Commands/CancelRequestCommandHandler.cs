@@ -52,14 +52,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
 
                     if (cancellationResult)
                     {
-                        // The result of the forced cancel is not checked; the booking is treated
-                        // as cancelled.
-                        await Context.BookingService.CancelBooking(Context.SelectedBooking.BookingCode, true);
-                        await Context.PageDialogService.DisplayAlertAsync(
-                            AppResource.tripCancelledTitle,
-                            AppResource.tripCancelledMessage,
-                            Core.FE.XAM.Resources.AppResource.ok);
-                        isCancellationOccurred = true;
+                        // The forced cancel counts only if the server reports the booking
+                        // cancelled.
+                        var forcedResult =
+                            await Context.BookingService.CancelBooking(Context.SelectedBooking.BookingCode, true);
+                        if (forcedResult.Data.Cancelled)
+                        {
+                            await Context.PageDialogService.DisplayAlertAsync(
+                                AppResource.tripCancelledTitle,
+                                AppResource.tripCancelledMessage,
+                                Core.FE.XAM.Resources.AppResource.ok);
+                            isCancellationOccurred = true;
+                        }
                     }
                 }
                 else
