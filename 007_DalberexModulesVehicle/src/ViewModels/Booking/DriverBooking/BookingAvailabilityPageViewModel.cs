@@ -521,7 +521,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             // everything before 10:00 two days later is blocked.
             ObservableEx.CombineLatest(Observable.Interval(TimeSpan.FromMinutes(1))
                                                  .Timestamp()
-                                                 .Select(timestamped => timestamped.Timestamp.DateTime)
+                                                 .Select(timestamped => timestamped.Timestamp.LocalDateTime)
                                                  .StartWith(DateTime.Now),
                                        this.WhenAnyValue(vm => vm.EffectiveAdvanceNoticeDuration),
                                        this.WhenAnyValue(vm => vm.IsExtension))
@@ -916,8 +916,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                 .ToPropertyEx(this, vm => vm.EffectiveMinTripDuration, initialValue: _absoluteMinimumTripDuration)
                 .DisposeWith(Disposal);
 
-            // Blocked hours are a daily window. The start is checked against the window beginning
-            // on the start date, and the end against the window beginning on the end date. For
+            // Blocked hours are a daily window. The start is checked against the windows beginning
+            // on the start date and on the day before, and the end likewise for the end date. For
             // extensions only the end is checked, because the start is fixed.
             this.WhenAnyValue(vm => vm.SelectedStartDateTime,
                               vm => vm.SelectedEndDateTime,
@@ -948,7 +948,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                             {
                                 var startDayBlockedFrom = startDateTime.Date.Add(blockedStartTime);
                                 var startDayBlockedTo = startDateTime.Date.AddDays(daysToBlockedEnd).Add(blockedEndTime);
-                                if (startDateTime >= startDayBlockedFrom && startDateTime <= startDayBlockedTo)
+                                if ((startDateTime >= startDayBlockedFrom && startDateTime <= startDayBlockedTo) || startDateTime <= startDayBlockedTo.AddDays(-1))
                                 {
                                     return BlockTimesState.Rejected;
                                 }
@@ -956,7 +956,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
                             var endDayBlockedFrom = endDateTime.Date.Add(blockedStartTime);
                             var endDayBlockedTo = endDateTime.Date.AddDays(daysToBlockedEnd).Add(blockedEndTime);
-                            return endDateTime >= endDayBlockedFrom && endDateTime <= endDayBlockedTo
+                            return (endDateTime >= endDayBlockedFrom && endDateTime <= endDayBlockedTo) || endDateTime <= endDayBlockedTo.AddDays(-1)
                                        ? BlockTimesState.Rejected
                                        : BlockTimesState.Verified;
                         })
@@ -1210,9 +1210,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         }
         /// <summary>
         /// Slides a window of the given duration forward in five-minute steps until it overlaps no
-        /// blocked range. The loop ends only when a free position exists after startDate, so a
-        /// blocked range open to DateTime.MaxValue that covers every position would keep it
-        /// running.
+        /// blocked range. When the window meets a blocked range open to DateTime.MaxValue, no free
+        /// position exists ahead, so the current window is returned.
         /// </summary>
         private static Syncfusion.SfCalendar.XForms.SelectionRange GetFirstNonBlockedRange(SelectionRange[]? blockedRanges, TimeSpan duration, DateTime startDate)
         {
@@ -1224,6 +1223,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
 
             while (blockedRanges.Any(blockedRange => blockedRange.IsIntersect(startDate, endDate)))
             {
+                if (blockedRanges.Any(blockedRange => blockedRange.EndDate == DateTime.MaxValue && blockedRange.IsIntersect(startDate, endDate)))
+                {
+                    break;
+                }
+
                 startDate += _minimumTripInterval;
                 endDate += _minimumTripInterval;
             }
