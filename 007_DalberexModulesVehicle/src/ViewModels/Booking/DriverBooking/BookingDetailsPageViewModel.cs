@@ -892,7 +892,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             // booking's summary.
             IObservable<string?> vehicleCodeObservable = driverBookingDetailsObservable.Select(driverBookingDetails => driverBookingDetails?.VehicleSummary.Code);
             IObservable<BrowseVehicleDetails?> vehicleDetailsObservable = vehicleCodeObservable.SelectMany(vehicleCode => CreateVehicleDetailsObservable(vehicleCode));
-            vehicleDetailsObservable.Subscribe(vehicleDetails => VehicleDetails = vehicleDetails);
+            vehicleDetailsObservable.ObserveOn(RxApp.MainThreadScheduler).Subscribe(vehicleDetails => VehicleDetails = vehicleDetails);
 
             // Invoices are keyed by BookingCode for a normal booking and by ExtendedBookingCode
             // for an extended one. Any other booking type yields a null code.
