@@ -664,12 +664,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                 DropoffHeaderTitle = AppResource.deliveryRequiredText;
             }
 
-            // Because of the marker value of 10, this branch runs when either location is a
-            // delivery, not only when both are, so the combined pickup-and-drop-off text replaces
-            // the single-leg texts set above.
+            // Either delivery titles the section; only both together take the combined
+            // pickup-and-drop-off text in place of the single-leg texts set above.
             if (PickupLocation.DeliveryPrice == 10 || DropOffLocation.DeliveryPrice == 10)
             {
-                DeliveryRequiredIn = AppResource.ownerDeliveryDuringPickupAndDropoff;
+                if (PickupLocation.DeliveryPrice == 10 && DropOffLocation.DeliveryPrice == 10)
+                    DeliveryRequiredIn = AppResource.ownerDeliveryDuringPickupAndDropoff;
                 IsDeliveryRequired = true;
                 DeliverySectionTitle = AppResource.deliveryRequiredText;
             }
@@ -795,13 +795,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                             var bookingResponse =
                                 await BookingService.GetOwnerExtendedBookingDetails(bookingCode);
 
-                            SelectedBooking = new BookingOwner(bookingResponse.Data);
+                            if (bookingResponse.Data != null)
+                                SelectedBooking = new BookingOwner(bookingResponse.Data);
                         }
                         else
                         {
                             var bookingResponse = await BookingService.GetOwnerBookingDetails(bookingCode);
 
-                            SelectedBooking = new BookingOwner(bookingResponse.Data);
+                            if (bookingResponse.Data != null)
+                                SelectedBooking = new BookingOwner(bookingResponse.Data);
                         }
                     }
                 }
@@ -816,14 +818,16 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                             var bookingResponse =
                                 await BookingService.GetOwnerExtendedBookingDetails(SelectedBooking?.BookingCode);
 
-                            SelectedBooking = new BookingOwner(bookingResponse.Data);
+                            if (bookingResponse.Data != null)
+                                SelectedBooking = new BookingOwner(bookingResponse.Data);
                         }
                         else
                         {
                             var bookingResponse =
                                 await BookingService.GetOwnerBookingDetails(SelectedBooking?.BookingCode);
 
-                            SelectedBooking = new BookingOwner(bookingResponse.Data);
+                            if (bookingResponse.Data != null)
+                                SelectedBooking = new BookingOwner(bookingResponse.Data);
                         }
                 }
 
@@ -852,8 +856,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
                     AppResource.acceptRequestText + " - " +
                     (SelectedBooking != null ? AppResource.egp : "") +
                     " " + SelectedBooking?.TotalEarnings.ToString(CultureInfo.InvariantCulture));
-                // Each step below reads DriverProfile and VehicleDetails without a null check, so
-                // a missing booking or a failed lookup throws here before HideLoading.
+                // Each step below reads DriverProfile and VehicleDetails, so a missing booking or a
+                // failed lookup stops the load here.
+                if (SelectedBooking is null || DriverProfile is null || VehicleDetails is null)
+                {
+                    HideLoading();
+                    return;
+                }
+
                 CalculateAge();
                 // Delivery texts must be set before DrawUi, and SetExtraInfoProperties needs _user
                 // loaded above.
@@ -882,8 +892,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
         }
 
         /// <summary>
-        /// Entry from a push notification: only the regular details endpoint is used, even for
-        /// extension codes. If nothing is found, an alert is shown and the page goes back.
+        /// Entry from a push notification: codes starting with "EXB" use the extension details
+        /// endpoint. If nothing is found, an alert is shown and the page goes back.
         /// </summary>
         public override async Task OnNavigationFromPush(INavigationParameters parameters)
         {
@@ -891,17 +901,27 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
             if (parameters.ContainsKey("BookingCode"))
             {
                 var bookingCode = parameters.GetValue<string>("BookingCode");
-                var bookingResponse = await BookingService.GetOwnerBookingDetails(bookingCode);
+                BookingOwner bookingOwner = null;
+                if (bookingCode != null && bookingCode.StartsWith("EXB", StringComparison.Ordinal))
+                {
+                    var extendedResponse = await BookingService.GetOwnerExtendedBookingDetails(bookingCode);
+                    if (extendedResponse.Data != null)
+                        bookingOwner = new BookingOwner(extendedResponse.Data);
+                }
+                else
+                {
+                    var bookingResponse = await BookingService.GetOwnerBookingDetails(bookingCode);
+                    if (bookingResponse.Data != null)
+                        bookingOwner = new BookingOwner(bookingResponse.Data);
+                }
 
-                var booking = bookingResponse.Data;
-                if (booking is null)
+                if (bookingOwner is null)
                 {
                     await PageDialogService.DisplayAlertAsync(null, AppResource.noRequestFound, Core.FE.XAM.Resources.AppResource.ok);
                     await NavigationService.GoBackAsync();
                 }
                 else
                 {
-                    var bookingOwner = new BookingOwner(booking);
                     var navParams = new NavigationParameters
                         {
                             { "BookingOwner", bookingOwner }
