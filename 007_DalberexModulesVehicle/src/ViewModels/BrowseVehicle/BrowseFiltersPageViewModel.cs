@@ -666,9 +666,17 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                         return null;
                     }
 
-                    var response = await _vehicleService.GetVehicleModels(selectedMakes.Select(m => m.MakeCode).ToList());
-                    
-                    return response.Data;
+                    try
+                    {
+                        var response = await _vehicleService.GetVehicleModels(selectedMakes.Select(m => m.MakeCode).ToList());
+
+                        return response.Data;
+                    }
+                    catch (Exception ex)
+                    {
+                        exceptionHandler.Handle(ex);
+                        return null;
+                    }
                 })
                 .Subscribe(selectedModels => this.Models = selectedModels)
                 .DisposeWith(Disposal);
@@ -856,6 +864,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             else
             {
                 SelectedMakes = selectedMakes;
+                SelectedModels = SelectedModels?.Where(model => selectedMakes.Any(make => make.MakeCode == model.MakeCode)).ToList();
             }
 
         }
@@ -915,6 +924,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             else
             {
                 SelectedCities = selectedCities;
+                SelectedAreas = SelectedAreas?.Where(a => selectedCities.SelectMany(city => city.Areas)
+                    .Any(area => area.AreaCode.Equals(a.AreaCode))).ToList();
             }
         }
         
@@ -1105,7 +1116,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
         /// </summary>
         private async Task ExecuteResetCommand()
         {
-            SetFilters(true);
+            await SetFilters(true);
+
+            if (_vehicleSortAndDisplayModel is not null)
+            {
+                _vehicleSortAndDisplayModel.SelectedSortBy = VehicleSortBy.Nearest;
+                _vehicleSortAndDisplayModel.SelectedPricingPer = PricingPer.PerDay;
+            }
             
             await NavigationService.GoBackAsync(new NavigationParameters
             {
@@ -1118,7 +1135,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
         /// Fills every section from the stored filters, or from the defaults when reset is true or
         /// nothing is stored.
         /// </summary>
-        private async void SetFilters(bool reset = false)
+        private async Task SetFilters(bool reset = false)
         {
             // With no incoming filters there is nothing to clear, and every section takes the
             // reset path.
@@ -1192,7 +1209,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             // and type codes against Makes, Cities and VehiclesTypes.
             await LoadFilters();
             
-            SetFilters();
+            await SetFilters();
         }
         #endregion
         
@@ -1372,7 +1389,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                 {
                     var response = await _vehicleService.GetVehicleModels(SelectedMakes.Select(make => make.MakeCode).ToList());
                     // Keeps only the fetched models whose code is in the stored ModelCodes.
-                    SelectedModels = response.Data!.Where(model => _vehicleSearchFilters.ModelCodes.Contains(model.ModelCode)).ToList();
+                    SelectedModels = response.Data?.Where(model => _vehicleSearchFilters.ModelCodes.Contains(model.ModelCode)).ToList() ?? new List<VehicleModel>();
                 }
             }
             
