@@ -207,7 +207,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
                  selectedVehicleModels[0].ModelCode == tappedVehicleModelOption.IdString))
             {
                 // Only models missing from the selection are added, so none is listed twice.
-                var allVehicleModelsToAdd = AllVehicleModels
+                var allVehicleModelsToAdd = (AllVehicleModels ?? new List<VehicleModel>())
                                            .Where(vm => selectedVehicleModels
                                                            .All(svm => svm.MakeCode != vm.MakeCode ||
                                                                        svm.ModelCode != vm.ModelCode))
