@@ -152,7 +152,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             {
                 BaseResponse<DriverProfile> response = await _vehicleService.GetDriverData(driverId);
 
-                SetFromDriverProfile(response.Data);
+                if (response?.Data != null)
+                {
+                    SetFromDriverProfile(response.Data);
+                }
             }
 
             HideLoading();
