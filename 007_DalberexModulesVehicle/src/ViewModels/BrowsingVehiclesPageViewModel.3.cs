@@ -461,13 +461,21 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 .DisposeWith(Disposal);
 
             // Every time an ongoing trip is detected, the first invoice is reported as a trip
-            // start. This relies on GetInvoicesAsync returning at least one invoice.
+            // start. Nothing is reported when GetInvoicesAsync returns no invoice.
             this.WhenAnyValue(vm => vm.IsOngoingTrip)
                 .Where(x => x)
                 .Subscribe(async _ =>
                 {
-                    var getInvoicesResult = await _tripService.GetInvoicesAsync();
-                    AnalyticsHandler.TrackStartTrip(getInvoicesResult.First());
+                    try
+                    {
+                        var getInvoicesResult = await _tripService.GetInvoicesAsync();
+                        if (getInvoicesResult != null && getInvoicesResult.Any())
+                            AnalyticsHandler.TrackStartTrip(getInvoicesResult.First());
+                    }
+                    catch (Exception ex)
+                    {
+                        Exceptions.OnNext(ex);
+                    }
                 })
                 .DisposeWith(Disposal);
 
