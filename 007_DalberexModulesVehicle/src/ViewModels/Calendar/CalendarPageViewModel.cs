@@ -59,7 +59,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Calendar
             TripDates = null;
             // Keeps the shared parameters in step, since the region and SaveCommand both read the
             // range from them.
-            SetDatesParameters.BookingDatesRange = TripDates;
+            if (SetDatesParameters != null)
+                SetDatesParameters.BookingDatesRange = TripDates;
             _regionManager.RequestNavigate("CalendarPageMainContentRegion", "Vehicle_SetDatesRegion", _ => { }, new NavigationParameters
             {
                { "InputParameters",SetDatesParameters },
