@@ -387,12 +387,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             #endregion
 
-            // Every assignment to Cart rebuilds the item list. Execute is awaited so that failures
-            // go to the command's exception stream.
+            // Every assignment to Cart rebuilds the item list. Failures go to the command's
+            // exception stream, and the copy rethrown by Execute is caught here.
             cartObservable
                 .Subscribe(async _ =>
                 {
-                    await RefreshCartItemsFromCartCommand.Execute();
+                    await RefreshCartItemsFromCartCommand.Execute().Catch(Observable.Return(Enumerable.Empty<CartItem>()));
                 })
                 .DisposeWith(Disposal);
 
