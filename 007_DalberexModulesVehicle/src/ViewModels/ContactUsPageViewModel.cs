@@ -55,7 +55,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                                         IUserSettingsManager userSettingsManager,
                                         IVehicleService vehicleService) : base(navigationService, cultureManager)
         {
-            _isComingFromNotification = true;
+            _isComingFromNotification = false;
             _pageDialogService = pageDialogService;
             _userSettingsManager = userSettingsManager;
             _vehicleService = vehicleService;
