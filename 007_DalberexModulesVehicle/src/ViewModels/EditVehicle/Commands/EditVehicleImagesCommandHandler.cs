@@ -155,8 +155,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
 
             var response = await Context.VehicleService.AddVehicleImages(vehicleImages);
 
-            // The refresh, success message, navigation and hiding of the loader happen only when
-            // SuccessCode is 0 and Data is non-blank; otherwise the loader stays shown.
+            // The refresh, success message and navigation happen only when SuccessCode is 0
+            // and Data is non-blank; otherwise only the loader is hidden.
             if (response != null && response.SuccessCode == 0 && !string.IsNullOrWhiteSpace(response.Data))
             {
                 var myVehicles = await Context.VehicleService.GetMyVehicles();
@@ -171,6 +171,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
 
                 await Context.NavigationService.GoBackAsync();
 
+                Context.HideLoading();
+            }
+            else
+            {
                 Context.HideLoading();
             }
         }
