@@ -22,6 +22,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
         protected override async Task DoHandle()
         {
             Context.ShowLoading();
+            try
+            {
             foreach (var gpsVehicle in Context.GpsVehicles)
             {
                 // Both Gps and GpsArea.Center get the selected center, so the two forms of the
@@ -51,7 +53,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
             await Context.PageDialogService.DisplayAlertAsync(AppResource.dataUpdateTitle,
                 AppResource.updateSuccessMessage, Core.FE.XAM.Resources.AppResource.ok);
             await Context.NavigationService.GoBackAsync();
-            Context.HideLoading();
+            }
+            finally
+            {
+                Context.HideLoading();
+            }
         }
 
         protected override bool DoValidate()
