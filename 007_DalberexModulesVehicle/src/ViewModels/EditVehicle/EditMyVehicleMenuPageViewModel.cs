@@ -653,7 +653,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle
                 // Must be stored before calling OnNavigation, because UpdateVehicleData reads
                 // "MyVehicle" back from StateManager.
                 Singleton<StateManager>.Instance.SetItem("MyVehicle", MyVehicle);
-                await DetermineVehicleState(MyVehicle);
+                if (MyVehicle != null)
+                {
+                    await DetermineVehicleState(MyVehicle);
+                }
                 await ShowPrice();
                 // Replays the new-navigation path. When the parameters set a non-new mode, vehicle
                 // state and price are computed again inside UpdateVehicleData.
