@@ -167,7 +167,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
             if (isValidSubtraction.Value && Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0)
                 isValidDate = Context.DateValue.Validate();
             else
-                isValidDate = true;
+                isValidDate = isValidSubtraction.Value || !(Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0);
 
             // From here isValidSubtraction holds the date result, so a failure while building the
             // date command only counts when the date check applies.
