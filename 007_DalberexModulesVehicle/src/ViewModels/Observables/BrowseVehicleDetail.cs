@@ -152,10 +152,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
             this.WhenAnyValue(vm => vm.Images)
                 .Select(images => images?.GetImages().FirstOrDefault()).ToPropertyEx(this, vm => vm.MainImage);
 
-            // Rebuilds every carousel view each time Images changes. Unlike MainImage, this has no
-            // null check on images.
+            // Rebuilds every carousel view each time Images changes. A null Images gives an empty
+            // collection.
             this.WhenAnyValue(vm => vm.Images)
-                .Select(images => images.GetImages().Select(image =>
+                .Select(images => images == null ? new ObservableCollection<View>() : images.GetImages().Select(image =>
                     {
                         var stackLayout = new StackLayout
                         {
