@@ -101,7 +101,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Region
             {
                 // Unhooks the old range first, so an object that has been replaced no longer
                 // drives RealTripDates.
-                if (_tripDates is not null)
+                if (_tripDates is not null && !EqualityComparer<SelectionRange>.Default.Equals(_tripDates, value))
                 {
                     _tripDates.PropertyChanged -= OnTripDatesPropertyChanged;
                 }
