@@ -143,7 +143,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                     SetLocationParameters = new SetLocationParameters
                     {
                         IsCurrentLocation = false,
-                        LocationSearchCriteria = null
+                        LocationSearchCriteria = null,
+                        DoneAction = SetLocationParameters?.DoneAction
                     };
                     break;
                 case DatesTabIndex:
