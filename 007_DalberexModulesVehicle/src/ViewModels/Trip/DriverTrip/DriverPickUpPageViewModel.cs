@@ -686,9 +686,8 @@ public sealed partial class DriverPickUpPageViewModel : ReactivePageViewModel
             .Select(changed =>
                 !changed.Item1 ||
                 !(changed.Item2 || changed.Item5) ||
-                (changed.Item2
-                    ? changed.Item3 && changed.Item4
-                    : !changed.Item5 || changed.Item6 && changed.Item7));
+                ((!changed.Item2 || changed.Item3 && changed.Item4) &&
+                    (!changed.Item5 || changed.Item6 && changed.Item7)));
 
         // Pick-up is enabled only when no command is running, all required fields pass, and the
         // issue lists pass.
