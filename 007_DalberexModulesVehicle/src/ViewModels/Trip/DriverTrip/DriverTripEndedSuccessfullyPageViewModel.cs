@@ -285,14 +285,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             invoiceDetails.ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(invoiceDetails => { InvoiceDetails = invoiceDetails; });
 
-            // The success alert appears after every charge call has returned, whatever each result
-            // was.
-            await _pageDialogService.DisplayAlertAsync(null,
-                AppResource.paymentSuccessful, Core.FE.XAM.Resources.AppResource.ok);
-
             // Awaiting the invoice observable ties the command's running state to the reload as
             // well as the charges.
-            await invoiceDetails;
+            var reloadedInvoices = await invoiceDetails;
+
+            // The success alert appears only when the reloaded invoices have no unpaid lines left.
+            if (reloadedInvoices?.InvoicesDetails?.Any(_isInvoiceNotFullyPaid) != true)
+                await _pageDialogService.DisplayAlertAsync(null,
+                    AppResource.paymentSuccessful, Core.FE.XAM.Resources.AppResource.ok);
         }
 
         private async Task ExecuteChangePaymentMethodCommand()
