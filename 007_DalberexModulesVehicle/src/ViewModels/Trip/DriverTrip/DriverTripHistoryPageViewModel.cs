@@ -182,7 +182,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // updated, and those missing are removed. A null result counts as empty, so the list
             // is cleared; a guest's empty list clears it the same way.
             RefreshRequestsCommand
-                .Subscribe(refreshedList => _requestsCache.EditDiff(refreshedList ?? Enumerable.Empty<NormalBookingDriver>(), (first, second) => first.BookingCode == second.BookingCode))
+                .Subscribe(refreshedList => _requestsCache.EditDiff(refreshedList ?? Enumerable.Empty<NormalBookingDriver>(), (first, second) => ReferenceEquals(first, second)))
                 .DisposeWith(Disposal);
 
             RefreshRequestsCommand.IsExecuting
@@ -207,7 +207,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             // The same full replace as for requests, matched on TripCode.
             RefreshTripsCommand
-                .Subscribe(refreshedList => _tripsCache.EditDiff(refreshedList ?? Enumerable.Empty<TripsDriver>(), (first, second) => first.TripCode == second.TripCode))
+                .Subscribe(refreshedList => _tripsCache.EditDiff(refreshedList ?? Enumerable.Empty<TripsDriver>(), (first, second) => ReferenceEquals(first, second)))
                 .DisposeWith(Disposal);
 
             RefreshTripsCommand.IsExecuting
