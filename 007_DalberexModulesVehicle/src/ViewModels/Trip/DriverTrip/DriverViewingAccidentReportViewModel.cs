@@ -119,10 +119,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         dateString = changed.Item1.AccidentDate;
                     }
 
-                    // Checked after the model, so a non-blank date on the existing report wins
-                    // over the new model's date; every other field below prefers the model
-                    // instead.
-                    if (!string.IsNullOrWhiteSpace(changed.Item2?.AccidentDate))
+                    // The existing report's date is used only when the model has no date, as
+                    // every other field below also prefers the model.
+                    else if (!string.IsNullOrWhiteSpace(changed.Item2?.AccidentDate))
                     {
                         dateString = changed.Item2.AccidentDate;
                     }
