@@ -279,22 +279,20 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .Select(pickUp => pickUp?.HasValidLocation() != true ? (DeliveryLocation)DeliveryLocation.Empty.Clone() : pickUp)
                 .ToPropertyEx(this, vm => vm.TripPickUp, scheduler: RxApp.MainThreadScheduler);
 
-            // CombineLatest emits nothing until pickUpSubject has emitted at least once, which
-            // happens only after the user picks a place in the location popup. Until then
-            // TripPickUpDetails stays at its default even when TripDetails already has address
-            // details.
+            // pickUpSubject starts with null, so the trip's own address details are shown until
+            // the user picks a place in the location popup.
             tripDetailsObservable
                 .Select(tripDetails => tripDetails?.Address?.Details)
-                .CombineLatest(pickUpSubject)
+                .CombineLatest(pickUpSubject.StartWith(default(DeliveryLocation)))
                 .Select(changed => changed.Item2?.HasValidLocation() == true && !string.IsNullOrWhiteSpace(changed.Item2.EditableAddress) ? changed.Item2.EditableAddress : changed.Item1)
                 .ToPropertyEx(this, vm => vm.TripPickUpDetails, scheduler: RxApp.MainThreadScheduler);
 
             // A pick-up chosen in the popup wins over the trip's own GPS. The trip GPS is used
             // only when it reports IsValid, and otherwise the location is null. As with the
-            // details above, nothing is produced before pickUpSubject has emitted.
+            // details above, the trip GPS is used before pickUpSubject has emitted.
             tripDetailsObservable
                 .Select(tripDetails => tripDetails?.Address?.Gps)
-                .CombineLatest(pickUpSubject)
+                .CombineLatest(pickUpSubject.StartWith(default(DeliveryLocation)))
                 .Select(changed => changed.Item2?.HasValidLocation() switch
                 {
                     true => new Location(changed.Item2!.Latitude!.Value, changed.Item2.Longitude!.Value),
@@ -317,16 +315,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // drop-off choice from dropOffSubject makes the two texts differ.
             tripDetailsObservable
                 .Select(tripDetails => tripDetails?.Address?.Details)
-                .CombineLatest(dropOffSubject)
+                .CombineLatest(dropOffSubject.StartWith(default(DeliveryLocation)))
                 .Select(changed => changed.Item2?.HasValidLocation() == true && !string.IsNullOrWhiteSpace(changed.Item2.EditableAddress) ? changed.Item2.EditableAddress : changed.Item1)
                 .ToPropertyEx(this, vm => vm.TripDropOffGpsDetails, scheduler: RxApp.MainThreadScheduler);
 
             // Same rule as for the pick-up location, fed by dropOffSubject. LocationsLoaded
-            // therefore stays false until both subjects have emitted and both locations resolve to
-            // non-null.
+            // therefore stays false until both locations resolve to non-null.
             tripDetailsObservable
                 .Select(tripDetails => tripDetails?.Address?.Gps)
-                .CombineLatest(dropOffSubject)
+                .CombineLatest(dropOffSubject.StartWith(default(DeliveryLocation)))
                 .Select(changed => changed.Item2?.HasValidLocation() switch
                 {
                     true => new Location(changed.Item2!.Latitude!.Value, changed.Item2.Longitude!.Value),
