@@ -203,18 +203,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .CombineLatest(tripCancelledBy);
 
 
-            // Only Missed and Cancelled produce text here. For Cancelled, the text depends on who
-            // cancelled; an unknown canceller gives null.
+            // Missed and Cancelled get specific text here; other statuses keep the general status
+            // label. For Cancelled, the text depends on who cancelled; an unknown canceller gives null.
             tripStatusAndCancelledBy
                 .Select(changed =>
                 {
                     return changed.tripStatus switch
                     {
-                        TripStatus.NotStarted => null,
-                        TripStatus.DriverInitiatedPickup => null,
-                        TripStatus.OwnerRejectedPickupInspection => null,
-                        TripStatus.Ongoing => null,
-                        TripStatus.Completed => null,
+                        TripStatus.NotStarted => AppResource.upComingTrip,
+                        TripStatus.DriverInitiatedPickup => AppResource.upComingTrip,
+                        TripStatus.OwnerRejectedPickupInspection => AppResource.rejectedTrip,
+                        TripStatus.Ongoing => AppResource.onGoingTrip,
+                        TripStatus.Completed => AppResource.completedTrip,
                         TripStatus.Missed => AppResource.missedTheTrip,
                         TripStatus.Cancelled => (
                                 changed.cancelledBy switch
@@ -224,7 +224,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                                         _ => null
                                     }
                             ),
-                        TripStatus.OwnerRequestedRetryPickupInspection => null,
+                        TripStatus.OwnerRequestedRetryPickupInspection => AppResource.upComingTrip,
                         _ => null
                     };
                 })
