@@ -65,12 +65,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             userPaymentMethodObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(userPaymentMethod => UserPaymentMethod = userPaymentMethod);
+                .Subscribe(userPaymentMethod => UserPaymentMethod = userPaymentMethod, _ => { });
             var tripDetailsObservables = CreateTripDetailsObservable(t1);
 
             tripDetailsObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(tripDetails => TripDetails = tripDetails);
+                .Subscribe(tripDetails => TripDetails = tripDetails, _ => { });
             // The car code comes from the loaded trip's VehicleSummary or from the navigation
             // code, whichever arrives first and is not blank. FirstOrDefaultAsync means the car is
             // loaded once at most. If neither code is usable, it yields null and the car lookup
@@ -79,18 +79,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             vehicleDetailsObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(vehicleDetails => VehicleDetails = vehicleDetails);
+                .Subscribe(vehicleDetails => VehicleDetails = vehicleDetails, _ => { });
             // Only a NormalBookingDriver reaches BookingDetails. Any other booking type, or a null
             // result, sets it to null.
             var bookingDetailsObservables = from uncastedDriverBookingDetails in (from tripDetails in tripDetailsObservables select tripDetails?.BookingCode).SelectMany(bookingCode => CreateBookingDetailsObservable(bookingCode))
                                             select uncastedDriverBookingDetails is NormalBookingDriver ? uncastedDriverBookingDetails as NormalBookingDriver : null;
-            bookingDetailsObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(driverBookingDetails => BookingDetails = driverBookingDetails);
+            bookingDetailsObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(driverBookingDetails => BookingDetails = driverBookingDetails, _ => { });
             // Invoices and the owner profile run off each trip result, even when the trip result
             // is null. In that case a null booking code or owner id is passed on.
             var bookingInvoicesObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.BookingCode).SelectMany(bookingCode => CreateBookingInvoicesObservable(bookingCode));
-            bookingInvoicesObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(bookingInvoices => InvoiceDetails = bookingInvoices);
+            bookingInvoicesObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(bookingInvoices => InvoiceDetails = bookingInvoices, _ => { });
             var ownerDataObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.OwnerId).SelectMany(ownerId => CreateOwnerDataObservable(ownerId));
-            ownerDataObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ownerProfile => OwnerData = ownerProfile);
+            ownerDataObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ownerProfile => OwnerData = ownerProfile, _ => { });
 
             // Each await yields the sequence's last value and throws if that sequence fails. A
             // failure in an earlier await stops the later ones from being awaited.
