@@ -190,6 +190,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
             FirstSelected = false;
             SecondSelected = false;
+            AllSelected = false;
 
             SelectedFirst = new ObservableCollection<BaseLookup>
             {
