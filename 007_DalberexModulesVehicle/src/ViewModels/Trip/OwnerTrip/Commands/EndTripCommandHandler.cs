@@ -47,9 +47,8 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
         Context.ShowLoading();
         try
         {
-            // Clearing IsValid stops a repeat submission. It is restored only in the catch. If the
-            // owner picks "back" it stays false, so DoValidate fails until something else sets it
-            // again.
+            // Clearing IsValid stops a repeat submission. It is restored in the catch and when the
+            // owner picks "back".
             Context.IsValid = false;
 
             var isDropOff = await Context.PageDialogService.DisplayAlertAsync(null, AppResource.endTripMessage, AppResource.confirm, AppResource.back);
@@ -86,6 +85,10 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
                 // Navigating to an absolute path resets the navigation stack, so the owner cannot
                 // go back to the finished inspection.
                 await NavigationService.NavigateAsync("/NavigationPage/Trip_DropOffSuccessful", new NavigationParameters { { "TripDetails", Context.OwnerTripDetails } });
+            }
+            else
+            {
+                Context.IsValid = true;
             }
         }
         catch (Exception ex)
