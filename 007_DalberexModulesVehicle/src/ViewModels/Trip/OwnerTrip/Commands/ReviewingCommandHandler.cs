@@ -19,6 +19,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands;
 /// </summary>
 internal sealed class ReviewingCommandHandler : BaseCommandHandler<OwnerViewingAccidentReportViewModel>
 {
+    private bool _accidentReported;
+
     internal ReviewingCommandHandler(OwnerViewingAccidentReportViewModel context) : base("Vehicle", nameof(ReviewingCommandHandler), context)
     {
     }
@@ -31,7 +33,11 @@ internal sealed class ReviewingCommandHandler : BaseCommandHandler<OwnerViewingA
             // Blocks re-entry. IsValid is the whole of DoValidate, and it is restored only on
             // failure.
             Context.IsValid = false;
-            var accidentReportResponse = await Context.AccidentService.ReportTripAccident(Context.ReportAccident);
+            if (!_accidentReported)
+            {
+                var accidentReportResponse = await Context.AccidentService.ReportTripAccident(Context.ReportAccident);
+                _accidentReported = true;
+            }
 
             // The message names the chosen service center under standard insurance, or the insurer
             // otherwise. A null ServiceCenters gives an empty name.
@@ -43,7 +49,7 @@ internal sealed class ReviewingCommandHandler : BaseCommandHandler<OwnerViewingA
                 Core.FE.XAM.Resources.AppResource.ok);
 
             // If ending the trip fails after the report was filed, the report stays filed and
-            // IsValid is restored, so a retry files the report again.
+            // IsValid is restored, so a retry only ends the trip.
             var endTripResponse = await Context.TripService.OwnerEndTrip(Context.EndTrip);
 
             Singleton<StateManager>.Instance.SetItem("OwnerTripDetails", Context.TripDrivers);
