@@ -253,7 +253,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands
                             // Keeps only Expired, Confirmed and Cancelled requests. This also
                             // applies to entries kept from earlier pages during the merge, not
                             // just to the new response.
-                            Context.CanceledBookings.RemoveAll(canceledBooking =>
+                            var visibleRequests = new List<BookingOwner>(Context.CanceledBookings);
+                            visibleRequests.RemoveAll(canceledBooking =>
                                 canceledBooking.BookingStatus is not ((int) BookingStatus.Expired
                                     or (int) BookingStatus.Confirmed or (int) BookingStatus.Cancelled));
 
@@ -262,20 +263,20 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands
                             // CompletedTrips holds at this moment, as filled by the index 0
                             // branch. A request with no TripSummary compares a null code, so it is
                             // only dropped if some trip also has a null TripCode.
-                            Context.CanceledBookings.RemoveAll(canceledBooking =>
+                            visibleRequests.RemoveAll(canceledBooking =>
                                 Context.CompletedTrips.FirstOrDefault(completedTrip =>
                                     completedTrip.TripCode ==
                                     canceledBooking.TripSummary?.TripCode) != null);
 
                             // Sorts ascending by BookingDate. The Reverse below makes the list
                             // newest first.
-                            Context.CanceledBookings.Sort((firstBooking, secondBooking) =>
+                            visibleRequests.Sort((firstBooking, secondBooking) =>
                                 firstBooking.BookingDate.CompareTo(secondBooking.BookingDate));
-                            Context.CanceledBookings.Reverse();
+                            visibleRequests.Reverse();
 
                             Context.OwnerRequests =
                                 new System.Collections.ObjectModel.ObservableCollection<BookingOwner>(
-                                    Context.CanceledBookings);
+                                    visibleRequests);
 
                             break;
                     }
