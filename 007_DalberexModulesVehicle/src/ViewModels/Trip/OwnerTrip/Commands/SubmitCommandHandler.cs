@@ -22,12 +22,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip.Commands
             Context.ShowLoading();
 
             var userSettings = await Context.UserSettingsManager.GetSettings();
-            // For CarOwnerAndDriver and Admin the method returns here, so no alert or navigation
-            // follows and the loading indicator stays shown.
+            // For CarOwnerAndDriver and Admin the method hides the loading indicator and returns
+            // here, so no alert or navigation follows.
             switch (userSettings.UserRole)
             {
                 case UserRole.Both:
                 case UserRole.Admin:
+                    Context.HideLoading();
                     return;
                 default:
                     Context.UserRole = (int)userSettings.UserRole;
