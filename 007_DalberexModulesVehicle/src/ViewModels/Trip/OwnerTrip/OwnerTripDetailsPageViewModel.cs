@@ -801,7 +801,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
         private async Task CancelTrip()
         {
-            var response = await _tripService.CancelTrip(TripOwners.TripCode, null);
+            var response = await _tripService.CancelTrip(TripOwners?.TripCode ?? OwnerTripDetails?.TripCode, null);
 
             // The page closes only when the cancel call reports success code 0. Otherwise the page
             // stays open without a message.
@@ -1356,6 +1356,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                     var vehiclesDetailsResponse = await vehiclesDetailsTask;
 
                     OwnerTripDetails = ownerTripDetailsResponse?.Data;
+                    if (OwnerTripDetails == null)
+                    {
+                        OwnerTripDetails = new OwnerTripDetails();
+                        HideLoading();
+                        return;
+                    }
+
                     OwnerTripDetail = new BaseTrips(OwnerTripDetails);
                     VehicleDetails = vehiclesDetailsResponse?.Data;
                     VehicleDetail = new BrowseVehicleDetail(VehicleDetails);
