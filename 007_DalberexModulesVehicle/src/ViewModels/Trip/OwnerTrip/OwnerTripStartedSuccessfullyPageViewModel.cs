@@ -169,14 +169,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         {
             ShowLoading();
 
-            // response and response.Data are used without a null check here, even though the Total
-            // line below guards them with "?.".
+            // response and response.Data are read with "?." here, as in the Total line below.
             var response = await PaymentService.GetBookingInvoices(OwnerTripDetails.BookingCode);
-            InvoiceDetails = response.Data;
+            InvoiceDetails = response?.Data;
 
             // InvoiceLines keeps its earlier value (null on first load) when the invoice has no
             // lines; the list is copied so the view binds to its own instance.
-            if (response.Data.InvoicesDetails != null && response.Data.InvoicesDetails.Count > 0)
+            if (response?.Data?.InvoicesDetails != null && response.Data.InvoicesDetails.Count > 0)
             {
                 var invoicelst = new List<InvoiceDetails>(response.Data.InvoicesDetails);
 
