@@ -84,7 +84,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 return new DelegateCommand(async () =>
                 {
                     // VehicleDetails is null until OnNavigation receives a "VehicleCode"
-                    // parameter, so running this command before then throws.
+                    // parameter, so running this command before then does nothing.
+                    if (VehicleDetails == null)
+                    {
+                        return;
+                    }
                     if (VehicleDetails.IsStandardInsurance)
                     {
                         // The rental agreement document depends on the vehicle's insurance type:
