@@ -66,9 +66,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
             // The tel: scheme makes the system hand the number to the phone dialer.
             var phoneNumber = "tel:" + _configurationsManager.Configurations.Identity.ContactUsPhoneNumber;
 
-            await Launcher.OpenAsync(phoneNumber);
-
-            HideLoading();
+            try
+            {
+                await Launcher.OpenAsync(phoneNumber);
+            }
+            catch (System.Exception)
+            {
+                // The device cannot open the phone dialer.
+            }
+            finally
+            {
+                HideLoading();
+            }
         }); 
 
         public TripHelpPageViewModel(INavigationService navigationService, IPageDialogService pageDialogService, IUserSettingsManager userSettingsManager, IConfigurationsManager configurationsManager) : base(navigationService, pageDialogService)
