@@ -212,9 +212,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels
         {
             UserSelectedRanges = new ObservableCollection<SelectionRange>();
 
-            // Only the first custom period is shown. An empty but non-null list makes the index
-            // throw.
-            if (AddSchedule.CustomSchedulePeriods != null)
+            // Only the first custom period is shown. An empty list leaves the range unset.
+            if (AddSchedule.CustomSchedulePeriods != null && AddSchedule.CustomSchedulePeriods.Any())
                 SelectedRange = new SelectionRange(new DateTimeHandler(AddSchedule.CustomSchedulePeriods[0].FromDate, DateFormat.HijriNormal).Date, new DateTimeHandler(AddSchedule.CustomSchedulePeriods[0].ToDate, DateFormat.HijriNormal).Date);
 
 
