@@ -401,13 +401,13 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
         }
 
         /// <summary>
-        /// Ancestor level 1 finds the nearest Expander binding context, so the arrow icon follows
+        /// Ancestor level 1 finds the nearest Expander, so the arrow icon follows
         /// this card's own expander state.
         /// </summary>
         private static Binding CreateExpanderBinding()
         {
             return new Binding("IsExpanded",
-                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(Expander), 1));
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Expander), 1));
         }
 
         /// <summary>
