@@ -86,7 +86,11 @@ namespace Dalberex.Modules.Vehicle.Views.DriverPages.Controls
             // collection one by one, in list order.
             viewModel.WhenAnyValue(static vm => vm.InvoiceLines)
                 .Where(static x => x is not null)
-                .Subscribe(x => x?.ForEach(p => _paymentArea.InvoiceLines.Add(p)))
+                .Subscribe(x =>
+                {
+                    _paymentArea.InvoiceLines.Clear();
+                    x?.ForEach(p => _paymentArea.InvoiceLines.Add(p));
+                })
                 .DisposeWith(disposable);
 
             _inspectionArea.WhenExecuteChanged(
