@@ -32,16 +32,18 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
             OpenVehicleDetailsReviewsButton.SetBinding(Label.TextProperty, "VehicleDetailsModel.VehicleBookingsAndReviews");
             OpenVehicleDetailsReviewsButton.GestureRecognizers.Add(CreateTap("OpenVehicleDetailsCommand"));
 
+            // One-way, so the date picker, which keeps only the date, never writes midnight back
+            // over the booking's time.
             var bookFromDate = new DatePicker();
-            bookFromDate.SetBinding(DatePicker.DateProperty, "BookingDetails.BookFrom");
+            bookFromDate.SetBinding(DatePicker.DateProperty, "BookingDetails.BookFrom", BindingMode.OneWay);
             var bookToDate = new DatePicker();
-            bookToDate.SetBinding(DatePicker.DateProperty, "BookingDetails.BookTo");
-            // The time pickers bind to the same BookFrom and BookTo paths as the date pickers
-            // above, so each pair always shows one shared value.
-            var bookFromTime = new DatePicker();
-            bookFromTime.SetBinding(DatePicker.DateProperty, "BookingDetails.BookFrom");
-            var bookToTime = new DatePicker();
-            bookToTime.SetBinding(DatePicker.DateProperty, "BookingDetails.BookTo");
+            bookToDate.SetBinding(DatePicker.DateProperty, "BookingDetails.BookTo", BindingMode.OneWay);
+            // The time pickers show the time of day of the same BookFrom and BookTo values as the
+            // date pickers above.
+            var bookFromTime = new TimePicker();
+            bookFromTime.SetBinding(TimePicker.TimeProperty, "BookingDetails.BookFrom.TimeOfDay", BindingMode.OneWay);
+            var bookToTime = new TimePicker();
+            bookToTime.SetBinding(TimePicker.TimeProperty, "BookingDetails.BookTo.TimeOfDay", BindingMode.OneWay);
 
             OpenGoogleMapsForPickUpButton = new Label();
             OpenGoogleMapsForPickUpButton.SetBinding(Label.TextProperty, "PickupAddressText");
