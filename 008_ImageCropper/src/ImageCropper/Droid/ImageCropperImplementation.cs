@@ -350,7 +350,7 @@ namespace ImageCropper.Droid
 			// thread.
 			CustomCropImageActivity.ImageCropped += Handler;
 
-			return CompletionSource.Task;
+			return cts.Task;
 		}
 
 
