@@ -91,7 +91,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
         private static Task Dial(string number) => string.IsNullOrWhiteSpace(number) ? Task.CompletedTask : Launcher.OpenAsync($"tel:{number}");
 
         private static Task OpenMap(Location location) =>
-            location == null ? Task.CompletedTask : Launcher.OpenAsync($"geo:{location.Latitude},{location.Longitude}");
+            location == null ? Task.CompletedTask : Launcher.OpenAsync(System.FormattableString.Invariant($"geo:{location.Latitude},{location.Longitude}"));
 
         private Task OpenImages(IEnumerable<TripInspectionsStartTrip> inspections) =>
             NavigationService.NavigateAsync("Dalberex_CarouselImagePreview", new NavigationParameters
