@@ -78,11 +78,8 @@ namespace Dalberex.Common.Settings
         public const string DefaultDropOffMinute = "Booking:DefaultEndMinute";
 
         public const string StartOfActiveHours = "StartOfActiveHours";
-        /// <summary>
-        /// Shares its key string with StartOfActiveHours, so reading either constant returns the
-        /// same setting.
-        /// </summary>
-        public const string EndOfActiveHours = StartOfActiveHours;
+
+        public const string EndOfActiveHours = "EndOfActiveHours";
 
         public const string MinimumTripDurationInDays = "MinimumTripDurationInDays";
 
