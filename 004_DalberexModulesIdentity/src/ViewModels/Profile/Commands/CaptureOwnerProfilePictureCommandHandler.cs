@@ -132,6 +132,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile.Commands
 
             imagePreview.DeleteAction = async () =>
             {
+                try
+                {
                 imagePreview.Image = null;
 
                 imagePreview.Stream = null;
@@ -178,6 +180,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile.Commands
                 userSettings.ImageUrl = null;
 
                 await Context.UserSettingsManager.UpdateProfile(userSettings);
+                }
+                catch (Exception e)
+                {
+                    ExceptionsHandler.Handle(e, Context.NavigationService, Context.PageDialogService);
+                }
             };
 
             if (imagePreview.Image == null)
