@@ -295,6 +295,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // settings ImageUrl, keeping all four consistent.
             imagePreview.DeleteAction = async () =>
             {
+                try
+                {
                 imagePreview.Stream = null;
                 imagePreview.Image = null;
                 imagePreview.Url = null;
@@ -305,6 +307,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 // write back that same object, not a fresh read.
                 userSettings.ImageUrl = null;
                 await _userSettingsManager.UpdateProfile(userSettings);
+                }
+                catch (Exception ex)
+                {
+                    Exceptions.OnNext(ex);
+                }
             };
 
             if (imagePreview.Image is null)
