@@ -1,13 +1,17 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Core.FE.XAM.Utilities;
 using Dalberex.Common.Enums;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Identity.Helpers.Jwt;
 using Dalberex.Modules.Identity.Models;
 using Dalberex.Modules.Identity.Resources;
+using Dalberex.Modules.Identity.Services.Identity;
 using Dalberex.Modules.Identity.Utilities;
+using Dalberex.Modules.Identity.ViewModels.Profile;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -102,6 +106,25 @@ namespace Dalberex.Tests.Identity
             Assert.True(identity);
             Assert.False(license);
             Assert.False(card);
+        }
+
+        [Fact]
+        public async Task Own_reviews_load_the_next_page_and_a_full_refresh_offers_more_again()
+        {
+            var data = new ScriptedDataService();
+            var count = 4;
+            data.Answers["identity/reviewee_ratings_and_reviews"] = () => new { SuccessCode = 0, Data = new { RatingsAndReviews = Enumerable.Range(data.Calls.Count * 4, count).Select(i => new { Code = "R" + i }) } };
+            var viewModel = new DriverViewSelfPageViewModel(new IdentityService(data, null, null), new ExceptionHandler(), null, null, null, null);
+
+            await viewModel.RefreshReviewsCommand.Execute();
+            count = 2;
+            await viewModel.LoadMoreReviewsCommand.Execute();
+            Assert.Equal(1, ((RatingCriteria)data.Bodies.Last()).PageIndex);
+            Assert.False(viewModel.IsThereMoreRatings);
+
+            count = 4;
+            await viewModel.RefreshReviewsCommand.Execute();
+            Assert.True(viewModel.IsThereMoreRatings);
         }
     }
 }

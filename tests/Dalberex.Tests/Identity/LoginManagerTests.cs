@@ -95,6 +95,18 @@ namespace Dalberex.Tests.Identity
             Assert.Equal((LoginManager.LoginStatus.NoToken, (UserRole?)null), await manager.LoginFromAccessToken());
         }
 
+        [Fact]
+        public async Task A_profile_answer_without_data_still_completes_the_login()
+        {
+            var (manager, data, _, settings) = Create(Token(new Dictionary<string, object> { ["sub"] = "u-1001", ["role"] = "UberDriver", ["exp"] = 4102444800 }));
+            data.Answers["identity/driver_profile"] = () => new { SuccessCode = 0 };
+
+            var (status, _) = await manager.Login("+201000000001", "EG", "secret");
+
+            Assert.Equal(LoginManager.LoginStatus.Success, status);
+            Assert.False((await settings.GetSettings()).IsFirstTime);
+        }
+
         private sealed class SessionSpy : ISessionManager
         {
             public UserSession Current { get; set; }

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Threading;
+using Core.FE.XAM.Managers;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -151,6 +154,17 @@ namespace Dalberex.Tests.Jobs
             Phone.Tap("More non caps");
             See("Favorite vehicles", "Change language");
             Assert.False(((IVisualElementController)Phone.CurrentPage).EffectiveFlowDirection.IsRightToLeft());
+        }
+
+        [Fact]
+        public void J01_an_install_of_the_latest_version_is_not_asked_to_update()
+        {
+            StateManager.Instance.DeleteItem("ApplicationVersionIsChecked");
+            Start(Driver, Answer("POST identity/version/check_application_version", new { IsLatest = false, ForceUpdate = false, LatestVersionNumber = AppInfo.VersionString }));
+
+            See("Trips non caps");
+            Sent("POST", "identity/version/check_application_version");
+            Assert.False(SpinWait.SpinUntil(() => Phone.Dialogs.Count > 0, 2000));
         }
     }
 }

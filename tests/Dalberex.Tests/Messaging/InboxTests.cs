@@ -77,6 +77,25 @@ namespace Dalberex.Tests.Messaging
             Assert.Equal(InboxPageViewModel.PageSize + 1, viewModel.Notifications.Count);
         }
 
+        [Fact]
+        public async Task AFullRefreshAllowsLoadMoreAgainFromItsLastMessage()
+        {
+            List<Notification> Page(IEnumerable<string> codes) => codes.Select(code => new Notification { Code = code, Status = MessageStatusEnum.Read }).ToList();
+            var first = Enumerable.Range(0, InboxPageViewModel.PageSize).Select(i => "A" + i).ToList();
+            _messagingService.Page = Page(first);
+            var viewModel = CreateViewModel();
+            await viewModel.RefreshNotificationsCommand.Execute();
+            _messagingService.Page = Page(new[] { "B0" });
+            await viewModel.LoadMoreNotificationsCommand.Execute();
+
+            _messagingService.Page = Page(new[] { "N" }.Concat(first.Take(InboxPageViewModel.PageSize - 1)));
+            await viewModel.RefreshNotificationsCommand.Execute();
+            Assert.True(viewModel.IsThereMoreNotifications);
+
+            await viewModel.LoadMoreNotificationsCommand.Execute();
+            Assert.Equal("A18", _messagingService.Criteria.Last().LastLoadedMessageCode);
+        }
+
         private sealed class FakeMessagingService : IMessagingService
         {
             public List<Notification> Page { get; set; } = new List<Notification>();
