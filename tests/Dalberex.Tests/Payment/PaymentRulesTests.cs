@@ -85,5 +85,13 @@ namespace Dalberex.Tests.Payment
             Assert.Equal("Get 2 days free", freeDays.FirstRewardString + freeDays.SecondRewardString + freeDays.ThirdRewardString);
             Assert.Equal(0, freeDays.NumberOfDaysLeft);
         }
+
+        [Fact]
+        public void A_transaction_with_one_unpaid_card_invoice_reports_a_failed_payment()
+        {
+            var invoice = new InvoiceDetails { PaymentMethod = PaymentMethods.CreditCard, Status = TransactionStatus.Open };
+
+            Assert.True(new TransactionInvoices { InvoicesDetails = new List<InvoiceDetails> { invoice } }.IsPaymentFailed());
+        }
     }
 }
