@@ -280,7 +280,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             whenUserPaymentMethodChanged.CombineLatest(whenBookingPaymentMethodChanged, whenBookingCreditCardCodeChanged).Select(changed => changed.Item2 switch
             {
                 PaymentMethods.NotAssigned => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.NotAssigned, default, default) },
-                PaymentMethods.CreditCard => string.IsNullOrWhiteSpace(changed.Item3) ? new ObservableCollection<PaymentMethodObservable>() : changed.Item1?.Cards?.Cards.FirstOrDefault(cc => cc.Code == changed.Item3) is BaseCreditCard baseCreditCard ? new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.CreditCard, baseCreditCard, default) } : new ObservableCollection<PaymentMethodObservable>(),
+                PaymentMethods.CreditCard => string.IsNullOrWhiteSpace(changed.Item3) ? new ObservableCollection<PaymentMethodObservable>() : changed.Item1?.Cards?.Cards?.FirstOrDefault(cc => cc.Code == changed.Item3) is BaseCreditCard baseCreditCard ? new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.CreditCard, baseCreditCard, default) } : new ObservableCollection<PaymentMethodObservable>(),
                 PaymentMethods.FawryPOS => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.FawryPOS, default, default) },
                 PaymentMethods.Unknown => new ObservableCollection<PaymentMethodObservable>() { new PaymentMethodObservable(PaymentMethods.Unknown, default, default) },
                 _ => new ObservableCollection<PaymentMethodObservable>(),
