@@ -195,7 +195,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         PaymentMethods.CreditCard => new ObservableCollection<PaymentMethodObservable>
                         {
                             new PaymentMethodObservable(PaymentMethods.CreditCard,
-                                changed.Item1?.Cards?.Cards.FirstOrDefault(c => c.Code == changed.Item3))
+                                changed.Item1?.Cards?.Cards?.FirstOrDefault(c => c.Code == changed.Item3))
                         },
                         PaymentMethods.FawryPOS => new ObservableCollection<PaymentMethodObservable>
                         {
