@@ -349,7 +349,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                                 new PaymentMethodObservable(
                                     paymentMethod: PaymentMethods.CreditCard,
                                     card: changed.myPaymentMethods?.Cards
-                                        ?.Cards.FirstOrDefault(
+                                        ?.Cards?.FirstOrDefault(
                                             cc => cc.Code == changed.creditCardCode
                                         ),
                                     code: null
