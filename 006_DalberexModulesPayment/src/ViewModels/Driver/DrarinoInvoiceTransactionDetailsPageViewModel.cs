@@ -573,9 +573,9 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                     .Subscribe(paymentMethod =>
                     {
                         UserPaymentMethod = paymentMethod;
-                    });
+                    }, _exceptionHandler.Handle);
 
-                await userPaymentMethodObservable;
+                await userPaymentMethodObservable.Catch(Observable.Return<MyPaymentMethods>(null));
             }
         }
 
