@@ -503,7 +503,7 @@ namespace Dalberex.ViewModels
             
             if (parameters.GetNavigationMode() is NavigationMode.Back)
             {
-                await RefreshPaymentMethodsCommand.Execute();
+                await RefreshPaymentMethodsCommand.Execute().Catch(Observable.Return<MyPaymentMethods>(null));
             }
         }
 
