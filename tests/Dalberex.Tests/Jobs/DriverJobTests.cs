@@ -370,5 +370,32 @@ namespace Dalberex.Tests.Jobs
             Assert.DoesNotContain("!! alert", See("VerifyAccountPage", "Step 1 of 3", "Reason", "Blurry photo", "15/03/1990", "01/05/2030"));
             Assert.Empty(Phone.Errors);
         }
+
+        [Fact]
+        public void J26_a_promo_with_an_empty_amounts_list_shows_its_largest_amount_detail()
+        {
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
+                Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", DescriptionEn = "Off your next trip", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 1, AllAmounts = new int[0], AmountDetails = new[] { new { Amount = 5 }, new { Amount = 12 } } } }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PromotionsAndGiftsButton");
+            Phone.Tap("All promo codes");
+
+            See("Spring deal", "Get 12 EGP off", "Code: SPRING20");
+        }
+
+        [Fact]
+        public void J23_a_saved_cash_preference_opens_on_cash()
+        {
+            Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 4, Cards = new { Cards = new object[0] } }),
+                Answer("GET identity/driver_profile", new { CriminalRecord = new { VerificationStatus = 0 } }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PaymentMethodsButton");
+
+            See("PreferredPaymentMethodPage", "checkbox _ = on\n  label \"Cash\"", "checkbox _ = off\n  label \"Credit card\"");
+        }
     }
 }

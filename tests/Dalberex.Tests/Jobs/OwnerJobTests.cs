@@ -193,5 +193,22 @@ namespace Dalberex.Tests.Jobs
             Phone.Swipe("TiersCarousel", 3);
             See("Gold membership");
         }
+
+        [Fact]
+        public void J18_editing_a_car_whose_model_is_still_made_keeps_its_year()
+        {
+            var vehicle = new { vehicle_code = "V-9", make = new { MakeCode = "M-1", Name = "Kia" }, model = new { ModelCode = "R-1", Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" }, Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
+                Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2010", "2022" }),
+                Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015 } } } }));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            Phone.Tap("Edit");
+            Phone.Tap("CarDetailsButton");
+
+            See("AddVehicleInfoPage", "picker _ = \"2022\" (\"Year\")");
+            Assert.Contains("[2022] [Cancel]", Phone.Tap("Year"));
+        }
     }
 }
