@@ -157,11 +157,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                     // The support number is read from configuration when the command runs; the
                     // "tel:" scheme opens the phone dialer.
                     var uri = "tel:" + _configurationsManager.Configurations.Identity.ContactUsPhoneNumber;
-                    // When Launcher.OpenAsync throws, HideLoading below is skipped and the spinner
-                    // stays on screen.
-                    await Launcher.OpenAsync(new Uri(uri));
-
-                    HideLoading();
+                    try
+                    {
+                        await Launcher.OpenAsync(new Uri(uri));
+                    }
+                    catch (Exception)
+                    {
+                        // The device cannot open the phone dialer.
+                    }
+                    finally
+                    {
+                        HideLoading();
+                    }
                 });
             }
         }
