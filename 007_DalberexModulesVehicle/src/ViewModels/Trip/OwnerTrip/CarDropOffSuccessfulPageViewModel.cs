@@ -151,7 +151,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
             // A null or empty invoice list leaves InvoiceLines and the ShowMsg, ShowFawry and
             // ShowRental flags as they were.
-            if (invoiceDetails.Data.InvoicesDetails is {Count: > 0})
+            if (invoiceDetails.Data?.InvoicesDetails is {Count: > 0})
             {
                 var newinvoices = new List<InvoiceDetails>(invoiceDetails.Data.InvoicesDetails);
 
