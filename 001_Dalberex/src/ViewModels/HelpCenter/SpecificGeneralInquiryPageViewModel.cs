@@ -58,7 +58,14 @@ namespace Dalberex.ViewModels.HelpCenter
         public DelegateCommand CallUs => new DelegateCommand(async () =>
         {
             await _configurationsManager.EnsureConfigurationsLoaded(ConfigurationGroup.Identity);
-            await Launcher.OpenAsync(new Uri("tel:" + _configurationsManager.Configurations.Identity.ContactUsPhoneNumber));
+            try
+            {
+                await Launcher.OpenAsync(new Uri("tel:" + _configurationsManager.Configurations.Identity.ContactUsPhoneNumber));
+            }
+            catch (Exception)
+            {
+                // The device cannot open the phone dialer.
+            }
         });
 
         public override async Task OnNavigation(INavigationParameters parameters, NavigationMode mode)
