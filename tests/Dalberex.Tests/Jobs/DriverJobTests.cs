@@ -397,5 +397,19 @@ namespace Dalberex.Tests.Jobs
 
             See("PreferredPaymentMethodPage", "checkbox _ = on\n  label \"Cash\"", "checkbox _ = off\n  label \"Credit card\"");
         }
+
+        [Fact]
+        public void J16_the_trip_details_show_the_booking_times_beside_its_dates()
+        {
+            Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7" }),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T18:30:00" }),
+                Answer("GET payment/transactions/booking_invoices", new { }));
+            See("Trips non caps");
+
+            Push("BR-CNF-D", new { trip_code = "T-7" });
+            Phone.Answer(Phone.Dialogs[0].Choices[0]);
+
+            See("TripDetailsPage", "date _ = 2026-12-22", "time _ = 10:00:00", "time _ = 18:30:00");
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Xunit;
 
 namespace Dalberex.Tests.Jobs
@@ -209,6 +210,50 @@ namespace Dalberex.Tests.Jobs
 
             See("AddVehicleInfoPage", "picker _ = \"2022\" (\"Year\")");
             Assert.Contains("[2022] [Cancel]", Phone.Tap("Year"));
+        }
+
+        [Fact]
+        public void J22_a_trip_opened_from_its_push_is_cancelled_by_its_code()
+        {
+            Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } }),
+                Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9" }), Answer("GET identity/driver_profile", new { RegistrationDate = "2025-01-01" }),
+                Answer("GET vehicle/vehicle_details", new { Images = new { profile_image = new { } } }), ("POST vehicle/trip/cancel_trip", Ok));
+            See("Earnings caps");
+            Push("BR-CNF-O", new { trip_code = "T-9" });
+            Phone.Answer("View trip");
+            See("OwnerTripDetailsPage", "Kia Rio");
+
+            Phone.Tap("Cancel trip");
+
+            Assert.Contains("\"tripCode\":\"T-9\"", Sent("POST", "vehicle/trip/cancel_trip").Body);
+        }
+
+        [Fact]
+        public void J22_more_cancelled_requests_load_after_all_those_fetched_even_when_some_show_as_completed_trips()
+        {
+            var trips = new object[5];
+            var requests = new object[10];
+            for (var i = 0; i < 10; i++)
+            {
+                if (i < 5)
+                {
+                    trips[i] = new { trip_code = "T-" + i, driver_name = "Trip driver " + i, vehicle_summary = new { code = "V-9" } };
+                }
+
+                requests[i] = new { booking_code = "B-" + i, booking_status = 5, driver_name = "Request driver " + i, trip_summary = new { trip_code = "T-" + i }, vehicle_summary = new { code = "V-9" } };
+            }
+
+            Start(Owner, Answer("POST vehicle/trip/owner_trips", trips), Answer("POST vehicle/booking/owner_bookings", requests));
+            See("Earnings caps");
+            Phone.Tap("More caps");
+            Phone.Tap("Trips non caps");
+            See("OwnerTripHistoryPage", "Trip driver 4");
+            Phone.Tap("Cancelled");
+            Assert.DoesNotContain("Request driver 4", See("Request driver 5"));
+
+            Phone.Tap("Load more");
+
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/booking/owner_bookings").Body.Contains("\"PageNumber\":10"), 10000));
         }
     }
 }
