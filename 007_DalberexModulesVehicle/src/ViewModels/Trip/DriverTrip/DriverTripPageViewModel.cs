@@ -82,10 +82,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             GoToRegistrationCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteGoToRegistrationCommand, NoCommandsIsExecuting, Exceptions);
 
             RefreshRequestsCommand
-                .Subscribe(list => _requestsCache.EditDiff(list ?? Enumerable.Empty<NormalBookingDriver>(), (first, second) => first.BookingCode == second.BookingCode))
+                .Subscribe(list => _requestsCache.EditDiff(list ?? Enumerable.Empty<NormalBookingDriver>(), (first, second) => ReferenceEquals(first, second)))
                 .DisposeWith(Disposal);
             RefreshTripsCommand
-                .Subscribe(list => _tripsCache.EditDiff(list ?? Enumerable.Empty<TripsDriver>(), (first, second) => first.TripCode == second.TripCode))
+                .Subscribe(list => _tripsCache.EditDiff(list ?? Enumerable.Empty<TripsDriver>(), (first, second) => ReferenceEquals(first, second)))
                 .DisposeWith(Disposal);
 
             SetIsBusyFromIsNoCommandsExecutingObservable(NoCommandsIsExecuting);
