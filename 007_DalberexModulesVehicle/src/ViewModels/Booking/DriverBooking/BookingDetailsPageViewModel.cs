@@ -777,11 +777,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                     await _creditCardService.ChargeCreditCard(invoice, creditCardCode);
                 }
 
-                // This alert is reached only after every charge call has returned without
-                // throwing.
-                await _pageDialogService.DisplayAlertAsync(default, AppResource.paymentSuccessful, Core.FE.XAM.Resources.AppResource.ok);
-
                 await RefreshPaymentDetails();
+
+                // The alert appears only when the reloaded invoices have no unpaid lines left.
+                if (UnpaidInvoiceLines is null)
+                {
+                    await _pageDialogService.DisplayAlertAsync(default, AppResource.paymentSuccessful, Core.FE.XAM.Resources.AppResource.ok);
+                }
             }
         }
 
