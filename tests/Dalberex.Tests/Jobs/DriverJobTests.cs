@@ -411,5 +411,61 @@ namespace Dalberex.Tests.Jobs
 
             See("TripDetailsPage", "date _ = 2026-12-22", "time _ = 10:00:00", "time _ = 18:30:00");
         }
+
+        [Fact]
+        public void J10_an_ongoing_trip_with_no_invoices_leaves_the_first_tab_working()
+        {
+            var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
+            Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }));
+            See("Trips non caps");
+
+            Sent("GET", "vehicle/trip/trip_invoices");
+
+            See("Kia Rio");
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J12_a_car_without_images_opens_its_details()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", owner_id = "u-2002" }));
+            See("Trips non caps");
+
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+
+            See("BrowseVehicleDetailsPage");
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J13_a_cart_whose_car_fails_to_load_shows_an_alert()
+        {
+            var item = new { Id = Guid.NewGuid(), Vehicle = new { vehicle_code = "V-7", images = new { } }, Invoice = new { } };
+            Start(Driver, Answer("GET vehicle/booking-cart/current-transaction/items", new { code = "C-1", transaction = new { items = new[] { item } } }), ("GET vehicle/vehicle_details", new { SuccessCode = 500, Message = "Car unavailable" }));
+            See("Trips non caps");
+
+            Phone.Tap("Cart label");
+
+            See("CartPage", "Car unavailable");
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J15_a_retried_payment_that_leaves_the_invoice_unpaid_is_not_called_successful()
+        {
+            Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
+                Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 1, payment_method = 1, credit_card_code = "C-1", book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }),
+                Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 1, Cards = new { PreferredCardCode = "C-1", Cards = new[] { new { Code = "C-1", LastFourDigits = "1111" } } } }),
+                Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", total = 500, invoice_number = "INV-1", status = 2 } } }), ("POST payment/credit_cards/charge_credit_card", Ok));
+            See("Trips non caps");
+            Phone.Tap("Trips non caps");
+            Phone.Tap("Omar Owner");
+            See("BookingDetailsPage", "Rental");
+
+            Phone.Tap("Retry payment");
+
+            Assert.Contains("INV-1", Sent("POST", "payment/credit_cards/charge_credit_card").Body);
+            Assert.DoesNotContain("Payment successful", See("BookingDetailsPage", "Rental"));
+        }
     }
 }
