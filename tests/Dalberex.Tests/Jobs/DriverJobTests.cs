@@ -467,5 +467,22 @@ namespace Dalberex.Tests.Jobs
             Assert.Contains("INV-1", Sent("POST", "payment/credit_cards/charge_credit_card").Body);
             Assert.DoesNotContain("Payment successful", See("BookingDetailsPage", "Rental"));
         }
+
+        [Fact]
+        public void J10_a_place_picked_after_a_reset_is_searched()
+        {
+            Start(Driver, ("GET /maps/api/place/autocomplete/json", new { status = "OK", predictions = new[] { new { place_id = "P-1", description = "Cairo Tower, Zamalek", structured_formatting = new { main_text = "Cairo Tower" } } } }),
+                ("GET /maps/api/place/details/json", new { status = "OK", result = new { formatted_address = "Cairo Tower", geometry = new { location = new { lat = 30.0459, lng = 31.2243 } }, address_components = new[] { new { long_name = "Cairo", types = new[] { "locality" } } } } }),
+                Answer("GET vehicle/high_seasons", new object[0]));
+            See("Kia Rio");
+            Phone.Tap("Booking time label");
+
+            Phone.Tap("Reset");
+            Phone.Type("Enter place", "Cairo Tower");
+            See("Cairo Tower, Zamalek");
+            Phone.Tap("Cairo Tower, Zamalek");
+
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("30.0459"), 10000));
+        }
     }
 }
