@@ -255,5 +255,59 @@ namespace Dalberex.Tests.Jobs
 
             Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/booking/owner_bookings").Body.Contains("\"PageNumber\":10"), 10000));
         }
+
+        [Fact]
+        public void J18_a_model_still_in_production_offers_every_year_from_its_first_eligible_one()
+        {
+            Start(Owner, Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2014", "2022" }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" } }),
+                Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015 } } } }));
+            See("Earnings caps");
+            Phone.Link("https://dalberex.example/link?type=list-car");
+            See("AddVehicleInfoPage");
+            Phone.Tap("Make");
+            Phone.Answer("Kia");
+            Phone.Tap("Model");
+            Phone.Answer("Rio");
+
+            Phone.Tap("Year");
+
+            Assert.Contains("2022", Phone.Dialogs[0].Choices);
+            Assert.DoesNotContain("2014", Phone.Dialogs[0].Choices);
+        }
+
+        [Fact]
+        public void J21_a_pickup_only_delivery_is_named_alone_and_a_forced_cancel_the_server_refuses_is_not_reported_done()
+        {
+            var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, pick_up = new { AddressDetails = "Zamalek" } };
+            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }),
+                Answer("POST vehicle/booking/cancel_booking", new { Cancelled = false, WarningMessage = "A late cancellation is charged" }));
+            See("Earnings caps");
+            Phone.Tap("Trip caps");
+            Phone.Tap("Nour Driver");
+            See("OwnerBookingDetailsPage", "label \"Owner delivery during pickup\"");
+
+            Phone.Tap("CancelRequestButton");
+            Phone.Answer("Cancel booking alert");
+            See("A late cancellation is charged");
+            Phone.Answer("Cancel booking alert");
+
+            Assert.Contains("\"ForceCancellation\":true", Sent("POST", "vehicle/booking/cancel_booking").Body);
+            Assert.Empty(Phone.Dialogs);
+            See("OwnerBookingDetailsPage", "Nour Driver");
+        }
+
+        [Fact]
+        public void J21_a_pushed_extension_request_is_read_from_the_extension_details()
+        {
+            var extension = new { extended_booking_code = "EXB-9", driver_name = "Nour Driver", booking_status = 0, vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
+            Start(Owner, Answer("GET vehicle/booking/owner_extended_booking_details", extension), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }));
+            See("Earnings caps");
+
+            Push("BK-SNT", new { booking_code = "EXB-9" });
+            Phone.Answer("Check");
+
+            See("OwnerBookingDetailsPage", "Nour Driver", "Kia Rio");
+            Assert.Contains("EXB-9", Sent("GET", "vehicle/booking/owner_extended_booking_details").Path);
+        }
     }
 }
