@@ -309,5 +309,28 @@ namespace Dalberex.Tests.Jobs
             See("OwnerBookingDetailsPage", "Nour Driver", "Kia Rio");
             Assert.Contains("EXB-9", Sent("GET", "vehicle/booking/owner_extended_booking_details").Path);
         }
+
+        [Fact]
+        public void J18_a_single_chosen_service_centre_is_saved_for_the_car()
+        {
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
+                ("PUT vehicle/add_vehicle_insurance", Ok), Answer("GET vehicle/insurance_packages", new[] { new { Name = "Dalberex cover", PercentageOfRentalRevenue = 65, DailyRate = 90 } }),
+                Answer("GET vehicle/trip/accident/service_centers", new[] { new { ServiceCenterCode = "SC-1", Name = "Kia Abbas", Type = 1 }, new { ServiceCenterCode = "SC-2", Name = "Kia Nasr", Type = 1 } }),
+                Answer("GET vehicle/trip/accident/get_vehicle_service_centers", new object[0]), ("POST vehicle/trip/accident/update_vehicle_service_centers", Ok));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            Phone.Tap("Edit");
+            Phone.Tap("Vehicle insurance");
+            See("Dalberex cover");
+            Phone.Tap("Continue");
+            Phone.Tap("ChooseServiceCenterLocationsButton");
+            See("RepairLocationsPage", "Kia Abbas", "Kia Nasr");
+
+            Phone.Tap("radio_button_off.png");
+            Phone.Tap("Update");
+
+            Assert.Contains("\"serviceCentersCodes\":[\"SC-1\"]", Sent("POST", "vehicle/trip/accident/update_vehicle_service_centers").Body);
+        }
     }
 }
