@@ -484,5 +484,27 @@ namespace Dalberex.Tests.Jobs
 
             Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("30.0459"), 10000));
         }
+
+        [Fact]
+        public void J13_a_pick_up_in_the_early_hours_of_the_owner_blocked_night_cannot_be_submitted()
+        {
+            void PickTime(string button, int hour)
+            {
+                Phone.Tap(button);
+                Phone.OnMain(() => ((Dalberex.Modules.Vehicle.ViewModels.Calendar.Popups.TripTimePickerPopupViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack[0].BindingContext).Time = TimeSpan.FromHours(hour));
+                Phone.Tap("Confirm time");
+            }
+
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { }, trip_preferences = new { BlockedStartTime = "10:00 PM", BlockedEndTime = "06:00 AM" } }), Answer("GET vehicle/high_seasons", new object[0]));
+            See("Trips non caps");
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+            Phone.Tap("BookCarButton");
+            See("BookingAvailabilityPage", "No pick-up or drop-off from 10:00 PM to 06:00 AM");
+
+            PickTime("StartTimeButton", 3);
+            PickTime("EndTimeButton", 12);
+
+            See("button \"03:00 AM\"", "button \"12:00 PM\"", "button \"Continue\" (disabled)");
+        }
     }
 }
