@@ -506,5 +506,18 @@ namespace Dalberex.Tests.Jobs
 
             See("button \"03:00 AM\"", "button \"12:00 PM\"", "button \"Continue\" (disabled)");
         }
+
+        [Fact]
+        public void J13_a_car_whose_licence_has_run_out_still_opens_its_availability()
+        {
+            Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { }, license = new { ExpiryDate = "2020-01-01" } }), Answer("GET vehicle/high_seasons", new object[0]));
+            See("Trips non caps");
+            Phone.Link("https://dalberex.example/link?type=view-car&VehicleCode=V-7");
+
+            Phone.Tap("BookCarButton");
+
+            See("BookingAvailabilityPage", "Scheduled for  1 day");
+            Assert.Empty(Phone.Errors);
+        }
     }
 }
