@@ -519,5 +519,33 @@ namespace Dalberex.Tests.Jobs
             See("BookingAvailabilityPage", "Scheduled for  1 day");
             Assert.Empty(Phone.Errors);
         }
+
+        [Fact]
+        public void J10_a_make_taken_out_of_the_filters_takes_only_its_own_models_with_it()
+        {
+            Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new object[0], TotalCount = 0 }), Answer("GET vehicle/high_seasons", new object[0]),
+                Answer("GET vehicle/makes", new[] { new { Id = 1, MakeCode = "M-1", Name = "Kia" }, new { Id = 2, MakeCode = "M-2", Name = "Hyundai" }, new { Id = 3, MakeCode = "M-3", Name = "Fiat" } }),
+                Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]),
+                Answer("POST vehicle/all_models", new[] { new { ModelCode = "R-1", MakeCode = "M-1", ModelName = "Rio" }, new { ModelCode = "P-1", MakeCode = "M-1", ModelName = "Picanto" }, new { ModelCode = "E-1", MakeCode = "M-2", ModelName = "Elantra" } }));
+            See("BrowseVehicleListPage");
+            Phone.Tap("Filters button text");
+            Phone.Tap("Car details");
+            Phone.Tap("All makes");
+            Phone.Tap("Kia");
+            Phone.Tap("Hyundai");
+            Phone.Tap("Apply upper header");
+            Phone.Tap("All models");
+            Phone.Tap("Rio");
+            Phone.Tap("Elantra");
+            Phone.Tap("Apply upper header");
+
+            Phone.Tap("Kia, Hyundai");
+            Phone.Tap("Kia");
+            Phone.Tap("Apply upper header");
+
+            See("button \"Hyundai\"", "button \"Elantra\"");
+            Phone.Tap("Apply upper header");
+            Assert.True(SpinWait.SpinUntil(() => Sent("POST", "vehicle/filter").Body.Contains("\"model_codes\":[\"E-1\"]"), 10000));
+        }
     }
 }
