@@ -1,4 +1,4 @@
-// Stand-in for ImageCropper.Forms.Abstractions (the shared half of 008_ImageCropper): the cropper's contract.
+// Stand-in for ImageCropper.Forms.Abstractions (the shared half of ImageCropper): the cropper's contract.
 using System;
 using System.Drawing;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the cropper screen of 008_ImageCropper: the user keeps the picture as chosen; the request is recorded for the host.
+// Stand-in for the cropper screen of ImageCropper: the user keeps the picture as chosen; the request is recorded for the host.
 using System;
 using System.IO;
 using System.Threading;
