@@ -11,7 +11,7 @@ namespace Dalberex.Tests.Jobs
         private static readonly object _booking = new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 1, owner_name = "Omar Owner", book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" };
 
         [Fact]
-        public void J10_the_driver_browses_vehicles_from_the_first_tab()
+        public void the_driver_browses_vehicles_from_the_first_tab()
         {
             Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { new { code = "V-7", make_and_model = "Kia Rio", address = new { gps = new { latitude = 30.05, longitude = 31.24 } } } }, TotalCount = 1 }), Answer("GET vehicle/high_seasons", new object[0]),
                 Answer("GET vehicle/makes", new object[0]), Answer("GET identity/cities_with_areas_details", new object[0]), Answer("GET vehicle/vehicle_types/iconed", new object[0]));
@@ -39,7 +39,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J10_the_list_loads_its_next_page_at_the_end_and_the_map_searches_the_area_it_shows()
+        public void the_list_loads_its_next_page_at_the_end_and_the_map_searches_the_area_it_shows()
         {
             object Car(string code, double latitude) => new { code, make_and_model = code, address = new { gps = new { latitude, longitude = 31.24 } } };
             Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new[] { Car("V-7", 30.05), Car("V-8", 30.06) }, TotalCount = 4, HasMoreToLoad = true }));
@@ -56,7 +56,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J11_favourite_vehicles_come_from_the_server()
+        public void favourite_vehicles_come_from_the_server()
         {
             Start(Driver, Answer("GET vehicle/get_favourite_cars", new { Vehicles = new object[0], TotalCount = 0 }));
             See("Trips non caps");
@@ -69,7 +69,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J12_a_shared_car_link_opens_its_details()
+        public void a_shared_car_link_opens_its_details()
         {
             var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { profile_image = new { url = "https://img.example/front.jpg" }, exterior_images = new[] { new { url = "https://img.example/side.jpg" } } }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };
             Start(Driver, Answer("GET vehicle/vehicle_details", car), Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner", RatingAverage = 4.5, AverageResponseHours = "0.5" }),
@@ -98,7 +98,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_booking_a_car_starts_with_its_availability()
+        public void booking_a_car_starts_with_its_availability()
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]),
                 Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }), Answer("POST payment/booking_events/activate_user_promo_code", true));
@@ -119,7 +119,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_a_delivery_address_is_found_by_search_and_priced()
+        public void a_delivery_address_is_found_by_search_and_priced()
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }), Answer("GET vehicle/high_seasons", new object[0]), Answer("GET payment/transactions/booking_expected_invoice", new { Total = 500 }),
                 ("GET /maps/api/place/autocomplete/json", new { status = "OK", predictions = new[] { new { place_id = "P-1", description = "Cairo Tower, Zamalek", structured_formatting = new { main_text = "Cairo Tower" } } } }),
@@ -145,7 +145,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_a_cart_card_opens_its_car_details()
+        public void a_cart_card_opens_its_car_details()
         {
             var item = new { Id = Guid.NewGuid(), Vehicle = new { vehicle_code = "V-7", images = new { } }, Invoice = new { } };
             Start(Driver, Answer("GET vehicle/booking-cart/current-transaction/items", new { code = "C-1", transaction = new { items = new[] { item } } }), Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { } }));
@@ -160,7 +160,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J14_an_ongoing_trip_is_extended_for_its_booking()
+        public void an_ongoing_trip_is_extended_for_its_booking()
         {
             var trip = new { trip_code = "T-7", booking_code = "B-7", trip_from = DateTime.Now.AddDays(-1).ToString("s"), trip_to = DateTime.Now.AddDays(1).ToString("s"), trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
@@ -185,7 +185,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J15_the_trips_tab_lists_the_driver_bookings()
+        public void the_trips_tab_lists_the_driver_bookings()
         {
             Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
                 Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 4, cancelled_by = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }));
@@ -200,7 +200,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J16_a_confirmed_trip_push_opens_the_trip_details()
+        public void a_confirmed_trip_push_opens_the_trip_details()
         {
             object Inspection(string description) => new { VehicleView = 1, Image = new { ImageCode = description, IsValid = true }, Description = description };
             Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7", odometer_at_complete = 12400, extra_kilo_meters = 40, accident_inspections = new[] { Inspection("Dent"), Inspection("Scuff") } }),
@@ -226,7 +226,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J29_a_completed_trip_left_unrated_is_rated_on_the_first_tab_car_then_owner()
+        public void a_completed_trip_left_unrated_is_rated_on_the_first_tab_car_then_owner()
         {
             var trip = new { trip_code = "T-5", vehicle_rated = false, owner_rated = false, owner_id = "O-1", owner_name = "Omar Owner", vehicle_summary = new { code = "V-7", make_and_model = "Kia Rio" } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
@@ -246,7 +246,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J17_the_driver_reports_an_accident_from_the_trip()
+        public void the_driver_reports_an_accident_from_the_trip()
         {
             var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", booking_code = "B-7", odometer_at_start = 12000, vehicle_summary = new { code = "V-7" } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }), Answer("GET vehicle/trip/driver_trip_details", trip), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }),
@@ -284,7 +284,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J23_payment_methods_are_read_from_the_server()
+        public void payment_methods_are_read_from_the_server()
         {
             Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 1, Cards = new { PreferredCardCode = "C-1", Cards = new[] { new { Code = "C-1", LastFourDigits = "1111" }, new { Code = "C-2", LastFourDigits = "2222" } } } }),
                 Answer("GET identity/driver_profile", new { CriminalRecord = new { VerificationStatus = 0 } }), Answer("GET identity/update_user_payment_method", true),
@@ -313,7 +313,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J24_the_payments_tab_shows_the_driver_transactions()
+        public void the_payments_tab_shows_the_driver_transactions()
         {
             Start(Driver, Answer("GET payment/transactions/account_transactions", new { Transactions = new[] { new { title = "Trip invoice", amount = 300, transaction_number = "INV-1", host_number = "B-7", transaction_type = 0, transaction_status = 2, transaction_pending_action = 2 } } }),
                 Answer("GET payment/transactions/invoice_details", new { invoice_number = "INV-1", host_number = "B-7" }),
@@ -332,7 +332,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J26_promotions_show_the_driver_invitation_code()
+        public void promotions_show_the_driver_invitation_code()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
                 Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", DescriptionEn = "20% off your next trip", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 3, AllAmounts = new[] { 20 } } }));
@@ -349,7 +349,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J27_the_browse_page_offers_get_approved_while_documents_are_missing()
+        public void the_browse_page_offers_get_approved_while_documents_are_missing()
         {
             Start(Driver);
             See("Get approved title", "0%");
@@ -360,7 +360,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J27_get_verified_lists_the_documents_to_send()
+        public void get_verified_lists_the_documents_to_send()
         {
             Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, DateOfBirth = "15/03/1990", NationalId = new { VerificationStatus = 3, RejectionReason = "Blurry photo", DocumentType = 0, ExpiryDate = "2030-05-01T00:00:00" } }));
             See("Trips non caps");
@@ -372,7 +372,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J26_a_promo_with_an_empty_amounts_list_shows_its_largest_amount_detail()
+        public void a_promo_with_an_empty_amounts_list_shows_its_largest_amount_detail()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
                 Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", DescriptionEn = "Off your next trip", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 1, AllAmounts = new int[0], AmountDetails = new[] { new { Amount = 5 }, new { Amount = 12 } } } }));
@@ -386,7 +386,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J23_a_saved_cash_preference_opens_on_cash()
+        public void a_saved_cash_preference_opens_on_cash()
         {
             Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 4, Cards = new { Cards = new object[0] } }),
                 Answer("GET identity/driver_profile", new { CriminalRecord = new { VerificationStatus = 0 } }));
@@ -399,7 +399,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J16_the_trip_details_show_the_booking_times_beside_its_dates()
+        public void the_trip_details_show_the_booking_times_beside_its_dates()
         {
             Start(Driver, Answer("GET vehicle/trip/driver_trip_details", new { trip_code = "T-7", owner_name = "Omar Owner", booking_code = "B-7" }),
                 Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 1, book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T18:30:00" }),
@@ -413,7 +413,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J10_an_ongoing_trip_with_no_invoices_leaves_the_first_tab_working()
+        public void an_ongoing_trip_with_no_invoices_leaves_the_first_tab_working()
         {
             var trip = new { trip_code = "T-7", trip_status = 3, vehicle_rated = true, owner_rated = true, owner_name = "Omar Owner", vehicle_summary = new { code = "V-7" } };
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { trip }));
@@ -426,7 +426,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J12_a_car_without_images_opens_its_details()
+        public void a_car_without_images_opens_its_details()
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", owner_id = "u-2002" }));
             See("Trips non caps");
@@ -438,7 +438,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_a_cart_whose_car_fails_to_load_shows_an_alert()
+        public void a_cart_whose_car_fails_to_load_shows_an_alert()
         {
             var item = new { Id = Guid.NewGuid(), Vehicle = new { vehicle_code = "V-7", images = new { } }, Invoice = new { } };
             Start(Driver, Answer("GET vehicle/booking-cart/current-transaction/items", new { code = "C-1", transaction = new { items = new[] { item } } }), ("GET vehicle/vehicle_details", new { SuccessCode = 500, Message = "Car unavailable" }));
@@ -451,7 +451,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J15_a_retried_payment_that_leaves_the_invoice_unpaid_is_not_called_successful()
+        public void a_retried_payment_that_leaves_the_invoice_unpaid_is_not_called_successful()
         {
             Start(Driver, Answer("POST vehicle/booking/driver_bookings", new[] { _booking }), Answer("POST vehicle/trip/driver_trips", new object[0]),
                 Answer("GET vehicle/booking/driver_booking_details", new { booking_code = "B-7", vehicle_summary = new { code = "V-7" }, booking_status = 1, payment_method = 1, credit_card_code = "C-1", book_from = "2026-12-20T10:00:00", book_to = "2026-12-22T10:00:00" }),
@@ -469,7 +469,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J10_a_place_picked_after_a_reset_is_searched()
+        public void a_place_picked_after_a_reset_is_searched()
         {
             Start(Driver, ("GET /maps/api/place/autocomplete/json", new { status = "OK", predictions = new[] { new { place_id = "P-1", description = "Cairo Tower, Zamalek", structured_formatting = new { main_text = "Cairo Tower" } } } }),
                 ("GET /maps/api/place/details/json", new { status = "OK", result = new { formatted_address = "Cairo Tower", geometry = new { location = new { lat = 30.0459, lng = 31.2243 } }, address_components = new[] { new { long_name = "Cairo", types = new[] { "locality" } } } } }),
@@ -486,7 +486,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_a_pick_up_in_the_early_hours_of_the_owner_blocked_night_cannot_be_submitted()
+        public void a_pick_up_in_the_early_hours_of_the_owner_blocked_night_cannot_be_submitted()
         {
             void PickTime(string button, int hour)
             {
@@ -508,7 +508,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J13_a_car_whose_licence_has_run_out_still_opens_its_availability()
+        public void a_car_whose_licence_has_run_out_still_opens_its_availability()
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", images = new { }, license = new { ExpiryDate = "2020-01-01" } }), Answer("GET vehicle/high_seasons", new object[0]));
             See("Trips non caps");
@@ -521,7 +521,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J10_a_make_taken_out_of_the_filters_takes_only_its_own_models_with_it()
+        public void a_make_taken_out_of_the_filters_takes_only_its_own_models_with_it()
         {
             Start(Driver, Answer("POST vehicle/filter", new { Vehicles = new object[0], TotalCount = 0 }), Answer("GET vehicle/high_seasons", new object[0]),
                 Answer("GET vehicle/makes", new[] { new { Id = 1, MakeCode = "M-1", Name = "Kia" }, new { Id = 2, MakeCode = "M-2", Name = "Hyundai" }, new { Id = 3, MakeCode = "M-3", Name = "Fiat" } }),

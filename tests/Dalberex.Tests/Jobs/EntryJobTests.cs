@@ -11,7 +11,7 @@ namespace Dalberex.Tests.Jobs
     public sealed class EntryJobTests : JobTest
     {
         [Fact]
-        public void J01_a_live_session_opens_the_role_home_and_refreshes_the_profile()
+        public void a_live_session_opens_the_role_home_and_refreshes_the_profile()
         {
             Start(Driver);
 
@@ -21,7 +21,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J02_a_first_launch_shows_onboarding_and_leads_to_login()
+        public void a_first_launch_shows_onboarding_and_leads_to_login()
         {
             Start();
 
@@ -36,7 +36,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J03_a_guest_browses_without_an_account()
+        public void a_guest_browses_without_an_account()
         {
             Start(Guest);
 
@@ -47,7 +47,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J04_signing_up_registers_the_user_and_logs_in()
+        public void signing_up_registers_the_user_and_logs_in()
         {
             Start(Guest);
             Phone.Tap("GoToRegistrationButton");
@@ -74,7 +74,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J05_logging_in_with_a_password_opens_the_driver_home()
+        public void logging_in_with_a_password_opens_the_driver_home()
         {
             Start(Guest);
             Phone.Tap("GoToLoginButton");
@@ -92,7 +92,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J06_forgot_password_asks_the_server_for_a_temporary_password()
+        public void forgot_password_asks_the_server_for_a_temporary_password()
         {
             Start(Guest, ("POST identity/forgot_password", Ok));
             Phone.Tap("GoToLoginButton");
@@ -106,7 +106,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J07_logging_out_returns_to_the_landing_page()
+        public void logging_out_returns_to_the_landing_page()
         {
             Start(Driver);
             See("Trips non caps");
@@ -120,7 +120,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J08_a_driver_switching_to_owner_asks_the_server_and_logs_in_again()
+        public void a_driver_switching_to_owner_asks_the_server_and_logs_in_again()
         {
             Start(Driver, ("GET identity/switch_role", Ok));
             See("Trips non caps");
@@ -134,7 +134,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J09_choosing_arabic_shows_the_onboarding_and_more_pages_in_arabic_and_english_brings_them_back()
+        public void choosing_arabic_shows_the_onboarding_and_more_pages_in_arabic_and_english_brings_them_back()
         {
             Start();
             See("OnBoardingPage", "Intro title 1");
@@ -157,7 +157,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J01_an_install_of_the_latest_version_is_not_asked_to_update()
+        public void an_install_of_the_latest_version_is_not_asked_to_update()
         {
             StateManager.Instance.DeleteItem("ApplicationVersionIsChecked");
             Start(Driver, Answer("POST identity/version/check_application_version", new { IsLatest = false, ForceUpdate = false, LatestVersionNumber = AppInfo.VersionString }));

@@ -10,7 +10,7 @@ namespace Dalberex.Tests.Jobs
         private static readonly object _vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
 
         [Fact]
-        public void J18_listing_a_car_goes_from_its_make_through_the_expected_revenue_to_the_photos()
+        public void listing_a_car_goes_from_its_make_through_the_expected_revenue_to_the_photos()
         {
             Start(Owner, Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2022" }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" } }),
                 Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015, ManufactureToYear = 2025 } } } }),
@@ -37,7 +37,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J19_the_cars_tab_lists_the_owner_vehicles_with_their_price_and_opens_their_features()
+        public void the_cars_tab_lists_the_owner_vehicles_with_their_price_and_opens_their_features()
         {
             var vehicle = new { vehicle_code = "V-9", make = new { Name = "Kia" }, model = new { Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { DailyRate = 450 }, features = new[] { new { FeatureCode = "F-1" } } };
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { FeatureGroups = new[] { new { Features = new[] { new { FeatureCode = "F-1", Name = "Bluetooth" } } } } }));
@@ -50,7 +50,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J18_a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
+        public void a_rejected_own_policy_is_sent_again_from_the_insurance_step_once_it_has_a_provider()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
                 Answer("GET vehicle/get_insurance_document", new { ProviderName = "Misr Insurance", ExpiryDate = "2026-01-01", VerificationStatus = 3, Image = new { ImageCode = "I-1" } }), ("PUT vehicle/add_vehicle_insurance", Ok),
@@ -89,7 +89,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J20_saving_a_car_calendar_unchanged_keeps_its_unavailable_days_out_of_the_periods()
+        public void saving_a_car_calendar_unchanged_keeps_its_unavailable_days_out_of_the_periods()
         {
             string Day(int days) => System.DateTime.Today.AddDays(days).ToString("yyyy-MM-ddTHH:mm:ss");
             var schedule = new { ScheduleType = 3, CustomSchedulePeriods = new[] { new { FromDate = Day(5), ToDate = Day(7) }, new { FromDate = Day(15), ToDate = Day(16) } } };
@@ -115,7 +115,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J21_the_owner_accepts_a_booking_request()
+        public void the_owner_accepts_a_booking_request()
         {
             var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, owner_total_amount = 900, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
             Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }), ("POST vehicle/booking/accept_booking", Ok));
@@ -136,7 +136,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J21_the_booking_invoice_shows_and_explains_its_lines()
+        public void the_booking_invoice_shows_and_explains_its_lines()
         {
             Start(Owner, Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9", driver_name = "Nour Driver", vehicle_summary = new { code = "V-9" } }), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }),
                 Answer("GET payment/transactions/booking_invoices", new { InvoicesDetails = new[] { new { title = "Rental", lines = new[] { new { title = "Three days", description = "Daily rate times days", net_total = 900 } }, total = 900 } } }));
@@ -153,7 +153,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J22_the_owner_opens_a_trip_from_the_trips_tab_and_reviews_its_invoice_and_inspections()
+        public void the_owner_opens_a_trip_from_the_trips_tab_and_reviews_its_invoice_and_inspections()
         {
             Start(Owner, Answer("POST vehicle/trip/owner_trips", new[] { new { trip_code = "T-9", driver_name = "Nour Driver", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9" } } }),
                 Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", trip_from = "2026-03-10T10:00:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, inspection_trials_count = 1, inspections_at_start = new[] { new { VehicleView = 1, Description = "Scratch on the door" } } }),
@@ -175,7 +175,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J25_the_earnings_tab_shows_the_next_goal_and_the_tiers_show_the_owner_tier_card()
+        public void the_earnings_tab_shows_the_next_goal_and_the_tiers_show_the_owner_tier_card()
         {
             Start(Owner, Answer("GET vehicle/get_vehicles_depreciation", new[] { new { TotalEarning = 85000, MarketValue = 1250000, VehicleSummary = new { make_and_model = "Kia Rio" } } }),
                 Answer("GET identity/owner_profile", new { Email = "sam@example.com", CurrentTier = 0 }));
@@ -196,7 +196,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J18_editing_a_car_whose_model_is_still_made_keeps_its_year()
+        public void editing_a_car_whose_model_is_still_made_keeps_its_year()
         {
             var vehicle = new { vehicle_code = "V-9", make = new { MakeCode = "M-1", Name = "Kia" }, model = new { ModelCode = "R-1", Name = "Rio" }, manufacture_year = 2022, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" }, Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
@@ -213,7 +213,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J22_a_trip_opened_from_its_push_is_cancelled_by_its_code()
+        public void a_trip_opened_from_its_push_is_cancelled_by_its_code()
         {
             Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } }),
                 Answer("GET vehicle/booking/owner_booking_details", new { booking_code = "B-9" }), Answer("GET identity/driver_profile", new { RegistrationDate = "2025-01-01" }),
@@ -229,7 +229,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J22_more_cancelled_requests_load_after_all_those_fetched_even_when_some_show_as_completed_trips()
+        public void more_cancelled_requests_load_after_all_those_fetched_even_when_some_show_as_completed_trips()
         {
             var trips = new object[5];
             var requests = new object[10];
@@ -257,7 +257,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J18_a_model_still_in_production_offers_every_year_from_its_first_eligible_one()
+        public void a_model_still_in_production_offers_every_year_from_its_first_eligible_one()
         {
             Start(Owner, Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2014", "2022" }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" } }),
                 Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015 } } } }));
@@ -276,7 +276,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J21_a_pickup_only_delivery_is_named_alone_and_a_forced_cancel_the_server_refuses_is_not_reported_done()
+        public void a_pickup_only_delivery_is_named_alone_and_a_forced_cancel_the_server_refuses_is_not_reported_done()
         {
             var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" }, pick_up = new { AddressDetails = "Zamalek" } };
             Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }),
@@ -297,7 +297,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J21_a_pushed_extension_request_is_read_from_the_extension_details()
+        public void a_pushed_extension_request_is_read_from_the_extension_details()
         {
             var extension = new { extended_booking_code = "EXB-9", driver_name = "Nour Driver", booking_status = 0, vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
             Start(Owner, Answer("GET vehicle/booking/owner_extended_booking_details", extension), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9", Images = new { profile_image = new { } }, License = new { } }));
@@ -311,7 +311,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J18_a_single_chosen_service_centre_is_saved_for_the_car()
+        public void a_single_chosen_service_centre_is_saved_for_the_car()
         {
             Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
                 ("PUT vehicle/add_vehicle_insurance", Ok), Answer("GET vehicle/insurance_packages", new[] { new { Name = "Dalberex cover", PercentageOfRentalRevenue = 65, DailyRate = 90 } }),

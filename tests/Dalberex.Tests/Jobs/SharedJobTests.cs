@@ -8,7 +8,7 @@ namespace Dalberex.Tests.Jobs
     public sealed class SharedJobTests : JobTest
     {
         [Fact]
-        public void J28_the_profile_page_shows_the_server_profile()
+        public void the_profile_page_shows_the_server_profile()
         {
             Start(Driver);
             See("Trips non caps");
@@ -28,7 +28,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J29_a_car_and_its_owner_reviews_come_from_the_server()
+        public void a_car_and_its_owner_reviews_come_from_the_server()
         {
             Start(Driver, Answer("GET vehicle/vehicle_details", new { vehicle_code = "V-7", owner_id = "u-2002", images = new { } }), Answer("POST vehicle/vehicle_ratings_and_reviews", new { Reviews = new[] { new { Review = "Lovely ride" } } }),
                 Answer("GET identity/owner_profile", new { FirstName = "Omar", LastName = "Owner" }), Answer("GET vehicle/user_vehicles", new object[0]),
@@ -49,7 +49,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J30_the_inbox_lists_the_user_notifications()
+        public void the_inbox_lists_the_user_notifications()
         {
             Start(Driver, Answer("GET messaging/notifications", new[] { new { Code = "N-1", Type = "CAR-REACT", Title = "Welcome aboard", Body = "Your account is ready" } }));
             See("Trips non caps");
@@ -61,7 +61,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J31_a_push_shows_an_alert_and_is_marked_received()
+        public void a_push_shows_an_alert_and_is_marked_received()
         {
             Start(Driver);
             See("Trips non caps");
@@ -74,7 +74,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J32_a_search_link_applies_its_search_and_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
+        public void a_search_link_applies_its_search_and_a_promo_link_opens_the_promotions_for_a_signed_in_driver()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"));
             See("Trips non caps");
@@ -93,7 +93,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J33_the_help_centre_offers_the_user_trips_and_sends_an_inquiry()
+        public void the_help_centre_offers_the_user_trips_and_sends_an_inquiry()
         {
             Start(Driver);
             See("Trips non caps");
@@ -114,7 +114,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J33_a_complaint_about_a_completed_trip_is_sent_with_its_type_and_trip()
+        public void a_complaint_about_a_completed_trip_is_sent_with_its_type_and_trip()
         {
             Start(Driver, Answer("POST vehicle/trip/driver_trips", new[] { new { trip_code = "T-5", trip_from = "2026-11-01T10:00:00", trip_to = "2026-11-03T10:00:00", vehicle_rated = true, owner_rated = true } }), Answer("GET vehicle/trip/trip_invoices", new[] { new { } }));
             See("Trips non caps");
@@ -140,7 +140,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J34_the_terms_open_from_the_more_tab()
+        public void the_terms_open_from_the_more_tab()
         {
             Start(Driver);
             See("Trips non caps");
@@ -153,7 +153,7 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
-        public void J35_how_it_works_opens_from_the_more_tab()
+        public void how_it_works_opens_from_the_more_tab()
         {
             Start(Driver, ("GET how_dalberex_works", new[] { new { Role = "Renter", Topics = new[] { new { Title = "Find a car", Description = "Search by place and dates" }, new { Title = "Pick it up", Description = "Meet the owner" } } } }));
             See("Trips non caps");
