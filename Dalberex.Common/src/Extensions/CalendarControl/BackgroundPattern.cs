@@ -14,41 +14,41 @@ namespace Dalberex.Common.Extensions.CalendarControl
 		}
 
 		/// <summary>
-		/// Sums heights of the cells above t in its column. With columns 7 and t 15, it adds cells
-		/// 8 and 1. columns must be positive.
+		/// Sums heights of the cells above cellIndex in its column. With columns 7 and cellIndex 15,
+		/// it adds cells 8 and 1. columns must be positive.
 		/// </summary>
-		public float GetTop(int t)
+		public float GetTop(int cellIndex)
 		{
-			float num = 0f;
+			float top = 0f;
 			checked
 			{
-				int num2 = t - columns;
-				while (num2 > -1)
+				int index = cellIndex - columns;
+				while (index > -1)
 				{
-					num += Pattern[num2].HightPercent;
+					top += Pattern[index].HightPercent;
 
-					num2 -= columns;
+					index -= columns;
 				}
 
-				return num;
+				return top;
 			}
 		}
 
 		/// <summary>
-		/// Sums widths of the cells left of l in its row, stopping at the row start. With columns 7
-		/// and l 9, it adds cells 8 and 7.
+		/// Sums widths of the cells left of cellIndex in its row, stopping at the row start. With
+		/// columns 7 and cellIndex 9, it adds cells 8 and 7.
 		/// </summary>
-		public float GetLeft(int l)
+		public float GetLeft(int cellIndex)
 		{
-			float num = 0f;
+			float left = 0f;
 			checked
 			{
-				for (int num2 = l - 1; num2 > -1 && (num2 + 1) % columns != 0; num2--)
+				for (int index = cellIndex - 1; index > -1 && (index + 1) % columns != 0; index--)
 				{
-					num += Pattern[num2].WidthPercent;
+					left += Pattern[index].WidthPercent;
 				}
 
-				return num;
+				return left;
 			}
 		}
 	}
