@@ -205,9 +205,9 @@ namespace Dalberex.Views.Helpers
                 AddNavigationInstancesForModalPagesToDictionary(modalPageToAdd, navigationInstances,
                     navigationWalkingMode);
 
-                foreach (var normalP11TypeToAdd in modalPageToAdd.Navigation.NavigationStack)
+                foreach (var normalPageToAdd in modalPageToAdd.Navigation.NavigationStack)
                 {
-                    AddNavigationInstancesForNormalNavigationPagesToDictionary(normalP11TypeToAdd,
+                    AddNavigationInstancesForNormalNavigationPagesToDictionary(normalPageToAdd,
                         navigationInstances, navigationWalkingMode);
                 }
             }
