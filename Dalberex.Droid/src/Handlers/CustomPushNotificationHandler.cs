@@ -48,7 +48,7 @@ namespace Dalberex.Droid.Handlers
         {
             // If an "alert" key is present, the message is shown only when its value is exactly
             // "true" (case-sensitive). Messages without the key are always shown.
-            if (parameters.TryGetValue("alert", out var o) && !string.Equals(o?.ToString(), "true"))
+            if (parameters.TryGetValue("alert", out var alert) && !string.Equals(alert?.ToString(), "true"))
                 return;
 
 
@@ -69,49 +69,49 @@ namespace Dalberex.Droid.Handlers
             // The body comes from the first key found, in this order: the configured content-text
             // key, body, message, subtitle, text.
             if (!string.IsNullOrWhiteSpace(PushNotificationManager.NotificationContentTextKey) &&
-                parameters.TryGetValue(PushNotificationManager.NotificationContentTextKey, out var b))
-                body = b.ToString();
-            else if (parameters.TryGetValue("body", out var b2))
-                body = $"{b2}";
-            else if (parameters.TryGetValue("message", out var b3))
-                body = $"{b3}";
-            else if (parameters.TryGetValue("subtitle", out var b4))
-                body = $"{b4}";
-            else if (parameters.TryGetValue("text", out var b5))
-                body = $"{b5}";
+                parameters.TryGetValue(PushNotificationManager.NotificationContentTextKey, out var contentText))
+                body = contentText.ToString();
+            else if (parameters.TryGetValue("body", out var bodyValue))
+                body = $"{bodyValue}";
+            else if (parameters.TryGetValue("message", out var message))
+                body = $"{message}";
+            else if (parameters.TryGetValue("subtitle", out var subtitle))
+                body = $"{subtitle}";
+            else if (parameters.TryGetValue("text", out var text))
+                body = $"{text}";
 
             // When there is no configured title key, "title" is used as the title only if a body
             // was found. Otherwise it becomes the body, and the title stays the app label.
             if (!string.IsNullOrWhiteSpace(PushNotificationManager.NotificationContentTitleKey) &&
-                parameters.TryGetValue(PushNotificationManager.NotificationContentTitleKey, out var t))
+                parameters.TryGetValue(PushNotificationManager.NotificationContentTitleKey, out var contentTitle))
             {
-                title = t.ToString();
+                title = contentTitle.ToString();
             }
-            else if (parameters.TryGetValue("title", out var t2))
+            else if (parameters.TryGetValue("title", out var titleValue))
             {
                 if (!string.IsNullOrWhiteSpace(body))
-                    title = $"{t2}";
+                    title = $"{titleValue}";
                 else
-                    body = $"{t2}";
+                    body = $"{titleValue}";
             }
 
             // A non-numeric "id" is ignored and leaves 0. Without "id", the string hash of "code"
             // is used, so two different codes can land on the same id.
-            if (parameters.TryGetValue("id", out var i))
+            if (parameters.TryGetValue("id", out var idValue))
                 try
                 {
-                    id = Convert.ToInt32(i);
+                    id = Convert.ToInt32(idValue);
                 }
                 catch (Exception)
                 {
                 }
-            else if (parameters.TryGetValue("code", out var i2))
-                id = i2?.ToString().GetHashCode() ?? 0;
+            else if (parameters.TryGetValue("code", out var code))
+                id = code?.ToString().GetHashCode() ?? 0;
 
-            if (parameters.TryGetValue("number", out var n))
+            if (parameters.TryGetValue("number", out var numberValue))
                 try
                 {
-                    number = Convert.ToInt32(n);
+                    number = Convert.ToInt32(numberValue);
                 }
                 catch (Exception)
                 {
@@ -119,20 +119,20 @@ namespace Dalberex.Droid.Handlers
 
             // show_when is compared case-insensitively. Any value other than "true" turns the
             // timestamp off.
-            if (parameters.TryGetValue("show_when", out var e))
-                showWhen = $"{e}".ToLower() == "true";
+            if (parameters.TryGetValue("show_when", out var showWhenValue))
+                showWhen = $"{showWhenValue}".ToLower() == "true";
 
-            if (parameters.TryGetValue("tag", out var g))
-                tag = g.ToString();
+            if (parameters.TryGetValue("tag", out var tagValue))
+                tag = tagValue.ToString();
 
             try
             {
                 // The name is looked up as a raw resource. If it is not found and contains a dot,
                 // the extension is removed and the lookup repeated, e.g. "chime.mp3" becomes
                 // "chime". The URI is built even if the id stays 0.
-                if (parameters.TryGetValue("sound", out var s))
+                if (parameters.TryGetValue("sound", out var sound))
                 {
-                    var soundFile = s.ToString();
+                    var soundFile = sound.ToString();
                     var soundFileResource = context.Resources?.GetIdentifier(soundFile, "raw",
                         Application.Context.PackageName) ?? 0;
                     if (soundFileResource == 0 && soundFile.IndexOf('.') != -1)
@@ -373,8 +373,8 @@ namespace Dalberex.Droid.Handlers
             }
 
             var category = string.Empty;
-            if (parameters.TryGetValue("category", out var category1))
-                category = category1.ToString();
+            if (parameters.TryGetValue("category", out var categoryValue))
+                category = categoryValue.ToString();
 
             // When both are present, click_action takes precedence over category.
             if (parameters.TryGetValue("click_action", out var clickAction))
