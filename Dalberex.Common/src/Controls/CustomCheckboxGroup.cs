@@ -116,22 +116,22 @@ namespace Dalberex.Common.Controls
 
         static void OnItemsSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is CustomCheckboxGroup g))
+            if (!(bindable is CustomCheckboxGroup group))
             {
                 return;
             }
 
             // Detach the old children before clearing them, so removed checkboxes cannot write
             // into SelectedItems.
-            foreach (var child in g.Children)
+            foreach (var child in group.Children)
             {
-                if (child is CustomCheckbox d)
+                if (child is CustomCheckbox checkbox)
                 {
-                    d.CheckedChanged -= g.OnCheckedChanged;
+                    checkbox.CheckedChanged -= group.OnCheckedChanged;
                 }
             }
 
-            g.Children.Clear();
+            group.Children.Clear();
 
             if (newValue is IList itemsSource)
             {
@@ -140,9 +140,9 @@ namespace Dalberex.Common.Controls
                 {
                     string text = null;
 
-                    if (!string.IsNullOrWhiteSpace(g.ItemDisplayBinding))
+                    if (!string.IsNullOrWhiteSpace(group.ItemDisplayBinding))
                     {
-                        PropertyInfo info = data?.GetType().GetProperty(g.ItemDisplayBinding);
+                        PropertyInfo info = data?.GetType().GetProperty(group.ItemDisplayBinding);
 
                         if (info != null)
                         {
@@ -159,13 +159,13 @@ namespace Dalberex.Common.Controls
                     {
                         Index = i,
                         Text = text,
-                        LabelStyle = g.LabelStyle
+                        LabelStyle = group.LabelStyle
                     };
 
                     var isChecked = false;
 
                     // A null or shorter SelectedItems leaves the item unchecked.
-                    if (g.SelectedItems?.Count > i && g.SelectedItems[i])
+                    if (group.SelectedItems?.Count > i && group.SelectedItems[i])
                     {
                         isChecked = true;
                     }
@@ -175,11 +175,11 @@ namespace Dalberex.Common.Controls
                     checkbox.Checked = isChecked;
                     // The image is set here because OnCheckedChanged, which normally updates it,
                     // is not attached yet.
-                    checkbox.ImageSource = isChecked ? g.SelectedImage : g.DeselectedImage;
+                    checkbox.ImageSource = isChecked ? group.SelectedImage : group.DeselectedImage;
 
-                    checkbox.CheckedChanged += g.OnCheckedChanged;
+                    checkbox.CheckedChanged += group.OnCheckedChanged;
 
-                    g.Children.Add(checkbox);
+                    group.Children.Add(checkbox);
 
                     i++;
                 }
@@ -187,35 +187,35 @@ namespace Dalberex.Common.Controls
 
             // This pads or trims SelectedItems to the item count. For example, three items with
             // [true] gives [true, false, false].
-            g.EnsureSelectedItemsSizeFromItemsSource();
+            group.EnsureSelectedItemsSizeFromItemsSource();
         }
 
         static void OnSelectedItemsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is CustomCheckboxGroup g))
+            if (!(bindable is CustomCheckboxGroup group))
             {
                 return;
             }
 
             // This ignores the change raised when EnsureSelectedItemsSizeFromItemsSource assigns a
             // new collection.
-            if (g._isChangingSelectedItems)
+            if (group._isChangingSelectedItems)
             {
                 return;
             }
 
-            if (oldValue is INotifyCollectionChanged n)
+            if (oldValue is INotifyCollectionChanged oldCollection)
             {
-                n.CollectionChanged -= g.OnSelectedItemsCollectionChanged;
+                oldCollection.CollectionChanged -= group.OnSelectedItemsCollectionChanged;
             }
 
-            if (newValue is INotifyCollectionChanged n2)
+            if (newValue is INotifyCollectionChanged newCollection)
             {
-                n2.CollectionChanged += g.OnSelectedItemsCollectionChanged;
+                newCollection.CollectionChanged += group.OnSelectedItemsCollectionChanged;
             }
 
             // The checkboxes are updated to match the flags of the newly bound list.
-            g.SelectedItemsChanged();
+            group.SelectedItemsChanged();
         }
 
         #endregion
@@ -224,7 +224,7 @@ namespace Dalberex.Common.Controls
 
         bool EnsureSelectedItemsSizeFromItemsSource()
         {
-            var c = ItemsSource?.Count ?? 0;
+            var count = ItemsSource?.Count ?? 0;
 
             _isChangingSelectedItems = true;
             
@@ -239,16 +239,16 @@ namespace Dalberex.Common.Controls
                 return false;
             }
 
-            if (c > SelectedItems.Count)
+            if (count > SelectedItems.Count)
             {
                 // New slots start unchecked.
-                SelectedItems.AddRange(Enumerable.Repeat(false, c - SelectedItems.Count));
+                SelectedItems.AddRange(Enumerable.Repeat(false, count - SelectedItems.Count));
             }
-            else if (c < SelectedItems.Count)
+            else if (count < SelectedItems.Count)
             {
                 // Removal runs from the end so the remaining indices stay valid. The guard flag
                 // makes each removal's CollectionChanged event get ignored.
-                for (int i = SelectedItems.Count - 1; i >= c; i--)
+                for (int i = SelectedItems.Count - 1; i >= count; i--)
                 {
                     SelectedItems.RemoveAt(i);
                 }
@@ -286,17 +286,17 @@ namespace Dalberex.Common.Controls
 
                 // Setting Checked raises CheckedChanged. OnCheckedChanged then finds the slot
                 // already equal and does not write back.
-                if (Children[i] is CustomCheckbox d && d.Checked != checked_)
+                if (Children[i] is CustomCheckbox checkbox && checkbox.Checked != checked_)
                 {
-                    d.Checked = checked_;
-                    d.ImageSource = checked_ ? SelectedImage : DeselectedImage;
+                    checkbox.Checked = checked_;
+                    checkbox.ImageSource = checked_ ? SelectedImage : DeselectedImage;
                 }
             }
         }
 
         void OnCheckedChanged(object sender, bool e)
         {
-            if (!(sender is CustomCheckbox c))
+            if (!(sender is CustomCheckbox checkbox))
             {
                 return;
             }
@@ -312,14 +312,14 @@ namespace Dalberex.Common.Controls
             for (int i = 0; i < SelectedItems.Count; i++)
             {
                 // The inequality test stops echoes that come from SelectedItemsChanged.
-                if (c.Index.Equals(i) && SelectedItems[i] != e)
+                if (checkbox.Index.Equals(i) && SelectedItems[i] != e)
                 {
                     // This raises CollectionChanged, and with the guard off it triggers
                     // SelectedItemsChanged. That pass changes nothing because every checkbox
                     // already matches.
                     SelectedItems[i] = e;
 
-                    c.ImageSource = c.Checked ? SelectedImage : DeselectedImage;
+                    checkbox.ImageSource = checkbox.Checked ? SelectedImage : DeselectedImage;
 
                     // This runs after the slot is updated, so the command sees the new flag.
                     ItemSelectedCommand.TryExecuteCommand();
@@ -330,7 +330,7 @@ namespace Dalberex.Common.Controls
 
             if (changed)
             {
-                CheckedChanged?.Invoke(this, c.Index);
+                CheckedChanged?.Invoke(this, checkbox.Index);
             }
         }
 
