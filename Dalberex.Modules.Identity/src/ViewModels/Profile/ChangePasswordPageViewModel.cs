@@ -76,8 +76,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             await base.InitializeAsync(parameters);
 
             var viewModeparametersValue =
-                parameters.TryGetValue("ChangePasswordPageMode", out ChangePasswordPageMode t1)
-                    ? t1
+                parameters.TryGetValue("ChangePasswordPageMode", out ChangePasswordPageMode mode)
+                    ? mode
                     : ChangePasswordPageMode.None;
             ViewMode = viewModeparametersValue;
 
@@ -86,16 +86,16 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // and only CarOwner or Driver count as known.
             if (ViewMode == ChangePasswordPageMode.FromLogin)
             {
-                UserRole = parameters.TryGetValue("UserRole", out UserRole t2)
-                    ? t2
+                UserRole = parameters.TryGetValue("UserRole", out UserRole userRole)
+                    ? userRole
                     : await ResolveUserRole();
             }
 
             // A current password passed in is put into the field, so after login the reset can
             // send the temporary password the user signed in with.
-            if (parameters.TryGetValue("CurrentPassword", out string t3))
+            if (parameters.TryGetValue("CurrentPassword", out string currentPassword))
             {
-                CurrentPassword.Value = t3;
+                CurrentPassword.Value = currentPassword;
             }
 
             var currentTitle = ViewMode switch
