@@ -75,11 +75,10 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         {
             await base.InitializeAsync(parameters);
 
-            var viewModeparametersValue =
+            ViewMode =
                 parameters.TryGetValue("ChangePasswordPageMode", out ChangePasswordPageMode mode)
                     ? mode
                     : ChangePasswordPageMode.None;
-            ViewMode = viewModeparametersValue;
 
             // Only a reset after login needs a role, so that the home screen can be chosen after
             // success. A role passed in by the caller wins; otherwise the saved settings are used,
