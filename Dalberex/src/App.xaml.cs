@@ -114,12 +114,12 @@ namespace Dalberex
             get
             {
                 IDictionary<Page, INavigation> dictionary = MainPage.GetAllINavigationInstancesDictionary();
-                IEnumerable<KeyValuePair<Page, INavigation>> dctEnum = MainPage
-                                                                      .GetCurrentPage()
-                                                                      .GetAllPageParents()
-                                                                      .Select(page => new KeyValuePair<Page, INavigation>(page, dictionary[page]));
+                IEnumerable<KeyValuePair<Page, INavigation>> pageNavigations = MainPage
+                                                                              .GetCurrentPage()
+                                                                              .GetAllPageParents()
+                                                                              .Select(page => new KeyValuePair<Page, INavigation>(page, dictionary[page]));
 
-                return dctEnum
+                return pageNavigations
                       .All(kvp => kvp.Value.ModalStack.Count == 0 &&
                                   (!(kvp.Key is FlyoutPage flyout) || !flyout.IsPresented) &&
                                   kvp.Value.NavigationStack.Count <= 1);
