@@ -827,13 +827,13 @@ namespace Dalberex
 
                                 bool isOwnerAndPageIsForOwner =
                                     dictionary.Any(kvp => kvp.Key is CarOwnerHomePage) && 
-                                    ExternalDeepLinkTypes.RoleMappings.TryGetValue(rqType, out List<UserRole> result) && 
-                                    result.Contains(UserRole.CarOwner);
+                                    ExternalDeepLinkTypes.RoleMappings.TryGetValue(rqType, out List<UserRole> ownerRoles) && 
+                                    ownerRoles.Contains(UserRole.CarOwner);
                                 
                                 bool isDriverAndPageIsForDriver =
                                     dictionary.Any(kvp => kvp.Key is DriverHomePage) && 
-                                    ExternalDeepLinkTypes.RoleMappings.TryGetValue(rqType, out List<UserRole> res) && 
-                                    res.Contains(UserRole.Driver);
+                                    ExternalDeepLinkTypes.RoleMappings.TryGetValue(rqType, out List<UserRole> driverRoles) && 
+                                    driverRoles.Contains(UserRole.Driver);
 
                                 // Immediate navigation also requires MainPage to be a
                                 // NavigationPage, which is the root the launch routes build.
