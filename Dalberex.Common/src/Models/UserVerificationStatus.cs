@@ -10,7 +10,7 @@ namespace Dalberex.Common.Models
         public bool IsDocumentsActionRequired => IsProfileImageRequired || IsIdentificationDocumentRequired || IsDriversLicenseRequired || IsPaymentRequired;
         public bool IsExtraAvailable { get; set; }
         public bool IsOwnerOptionalStepCompleted { get; set; }
-        public bool IsUseroOptionalStepCompleted { get; set; }
+        public bool IsUserOptionalStepCompleted { get; set; }
         public double AllDocumentsStepCompletedPercent { get; set; }
     }
 }

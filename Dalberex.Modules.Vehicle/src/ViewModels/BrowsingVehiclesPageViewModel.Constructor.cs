@@ -505,12 +505,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             // not closed it. Because of the == false test, a null value hides it.
             GetUserDocumentsStatusCommand
                 .CombineLatest(this.WhenAnyValue(vm => vm.IsGetApprovedClosed))
-                .Select(x => x.Item1.IsUseroOptionalStepCompleted == false && x.Item2 == false)
+                .Select(x => x.Item1.IsUserOptionalStepCompleted == false && x.Item2 == false)
                 .ToPropertyEx(this, vm => vm.IsGetApprovedVisible)
                 .DisposeWith(Disposal);
 
             GetUserDocumentsStatusCommand
-                .Select(x => x.IsUseroOptionalStepCompleted == false)
+                .Select(x => x.IsUserOptionalStepCompleted == false)
                 .ToPropertyEx(this, vm => vm.IsGetApprovedCloseButtonVisible)
                 .DisposeWith(Disposal);
 

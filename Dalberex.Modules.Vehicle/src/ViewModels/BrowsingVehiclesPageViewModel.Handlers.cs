@@ -138,7 +138,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             UserRole = userSettings.UserRole;
             if (IsGuestRole)
             {
-                return new UserVerificationStatus { IsOwnerOptionalStepCompleted = true, IsUseroOptionalStepCompleted = true, AllDocumentsStepCompletedPercent = 1 };
+                return new UserVerificationStatus { IsOwnerOptionalStepCompleted = true, IsUserOptionalStepCompleted = true, AllDocumentsStepCompletedPercent = 1 };
             }
 
             var (profileImage, identification, drivingLicense, payment) =
@@ -151,7 +151,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                 IsDriversLicenseRequired = drivingLicense,
                 IsPaymentRequired = payment,
                 IsExtraAvailable = userSettings.IsExtraAvailable,
-                IsUseroOptionalStepCompleted = !required.Any(x => x),
+                IsUserOptionalStepCompleted = !required.Any(x => x),
                 IsOwnerOptionalStepCompleted = !userSettings.IsExtraAvailable,
                 AllDocumentsStepCompletedPercent = required.Count(x => !x) / (double)required.Length,
             };
