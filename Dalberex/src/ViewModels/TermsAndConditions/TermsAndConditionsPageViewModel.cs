@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Dalberex.Common.Enums;
 using Dalberex.Common.Managers.Abstractions.Interfaces;
 using Dalberex.Common.Models;
 using Dalberex.Modules.Identity.Services.Identity;
@@ -93,8 +94,8 @@ namespace Dalberex.ViewModels.TermsAndConditions
             ShowLoading();
 
             var settings = await _userSettingsManager.GetSettings();
-            // Holds the enum as an int; SupplementalTermsPage treats 0 as owner, and
-            // AcceptTermsAndConditionCommand treats 1 as driver.
+            // Holds the enum as an int; SupplementalTermsPage treats CarOwner as owner, and
+            // AcceptTermsAndConditionCommand treats Driver as driver.
             Role = (int) settings.UserRole;
 
             HideLoading();
@@ -112,8 +113,8 @@ namespace Dalberex.ViewModels.TermsAndConditions
 
         public string SupplementalTermsPage
         {
-            // Every role other than 0 is sent to the drivers' supplemental page.
-            get => Role == 0 ? "Dalberex_OwnersSupplementalTerms" : "Dalberex_DryversSupplemental";
+            // Every role other than CarOwner is sent to the drivers' supplemental page.
+            get => Role == (int) UserRole.CarOwner ? "Dalberex_OwnersSupplementalTerms" : "Dalberex_DryversSupplemental";
         }
 
         public string TermsAndConditionsPage
@@ -152,9 +153,9 @@ namespace Dalberex.ViewModels.TermsAndConditions
             {
                 await _identityService.AcceptTermsAndConditions();
 
-                // After accepting, an absolute URI resets the stack: role 1 goes to the driver
+                // After accepting, an absolute URI resets the stack: a Driver goes to the driver
                 // home, and every other role goes to the car-owner home.
-                if (Role == 1)
+                if (Role == (int) UserRole.Driver)
                 {
                     await NavigationService.NavigateAsync("/NavigationPage/Dalberex_DriverHome");
                 }
