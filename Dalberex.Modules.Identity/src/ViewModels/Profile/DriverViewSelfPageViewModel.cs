@@ -306,13 +306,13 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         {
             var ratingsAndReviewsResponse = await _identityService
                         .GetRevieweeRatingsAndReviews(RatingCriteria
-                        .CreateRatingCriteria(pageIndex: 0, pageSize: 4));
+                        .CreateRatingCriteria(pageIndex: 0, pageSize: PageSize));
 
             var ratingsAndReviewsData = ratingsAndReviewsResponse.Data;
 
-            // A page shorter than 4 is taken as the last one. An exactly full last page leaves the
-            // flag set, so the next load returns an empty page before it clears.
-            if (ratingsAndReviewsData.RatingsAndReviews.Length < 4)
+            // A page shorter than PageSize is taken as the last one. An exactly full last page leaves
+            // the flag set, so the next load returns an empty page before it clears.
+            if (ratingsAndReviewsData.RatingsAndReviews.Length < PageSize)
             {
                 IsThereMoreRatings = false;
             }
@@ -327,11 +327,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         {
             var ratingsAndReviewsResponse = await _identityService
                         .GetRevieweeRatingsAndReviews(RatingCriteria
-                        .CreateRatingCriteria(pageIndex: _ratingsAndReviewsCache.Items.Count() / PageSize, pageSize: 4));
+                        .CreateRatingCriteria(pageIndex: _ratingsAndReviewsCache.Items.Count() / PageSize, pageSize: PageSize));
 
             var ratingsAndReviewsData = ratingsAndReviewsResponse.Data;
 
-            if (ratingsAndReviewsData.RatingsAndReviews.Length < 4)
+            if (ratingsAndReviewsData.RatingsAndReviews.Length < PageSize)
             {
                 IsThereMoreRatings = false;
             }
