@@ -325,7 +325,7 @@ namespace Dalberex.Common.Controls
             nameof(SelectedIndex),
             typeof(int),
             typeof(CustomRadioGroup),
-            -1,
+            UnSelectedIndex,
             BindingMode.OneWay,
             propertyChanged: OnSelectedIndexChanged);
 

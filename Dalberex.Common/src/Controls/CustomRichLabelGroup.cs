@@ -44,7 +44,7 @@ public sealed class CustomRichLabelGroup : Grid
     /// <summary>
     /// No change callback, so setting SelectedIndex from outside does not update any label.
     /// </summary>
-    public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndex", typeof(int), typeof(CustomRichLabelGroup), -1, BindingMode.TwoWay);
+    public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndex", typeof(int), typeof(CustomRichLabelGroup), NoneSelectedIndex, BindingMode.TwoWay);
     public static readonly BindableProperty ItemTappedCommandProperty = BindableProperty.Create("ItemTappedCommand", typeof(ICommand), typeof(CustomRichLabelGroup));
 
     public Style LabelStyle { get; set; }
