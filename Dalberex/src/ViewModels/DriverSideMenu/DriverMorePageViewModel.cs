@@ -509,11 +509,13 @@ namespace Dalberex.ViewModels.DriverSideMenu
         }
 
         /// <summary>
-        /// Only statuses 0, 3 and 4 count as expired here; null or any other value does not.
+        /// Only NotSubmitted, Rejected and Expired count as expired here; null or any other value does not.
         /// </summary>
         private static bool IsExpiredStatus(int? verificationStatus)
         {
-            return verificationStatus == 0 || verificationStatus == 3 || verificationStatus == 4;
+            return verificationStatus == (int) VerificationStatus.NotSubmitted
+                   || verificationStatus == (int) VerificationStatus.Rejected
+                   || verificationStatus == (int) VerificationStatus.Expired;
         }
 
         #endregion Logic
