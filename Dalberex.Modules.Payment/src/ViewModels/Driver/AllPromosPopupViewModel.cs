@@ -117,18 +117,18 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 .DisposeWith(Disposal);
 
             // Maps the selected tab to a row filter; DynamicData re-runs the filter over the whole
-            // cache each time the tab changes. Status 2 passes both the valid-to-use and used
-            // filters, so one promo can show on both tabs. Unselected (-1) and any other value
-            // show everything.
+            // cache each time the tab changes. PartiallyConsumed passes both the valid-to-use and
+            // used filters, so one promo can show on both tabs. Unselected (-1) and any other
+            // value show everything.
             var promosPredicate =
                 this.WhenAnyValue(vm => vm.AllPromosSelectedTab)
                     .Select(
                         selectedTab => selectedTab switch
                         {
                             AllTabIndex => (Func<Promo, bool>) (_ => true),
-                            ValidToUseTabIndex => promo => promo.Status is 1 or 2,
-                            UsedTabIndex => promo => promo.Status is 2 or 3,
-                            ExpiredTabIndex => promo => promo.Status is 4 or 5,
+                            ValidToUseTabIndex => promo => promo.Status is (int) PromoStatus.Pending or (int) PromoStatus.PartiallyConsumed,
+                            UsedTabIndex => promo => promo.Status is (int) PromoStatus.PartiallyConsumed or (int) PromoStatus.Consumed,
+                            ExpiredTabIndex => promo => promo.Status is (int) PromoStatus.Cancelled or (int) PromoStatus.Expired,
                             _ => _ => true
                         });
 
