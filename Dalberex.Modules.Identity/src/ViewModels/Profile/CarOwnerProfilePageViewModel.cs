@@ -519,7 +519,6 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // default picture.
             if (response.Data.Image.ImageCode != null)
             {
-                var something = ImageManager.GetBlobImageUri(Profile.Image.ImageCode, ImageSize.MediumSquare);
                 OwnerImage = ImageSource.FromUri(ImageManager.GetBlobImageUri(Profile.Image.ImageCode, ImageSize.MediumSquare));
             }
             else
