@@ -229,9 +229,9 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 if (isFacebookClicked)
                 {
                     var FacebookProfile = await IdentityService.GetFacebookProfileAsync(token);
-                    var user = await UserSettingsManager.GetSettings();
-                    // Changes are written to the cached _user, not to the freshly fetched settings
-                    // in user, so _user stays the source for both saving and the rebuild below.
+                    await UserSettingsManager.GetSettings();
+                    // Changes are written to the cached _user, not to the freshly fetched settings,
+                    // so _user stays the source for both saving and the rebuild below.
                     _user.FacebookUserId = FacebookProfile.Id;
                     _user.FacebookUserUrl = FacebookProfile.Link;
                     await UserSettingsManager.UpdateProfile(_user);
@@ -260,7 +260,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                         // saved and the icon stays gray.
                         if (!string.IsNullOrEmpty(linkedInProfile.VanityName))
                         {
-                            var user = await UserSettingsManager.GetSettings();
+                            await UserSettingsManager.GetSettings();
                             _user.LinkedInUserId = linkedInProfile.Id;
                             _user.LinkedInUserUrl = "https://www.linkedin.com/in/" + linkedInProfile.VanityName;
                             await UserSettingsManager.UpdateProfile(_user);
