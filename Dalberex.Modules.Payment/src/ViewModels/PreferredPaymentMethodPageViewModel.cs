@@ -829,7 +829,7 @@ namespace Dalberex.Modules.Payment.ViewModels
                 // In the cash path, the document is sent first. Local settings are then marked
                 // submitted and pending verification, and saved before the analytics event is
                 // sent, so the event carries the updated data.
-                var updateCriminalRecord = await _paymentService.UpdateCriminalRecord(CurrentSupportingDocumentImage.ImageCode);
+                await _paymentService.UpdateCriminalRecord(CurrentSupportingDocumentImage.ImageCode);
 
                 var userSettings = await _userSettingsManager.GetSettings();
                 userSettings.IsSupportingDocumentSubmitted = true;
