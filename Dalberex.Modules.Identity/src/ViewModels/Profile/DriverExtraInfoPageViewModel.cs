@@ -394,7 +394,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
         /// </summary>
         private UpdateExtraInfoModel CreateRequestForSaveInfo()
         {
-            var rq = new UpdateExtraInfoModel
+            var request = new UpdateExtraInfoModel
             {
                 MaritalStatus = (int) (UserSettings.MaritalStatus ?? MaritalStatusType.NotMentioned),
                 ProfessionStatus = (int) (UserSettings.ProfessionStatus ?? ProfessionStatusType.NotMentioned),
@@ -416,7 +416,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
             // the URL alone is not sent.
             if (!string.IsNullOrWhiteSpace(fbUserId))
             {
-                rq.SocialProfiles.Add(new UpdateExtraInfoModel.SocialProfile
+                request.SocialProfiles.Add(new UpdateExtraInfoModel.SocialProfile
                 {
                     PlatformUserId = fbUserId,
                     PlatformUserUrl = fbUserUrl,
@@ -426,7 +426,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
             if (!string.IsNullOrWhiteSpace(linkedInUserId))
             {
-                rq.SocialProfiles.Add(new UpdateExtraInfoModel.SocialProfile
+                request.SocialProfiles.Add(new UpdateExtraInfoModel.SocialProfile
                 {
                     PlatformUserId = linkedInUserId,
                     PlatformUserUrl = linkedInUserUrl,
@@ -434,7 +434,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 });
             }
 
-            return rq;
+            return request;
         }
 
         /// <summary>
