@@ -43,17 +43,17 @@ namespace Dalberex.Modules.Messaging.Views.Controls
         /// </summary>
         private static void OnNotificationChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (newValue is MyNotification mm)
+            if (newValue is MyNotification notification)
             {
                 // Vehicle content goes to ContentPresenter and location content to
                 // MainContentPresenter; a notification that is neither gets no template set.
-                if (mm.IsVehicle())
+                if (notification.IsVehicle())
                 {
                     NotificationCardVehicleTemplateSelector notificationCardVehicleTemplateSelector = (NotificationCardVehicleTemplateSelector)((NotificationCard)bindable).Resources[nameof(NotificationCardVehicleTemplateSelector)];
 
                     // Vehicle content outside the three known types gets a null template, so the
                     // presenter shows no card body.
-                    DataTemplate? currentItemTemplate = mm.Content switch
+                    DataTemplate? currentItemTemplate = notification.Content switch
                     {
                         ServiceFinished => notificationCardVehicleTemplateSelector.ServiceFinished,
                         PaymentActionRequired => notificationCardVehicleTemplateSelector.PaymentActionRequired,
@@ -64,13 +64,13 @@ namespace Dalberex.Modules.Messaging.Views.Controls
                     ((NotificationCard)bindable).ContentPresenter.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(Notification), source: bindable));
                     ((NotificationCard)bindable).ContentPresenter.ContentTemplate = currentItemTemplate;
                 }
-                else if (mm.IsLocation())
+                else if (notification.IsLocation())
                 {
                     LocationCardTemplateSelector locationCardTemplateSelector = (LocationCardTemplateSelector)((NotificationCard)bindable).Resources[nameof(LocationCardTemplateSelector)];
 
                     // Unlike the vehicle case, unknown location content falls back to the Ended
                     // template rather than none.
-                    DataTemplate currentItemTemplate = mm.Content switch
+                    DataTemplate currentItemTemplate = notification.Content switch
                     {
                         RepeatAprovementContent  => locationCardTemplateSelector.Repeat123,
                         FirstAproveContent  => locationCardTemplateSelector.FirstCheck123,
