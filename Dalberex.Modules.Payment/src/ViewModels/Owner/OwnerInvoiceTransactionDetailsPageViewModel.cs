@@ -218,8 +218,8 @@ namespace Dalberex.Modules.Payment.ViewModels.Owner
                 // way OwnerBooking takes the response's Data, which may be null.
                 if (HostNumber.StartsWith("EXB-", StringComparison.Ordinal))
                 {
-                    var response2 = await _paymentService.GetOwnerExtendedBookingDetails(HostNumber);
-                    OwnerBooking = response2.Data;
+                    var extendedBookingResponse = await _paymentService.GetOwnerExtendedBookingDetails(HostNumber);
+                    OwnerBooking = extendedBookingResponse.Data;
                 }
                 else
                 {
