@@ -74,12 +74,12 @@ namespace Dalberex.Common.Controls
         /// The string converts implicitly to a file-based ImageSource. A creator gives each control
         /// its own default instance.
         /// </summary>
-        private static ImageSource SelectedImageDefaultValueCreator(BindableObject a)
+        private static ImageSource SelectedImageDefaultValueCreator(BindableObject bindable)
         {
             return "radio_button_on.png";
         }
 
-        private static ImageSource DeselectedImageDefaultValueCreator(BindableObject a)
+        private static ImageSource DeselectedImageDefaultValueCreator(BindableObject bindable)
         {
             return "radio_button_off.png";
         }
