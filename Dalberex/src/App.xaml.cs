@@ -218,10 +218,10 @@ namespace Dalberex
 
             if (navigationInstance.HasValue)
             {
-                KeyValuePair<Page, INavigation> result = (navigationInstance.Value);
-                if (result.Key.BindingContext is INavigationServiceHolder navigationServiceHolder)
+                KeyValuePair<Page, INavigation> innermost = navigationInstance.Value;
+                if (innermost.Key.BindingContext is INavigationServiceHolder navigationServiceHolder)
                     navigationService = navigationServiceHolder.NavigationService;
-                if (result.Key.BindingContext is IPageDialogServiceHolder pageDialogServiceHolder)
+                if (innermost.Key.BindingContext is IPageDialogServiceHolder pageDialogServiceHolder)
                     pageDialogService = pageDialogServiceHolder.PageDialogService;
             }
 
