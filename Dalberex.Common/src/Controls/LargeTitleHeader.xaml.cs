@@ -380,7 +380,7 @@ namespace Dalberex.Common.Controls
             // The pattern match only proceeds when both values are doubles on this control type,
             // which the property's declared type guarantees for normal sets.
             if (bindable is LargeTitleHeader largeTitleHeader &&
-                oldValue is double sideMargins &&
+                oldValue is double &&
                 newValue is double newSideMargins)
             {
                 // The start margin sits on the image wrapper's left padding and the end margin on
@@ -409,7 +409,7 @@ namespace Dalberex.Common.Controls
         private static void OnHeaderHeightRequestPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (bindable is LargeTitleHeader largeTitleHeader &&
-                oldValue is double oldHeaderHeight &&
+                oldValue is double &&
                 newValue is double newHeaderHeight)
             {
                 // Any non-negative value is an explicit height. The layout and all three wrappers
@@ -437,7 +437,7 @@ namespace Dalberex.Common.Controls
         private static void OnIsStartAlignedImageVisiblePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (bindable is LargeTitleHeader largeTitleHeader &&
-                oldValue is bool oldIsStartAlignedImageVisible &&
+                oldValue is bool &&
                 newValue is bool newIsStartAlignedImageVisible)
             {
                 // With the image shown, the title keeps a fixed 20-unit gap after the image and
