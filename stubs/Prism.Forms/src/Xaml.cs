@@ -236,7 +236,7 @@ namespace Prism.Behaviors
     {
         public virtual void ApplyPageBehaviors(Page page)
         {
-            if (page is NavigationPage navigationPage && !page.Behaviors.OfType<NavigationPageSystemGoBackBehavior>().Any())
+            if (page is NavigationPage && !page.Behaviors.OfType<NavigationPageSystemGoBackBehavior>().Any())
             {
                 page.Behaviors.Add(new NavigationPageSystemGoBackBehavior());
             }
