@@ -113,40 +113,39 @@ namespace Dalberex.Modules.Vehicle.Models.Vehicle
 
             if (VehicleSearchCriteria?.BasicSearchCriteria?.LocationSearchCriteria?.IsCurrentLocation != other.VehicleSearchCriteria?.BasicSearchCriteria?.LocationSearchCriteria?.IsCurrentLocation) return false;
 
-            // hasEquality1 tracks make codes and hasEquality2 tracks model codes; both start false
-            // so a list present on only one side fails the match.
-            bool hasEquality1 = false;
-            bool hasEquality2 = false;
-            List<string> makeCodes1 = VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.MakeCodes;
-            List<string> modelCodes2 = other.VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.ModelCodes;
+            // Both matches start false so a list present on only one side fails the match.
+            bool makeCodesMatch = false;
+            bool modelCodesMatch = false;
+            List<string> makeCodes = VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.MakeCodes;
+            List<string> otherModelCodes = other.VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.ModelCodes;
 
-            List<string> modelCodes1 = VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.ModelCodes;
-            List<string> makeCodes2 = other.VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.MakeCodes;
+            List<string> modelCodes = VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.ModelCodes;
+            List<string> otherMakeCodes = other.VehicleSearchCriteria?.BasicSearchCriteria?.BasicSearchFilter?.MakeCodes;
             // With no code lists on either side, every earlier field already matched, so the
             // searches are equal.
-            if (makeCodes1 == null && makeCodes2 == null && modelCodes1 == null && modelCodes2 == null)
+            if (makeCodes == null && otherMakeCodes == null && modelCodes == null && otherModelCodes == null)
             {
                 return true;
             }
-            if (makeCodes1 == null && makeCodes2 == null)
+            if (makeCodes == null && otherMakeCodes == null)
             {
-                hasEquality1 = true;
+                makeCodesMatch = true;
             }
-            if (modelCodes1 == null && modelCodes2 == null)
+            if (modelCodes == null && otherModelCodes == null)
             {
-                hasEquality2 = true;
+                modelCodesMatch = true;
             }
             // Make codes match regardless of order, so [a, b] and [b, a] are equal.
-            if (makeCodes1 != null && makeCodes2 != null)
+            if (makeCodes != null && otherMakeCodes != null)
             {
-                hasEquality1 = makeCodes1.IsOrderIndependentEqualTo(makeCodes2);
+                makeCodesMatch = makeCodes.IsOrderIndependentEqualTo(otherMakeCodes);
             }
-            if (modelCodes1 != null && modelCodes2 != null)
+            if (modelCodes != null && otherModelCodes != null)
             {
-                hasEquality2 = modelCodes1.IsOrderIndependentEqualTo(modelCodes2);
+                modelCodesMatch = modelCodes.IsOrderIndependentEqualTo(otherModelCodes);
             }
             // Equal only when both the make and model comparisons succeeded.
-            return hasEquality1 && hasEquality2;
+            return makeCodesMatch && modelCodesMatch;
         }
     }
 }

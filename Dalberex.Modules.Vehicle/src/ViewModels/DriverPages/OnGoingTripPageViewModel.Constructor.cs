@@ -433,10 +433,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                 .ToPropertyEx(this, vm => vm.TripStatusInfo)
                 .DisposeWith(Disposal);
 
-            var cache2 = this.WhenAnyValue(vm => vm.TripStatusInfo);
+            var whenTripStatusInfoChanged = this.WhenAnyValue(vm => vm.TripStatusInfo);
 
             // Defaults to Before when the dates are unknown.
-            cache2
+            whenTripStatusInfoChanged
                 .Select(tripStatusInfo => tripStatusInfo?.Item1 ?? OngoingTripTimeStatus.Before)
                 .ToPropertyEx(this, vm => vm.OngoingTripTimeStatus, OngoingTripTimeStatus.Before)
                 .DisposeWith(Disposal);
@@ -459,24 +459,24 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                 .ToPropertyEx(this, vm => vm.OverallOngoingTripTimeStatus, OverallOngoingTripTimeStatus.Before)
                 .DisposeWith(Disposal);
 
-            cache2
+            whenTripStatusInfoChanged
                 .Select(tripStatusInfo => tripStatusInfo?.Item2 ?? TimeSpan.Zero)
                 .ToPropertyEx(this, vm => vm.RemainingTripDuration, TimeSpan.Zero)
                 .DisposeWith(Disposal);
 
-            cache2
+            whenTripStatusInfoChanged
                 .Select(tripStatusInfo => tripStatusInfo?.Item3 ?? TimeSpan.Zero)
                 .ToPropertyEx(this, vm => vm.TotalTripDuration, TimeSpan.Zero)
                 .DisposeWith(Disposal);
 
-            cache2
+            whenTripStatusInfoChanged
                 .Select(tripStatusInfo => tripStatusInfo?.Item4)
                 .ToPropertyEx(this, vm => vm.LateDuration)
                 .DisposeWith(Disposal);
 
-            var cache4 = this.WhenAnyValue(vm => vm.RemainingTripDuration);
+            var whenRemainingTripDurationChanged = this.WhenAnyValue(vm => vm.RemainingTripDuration);
 
-            cache4
+            whenRemainingTripDurationChanged
                 .Select(remainingTripDuration => remainingTripDuration.TotalDays)
                 .ToPropertyEx(this, vm => vm.RemainingDays)
                 .DisposeWith(Disposal);
@@ -485,7 +485,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
             // For example, 2 days 5 hours shows "03". The "dd" format takes only the day
             // component, so values of 100 days or more lose digits. At zero or below, hours and
             // minutes are shown instead.
-            cache4
+            whenRemainingTripDurationChanged
                 .Select(remainingTripDuration => remainingTripDuration.TotalDays > 0
                     //Days
                     ? (remainingTripDuration.Add(new TimeSpan(1, 0, 0, 0))
@@ -495,7 +495,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                 .ToPropertyEx(this, vm => vm.RemainingDurationText)
                 .DisposeWith(Disposal);
 
-            cache4
+            whenRemainingTripDurationChanged
                 .Select(remainingTripDuration => remainingTripDuration.TotalDays > 0
                     //Days
                     ? AppResource.daysLeft
