@@ -56,9 +56,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 
             // Takes the first code that is not null, empty or whitespace. If both candidates fail,
             // the code is null and the loads still start with it.
-            var t1 = tripCode = new[] { detailsTripCode, tripCode }.FirstOrDefault(tripCode => !string.IsNullOrWhiteSpace(tripCode));
-            var enumerable = new[] { detailsVehicleCode, vehicleSummaryCode };
-            var t2 = vehicleSummaryCode = enumerable.FirstOrDefault(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode));
+            tripCode = new[] { detailsTripCode, tripCode }.FirstOrDefault(tripCode => !string.IsNullOrWhiteSpace(tripCode));
+            vehicleSummaryCode = new[] { detailsVehicleCode, vehicleSummaryCode }.FirstOrDefault(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode));
             // Each sequence below is subscribed once for its property and once more by the await
             // at the end. With cold observables, each load would therefore run twice.
             var userPaymentMethodObservables = CreateUserPaymentMethodObservables();
@@ -66,7 +65,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             userPaymentMethodObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(userPaymentMethod => UserPaymentMethod = userPaymentMethod, _ => { });
-            var tripDetailsObservables = CreateTripDetailsObservable(t1);
+            var tripDetailsObservables = CreateTripDetailsObservable(tripCode);
 
             tripDetailsObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
@@ -75,7 +74,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // code, whichever arrives first and is not blank. FirstOrDefaultAsync means the car is
             // loaded once at most. If neither code is usable, it yields null and the car lookup
             // runs with a null code.
-            var vehicleDetailsObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.VehicleSummary?.Code).Merge(Observable.Return(t2)).Where(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode)).FirstOrDefaultAsync().SelectMany(vehicleCode => CreateVehicleDetailsObservable(vehicleCode));
+            var vehicleDetailsObservables = tripDetailsObservables.Select(tripDetails => tripDetails?.VehicleSummary?.Code).Merge(Observable.Return(vehicleSummaryCode)).Where(vehicleCode => !string.IsNullOrWhiteSpace(vehicleCode)).FirstOrDefaultAsync().SelectMany(vehicleCode => CreateVehicleDetailsObservable(vehicleCode));
 
             vehicleDetailsObservables
                 .ObserveOn(RxApp.MainThreadScheduler)
