@@ -33,9 +33,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
         private readonly IExceptionHandler _exceptionHandler;
         private readonly IPopUpService _popUpService;
         private readonly SourceList<VehicleType> _selectedVehicleTypesSource;
-        private readonly List<CheckedModel>      vehicleTypesOptionsHelper;
-        private          List<VehicleType>       allVehicleTypesHelper;
-        private          ObservableAsPropertyHelper<List<CheckedModel>> vehicleTypesOptionsHelper1;
+        private          List<VehicleType>       _allVehicleTypes;
+        private          ObservableAsPropertyHelper<List<CheckedModel>> _vehicleTypesOptionsHelper;
 
         public PickCarTypePopupViewModel(INavigationService navigationService, ICultureManager cultureManager, IExceptionHandler exceptionHandler, IPopUpService popUpService)
             : base(navigationService, cultureManager)
@@ -44,7 +43,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
             _exceptionHandler = exceptionHandler;
             _popUpService = popUpService;
             _selectedVehicleTypesSource = new SourceList<VehicleType>();
-            vehicleTypesOptionsHelper1 = this.WhenAnyValue(vm => vm.AllVehicleTypes)
+            _vehicleTypesOptionsHelper = this.WhenAnyValue(vm => vm.AllVehicleTypes)
                 .Select(TransformAllVehicleTypesToOptions)
                 .ToProperty(this, nameof(VehicleTypesOptions));
             _selectedVehicleTypesSource.Connect()
@@ -67,15 +66,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
         [Reactive]
         public List<VehicleType> AllVehicleTypes
         {
-            get => allVehicleTypesHelper;
-            set => this.RaiseAndSetIfChanged(ref allVehicleTypesHelper, value);
+            get => _allVehicleTypes;
+            set => this.RaiseAndSetIfChanged(ref _allVehicleTypes, value);
         }
 
         /// <summary>
         /// Gets a list containing all pickable vehicle type options with their selection status.
         /// </summary>
         [ObservableAsProperty]
-        public List<CheckedModel> VehicleTypesOptions => vehicleTypesOptionsHelper1?.Value;
+        public List<CheckedModel> VehicleTypesOptions => _vehicleTypesOptionsHelper?.Value;
 
         /// <summary>
         /// Gets a command to change the selected vehicle type and updates the corresponding selected vehicle types source accordingly.
