@@ -236,7 +236,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
             var currentVehicle = vehicles.Data.FirstOrDefault(v => v.VehicleCode == Context.SelectedBooking.VehicleSummary.Code);
             // Built even when no vehicle matches the code, so a null vehicle reaches this
             // constructor.
-            var prxmi = new Models.AddVehicle.AddVehicle(currentVehicle);
+            var addVehicle = new Models.AddVehicle.AddVehicle(currentVehicle);
             if (currentVehicle != null)
             {
                 // Preferences are only stored when the booking's vehicle is among the owner's
@@ -246,7 +246,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
                                                                                                         VehicleCode = Context.SelectedBooking.VehicleSummary.Code
                 });
             }
-            Singleton<StateManager>.Instance.SetItem("AddVehicle", prxmi);
+            Singleton<StateManager>.Instance.SetItem("AddVehicle", addVehicle);
             // A reason code that matches none of these cases does nothing: no rejection is sent.
             switch (Context.SelectedReason.Value)
             {
