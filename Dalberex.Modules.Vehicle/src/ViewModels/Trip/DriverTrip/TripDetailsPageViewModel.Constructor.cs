@@ -491,7 +491,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                     whenInspectionsAtStartChanges)
                 .Select(changed =>
                 {
-                    return MyComplexHelpers(changed);
+                    return HasInspectionData(changed);
                 })
                 .ToPropertyEx(this,
                     vm => vm.IsStartInspectionAvailable);
@@ -505,7 +505,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                     whenInspectionsAtCompleteChanges)
                 .Select(changed =>
                 {
-                    return MyComplexHelpers(changed);
+                    return HasInspectionData(changed);
                 })
                 .ToPropertyEx(this,
                     vm => vm.IsEndInspectionAvailable);
@@ -606,7 +606,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // method or the trip's card code changes. Until then it holds an empty collection.
             whenPaymentMethodChanges
                 .CombineLatest(whenPaymentMethodPicked, whenCreditCardCodeChanges)
-                .Select(MyHelpers)
+                .Select(ToPaymentMethodObservables)
                 .ToPropertyEx(this,
                     vm => vm.CurrentPaymentMethod,
                     new ObservableCollection<PaymentMethodObservable>())

@@ -10,10 +10,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
 {
     public sealed partial class TripDetailsPageViewModel
     {
-        private static bool MyComplexHelpers((int?, int?, List<TripInspectionsStartTrip>) changed) =>
+        private static bool HasInspectionData((int?, int?, List<TripInspectionsStartTrip>) changed) =>
             changed.Item1 != null || changed.Item2 != null || changed.Item3?.Count > 0;
 
-        private static ObservableCollection<PaymentMethodObservable> MyHelpers((MyPaymentMethods, PaymentMethods?, string) changed) => changed.Item2 switch
+        private static ObservableCollection<PaymentMethodObservable> ToPaymentMethodObservables((MyPaymentMethods, PaymentMethods?, string) changed) => changed.Item2 switch
         {
             PaymentMethods.CreditCard => changed.Item1?.Cards?.Cards?.FirstOrDefault(card => card.Code == changed.Item3) is BaseCreditCard creditCard
                 ? new ObservableCollection<PaymentMethodObservable> { new PaymentMethodObservable(PaymentMethods.CreditCard, creditCard) }
