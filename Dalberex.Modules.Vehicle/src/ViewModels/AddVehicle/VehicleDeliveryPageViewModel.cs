@@ -259,7 +259,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 return;
             }
 
-            var vH = new VehicleAddress
+            var vehicleAddress = new VehicleAddress
             {
                 AreaCode = VehicleDetails.Address.AreaCode,
                 CityCode = VehicleDetails.Address.CityCode,
@@ -280,7 +280,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             };
             try
             {
-                var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+                var response = await VehicleService.AddVehicleDeliveryAndLocation(vehicleAddress);
                 if (response is null || response.SuccessCode != 0)
                 {
                     return;
@@ -344,7 +344,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
                 return;
             }
 
-            var vH = new VehicleAddress
+            var vehicleAddress = new VehicleAddress
             {
                 AreaCode = VehicleDetails.Address.AreaCode,
                 CityCode = VehicleDetails.Address.CityCode,
@@ -367,7 +367,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             };
             try
             {
-                var response = await VehicleService.AddVehicleDeliveryAndLocation(vH);
+                var response = await VehicleService.AddVehicleDeliveryAndLocation(vehicleAddress);
                 if (response is null || response.SuccessCode != 0)
                 {
                     return;
@@ -391,18 +391,18 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
             {
                 SelectedDeliveryValue = 20;
             }
-            var r = await VehicleService.GetDeliveryExamples();
-            if (r is not null && r.SuccessCode == 0)
+            var deliveryExamplesResponse = await VehicleService.GetDeliveryExamples();
+            if (deliveryExamplesResponse is not null && deliveryExamplesResponse.SuccessCode == 0)
             {
-                DeliveryTiers = r.Data;
+                DeliveryTiers = deliveryExamplesResponse.Data;
             }
             // If the call fails and no tiers were loaded before, the slider range keeps its
             // current values.
             if (DeliveryTiers != null && DeliveryTiers.Any())
             {
-                List<double> t = DeliveryTiers.Select(x => x.DeliveryDistance).ToList();
-                MinDeliveryKMs = t.Min();
-                MaxDeliveryKMs = t.Max();
+                List<double> deliveryDistances = DeliveryTiers.Select(x => x.DeliveryDistance).ToList();
+                MinDeliveryKMs = deliveryDistances.Min();
+                MaxDeliveryKMs = deliveryDistances.Max();
             }
         }
         /// <summary>
