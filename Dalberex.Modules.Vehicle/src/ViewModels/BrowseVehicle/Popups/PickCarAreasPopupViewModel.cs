@@ -287,7 +287,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
             // Every district of every chosen city. The list stays null when no cities were passed
             // in.
-            var q = SelectedCities switch
+            var allAreas = SelectedCities switch
             {
                 null => null,
                 _ => SelectedCities.SelectMany(city => city.Areas)
@@ -296,7 +296,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
 
             // Must be set before the selected districts are added, because the change handler
             // reads AllAreas.
-            AllAreas = q;
+            AllAreas = allAreas;
 
             if (parameters.TryGetValue("SelectedAreas", out List<Area>? selectedAreas))
             {
