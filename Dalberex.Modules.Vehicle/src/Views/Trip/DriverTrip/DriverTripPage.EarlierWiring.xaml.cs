@@ -157,12 +157,12 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
         /// The Unit parameter is unused. It exists only so the method fits Subscribe on a Unit
         /// stream.
         /// </summary>
-        private void RefreshRequestsList(Unit a)
+        private void RefreshRequestsList(Unit _)
         {
             RequestsList.SelectedItem = null;
         }
         
-        private void RefreshTripsList(Unit a)
+        private void RefreshTripsList(Unit _)
         {
             TripsList.SelectedItem = null;
         }
