@@ -307,12 +307,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             cartItemsObservable
                 .Select(x =>
                 {
-                    var isAtLeastOnePaymentMethodExist = x.Select(v => v.BookCriteria.PaymentMethod).Distinct().ToArray();
+                    var uniquePaymentMethods = x.Select(v => v.BookCriteria.PaymentMethod).Distinct().ToArray();
 
-                    var isAtLeastOnePaymentMethodExist2 = isAtLeastOnePaymentMethodExist.Length >= 1;
+                    var isAtLeastOnePaymentMethodExist = uniquePaymentMethods.Length >= 1;
 
-                    return (isAtLeastOnePaymentMethodExist2,
-                        isAtLeastOnePaymentMethodExist2 ? isAtLeastOnePaymentMethodExist.Last() : default(PaymentMethods?));
+                    return (isAtLeastOnePaymentMethodExist,
+                        isAtLeastOnePaymentMethodExist ? uniquePaymentMethods.Last() : default(PaymentMethods?));
                 })
                 .ToPropertyEx(this, vm => vm.PaymentMethodStatus)
                 .DisposeWith(Disposal);
@@ -545,23 +545,23 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
         private async Task ExecuteRecommendOneCommand()
         {
-            var firstCartItem = CartItems.Select(item => item.Vehicle.VehicleCode).Distinct().ToArray();
+            var uniqueVehicleCodes = CartItems.Select(item => item.Vehicle.VehicleCode).Distinct().ToArray();
 
             // With several distinct values the last one is used, and with none the criterion is
             // null. The same rule applies to the rate, year and transmission below.
-            var uniqueVehicleCode = firstCartItem.Length switch { >= 2 => firstCartItem.Last(), 1 => firstCartItem.First(), _ => null };
+            var uniqueVehicleCode = uniqueVehicleCodes.Length switch { >= 2 => uniqueVehicleCodes.Last(), 1 => uniqueVehicleCodes.First(), _ => null };
 
-            var uniqueDailyRate = CartItems.Select(item => item.Vehicle.TripPreferences.DailyRate).Distinct().ToArray();
+            var uniqueDailyRates = CartItems.Select(item => item.Vehicle.TripPreferences.DailyRate).Distinct().ToArray();
 
-            var uniqueDailyRate2 = uniqueDailyRate.Length switch { >= 2 => uniqueDailyRate.Last(), 1 => uniqueDailyRate.First(), _ => default(double?) };
+            var uniqueDailyRate = uniqueDailyRates.Length switch { >= 2 => uniqueDailyRates.Last(), 1 => uniqueDailyRates.First(), _ => default(double?) };
 
-            var uniqueManufactureYear = CartItems.Select(item => item.Vehicle.ManufactureYear).Distinct().ToArray();
+            var uniqueManufactureYears = CartItems.Select(item => item.Vehicle.ManufactureYear).Distinct().ToArray();
 
-            var uniqueManufactureYear2 = uniqueManufactureYear.Length switch { >= 2 => uniqueManufactureYear.Last(), 1 => uniqueManufactureYear.First(), _ => default(int?) };
+            var uniqueManufactureYear = uniqueManufactureYears.Length switch { >= 2 => uniqueManufactureYears.Last(), 1 => uniqueManufactureYears.First(), _ => default(int?) };
 
-            var uniqueTransmissionType = CartItems.Select(item => (int)item.Vehicle.TransmissionType).Distinct().ToArray();
+            var uniqueTransmissionTypes = CartItems.Select(item => (int)item.Vehicle.TransmissionType).Distinct().ToArray();
 
-            var uniqueTransmissionType2 = uniqueTransmissionType.Length switch { >= 2 => uniqueTransmissionType.Last(), 1 => uniqueTransmissionType.First(), _ => default(int?) };
+            var uniqueTransmissionType = uniqueTransmissionTypes.Length switch { >= 2 => uniqueTransmissionTypes.Last(), 1 => uniqueTransmissionTypes.First(), _ => default(int?) };
 
             var response = await this._bookingService.GetSimilarVehicles(new SimilarVehiclesRequest
             {
@@ -573,9 +573,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                     VehicleCode = uniqueVehicleCode,
                     BookFrom = this.StartDateStatus.value is { } ? new DateTimeHandler(this.StartDateStatus.value.Value, DateFormat.ISO_8601).Value : null,
                     BookTo = this.EndDateStatus.value is { } ? new DateTimeHandler(this.EndDateStatus.value.Value, DateFormat.ISO_8601).Value : null,
-                    DailyRate = (decimal?)uniqueDailyRate2,
-                    ManufactureYear = uniqueManufactureYear2,
-                    TransmissionType = uniqueTransmissionType2
+                    DailyRate = (decimal?)uniqueDailyRate,
+                    ManufactureYear = uniqueManufactureYear,
+                    TransmissionType = uniqueTransmissionType
                 }
             });
 
@@ -612,21 +612,21 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
         private async Task ExecuteRecommendMoreCommand()
         {
-            var firstCartItem = CartItems.Select(item => item.Vehicle.VehicleCode).Distinct().ToArray();
+            var uniqueVehicleCodes = CartItems.Select(item => item.Vehicle.VehicleCode).Distinct().ToArray();
 
-            var uniqueVehicleCode = firstCartItem.Length switch { >= 2 => firstCartItem.Last(), 1 => firstCartItem.First(), _ => null };
+            var uniqueVehicleCode = uniqueVehicleCodes.Length switch { >= 2 => uniqueVehicleCodes.Last(), 1 => uniqueVehicleCodes.First(), _ => null };
 
-            var uniqueDailyRate = CartItems.Select(item => item.Vehicle.TripPreferences.DailyRate).Distinct().ToArray();
+            var uniqueDailyRates = CartItems.Select(item => item.Vehicle.TripPreferences.DailyRate).Distinct().ToArray();
 
-            var uniqueDailyRate2 = uniqueDailyRate.Length switch { >= 2 => uniqueDailyRate.Last(), 1 => uniqueDailyRate.First(), _ => default(double?) };
+            var uniqueDailyRate = uniqueDailyRates.Length switch { >= 2 => uniqueDailyRates.Last(), 1 => uniqueDailyRates.First(), _ => default(double?) };
 
-            var uniqueManufactureYear = CartItems.Select(item => item.Vehicle.ManufactureYear).Distinct().ToArray();
+            var uniqueManufactureYears = CartItems.Select(item => item.Vehicle.ManufactureYear).Distinct().ToArray();
 
-            var uniqueManufactureYear2 = uniqueManufactureYear.Length switch { >= 2 => uniqueManufactureYear.Last(), 1 => uniqueManufactureYear.First(), _ => default(int?) };
+            var uniqueManufactureYear = uniqueManufactureYears.Length switch { >= 2 => uniqueManufactureYears.Last(), 1 => uniqueManufactureYears.First(), _ => default(int?) };
 
-            var uniqueTransmissionType = CartItems.Select(item => (int)item.Vehicle.TransmissionType).Distinct().ToArray();
+            var uniqueTransmissionTypes = CartItems.Select(item => (int)item.Vehicle.TransmissionType).Distinct().ToArray();
 
-            var uniqueTransmissionType2 = uniqueTransmissionType.Length switch { >= 2 => uniqueTransmissionType.Last(), 1 => uniqueTransmissionType.First(), _ => default(int?) };
+            var uniqueTransmissionType = uniqueTransmissionTypes.Length switch { >= 2 => uniqueTransmissionTypes.Last(), 1 => uniqueTransmissionTypes.First(), _ => default(int?) };
 
             var response = await this._bookingService.GetSimilarVehicles(new SimilarVehiclesRequest
             {
@@ -638,9 +638,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels
                     VehicleCode = uniqueVehicleCode,
                     BookFrom = this.StartDateStatus.value is { } ? new DateTimeHandler(this.StartDateStatus.value.Value, DateFormat.ISO_8601).Value : null,
                     BookTo = this.EndDateStatus.value is { } ? new DateTimeHandler(this.EndDateStatus.value.Value, DateFormat.ISO_8601).Value : null,
-                    DailyRate = (decimal?)uniqueDailyRate2,
-                    ManufactureYear = uniqueManufactureYear2,
-                    TransmissionType = uniqueTransmissionType2
+                    DailyRate = (decimal?)uniqueDailyRate,
+                    ManufactureYear = uniqueManufactureYear,
+                    TransmissionType = uniqueTransmissionType
                 }
             });
 
