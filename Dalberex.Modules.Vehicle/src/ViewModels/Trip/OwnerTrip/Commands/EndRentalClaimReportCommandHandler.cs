@@ -209,9 +209,9 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         }
 
         var accessoryIssue = Context.AccessoryIssues.Validate();
-        var present = Context.FrontImagePath.Validate();
+        var front = Context.FrontImagePath.Validate();
         var rear = Context.BackImagePath.Validate();
-        var valid = Context.RoofImagePath.Validate();
+        var roof = Context.RoofImagePath.Validate();
         var dash = Context.DashboardImagePath.Validate();
         var right = Context.RightImagePath.Validate();
         var left = Context.LeftImagePath.Validate();
@@ -256,7 +256,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         }
 
         // IsValid being part of the result is what blocks re-entry while DoHandle is running.
-        return isInteriorIssueValid && isExteriorIssueValid && valid && dash && Context.IsValid &&
-               present && rear && right && left && validFuelLevel && validMileage;
+        return isInteriorIssueValid && isExteriorIssueValid && roof && dash && Context.IsValid &&
+               front && rear && right && left && validFuelLevel && validMileage;
     }
 }

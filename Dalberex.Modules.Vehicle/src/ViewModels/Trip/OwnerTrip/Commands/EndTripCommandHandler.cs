@@ -113,13 +113,13 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
 
         var isValidAccessory = Context.AccessoryIssues.Validate();
 
-        var present = Context.FrontImagePath.Validate();
+        var front = Context.FrontImagePath.Validate();
         var rear = Context.BackImagePath.Validate();
         var right = Context.RightImagePath.Validate();
         var left = Context.LeftImagePath.Validate();
         var validFuelLevel = Context.FuelLevel.Validate();
         var dash = Context.DashboardImagePath.Validate();
-        var valid = Context.RoofImagePath.Validate();
+        var roof = Context.RoofImagePath.Validate();
 
         int odometerValue = 0;
         var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
@@ -135,7 +135,7 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
             validMileage = false;
         }
 
-        return valid && dash &&
-               present && rear && right && left && validFuelLevel && Context.IsValid && validMileage;
+        return roof && dash &&
+               front && rear && right && left && validFuelLevel && Context.IsValid && validMileage;
     }
 }
