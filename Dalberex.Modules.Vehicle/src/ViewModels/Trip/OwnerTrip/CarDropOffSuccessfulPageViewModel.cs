@@ -157,23 +157,23 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
                 // Any invoice waiting for authorization takes priority: ShowMsg becomes true and
                 // the paid/pending checks below are skipped.
-                var invoice = newinvoices.Where(a => a.PendingAction == PendingActionType.Authorize);
-                if (invoice.Count() > 0)
+                var authorizeInvoices = newinvoices.Where(a => a.PendingAction == PendingActionType.Authorize);
+                if (authorizeInvoices.Count() > 0)
                 {
                     ShowMsg = true;
                 }
                 else
                 {
-                    var res = newinvoices.Where(a =>
+                    var settledCollectInvoices = newinvoices.Where(a =>
                         a.Status == TransactionStatus.FullySettled && a.PendingAction == PendingActionType.Collect);
-                    var reserves = newinvoices.Where(a => a.Status == TransactionStatus.Pending);
+                    var pendingInvoices = newinvoices.Where(a => a.Status == TransactionStatus.Pending);
                     // Both of the following branches apply only when there are two or more
                     // invoices; with a single invoice, none of these flags change here.
-                    if (newinvoices.Count > 1 && res.Count() >= 1)
+                    if (newinvoices.Count > 1 && settledCollectInvoices.Count() >= 1)
                     {
                         ShowFawry = true;
                     }
-                    else if (newinvoices.Count > 1 && reserves.Count() > 0)
+                    else if (newinvoices.Count > 1 && pendingInvoices.Count() > 0)
                     {
                         // ShowMsg stays null until one of these branches sets it, so the view can
                         // tell "not set" apart from true and false.
@@ -198,8 +198,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 InvoiceLines = newinvoices;
             }
 
-            var curr = StateManager.Instance.GetItem("Country");
-            Currency = (curr as Common.Models.Address.Country)?.CurrencyName;
+            var country = StateManager.Instance.GetItem("Country");
+            Currency = (country as Common.Models.Address.Country)?.CurrencyName;
 
             // Only the first invoice's Total is shown. With no invoices, the value slot is filled
             // with null, so the formatted text shows the currency with an empty amount.
