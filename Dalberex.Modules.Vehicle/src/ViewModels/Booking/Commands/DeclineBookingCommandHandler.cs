@@ -54,7 +54,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
                     ExtendedBookingCode = Context.SelectedBooking.BookingCode,
                     RejectionReason = new Dalberex.Modules.Vehicle.Models.Booking.BookingRejectionReason
                     {
-                        Type = 0,
+                        Type = Enums.RejectionType.SystemDefined,
                         SystemDefinedReasonCode = "other",
                         UserDefinedReason = string.Empty
                     }

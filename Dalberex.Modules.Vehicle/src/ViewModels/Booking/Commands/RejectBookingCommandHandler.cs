@@ -181,7 +181,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
             {
                 rejectBooking.RejectionReason = new Models.Booking.BookingRejectionReason()
                 {
-                    Type = (Enums.RejectionType)1,
+                    Type = Enums.RejectionType.UserDefined,
                     UserDefinedReason = Context.RejectionReasonDescription.Value
                 };
             }
@@ -189,7 +189,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.Commands
             {
                 rejectBooking.RejectionReason = new Models.Booking.BookingRejectionReason()
                 {
-                    Type = 0,
+                    Type = Enums.RejectionType.SystemDefined,
                     SystemDefinedReasonCode = Context.SelectedReason.Value
                 };
             }
