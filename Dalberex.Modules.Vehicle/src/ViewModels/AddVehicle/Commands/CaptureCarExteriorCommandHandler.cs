@@ -17,7 +17,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
     /// </summary>
     internal sealed class CaptureCarExteriorCommandHandler : BaseCommandHandler<AddVehicleImagesPageViewModel>
  {
-        private const AspectRatio SquareAspectRatio = (AspectRatio)8;
+        private const AspectRatio SquareAspectRatio = AspectRatio.Square;
 
         /// <summary>
         /// Only 'A' and 'B' select a slot; any other value leaves no preview built and the check
