@@ -620,19 +620,19 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         public DelegateCommand GoBackCommand => new(async () =>
         {
             ShowLoading();
-            // Modes 6 and 8 come from outside the normal back stack, so they reset to the owner
-            // home page with preset tab indexes. The two modes differ only in the selected
-            // sub-tab. Every other mode simply goes back.
+            // The ViewOwnerTripDetails and ViewOwnerUpComingTrip modes come from outside the normal
+            // back stack, so they reset to the owner home page with preset tab indexes. The two modes
+            // differ only in the selected sub-tab. Every other mode simply goes back.
             switch (ViewMode)
             {
-                case 6:
+                case (int)BrowseVehicleDetailsMode.ViewOwnerTripDetails:
                     ShowLoading();
                     Singleton<StateManager>.Instance.SetItem("NavigationTabIndex", 0);
                     Singleton<StateManager>.Instance.SetItem("SelectedIndex", 1);
                     Singleton<StateManager>.Instance.SetItem("SelectedSubIndex", 1);
                     await NavigationService.NavigateAsync("/NavigationPage/Dalberex_CarOwnerHome");
                     break;
-                case 8:
+                case (int)BrowseVehicleDetailsMode.ViewOwnerUpComingTrip:
                     ShowLoading();
                     Singleton<StateManager>.Instance.SetItem("NavigationTabIndex", 0);
                     Singleton<StateManager>.Instance.SetItem("SelectedIndex", 1);
@@ -1252,12 +1252,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         private void TrySetViewMode(IParameters parameters)
         {
             // The view mode is consumed once: it is read from the shared state and then deleted,
-            // so a later page does not inherit it. Without a stored value the mode is 7.
+            // so a later page does not inherit it. Without a stored value the mode is None.
             var viewMode = Singleton<StateManager>.Instance.GetItem("BrowseVehicleDetailsMode");
 
             if (viewMode == null)
             {
-                ViewMode = 7;
+                ViewMode = (int)BrowseVehicleDetailsMode.None;
             }
             else
             {
@@ -1310,13 +1310,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
 
                 string tripCode = null, vehicleCode = null;
 
-                // View modes 6, 8 and 9 take the trip from the shared state store. Other modes
-                // take it from the navigation parameters as an OwnerTripsObservable.
+                // The ViewOwnerTripDetails, ViewOwnerUpComingTrip and FromPushNotification view modes take
+                // the trip from the shared state store. Other modes take it from the navigation parameters
+                // as an OwnerTripsObservable.
                 switch (ViewMode)
                 {
-                    case 6:
-                    case 8:
-                    case 9:
+                    case (int)BrowseVehicleDetailsMode.ViewOwnerTripDetails:
+                    case (int)BrowseVehicleDetailsMode.ViewOwnerUpComingTrip:
+                    case (int)BrowseVehicleDetailsMode.FromPushNotification:
                         OwnerTripDetails =
                             Singleton<StateManager>.Instance.GetItem("OwnerTripDetails") as
                                 OwnerTripDetails ??
@@ -1431,8 +1432,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                     }
 
                     // Progress, the countdown timer and the first-day flag are only computed when
-                    // the trip status is 3.
-                    if (OwnerTripDetails.TripStatus == 3)
+                    // the trip is Ongoing.
+                    if (OwnerTripDetails.TripStatus == (int)TripStatus.Ongoing)
                     {
                         SetTripProgress();
                     }
@@ -1464,9 +1465,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 }
                 else
                 {
-                    // Reuses the normal loading path. Mode 9 and the fetched trip are put into
-                    // shared state, then OnNavigation is run as if this were a new navigation.
-                    Singleton<StateManager>.Instance.SetItem("BrowseVehicleDetailsMode", 9);
+                    // Reuses the normal loading path. The FromPushNotification mode and the fetched
+                    // trip are put into shared state, then OnNavigation is run as if this were a new
+                    // navigation.
+                    Singleton<StateManager>.Instance.SetItem("BrowseVehicleDetailsMode", (int)BrowseVehicleDetailsMode.FromPushNotification);
                     Singleton<StateManager>.Instance.SetItem("OwnerTripDetails", ownerTripDetails);
 
                     await OnNavigation(new NavigationParameters(), NavigationMode.New);
