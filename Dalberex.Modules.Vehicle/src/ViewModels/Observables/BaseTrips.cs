@@ -185,10 +185,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
           }
 
           /// <summary>
-          /// Statuses 4, 5, 2 and 6 count as done; every other value, including 0, makes the start
-          /// and end times read as "after" and "before".
+          /// Completed, Missed, OwnerRejectedPickupInspection and Cancelled count as done; every other
+          /// value, including NotStarted, makes the start and end times read as "after" and "before".
           /// </summary>
-          public bool IsTripDone => TripStatus == 4 || TripStatus == 5 || TripStatus == 2 || TripStatus == 6;
+          public bool IsTripDone => TripStatus == (int)Enums.TripStatus.Completed || TripStatus == (int)Enums.TripStatus.Missed ||
+                                    TripStatus == (int)Enums.TripStatus.OwnerRejectedPickupInspection || TripStatus == (int)Enums.TripStatus.Cancelled;
 
           public BaseTrips(BaseTrip baseTrips)
           {

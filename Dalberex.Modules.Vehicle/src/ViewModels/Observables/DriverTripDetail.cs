@@ -100,16 +100,17 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                 $"{DateTimeHandler.GetDaysCount(new DateTimeHandler(driverTripDetails.TripFrom).Date, new DateTimeHandler(driverTripDetails.TripTo).Date)}";
             PickUpDate = new DateTimeHandler(driverTripDetails.TripFrom).Date;
             DropOffDate = new DateTimeHandler(driverTripDetails.TripTo).Date;
-            // Statuses 2, 4, 5 and 6 show the exact time; others show it as a "before" deadline.
-            EndTimeFormat = driverTripDetails.TripStatus == 4 || driverTripDetails.TripStatus == 5 ||
-                            driverTripDetails.TripStatus == 2 || driverTripDetails.TripStatus == 6
+            // OwnerRejectedPickupInspection, Completed, Missed and Cancelled show the exact time;
+            // others show it as a "before" deadline.
+            EndTimeFormat = driverTripDetails.TripStatus == (int)Enums.TripStatus.Completed || driverTripDetails.TripStatus == (int)Enums.TripStatus.Missed ||
+                            driverTripDetails.TripStatus == (int)Enums.TripStatus.OwnerRejectedPickupInspection || driverTripDetails.TripStatus == (int)Enums.TripStatus.Cancelled
                 ? new DateTimeHandler(DropOffDate, DateFormat.Time).Localized
                 : string.Format(AppResource.before, new DateTimeHandler(DropOffDate, DateFormat.Time).Localized);
             // DisplStartTimeFormatayedPickUpDate reads TripStatus, which is still 0 here because
             // TripStatus is set only on the next line. So it takes the NotStarted branch and
             // returns the unrounded PickUpDate.
-            StartTimeFormat = driverTripDetails.TripStatus == 4 || driverTripDetails.TripStatus == 5 ||
-                              driverTripDetails.TripStatus == 2 || driverTripDetails.TripStatus == 6
+            StartTimeFormat = driverTripDetails.TripStatus == (int)Enums.TripStatus.Completed || driverTripDetails.TripStatus == (int)Enums.TripStatus.Missed ||
+                              driverTripDetails.TripStatus == (int)Enums.TripStatus.OwnerRejectedPickupInspection || driverTripDetails.TripStatus == (int)Enums.TripStatus.Cancelled
                 ? new DateTimeHandler(DisplStartTimeFormatayedPickUpDate, DateFormat.Time).Localized
                 : string.Format(AppResource.after, new DateTimeHandler(DisplStartTimeFormatayedPickUpDate, DateFormat.Time).Localized);
             TripStatus = driverTripDetails.TripStatus;
