@@ -58,7 +58,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                 case 0:
                     // A missing role is read as 1 before the cast; a role matching neither CarOwner,
                     // Admin nor Driver leaves Trips, OwnerTrips and NoTrip as they were.
-                    switch ((UserRole)Context.userRole.GetValueOrDefault(1))
+                    switch ((UserRole)Context.userRole.GetValueOrDefault((int)UserRole.Driver))
                     {
                         case UserRole.CarOwner:
                         case UserRole.Admin:
@@ -104,7 +104,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                     break;
 
                 case 1:
-                    switch ((UserRole)Context.userRole.GetValueOrDefault(1))
+                    switch ((UserRole)Context.userRole.GetValueOrDefault((int)UserRole.Driver))
                     {
                         case UserRole.CarOwner:
                         case UserRole.Admin:
@@ -142,7 +142,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                     break;
 
                 case 2:
-                    switch ((UserRole)Context.userRole.GetValueOrDefault(1))
+                    switch ((UserRole)Context.userRole.GetValueOrDefault((int)UserRole.Driver))
                     {
                         case UserRole.CarOwner:
                         case UserRole.Admin:

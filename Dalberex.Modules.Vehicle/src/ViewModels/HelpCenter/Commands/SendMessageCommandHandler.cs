@@ -56,7 +56,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                 Body = Context.Message.Value,
                 CategoryCode = Singleton<Core.FE.XAM.Managers.StateManager>.Instance.GetItem("CategoryCode") as string,
                 HostNumber = Context.CarList[Context.SelectedCarIndex].VehicleCode,
-                UserRole = EnumsNET.Enums.AsString((UserRole)Context.userRole.GetValueOrDefault(1),
+                UserRole = EnumsNET.Enums.AsString((UserRole)Context.userRole.GetValueOrDefault((int)UserRole.Driver),
                     EnumsNET.EnumFormat.Description)
             };
 

@@ -70,14 +70,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
             var requestModel = new ContactUs
             {
                 AttachedImagesCodes = lstImages,
-                Body = Context.SelectedTripTypeIndex == 2 && Context.SelectedComplainTypeIndex == 0 && Context.userRole == 0
+                Body = Context.SelectedTripTypeIndex == 2 && Context.SelectedComplainTypeIndex == 0 && Context.userRole == (int)UserRole.CarOwner
                     ? $"{Resources.AppResource.fineAmount} : {amountResult} , {Resources.AppResource.fineDate} : {new DateTimeHandler(Context.SelectedDate, DateFormat.FullSlash).Localized} , {Resources.AppResource.message} : {Context.Message.Value}"
                     : Context.Message.Value,
                 CategoryCode = categoryCode,
-                HostNumber = Context.userRole == 0
+                HostNumber = Context.userRole == (int)UserRole.CarOwner
                     ? Context.OwnerTrips[Context.SelectedTripIndex].TripCode
                     : Context.Trips[Context.SelectedTripIndex].TripCode,
-                UserRole = EnumsNET.Enums.AsString((UserRole)Context.userRole.GetValueOrDefault(1),
+                UserRole = EnumsNET.Enums.AsString((UserRole)Context.userRole.GetValueOrDefault((int)UserRole.Driver),
                     EnumsNET.EnumFormat.Description)
             };
 
@@ -103,7 +103,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
             // For an owner with complaint type 0 the fine amount replaces the message as the
             // required field: it must be present and parse to more than 0, e.g. "150"; "0" or
             // "abc" both give 0 and show valueMustBe.
-            if (Context.SelectedComplainTypeIndex == 0 && Context.userRole == 0)
+            if (Context.SelectedComplainTypeIndex == 0 && Context.userRole == (int)UserRole.CarOwner)
             {
                 isValidMessage = true;
                 if (Context.FineAmount.Value != null && amountResult > 0)
@@ -153,7 +153,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
             }
             if (isValidSubtraction != false) isValidSubtraction = true;
 
-            if (Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0)
+            if (Context.userRole == (int)UserRole.CarOwner && Context.SelectedComplainTypeIndex == 0)
             {
                 foreach (var item in Context.ImageList)
                     Context.ValidateImageCommand =
@@ -164,15 +164,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
                 Context.ImageValidation = !validateList;
             }
 
-            if (isValidSubtraction.Value && Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0)
+            if (isValidSubtraction.Value && Context.userRole == (int)UserRole.CarOwner && Context.SelectedComplainTypeIndex == 0)
                 isValidDate = Context.DateValue.Validate();
             else
-                isValidDate = isValidSubtraction.Value || !(Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0);
+                isValidDate = isValidSubtraction.Value || !(Context.userRole == (int)UserRole.CarOwner && Context.SelectedComplainTypeIndex == 0);
 
             // From here isValidSubtraction holds the date result, so a failure while building the
             // date command only counts when the date check applies.
             isValidSubtraction = isValidDate;
-            var isValidTripFineAmount = Context.userRole == 0 && Context.SelectedComplainTypeIndex == 0
+            var isValidTripFineAmount = Context.userRole == (int)UserRole.CarOwner && Context.SelectedComplainTypeIndex == 0
                 ? Context.FineAmount.Validate()
                 : true;
 
