@@ -41,8 +41,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
         //--Start values for Price range
         private const int MinPriceRangeValue = 0;
         /// <summary>
-        /// Upper end of the price slider. The same 10000 appears as a fallback in
-        /// ExecuteApplyFilterCommand.
+        /// Upper end of the price slider.
         /// </summary>
         private const int MaxPriceRangeValue = 10000;
         //--End values for Price range
@@ -1004,7 +1003,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
             // is filled only if that side moved. For example, min 0 and max 500 gives a PriceRange
             // with only To = 500. Min 0 and max 10000 sends null.
             if ((MinPrice is not null && !MinPrice.Value.Equals(MinPriceSliderValue ?? 0))
-                || (MaxPrice is not null && !MaxPrice.Value.Equals(MaxPriceSliderValue ?? 10000)))
+                || (MaxPrice is not null && !MaxPrice.Value.Equals(MaxPriceSliderValue ?? MaxPriceRangeValue)))
             {
                 _vehicleSearchFilters.PriceRange = new Price();
                 
@@ -1015,7 +1014,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle
                     _vehicleSearchFilters.PriceRange.From = (int)Math.Round(MinPrice.Value);
                 }
 
-                if (MaxPrice is not null && !MaxPrice.Value.Equals(MaxPriceSliderValue ?? 10000))
+                if (MaxPrice is not null && !MaxPrice.Value.Equals(MaxPriceSliderValue ?? MaxPriceRangeValue))
                 {
                     _vehicleSearchFilters.PriceRange.To = (int)Math.Round(MaxPrice.Value);
                 }
