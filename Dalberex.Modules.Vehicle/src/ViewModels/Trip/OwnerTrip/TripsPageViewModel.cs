@@ -78,7 +78,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
             set => SetProperty(ref _allselectedIndex, value);
         }
 
-        private int _allselectedIndex = -1;
+        private int _allselectedIndex = UnselectedIndex;
 
         public int SelectedIndex
         {
@@ -214,13 +214,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         {
             // A non-numeric tab, or a tap on the tab already selected, is ignored; -1 is always
             // let through and mapped to tab 0.
-            if (!int.TryParse(tabIndex, out var currentIndex) || (currentIndex == AllSelectedIndex && currentIndex != -1))
+            if (!int.TryParse(tabIndex, out var currentIndex) || (currentIndex == AllSelectedIndex && currentIndex != UnselectedIndex))
 
             {
                 return;
             }
 
-            AllSelectedIndex = currentIndex == -1 ? 0 : currentIndex;
+            AllSelectedIndex = currentIndex == UnselectedIndex ? 0 : currentIndex;
             // Tabs 2 and 3 hold trips; tabs 0 and 1 hold booking requests.
             IsTripSelected = AllSelectedIndex is 2 or 3;
             // Setting IsTripSelected only reloads when its value changes, so the reload is forced
