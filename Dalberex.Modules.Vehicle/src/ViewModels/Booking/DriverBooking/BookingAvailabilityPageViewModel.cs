@@ -63,19 +63,19 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         /// No trip may be shorter than one day, whatever the configuration or owner preferences
         /// say.
         /// </summary>
-        private static readonly TimeSpan _absoluteMinimumTripDuration = TimeSpan.FromDays(1);
+        private static readonly TimeSpan _absoluteMinimumTripDuration = TimeSpan.FromDays(AbsoluteMinimumTripDays);
         /// <summary>
-        /// A trip that touches a high season must last at least five days. This TimeSpan must stay
-        /// in step with MinimumHighSeasonDays, which is the value shown in the advice text.
+        /// A trip that touches a high season must last at least MinimumHighSeasonDays, the value
+        /// shown in the advice text.
         /// </summary>
-        private static readonly TimeSpan _minimumHighSeasonDuration = TimeSpan.FromDays(5);
-        private static readonly TimeSpan _minimumExtensionDuration = TimeSpan.FromDays(1);
+        private static readonly TimeSpan _minimumHighSeasonDuration = TimeSpan.FromDays(MinimumHighSeasonDays);
+        private static readonly TimeSpan _minimumExtensionDuration = TimeSpan.FromDays(MinimumExtensionDays);
         /// <summary>
         /// How far ahead the owner schedule is expanded into weekly blocked ranges. The last range
         /// reaching this horizon is stretched to DateTime.MaxValue, so nothing beyond it is
         /// bookable.
         /// </summary>
-        private static readonly TimeSpan _coveredInterval = new TimeSpan(365, 0, 0, 0);
+        private static readonly TimeSpan _coveredInterval = TimeSpan.FromDays(CoveredNumberOdDays);
         /// <summary>
         /// Five-minute step. It is used for the default start and end times (00:05 and 23:55), for
         /// sliding a proposed trip past blocked ranges, for rounding the initial times, and for
