@@ -75,14 +75,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
         /// reaching this horizon is stretched to DateTime.MaxValue, so nothing beyond it is
         /// bookable.
         /// </summary>
-        private static readonly TimeSpan _coveredInterval = TimeSpan.FromDays(CoveredNumberOdDays);
+        private static readonly TimeSpan _coveredInterval = TimeSpan.FromDays(CoveredNumberOfDays);
         /// <summary>
         /// Five-minute step. It is used for the default start and end times (00:05 and 23:55), for
         /// sliding a proposed trip past blocked ranges, for rounding the initial times, and for
         /// trimming each day when working out blackout days.
         /// </summary>
         private static readonly TimeSpan _minimumTripInterval = new TimeSpan(0, 5, 0);
-        private const int CoveredNumberOdDays = 365;
+        private const int CoveredNumberOfDays = 365;
         private const int AbsoluteMinimumTripDays = 1;
         private const int MinimumExtensionDays = 1;
         internal const int MinimumHighSeasonDays = 5;
