@@ -302,7 +302,7 @@ namespace Dalberex.Modules.Vehicle.Services.Vehicle
                             ToDate = new DateTimeHandler(now.AddDays(365)).Value
                         }
                     },
-                    ScheduleType = 0
+                    ScheduleType = (short)ScheduleType.Always
                 });
             }
         }

@@ -26,9 +26,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Commands
             // The selected tab index is stored as the schedule type, so tab order must match the
             // schedule type values.
             Context.AddSchedule.ScheduleType = (short)Context.SelectedIndex;
-            // Type 3 with no custom periods has nothing to save, so the command stops here without
-            // storing state or calling the service.
-            if (Context.AddSchedule.ScheduleType == 3 && Context.AddSchedule.CustomSchedulePeriods.Count == 0)
+            // A Custom type with no custom periods has nothing to save, so the command stops here
+            // without storing state or calling the service.
+            if (Context.AddSchedule.ScheduleType == (short)Enums.ScheduleType.Custom && Context.AddSchedule.CustomSchedulePeriods.Count == 0)
             {
                 Context.HideLoading();
 

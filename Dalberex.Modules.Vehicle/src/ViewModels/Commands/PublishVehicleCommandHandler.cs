@@ -47,12 +47,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Commands
                     // a default schedule.
                     Singleton<StateManager>.Instance.DeleteItem("isCarFirstPublished");
 
-                    // Schedule type 0 is sent as the default when no schedule exists, so
+                    // ScheduleType.Always is sent as the default when no schedule exists, so
                     // publishing never runs without a schedule.
                     await Context.VehicleService.UpdateSchedule(new AddSchedule()
                     {
                         VehicleCode = Context.Vehicle.VehicleCode,
-                        ScheduleType = 0
+                        ScheduleType = (short)Enums.ScheduleType.Always
                     });
                     await Context.VehicleService.PublishVehicle(Context.Vehicle.VehicleCode, true);
                     Context.VehicleDetails.IsPublished = true;
