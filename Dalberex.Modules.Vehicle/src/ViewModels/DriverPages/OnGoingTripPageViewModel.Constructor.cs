@@ -384,10 +384,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
                 .ToPropertyEx(this, vm => vm.OriginalBookingTo)
                 .DisposeWith(Disposal);
 
-            // Booking status 3 is treated as the extension being in force. Only then are
+            // A Confirmed booking status is treated as the extension being in force. Only then are
             // ExtensionFrom and ExtensionTo filled; otherwise they stay null.
             extensionBookingDetailsStatus
-                .Select(bookingStatus => bookingStatus == 3)
+                .Select(bookingStatus => bookingStatus == (int)BookingStatus.Confirmed)
                 .ToPropertyEx(this, vm => vm.IsExtended)
                 .DisposeWith(Disposal);
 

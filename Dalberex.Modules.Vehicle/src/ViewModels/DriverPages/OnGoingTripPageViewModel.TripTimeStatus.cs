@@ -70,8 +70,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 
         private static bool HasExtendedBookingStatus(int? bookingStatus)
         {
-            // The value 3 is compared as a raw booking status number.
-            return bookingStatus == 3;
+            return bookingStatus == (int)BookingStatus.Confirmed;
         }
 
         /// <summary>

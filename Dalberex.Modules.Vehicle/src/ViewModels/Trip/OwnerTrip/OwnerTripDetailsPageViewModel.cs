@@ -472,11 +472,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
                 bool IsExtended()
                 {
                     // The trip counts as extended only when an extension booking exists and its
-                    // BookingStatus is 3. A null ExtensionBookingDetails never matches the
+                    // BookingStatus is Confirmed. A null ExtensionBookingDetails never matches the
                     // pattern.
                     return ExtensionBookingDetails is
                     {
-                        BookingStatus: 3
+                        BookingStatus: (int)BookingStatus.Confirmed
                     };
                 }
 
@@ -1181,9 +1181,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         {
             var mainBookFrom = NormalBookingOwner.BookFrom;
             var mainBookTo = NormalBookingOwner.BookTo;
-            // Booking status 3 counts as an extended trip. The same test appears in
+            // A Confirmed booking status counts as an extended trip. The same test appears in
             // OverallOngoingTripTimeStatus, so the two must stay in step.
-            var isExtended = ExtensionBookingDetails?.BookingStatus == 3;
+            var isExtended = ExtensionBookingDetails?.BookingStatus == (int)BookingStatus.Confirmed;
 
             var (ongoingTripTimeStatus, remainingDuration, totalDuration, lateDuration) =
                 CalculationUtilities.GetOngoingTripProgressState(mainBookFrom, mainBookTo,
