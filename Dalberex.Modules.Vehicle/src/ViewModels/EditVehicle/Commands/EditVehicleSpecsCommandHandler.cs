@@ -58,7 +58,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
                     Context.AddVehicle.Accessories.Add(new Models.AddVehicle.Accessory
                     {
                         Code = Context.Accessories[i].AccessoryCode,
-                        Type = 0
+                        Type = (int)Enums.AccessoryType.SystemDefined
                     });
                 }
             }
