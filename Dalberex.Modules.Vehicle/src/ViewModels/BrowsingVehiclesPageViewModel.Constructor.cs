@@ -208,7 +208,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 
             // The map bounds are recomputed from every located vehicle whenever the cache changes.
             // _mapSpan then holds the latest bounds, and the carousel reuses its zoom.
-            var oloader = _vehiclesCache.Connect()
+            _vehiclesCache.Connect()
                 .Filter(x => x.VehicleLocation is not null)
                 .ObserveOn(RxApp.TaskpoolScheduler)
                 .ToCollection()

@@ -34,7 +34,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                 Features = Context.AddVehicle.Features
             };
 
-            BaseResponse<string> response = await Context.VehicleService.AddVehicleFeatures(features);
+            await Context.VehicleService.AddVehicleFeatures(features);
 
             await Context.NavigationService.NavigateAsync("Vehicle_Pricing", new NavigationParameters
             {

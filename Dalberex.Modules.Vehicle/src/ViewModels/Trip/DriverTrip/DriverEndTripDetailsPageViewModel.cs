@@ -305,13 +305,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // navigation continues whether the driver rates or dismisses.
             if (tripDetailsResponse.Data.VehicleRated == false)
             {
-                var rideRatingResult = await _popUpService
+                await _popUpService
                     .ShowResultPopUpAsync<bool?>("Rating_DriverRateCar", new NavigationParameters { { "DriverTripDetails", TripDetails } });
             }
 
             if (tripDetailsResponse.Data.OwnerRated == false)
             {
-                var driverRatingResult = await _popUpService
+                await _popUpService
                     .ShowResultPopUpAsync<bool?>("Rating_Rating", new NavigationParameters { { "DriverTripDetails", TripDetails } });
             }
 
