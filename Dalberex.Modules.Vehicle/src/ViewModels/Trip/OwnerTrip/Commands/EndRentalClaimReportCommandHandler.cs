@@ -112,10 +112,9 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
                     }
             }
 
-            var odometerValue = 0;
             // Turns the mileage into invariant digits before parsing. If parsing fails,
-            // odometerValue stays 0 and that 0 is sent as the odometer.
-            var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+            // odometerValue is 0 and that 0 is sent as the odometer.
+            int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
             var driverStartTrip = new StartTrip
             {
@@ -193,8 +192,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         var isInteriorIssueValid = true;
         var isExteriorIssueValid = true;
 
-        int odometerValue = 0;
-        var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+        int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
         bool validMileage;
         // An empty mileage goes to the field's own required check. A value below the odometer at

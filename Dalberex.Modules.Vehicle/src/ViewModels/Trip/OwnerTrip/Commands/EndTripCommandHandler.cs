@@ -54,10 +54,9 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
             var isDropOff = await Context.PageDialogService.DisplayAlertAsync(null, AppResource.endTripMessage, AppResource.confirm, AppResource.back);
             if (isDropOff)
             {
-                var odometerValue = 0;
-                // If parsing fails, odometerValue stays 0. DoValidate checks the mileage before
+                // If parsing fails, odometerValue is 0. DoValidate checks the mileage before
                 // this runs.
-                var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+                int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
                 var driverStartTrip = new StartTrip
                 {
@@ -108,10 +107,10 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
     /// </summary>
     protected override bool DoValidate()
     {
-        var exterior = Context.ExteriorImagePath.Validate();
-        var interior = Context.InteriorImagePath.Validate();
+        Context.ExteriorImagePath.Validate();
+        Context.InteriorImagePath.Validate();
 
-        var isValidAccessory = Context.AccessoryIssues.Validate();
+        Context.AccessoryIssues.Validate();
 
         var front = Context.FrontImagePath.Validate();
         var rear = Context.BackImagePath.Validate();
@@ -121,8 +120,7 @@ internal class EndTripCommandHandler : BaseCommandHandler<OwnerEndTripPageViewMo
         var dash = Context.DashboardImagePath.Validate();
         var roof = Context.RoofImagePath.Validate();
 
-        int odometerValue = 0;
-        var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+        int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
         bool validMileage;
         // The mileage rule matches the claim handler: it must be at least the odometer at start.
