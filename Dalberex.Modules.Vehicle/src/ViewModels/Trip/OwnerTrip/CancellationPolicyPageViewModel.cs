@@ -26,11 +26,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.OwnerTrip
         public DelegateCommand GoBack
         {
             // Every read of GoBack builds a new handler over the current NavigationService.
-            get
-            {
-                var nvcHandler = new NavigationCommandHandler(NavigationService);
-                return nvcHandler.GoBack();
-            }
+            get => new NavigationCommandHandler(NavigationService).GoBack();
         }
 
         public CancellationPolicyPageViewModel(ITripService tripService,
