@@ -230,7 +230,6 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
                 return;
             }
 
-            var oldSelectedBranch = oldValue as ServiceCenterBranches;
             var newSelectedBranch = newValue as ServiceCenterBranches;
 
             foreach (var checkbox in repairCenterBranchRadioBoxCard._checkboxes)
