@@ -112,10 +112,9 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
                     }
             }
 
-            var odometerValue = 0;
             // Turns the mileage into invariant digits before parsing. If parsing fails,
-            // odometerValue stays 0 and that 0 is sent as the odometer.
-            var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+            // odometerValue is 0 and that 0 is sent as the odometer.
+            int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
             var driverStartTrip = new StartTrip
             {
@@ -193,8 +192,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         var isInteriorIssueValid = true;
         var isExteriorIssueValid = true;
 
-        int odometerValue = 0;
-        var isParsed = int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out odometerValue);
+        int.TryParse(NumbersHandler.ConvertToInvariantCulture(Context.Mileage.Value), out var odometerValue);
 
         bool validMileage;
         // An empty mileage goes to the field's own required check. A value below the odometer at
@@ -209,9 +207,9 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         }
 
         var accessoryIssue = Context.AccessoryIssues.Validate();
-        var present = Context.FrontImagePath.Validate();
+        var front = Context.FrontImagePath.Validate();
         var rear = Context.BackImagePath.Validate();
-        var valid = Context.RoofImagePath.Validate();
+        var roof = Context.RoofImagePath.Validate();
         var dash = Context.DashboardImagePath.Validate();
         var right = Context.RightImagePath.Validate();
         var left = Context.LeftImagePath.Validate();
@@ -256,7 +254,7 @@ internal class EndRentalClaimReportCommandHandler : BaseCommandHandler<OwnerEndT
         }
 
         // IsValid being part of the result is what blocks re-entry while DoHandle is running.
-        return isInteriorIssueValid && isExteriorIssueValid && valid && dash && Context.IsValid &&
-               present && rear && right && left && validFuelLevel && validMileage;
+        return isInteriorIssueValid && isExteriorIssueValid && roof && dash && Context.IsValid &&
+               front && rear && right && left && validFuelLevel && validMileage;
     }
 }
