@@ -97,7 +97,7 @@ namespace Dalberex.Common.Controls
 
         public UserEntryWithSubText NextFocus
         {
-            get => FindOwner(TextEntry?.NextFocus as Element);
+            get => FindOwner(TextEntry?.NextFocus);
             // Links the inner entries, so focus moves on to the next control's text box. Null
             // clears the link.
             set => TextEntry.NextFocus = value?.TextEntry;

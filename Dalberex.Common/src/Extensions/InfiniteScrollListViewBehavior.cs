@@ -31,7 +31,7 @@ namespace Dalberex.Common.Extensions
 
         private void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            var items = (AssociatedObject?.ItemsSource as IEnumerable)?.Cast<object>().ToList();
+            var items = AssociatedObject?.ItemsSource?.Cast<object>().ToList();
             if (items?.Count > 0 && Equals(e.Item, items[items.Count - 1]) && LoadMoreCommand?.CanExecute(null) == true)
             {
                 LoadMoreCommand.Execute(null);

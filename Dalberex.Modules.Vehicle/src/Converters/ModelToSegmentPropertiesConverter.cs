@@ -89,7 +89,7 @@ namespace Dalberex.Modules.Vehicle.Converters
                 {"Total Price", contextSelectedBooking.TotalEarnings},
                 {"Driver Name", contextSelectedBooking.DriverName},
                 {"Driver Phone Number", contextSelectedBooking.DriverPhoneNumber},
-                {"Rejection Reason Type", ((RejectionType)rejectBooking.RejectionReason.Type).AsString(EnumFormat.Description)},
+                {"Rejection Reason Type", rejectBooking.RejectionReason.Type.AsString(EnumFormat.Description)},
             };
 
             // This runs after "Rejection Reason Type" has been set from the same RejectionReason,
@@ -106,7 +106,7 @@ namespace Dalberex.Modules.Vehicle.Converters
             string reason;
             // The raw Type value is cast to RejectionType; a value with no matching member reaches
             // the default branch and throws rather than being sent unlabelled.
-            switch ((RejectionType)rejectBookingRejectionReason.Type)
+            switch (rejectBookingRejectionReason.Type)
             {
                 case RejectionType.SystemDefined:
                     // Only the three system-defined reason codes in this switch are known; any

@@ -21,7 +21,7 @@ public static class AddVehicleAddressExtensions
             AreaCode = address.AreaCode,
             CityCode = address.CityCode,
             CountryCode = address.CountryCode,
-            Gps = (Common.Models.Address.Gps?)address.Gps?.Clone()
+            Gps = address.Gps?.Clone()
         };
     }
 }

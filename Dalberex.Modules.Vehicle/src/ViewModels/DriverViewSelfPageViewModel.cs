@@ -148,7 +148,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels
 		/// review returned twice across pages is not shown twice.
 		/// </summary>
 		private static List<RatingItem> UpdateMergedList(IList<RatingItem> oldList, IEnumerable<RatingItem> newList) =>
-			(List<RatingItem>) CollectionHandler.UpdateMergedList(oldList, newList,
+			CollectionHandler.UpdateMergedList(oldList, newList,
 				(oldRating, newRating) => oldRating.Code == newRating.Code);
 		
 		private async Task LoadReviews()

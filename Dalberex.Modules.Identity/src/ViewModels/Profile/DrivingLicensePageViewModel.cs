@@ -558,7 +558,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
 			imagePreview.RetakeAction = async () =>
 			{
-				var imagePayload = (ImageMediaFile)await _mediaHelper.TakePhotoAsync("FrontLicense",
+				var imagePayload = await _mediaHelper.TakePhotoAsync("FrontLicense",
 					AzureCloudStorageContainer.Custom);
 				// A cancelled capture returns null and leaves the current images untouched.
 				if (imagePayload?.MediaFile is null)
@@ -619,7 +619,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 			imagePreview.RetakeAction = async () =>
 			{
 				var imagePayload =
-					(ImageMediaFile)await _mediaHelper.TakePhotoAsync("BackLicense",
+					await _mediaHelper.TakePhotoAsync("BackLicense",
 						AzureCloudStorageContainer.Custom);
 				if (imagePayload?.MediaFile is null)
 				{
@@ -673,7 +673,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 
 				imagePreview.RetakeAction = async () =>
 				{
-					var imagePayload = (ImageMediaFile)await _mediaHelper.TakePhotoAsync("SelfieLicense",
+					var imagePayload = await _mediaHelper.TakePhotoAsync("SelfieLicense",
 						AzureCloudStorageContainer.Custom);
 					if (imagePayload?.MediaFile is null)
 					{

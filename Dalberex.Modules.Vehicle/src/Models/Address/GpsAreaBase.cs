@@ -61,8 +61,8 @@ namespace Dalberex.Modules.Vehicle.Models.Address
         {
             return new GpsAreaBase()
             {
-                Center = (Position)Center?.Clone(),
-                LocationBoundary = (LocationBoundary)LocationBoundary?.Clone(),
+                Center = Center?.Clone(),
+                LocationBoundary = LocationBoundary?.Clone(),
                 CountrySubdivision = (string)CountrySubdivision?.Clone(),
                 MunicipalitySubdivision = (string)MunicipalitySubdivision?.Clone(),
                 AddressDetail = (string)AddressDetail?.Clone()

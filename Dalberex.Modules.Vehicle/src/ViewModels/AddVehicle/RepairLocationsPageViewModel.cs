@@ -330,7 +330,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 			{
 				// Types outside the three known values fall through the switch and appear in no
 				// list.
-				switch ((Enums.ServiceCenterType)serviceCenter.Type)
+				switch (serviceCenter.Type)
 				{
 					case Enums.ServiceCenterType.Dealer:
 						if (FormMode is RepairLocationsPageMode.New)

@@ -112,7 +112,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
             // Trip preferences are cloned so edits here do not change the source vehicle; this
             // throws if the source has none. The other reference values are shared with the
             // source.
-            TripPreferences = (Dalberex.Common.Models.MyVehicle.TripPreference)vehicle.TripPreferences.Clone();
+            TripPreferences = vehicle.TripPreferences.Clone();
             VehicleServiceCenters = vehicle.VehicleServiceCenters;
             Bookings = vehicle.Bookings;
             Schedule = vehicle.Schedule;

@@ -25,7 +25,7 @@ namespace Dalberex.Views.LandingPage
 			InitializeComponent ();
 
 			// The cast throws if the "InactiveOpacity" resource is missing or not a double.
-			var inactiveOpacity = (double) ((Application) App.Current).Resources["InactiveOpacity"];
+			var inactiveOpacity = (double) App.Current.Resources["InactiveOpacity"];
 
 			// StartWith(false) dims the language switch until the command's CanExecute first
 			// reports, and DistinctUntilChanged skips repeated values so the opacity is only reset

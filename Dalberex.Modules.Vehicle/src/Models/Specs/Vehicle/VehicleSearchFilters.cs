@@ -320,10 +320,10 @@ namespace Dalberex.Modules.Vehicle.Models.Specs.Vehicle
                 FlexibleSearch = FlexibleSearch,
                 FlexibleFlags = FlexibleFlags,
                 GpsArea = (GpsArea) GpsArea?.Clone(),
-                CurrentLocation = (Position) CurrentLocation?.Clone(),
+                CurrentLocation = CurrentLocation?.Clone(),
                 IsCurrentLocation = IsCurrentLocation,
                 DeliverToLocation = DeliverToLocation,
-                CarDeliveryLocation = (Position)CarDeliveryLocation?.Clone(),
+                CarDeliveryLocation = CarDeliveryLocation?.Clone(),
                 LoadOwnerProfile = LoadOwnerProfile,
                 Sorting = (Sorting) Sorting.Clone(),
                 Pagination = (Pagination) Pagination.Clone()

@@ -45,7 +45,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                 // Waits at most 30 seconds for a fix before the call fails into the catch below.
                 var positionResponse = await locator.GetPositionAsync(TimeSpan.FromSeconds(30), null, true);
 
-                var currentLocation = positionResponse as Position;
+                var currentLocation = positionResponse;
 
                 if (currentLocation == null)
                 {

@@ -47,13 +47,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.BrowseVehicle.Popups
             this.WhenAnyValue(vm => vm.FromYearEntryValue)
                 .Subscribe(
                     minYearEntryValue =>
-                        FromYear = minYearEntryValue?.Clamp((float)MinYearValue, MaxYearValue) ?? MinYearValue)
+                        FromYear = minYearEntryValue?.Clamp(MinYearValue, MaxYearValue) ?? MinYearValue)
                 .DisposeWith(Disposal);
             // A cleared To entry falls back to the maximum year.
             this.WhenAnyValue(vm => vm.ToYearEntryValue)
                 .Subscribe(
                     maxYearEntryValue =>
-                        ToYear = maxYearEntryValue?.Clamp((float)MinYearValue, MaxYearValue) ??
+                        ToYear = maxYearEntryValue?.Clamp(MinYearValue, MaxYearValue) ??
                                  MaxYearValue)
                 .DisposeWith(Disposal);
             this.WhenAnyValue(vm => vm.FromYear)

@@ -198,12 +198,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter.Commands
         /// </summary>
         private static List<BaseTripsObservable> UpdateMergedList(IList<BaseTripsObservable> oldList,
             IEnumerable<BaseTripsObservable> newList) =>
-            (List<BaseTripsObservable>)CollectionHandler.UpdateMergedList<BaseTripsObservable>(oldList, newList,
+            CollectionHandler.UpdateMergedList<BaseTripsObservable>(oldList, newList,
                 (oldTrip, newTrip) => oldTrip.TripCode == newTrip.TripCode);
 
         private static List<OwnerTripsObservable> OwnerUpdateMergedList(IList<OwnerTripsObservable> oldList,
             IEnumerable<OwnerTripsObservable> newList) =>
-            (List<OwnerTripsObservable>)CollectionHandler.UpdateMergedList<OwnerTripsObservable>(oldList, newList,
+            CollectionHandler.UpdateMergedList<OwnerTripsObservable>(oldList, newList,
                 (oldTrip, newTrip) => oldTrip.TripCode == newTrip.TripCode);
     }
 }

@@ -437,7 +437,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // The integer fuel level is cast to FuelTankLevel. A value outside the named members,
             // or a missing trip, gives null text.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtStart)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtStart)
                 .StartWith((int?)default)
                 .Select((fuelTankLevelAtStart) =>
                 {
@@ -459,7 +459,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .DisposeWith(Disposal);
             // The completion fuel level is mapped the same way as the start level.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtComplete)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtComplete)
                 .StartWith((int?)default)
                 .Select((fuelLevelAtEnd) =>
                 {
@@ -484,10 +484,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // start inspections list. CombineLatest emits only after all three have produced a
             // value.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtStart)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtStart)
                 .StartWith((int?)default)
                 .CombineLatest(whenTripChanges
-                    .Select(tripDetails => (int?)tripDetails?.OdometerAtStart),
+                    .Select(tripDetails => tripDetails?.OdometerAtStart),
                     whenInspectionsAtStartChanges)
                 .Select(changed =>
                 {
@@ -499,9 +499,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // The end-inspection flag uses the completion fuel level, the completion odometer and
             // the completion inspections list.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtComplete)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtComplete)
                 .CombineLatest(whenTripChanges
-                    .Select(tripDetails => (int?)tripDetails?.OdometerAtComplete),
+                    .Select(tripDetails => tripDetails?.OdometerAtComplete),
                     whenInspectionsAtCompleteChanges)
                 .Select(changed =>
                 {

@@ -83,7 +83,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // Only a NormalBookingDriver reaches BookingDetails. Any other booking type, or a null
             // result, sets it to null.
             var bookingDetailsObservables = from uncastedDriverBookingDetails in (from tripDetails in tripDetailsObservables select tripDetails?.BookingCode).SelectMany(bookingCode => CreateBookingDetailsObservable(bookingCode))
-                                            select uncastedDriverBookingDetails is NormalBookingDriver ? uncastedDriverBookingDetails as NormalBookingDriver : null;
+                                            select uncastedDriverBookingDetails is NormalBookingDriver ? uncastedDriverBookingDetails : null;
             bookingDetailsObservables.ObserveOn(RxApp.MainThreadScheduler).Subscribe(driverBookingDetails => BookingDetails = driverBookingDetails, _ => { });
             // Invoices and the owner profile run off each trip result, even when the trip result
             // is null. In that case a null booking code or owner id is passed on.

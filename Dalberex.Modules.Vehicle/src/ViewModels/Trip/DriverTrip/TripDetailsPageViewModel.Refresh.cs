@@ -77,7 +77,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 // Bookings that are not NormalBookingDriver become null here, which clears
                 // BookingDetails.
                 var driverBookingDetailsObservable = bookingDetailsObservable
-                .Select(uncastedDriverBookingDetails => uncastedDriverBookingDetails as NormalBookingDriver);
+                .Select(uncastedDriverBookingDetails => uncastedDriverBookingDetails);
 
                 driverBookingDetailsObservable
                     .ObserveOn(RxApp.MainThreadScheduler)
