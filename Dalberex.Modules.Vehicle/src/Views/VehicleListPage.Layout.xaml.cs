@@ -356,7 +356,7 @@ namespace Dalberex.Modules.Vehicle.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new VehicleTranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new VehicleTranslateExtension { Text = key }.ProvideValue(null);
         }
 
         /// <summary>

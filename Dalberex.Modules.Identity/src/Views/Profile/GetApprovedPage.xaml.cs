@@ -236,7 +236,7 @@ namespace Dalberex.Modules.Identity.Views.Profile {
         }
 
         private static string Translate ( string key ) =>
-            (string) ( (IMarkupExtension) new TranslateExtension { Text = key } ).ProvideValue ( null );
+            (string) new TranslateExtension { Text = key }.ProvideValue ( null );
 
         private static PancakeView CreateCard ( View content ) {
             var card = new PancakeView {
@@ -245,7 +245,7 @@ namespace Dalberex.Modules.Identity.Views.Profile {
                 HorizontalOptions = LayoutOptions.Fill ,
                 VerticalOptions = LayoutOptions.Start ,
                 Padding = new Thickness ( 0 ) ,
-                Border = ( (IMarkupExtension<Border>) new BorderMarkupExtension { Thickness = 0 } ).ProvideValue ( null ) ,
+                Border = new BorderMarkupExtension { Thickness = 0 }.ProvideValue ( null ) ,
                 CornerRadius = new CornerRadius ( 10 ) ,
                 Content = content
             };

@@ -47,7 +47,7 @@ namespace Dalberex.Modules.Vehicle.Views.AddVehicle
             // The translated text is read once, when the template is built, and used as a format
             // string, so it needs a placeholder such as {0} for the distance. A language switch
             // afterwards does not reach rows already built.
-            var distanceFormat = (string)((IMarkupExtension)new TranslateExtension { Text = "rangeKMLabel" }).ProvideValue(null);
+            var distanceFormat = (string)new TranslateExtension { Text = "rangeKMLabel" }.ProvideValue(null);
 
             var distanceLabel = new Label
             {

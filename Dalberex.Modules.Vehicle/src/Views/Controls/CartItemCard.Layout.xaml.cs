@@ -447,7 +447,7 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
         {
             // Resolves the localized text once at construction, so the label does not update if
             // the language changes later.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 	}
 }

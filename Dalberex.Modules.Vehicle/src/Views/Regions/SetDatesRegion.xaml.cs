@@ -374,7 +374,7 @@ namespace Dalberex.Modules.Vehicle.Views.Regions
         }
 
         private static string Translate(string key) =>
-            (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            (string)new TranslateExtension { Text = key }.ProvideValue(null);
 
         /// <summary>
         /// Returns the glyph that matches the current text direction, so arrows flip for

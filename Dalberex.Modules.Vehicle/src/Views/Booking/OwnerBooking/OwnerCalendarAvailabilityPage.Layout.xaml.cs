@@ -16,7 +16,7 @@ namespace Dalberex.Modules.Vehicle.Views.Booking.OwnerBooking
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)

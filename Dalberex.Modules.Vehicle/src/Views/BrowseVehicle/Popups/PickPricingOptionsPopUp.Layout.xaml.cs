@@ -90,7 +90,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle.Popups
                 VerticalOptions = LayoutOptions.Center,
                 Padding = new Thickness(0)
             };
-            var goBackCommand = ((IMarkupExtension<ICommand>)new GoBackExtension())
+            var goBackCommand = new GoBackExtension()
                 .ProvideValue(CreateServiceProvider(TouchEffect.CommandProperty, closeButton, header, content, card, this));
             closeButton.SetValue(TouchEffect.CommandProperty, goBackCommand);
             closeButton.SetValue(TouchEffect.NativeAnimationProperty, true);
@@ -390,7 +390,7 @@ namespace Dalberex.Modules.Vehicle.Views.BrowseVehicle.Popups
 
         private string Translate(string key, BindableProperty targetProperty, BindableObject target)
         {
-            return (string)((IMarkupExtension)new Dalberex.Modules.Vehicle.Resources.TranslateExtension { Text = key })
+            return (string)new Dalberex.Modules.Vehicle.Resources.TranslateExtension { Text = key }
                 .ProvideValue(CreateServiceProvider(targetProperty, target, this));
         }
 

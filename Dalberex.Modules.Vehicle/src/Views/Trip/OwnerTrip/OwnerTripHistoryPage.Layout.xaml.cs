@@ -309,7 +309,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.OwnerTrip
         {
             // Passes a null service provider, so the extension must resolve text from its key
             // alone.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }
