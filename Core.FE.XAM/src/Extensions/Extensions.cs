@@ -158,7 +158,7 @@ namespace Core.FE.XAM.Extensions
             Enum.IsDefined(typeof(TEnum), value) ? (TEnum)Enum.ToObject(typeof(TEnum), value) : defaultValue;
 
         public static (bool Success, TValue? Value) TryGetValueType<TValue>(this object value) where TValue : struct =>
-            value is TValue typed ? (true, typed) : (false, (TValue?)null);
+            value is TValue typed ? (true, typed) : (false, null);
     }
 
     public static class TimeExtensions

@@ -64,7 +64,7 @@ namespace Core.FE.XAM.Managers
             }
 
             DateTime validTo = handler.ReadJwtToken(token).ValidTo;
-            return validTo == DateTime.MinValue ? (DateTime?)null : validTo;
+            return validTo == DateTime.MinValue ? null : validTo;
         }
     }
 }

@@ -137,7 +137,7 @@ namespace Core.FE.XAM.Utilities
             }
 
             DateTime date = Parse(value, format);
-            return date == default ? (TimeSpan?)null : date.TimeOfDay;
+            return date == default ? null : date.TimeOfDay;
         }
 
         public static string FromTimeSpan(TimeSpan timeSpan) => timeSpan.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);

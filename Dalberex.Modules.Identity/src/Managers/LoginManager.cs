@@ -130,7 +130,7 @@ namespace Dalberex.Modules.Identity.Managers
 
 				// Marital Status Settings
 				userSettings.MaritalStatus = extraInfoModel.ProfessionStatus is null
-					? (MaritalStatusType?)null
+					? null
 					: extraInfoModel.MaritalStatus ?? MaritalStatusType.NotMentioned;
 
 				// Social Profiles Settings

@@ -49,7 +49,7 @@ namespace Dalberex.Modules.Identity.Utilities
         /// case, so "yes" or "1" give false rather than null.
         /// </summary>
         private static bool? GetAsBoolean(object o) => o is bool b
-            ? (bool?) b
+            ? b
             : string.Equals(o?.ToString(), bool.TrueString, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>
@@ -64,10 +64,10 @@ namespace Dalberex.Modules.Identity.Utilities
         /// even if no such member is defined.
         /// </summary>
         private static VerificationStatus? GetAsVerificationStatus(object o) =>
-            Enum.TryParse(GetAsString(o), out VerificationStatus verificationStatus) ? (VerificationStatus?) verificationStatus : null;
+            Enum.TryParse(GetAsString(o), out VerificationStatus verificationStatus) ? verificationStatus : null;
 
         private static NationalIdType? GetAsIdentifyingDocumentType(object o) =>
-            Enum.TryParse(GetAsString(o), out NationalIdType identifyingDocumentType) ? (NationalIdType?) identifyingDocumentType : null;
+            Enum.TryParse(GetAsString(o), out NationalIdType identifyingDocumentType) ? identifyingDocumentType : null;
 
         private string GetUserId() =>
             _userId ??= _payload.TryGetValue(JwtRegisteredClaimNames.Sub, out object oUserId)
@@ -141,7 +141,7 @@ namespace Dalberex.Modules.Identity.Utilities
             _termsAndConditionsAcceptanceDate ?? (_termsAndConditionsAcceptanceDate = _payload.TryGetValue("terms_acceptance_date", out object oTermsAndConditionsAcceptanceDate) 
                 && DateTime.TryParseExact(GetAsString(oTermsAndConditionsAcceptanceDate), "M/d/yyyy h:m:s tt", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out DateTime date)
                 ? date
-                : (DateTime?) null);
+                : null);
 
         private bool? GetIsIdentifyingDocumentAdded() =>
             _isIdentifyingDocumentAdded ?? (_isIdentifyingDocumentAdded = _payload.TryGetValue("NationalIdAdded", out object oIsIdentifyingDocumentAdded)

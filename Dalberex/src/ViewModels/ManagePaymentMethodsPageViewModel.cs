@@ -349,9 +349,9 @@ namespace Dalberex.ViewModels
             // card code is only non-null for saved cards.
             var selectedPaymentMethodData = selectedPaymentMethod.Data switch
                                              {
-                                                 CreditCardPaymentMethod cc => (Code: (string?) cc.Code                              , Type: Common.Enums.Payment.PaymentMethods.CreditCard),
-                                                 InternationalCreditCardPaymentMethod intCC => (Code: (string?) null                 , Type: Common.Enums.Payment.PaymentMethods.InternationalCreditCard),
-                                                 _ =>                                            (Code: (string?) null               , Type: Common.Enums.Payment.PaymentMethods.FawryPOS)
+                                                 CreditCardPaymentMethod cc => (Code: cc.Code                              , Type: Common.Enums.Payment.PaymentMethods.CreditCard),
+                                                 InternationalCreditCardPaymentMethod intCC => (Code: null                 , Type: Common.Enums.Payment.PaymentMethods.InternationalCreditCard),
+                                                 _ =>                                            (Code: null               , Type: Common.Enums.Payment.PaymentMethods.FawryPOS)
                                              };
             
             // ViewMode is fixed in InitializeAsync from the navigation parameters. The value None

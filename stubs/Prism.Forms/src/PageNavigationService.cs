@@ -433,7 +433,7 @@ namespace Prism.Navigation
         private static bool? GetSegmentModal(string segment)
         {
             NavigationParameters segmentParameters = UriParsingHelper.GetSegmentParameters(segment, null, NavigationMode.New);
-            return segmentParameters.TryGetValue(UseModalNavigationKey, out bool modal) ? modal : (bool?)null;
+            return segmentParameters.TryGetValue(UseModalNavigationKey, out bool modal) ? modal : null;
         }
 
         protected virtual void PublishError(INavigationError error)

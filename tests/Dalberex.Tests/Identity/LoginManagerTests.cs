@@ -92,7 +92,7 @@ namespace Dalberex.Tests.Identity
             Assert.Equal((LoginManager.LoginStatus.Success, (UserRole?)UserRole.CarOwner), await manager.LoginFromAccessToken());
 
             session.Current = new UserSession("u-1", Token(new Dictionary<string, object> { ["sub"] = "u-1", ["role"] = "CarOwner", ["exp"] = 1000 }), "EG");
-            Assert.Equal((LoginManager.LoginStatus.NoToken, (UserRole?)null), await manager.LoginFromAccessToken());
+            Assert.Equal((LoginManager.LoginStatus.NoToken, null), await manager.LoginFromAccessToken());
         }
 
         [Fact]

@@ -259,7 +259,7 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
                 is Common.Enums.UserRole.CarOwner
                 or Common.Enums.UserRole.Driver
                 ? userSettings.UserRole
-                : (UserRole?) null;
+                : null;
         }
 
         private void InitializeProperties()

@@ -1264,7 +1264,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
             UserMinTripDuration = TimeSpan.FromDays(tripPreferences.MinTripDays);
             // A missing owner maximum becomes TimeSpan.MaxValue rather than null, so
             // EffectiveMaxTripDuration then takes whatever the configuration gives.
-            UserMaxTripDuration = tripPreferences.MaxTripDays.HasValue ? TimeSpan.FromDays(tripPreferences.MaxTripDays.Value) : (TimeSpan?)TimeSpan.MaxValue;
+            UserMaxTripDuration = tripPreferences.MaxTripDays.HasValue ? TimeSpan.FromDays(tripPreferences.MaxTripDays.Value) : TimeSpan.MaxValue;
             UserLimitRentalDuration = tripPreferences.LimitRentalDays.HasValue ? TimeSpan.FromDays(tripPreferences.LimitRentalDays.Value) : null;
             UserAdvanceNoticeDuration = TimeSpan.FromDays(tripPreferences.AdvanceNoticeInDays);
             // Blocked times are parsed only when the owner has set them. Otherwise both stay null

@@ -358,7 +358,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .Select((changed) => changed.Item1 is not null && changed.Item2 is not null
                     ? NumbersHandler.ConvertToCurrentCulture(String.Format(AppResource.currencyBalanceFormat,
                         changed.Item1.CurrencyName, changed.Item2.Total))
-                    : (string)default)
+                    : default)
                 .ToPropertyEx(this,
                     vm => vm.DailyRateText)
                 .DisposeWith(Disposal);
@@ -451,8 +451,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         FuelTankLevel.HalfTank => AppResource.halfTank,
                         FuelTankLevel.QuarterTank => AppResource.quarterTank,
                         FuelTankLevel.ThreeQuartersTank => AppResource.threeQuartersTank,
-                        _ => (string)default
-                    } : (string)default;
+                        _ => default
+                    } : default;
                 })
                 .ToPropertyEx(this,
                     vm => vm.FuelLevelAtStart)
@@ -473,8 +473,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         FuelTankLevel.HalfTank => AppResource.halfTank,
                         FuelTankLevel.QuarterTank => AppResource.quarterTank,
                         FuelTankLevel.ThreeQuartersTank => AppResource.threeQuartersTank,
-                        _ => (string)default
-                    } : (string)default;
+                        _ => default
+                    } : default;
                 })
                 .ToPropertyEx(this,
                     vm => vm.FuelLevelAtEnd)
