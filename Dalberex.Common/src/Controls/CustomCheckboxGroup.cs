@@ -106,12 +106,12 @@ namespace Dalberex.Common.Controls
         {
             // The string converts implicitly to an image source. defaultValueCreator gives each
             // group its own instance.
-            return (ImageSource)"radio_button_on.png";
+            return "radio_button_on.png";
         }
 
         private static ImageSource DeselectedImageDefaultValueCreator(BindableObject bindable)
         {
-            return (ImageSource)"radio_button_off.png";
+            return "radio_button_off.png";
         }
 
         static void OnItemsSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)

@@ -86,9 +86,9 @@ namespace Dalberex.Modules.Vehicle.Views.Controls
             Spacing = 0;
         }
 
-        private static ImageSource SelectedImageDefaultValueCreator(BindableObject a) => (ImageSource)"radio_button_on.png";
+        private static ImageSource SelectedImageDefaultValueCreator(BindableObject a) => "radio_button_on.png";
 
-        private static ImageSource DeselectedImageDefaultValueCreator(BindableObject a) => (ImageSource)"radio_button_off.png";
+        private static ImageSource DeselectedImageDefaultValueCreator(BindableObject a) => "radio_button_off.png";
 
         private static View CreateHelperView() => new Label
         {
