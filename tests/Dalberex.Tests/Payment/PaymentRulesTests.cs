@@ -53,9 +53,9 @@ namespace Dalberex.Tests.Payment
                 TransactionNumber = "INV-1",
                 HostNumber = "B-1",
                 TransactionStatus = TransactionStatus.Open,
-                TransactionType = (TransactionStatus)(int)TransactionType.Invoice
+                TransactionType = (TransactionStatus)TransactionType.Invoice
             });
-            var payment = new DrarinoTransaction(new Transaction { TransactionType = (TransactionStatus)(int)TransactionType.Payment, ExpiryDate = new DateTime(2026, 1, 2) });
+            var payment = new DrarinoTransaction(new Transaction { TransactionType = (TransactionStatus)TransactionType.Payment, ExpiryDate = new DateTime(2026, 1, 2) });
 
             Assert.Equal(TransactionType.Invoice, invoice.TransactionType);
             Assert.Equal(0, invoice.TransactionMode);
