@@ -54,7 +54,7 @@ namespace Dalberex.Common.Controls
             nameof(SelectedImage),
             typeof(ImageSource),
             typeof(CustomRadioGroup),
-            defaultValueCreator: i => SelectedImageDefaultValueCreator(i),
+            defaultValueCreator: SelectedImageDefaultValueCreator,
             defaultBindingMode: BindingMode.TwoWay);
 
         public ImageSource SelectedImage
@@ -67,7 +67,7 @@ namespace Dalberex.Common.Controls
             nameof(DeselectedImage),
             typeof(ImageSource),
             typeof(CustomRadioGroup),
-            defaultValueCreator: i => DeselectedImageDefaultValueCreator(i),
+            defaultValueCreator: DeselectedImageDefaultValueCreator,
             defaultBindingMode: BindingMode.TwoWay);
 
         /// <summary>
