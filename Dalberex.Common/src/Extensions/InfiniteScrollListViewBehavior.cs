@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Linq;
 using System.Windows.Input;
 using Dalberex.Common.Behaviors;
