@@ -358,7 +358,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .Select((changed) => changed.Item1 is not null && changed.Item2 is not null
                     ? NumbersHandler.ConvertToCurrentCulture(String.Format(AppResource.currencyBalanceFormat,
                         changed.Item1.CurrencyName, changed.Item2.Total))
-                    : (string)default)
+                    : default)
                 .ToPropertyEx(this,
                     vm => vm.DailyRateText)
                 .DisposeWith(Disposal);
@@ -437,7 +437,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // The integer fuel level is cast to FuelTankLevel. A value outside the named members,
             // or a missing trip, gives null text.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtStart)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtStart)
                 .StartWith((int?)default)
                 .Select((fuelTankLevelAtStart) =>
                 {
@@ -451,15 +451,15 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         FuelTankLevel.HalfTank => AppResource.halfTank,
                         FuelTankLevel.QuarterTank => AppResource.quarterTank,
                         FuelTankLevel.ThreeQuartersTank => AppResource.threeQuartersTank,
-                        _ => (string)default
-                    } : (string)default;
+                        _ => default
+                    } : default;
                 })
                 .ToPropertyEx(this,
                     vm => vm.FuelLevelAtStart)
                 .DisposeWith(Disposal);
             // The completion fuel level is mapped the same way as the start level.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtComplete)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtComplete)
                 .StartWith((int?)default)
                 .Select((fuelLevelAtEnd) =>
                 {
@@ -473,8 +473,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                         FuelTankLevel.HalfTank => AppResource.halfTank,
                         FuelTankLevel.QuarterTank => AppResource.quarterTank,
                         FuelTankLevel.ThreeQuartersTank => AppResource.threeQuartersTank,
-                        _ => (string)default
-                    } : (string)default;
+                        _ => default
+                    } : default;
                 })
                 .ToPropertyEx(this,
                     vm => vm.FuelLevelAtEnd)
@@ -484,10 +484,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // start inspections list. CombineLatest emits only after all three have produced a
             // value.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtStart)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtStart)
                 .StartWith((int?)default)
                 .CombineLatest(whenTripChanges
-                    .Select(tripDetails => (int?)tripDetails?.OdometerAtStart),
+                    .Select(tripDetails => tripDetails?.OdometerAtStart),
                     whenInspectionsAtStartChanges)
                 .Select(changed =>
                 {
@@ -499,9 +499,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
             // The end-inspection flag uses the completion fuel level, the completion odometer and
             // the completion inspections list.
             whenTripChanges
-                .Select(tripDetails => (int?)tripDetails?.FuelTankLevelAtComplete)
+                .Select(tripDetails => tripDetails?.FuelTankLevelAtComplete)
                 .CombineLatest(whenTripChanges
-                    .Select(tripDetails => (int?)tripDetails?.OdometerAtComplete),
+                    .Select(tripDetails => tripDetails?.OdometerAtComplete),
                     whenInspectionsAtCompleteChanges)
                 .Select(changed =>
                 {
