@@ -74,12 +74,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .Select(tripDetails => tripDetails?.BookingCode)
                 .SelectMany(bookingCode => CreateBookingDetailsObservable(bookingCode));
 
-                // Bookings that are not NormalBookingDriver become null here, which clears
-                // BookingDetails.
-                var driverBookingDetailsObservable = bookingDetailsObservable
-                .Select(uncastedDriverBookingDetails => uncastedDriverBookingDetails);
-
-                driverBookingDetailsObservable
+                bookingDetailsObservable
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Subscribe(driverBookingDetails =>
                     {
@@ -113,7 +108,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 await paymentMethodObservables;
                 await tripDetailsObservable;
                 await vehicleDetailsObservable;
-                await driverBookingDetailsObservable;
+                await bookingDetailsObservable;
                 await bookingInvoiceObservable;
                 await ownerDataObservable;
             }
