@@ -102,6 +102,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
         [DisallowNull]
         internal List<BaseLookup> AllYears;
 
+        /// <summary>
+        /// True while InitializeDataForEdit sets the stored make, so the make command that the
+        /// picker raises does not clear the model and year restored after it when its own models
+        /// request answers last.
+        /// </summary>
+        internal bool IsRestoringMake;
+
         public IEnumerable<AddVehicle> GpsVehicles { get; private set; }
 
         public ValidatableObject<string> SelectedTransmissionName
@@ -390,7 +397,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle
 
             if (Makes != null)
             {
+                IsRestoringMake = true;
                 SelectedMake = Makes.FirstOrDefault(make => make.MakeCode == AddVehicle.MakeCode);
+                IsRestoringMake = false;
 
                 if (SelectedMake != null)
                 {

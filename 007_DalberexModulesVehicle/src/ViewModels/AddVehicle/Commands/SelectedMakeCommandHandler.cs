@@ -32,7 +32,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
         protected override bool DoValidate()
         {
-            if (Context.Makes is not null && Context.Makes.Count > 0 && Context.SelectedMakeName.Validate())
+            // A make restored from the draft keeps the model and year restored after it.
+            if (!Context.IsRestoringMake && Context.Makes is not null && Context.Makes.Count > 0 && Context.SelectedMakeName.Validate())
             {
                 return !string.IsNullOrWhiteSpace(Context.SelectedMake?.MakeCode);
             }
