@@ -88,6 +88,7 @@ namespace Dalberex.Tests.Jobs
             app.GetField("_singletonContainer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             app.GetField("_firstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
             ContainerLocator.ResetContainer();
+            Core.FE.XAM.Utilities.Singleton<Core.FE.XAM.Managers.StateManager>.Instance.DeleteAll();
             var create = typeof(HostSession).Assembly.GetType("Dalberex.Host.AppStart").GetMethod("Create", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
             Phone = HostSession.Start(session => (Application)create.Invoke(null, new object[] { session }), device);
             return Phone.Screen();
