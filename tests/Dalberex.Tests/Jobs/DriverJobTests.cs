@@ -69,6 +69,19 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void the_more_page_is_not_left_busy_after_it_opens_a_page()
+        {
+            Start(Driver, Answer("GET vehicle/get_favourite_cars", new { Vehicles = new object[0], TotalCount = 0 }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("FavoriteVehiclesButton");
+            See("FavoriteVehiclesPage");
+
+            Assert.DoesNotContain("(busy)", Phone.Back());
+        }
+
+        [Fact]
         public void a_shared_car_link_opens_its_details()
         {
             var car = new { vehicle_code = "V-7", owner_id = "u-2002", images = new { profile_image = new { url = "https://img.example/front.jpg" }, exterior_images = new[] { new { url = "https://img.example/side.jpg" } } }, address = new { gps = new { latitude = 30.05, longitude = 31.24 } }, features = new[] { new { Name = "Sunroof" } }, vehicle_rates_and_reviews = new[] { new { DriverName = "Dina", Review = "Clean car" } } };

@@ -26,12 +26,10 @@ namespace Dalberex.Views.DriverSideMenu
             // down when the page deactivates and rebuilt on the next activation.
             this.WhenActivated(disposable =>
             {
-                // IsBusy only ever receives true here, because WhereTrue drops every false value,
-                // so once set the page stays busy for this activation. The second selector's
+                // IsBusy follows the view model both ways. The second selector's
                 // result is discarded; only Item1 flows on.
                 ViewModel.WhenAnyValue(viewModel => viewModel.IsBusy, viewModel => viewModel != null)
                     .Select(tuple => tuple.Item1)
-                    .WhereTrue()
                     .BindTo(this, page => page.IsBusy)
                     .DisposeWith(disposable);
 
