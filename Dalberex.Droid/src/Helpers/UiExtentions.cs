@@ -8,9 +8,9 @@ namespace Dalberex.Droid.Helpers
     {
         public static Bitmap ToBitmap(this View view, bool autoScale = true)
         {
-            // The bitmap is always 110 x 110 px at 4 bytes per pixel (48,400 bytes), whatever the
-            // view's size. Anything outside that area is cut off.
-            var bitmap = Bitmap.CreateBitmap(110, 110, Bitmap.Config.Argb8888);
+            // The bitmap takes the view's laid-out size at 4 bytes per pixel, so the whole view is
+            // drawn into it.
+            var bitmap = Bitmap.CreateBitmap(view.Width, view.Height, Bitmap.Config.Argb8888);
 
             var canvas = new Canvas(bitmap);
 
