@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Dalberex.Common.Extensions;
 using Xamarin.Forms.Platform.Android;
+using BindableProperty = Xamarin.Forms.BindableProperty;
 using Cell = Xamarin.Forms.Cell;
 
 namespace Dalberex.Droid.Renderers
@@ -16,6 +18,13 @@ namespace Dalberex.Droid.Renderers
     public sealed class ViewCellExtensionRenderer : ViewCellRenderer
     {
         private static readonly ConditionalWeakTable<View, Drawable> OriginalBackgrounds = new ConditionalWeakTable<View, Drawable>();
+
+        // The list adapter's attached IsSelected property, which it sets on the cell it selects; it is
+        // internal, so it is looked up by name.
+        private static readonly BindableProperty IsSelectedProperty = (BindableProperty)typeof(ViewCellRenderer).Assembly
+            .GetType("Xamarin.Forms.Platform.Android.ListViewAdapter")
+            .GetField("IsSelectedProperty", BindingFlags.NonPublic | BindingFlags.Static)
+            .GetValue(null);
 
         private View _cellCore;
         private Drawable _unselectedBackground;
@@ -43,9 +52,9 @@ namespace Dalberex.Droid.Renderers
 
             if(string.Equals(args.PropertyName, "IsSelected", StringComparison.Ordinal))
             {
-                // Selection is tracked by flipping a flag on every IsSelected change, not by
-                // reading the cell. This assumes the changes alternate between true and false.
-                _selected = !_selected;
+                // Selection is read from the cell, so a cell view created or recycled while its
+                // cell is selected stays in step.
+                _selected = (bool)((Cell)sender).GetValue(IsSelectedProperty);
 
                 if(_cellCore != null)
                 {
