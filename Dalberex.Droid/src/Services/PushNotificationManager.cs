@@ -171,13 +171,13 @@ namespace Dalberex.Droid.Services
             }
             catch (Exception exception)
             {
-                // ignored
+                _exceptionHandler.Handle(exception);
             }
         }
 
         /// <summary>
         /// The backend is told first, then the hub, and the plugin is unregistered last, after both
-        /// have used the token. Any exception is swallowed, as in RegisterForPush.
+        /// have used the token. Any exception goes to the exception handler, as in RegisterForPush.
         /// </summary>
         public async Task UnregisterForPush()
         {
@@ -200,7 +200,7 @@ namespace Dalberex.Droid.Services
             }
             catch (Exception exception)
             {
-                // ignored
+                _exceptionHandler.Handle(exception);
             }
         }
     }
