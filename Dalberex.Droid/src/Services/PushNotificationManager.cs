@@ -177,7 +177,7 @@ namespace Dalberex.Droid.Services
 
         /// <summary>
         /// The backend is told first, then the hub, and the plugin is unregistered last, after both
-        /// have used the token. Any exception goes to the exception handler, as in RegisterForPush.
+        /// have used the token. Any exception is swallowed, so logging out goes on.
         /// </summary>
         public async Task UnregisterForPush()
         {
@@ -200,7 +200,7 @@ namespace Dalberex.Droid.Services
             }
             catch (Exception exception)
             {
-                _exceptionHandler.Handle(exception);
+                // ignored
             }
         }
     }
