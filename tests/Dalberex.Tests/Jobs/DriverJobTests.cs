@@ -372,6 +372,28 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void a_passport_is_sent_with_the_picked_country_when_no_listed_country_matches_the_settings()
+        {
+            var egypt = new[] { new { Name = "Egypt", CountryCode = "EGY", DialCode = "+20" } };
+            Start(Driver, Answer("GET identity/driver_profile", new { Image = new { Url = "https://img.example/sam.png" }, DateOfBirth = "15/03/1990", NationalId = new { VerificationStatus = 3, DocumentType = 1, NationalNumber = "A1234567", FrontImage = new { ImageCode = "P-1" }, ExpiryDate = "2030-05-01T00:00:00" } }),
+                Answer("GET identity/countries/dial_codes", new { AllCountries = egypt, CommonCountries = egypt }));
+            See("Trips non caps");
+
+            Phone.Link("https://dalberex.example/link?type=get-verified");
+            See("VerifyAccountPage");
+            Phone.Tap("IdentityTypePicker");
+            Phone.Answer("Passport");
+
+            See("button \"Save and continue\" (disabled)");
+            Phone.Tap("CountryButton");
+            See("| Egypt");
+            Phone.Tap("Egypt");
+            Phone.Tap("Save and continue");
+
+            Assert.Contains("\"CountryCode\":\"EGY\"", Sent("POST", "identity/update_national_id").Body);
+        }
+
+        [Fact]
         public void a_promo_with_an_empty_amounts_list_shows_its_largest_amount_detail()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),

@@ -612,7 +612,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
             SkipCommand = ReactiveHelpers.CreateCommandFromTask(ExecuteSkipCommand, skipCanExecute, Exceptions);
 
             // Runs the validation commands as a side effect, so error messages appear while the
-            // user types. The six discarded values are listed only so that any field change
+            // user types. The seven discarded values are listed only so that any field change
             // re-evaluates the result. Index 0 checks the national ID fields and index 1 checks
             // the passport fields.
             var submitCanExecute = NoCommandsIsExecuting.CombineLatest(
@@ -625,7 +625,8 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                         vm => vm.BackIdImagePath.Value,
                         vm => vm.PassportPhotoImagePath.Value,
                         vm => vm.BirthDateValue.Value,
-                        (isUserAllowedToEdit, selectedIdentityTypeIndex, _, _, _, _, _, _) =>
+                        vm => vm.Country,
+                        (isUserAllowedToEdit, selectedIdentityTypeIndex, _, _, _, _, _, _, _) =>
                         {
                             if (!isUserAllowedToEdit) return false;
 
@@ -658,6 +659,8 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
                                     if (!BirthDateValue.Validate()) return false;
 
                                     if (!ExpiryDateValue.Validate()) return false;
+
+                                    if (Country is null) return false;
 
                                     break;
                             }
