@@ -1010,7 +1010,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
 
             identificationInfo.ExpiryDate = string.IsNullOrWhiteSpace(ExpiryDateValue.Value)
                 ? null
-                : new DateTimeHandler(ExpiryDateValue.Value, sourceFormat: DateFormat.Server, destinationFormat: DateFormat.Submit)
+                : new DateTimeHandler(ExpiryDateValue.Value, sourceFormat: DateFormat.Submit, destinationFormat: DateFormat.Submit)
                     .Value;
 
             // The birth date is sent from the DateTime itself, formatted for submission, not from
