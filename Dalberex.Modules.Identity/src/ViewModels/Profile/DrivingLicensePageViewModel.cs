@@ -346,7 +346,8 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 						vm => vm.BackLicenseImagePath.Value,
 						vm => vm.SelfieLicenseImagePath.Value,
 						vm => vm.ExpiryDateValue.Value,
-						(isUserAllowedToEdit, _, _, _, _, _, _) =>
+						vm => vm.Country,
+						(isUserAllowedToEdit, _, _, _, _, _, _, _) =>
 						{
 							if (!isUserAllowedToEdit)
 							{
@@ -384,6 +385,11 @@ namespace Dalberex.Modules.Identity.ViewModels.Profile
 							ValidateExpiryDateCommand.TryExecuteCommand();
 
 							if (!ExpiryDateValue.Validate())
+							{
+								return false;
+							}
+
+							if (Country is null)
 							{
 								return false;
 							}
