@@ -408,6 +408,20 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void a_promo_of_an_unknown_type_still_lists_with_the_others()
+        {
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
+                Answer("GET payment/booking_events/get_user_promos", new[] { new { Id = 1, TitleEn = "Spring deal", UserCode = "SPRING20", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 9, AllAmounts = new[] { 20 } }, new { Id = 2, TitleEn = "Summer deal", UserCode = "SUMMER30", EndDate = "2027-01-31T00:00:00", Status = 1, PromoCodeTypeId = 1, AllAmounts = new[] { 30 } } }));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PromotionsAndGiftsButton");
+            Phone.Tap("All promo codes");
+
+            See("Spring deal", "Get 20 EGP off", "Summer deal", "Code: SUMMER30");
+        }
+
+        [Fact]
         public void a_saved_cash_preference_opens_on_cash()
         {
             Start(Driver, Answer("GET payment/credit_cards/my_payment_methods", new { PreferredPaymentMethod = 4, Cards = new { Cards = new object[0] } }),

@@ -307,15 +307,15 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
                 promoCard.RewardAmount = 0;
             }
 
-            // A PromoCodeType outside these four, including None from a failed parse, throws here
-            // and fails the mapping for the whole cache update.
+            // A PromoCodeType outside these four, including None from a failed parse, is shown as
+            // a fixed reward.
             promoCard.RewardType = promoCard.PromoCodeType switch
             {
                 PromoCodeType.FixedAmount => RewardType.Fixed,
                 PromoCodeType.FixedAmountDuration => RewardType.UpTo,
                 PromoCodeType.Percentage => RewardType.UpTo,
                 PromoCodeType.FreeDays => RewardType.Fixed,
-                _ => throw new ArgumentOutOfRangeException()
+                _ => RewardType.Fixed
             };
 
             return promoCard;
