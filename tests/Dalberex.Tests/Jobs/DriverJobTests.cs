@@ -408,6 +408,22 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void a_driver_redeems_a_promo_code_as_a_driver()
+        {
+            Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),
+                Answer("POST payment/booking_events/activate_user_promo_code", true));
+            See("Trips non caps");
+
+            Phone.Tap("More non caps");
+            Phone.Tap("PromotionsAndGiftsButton");
+            Phone.Type("PromoCode", "EID");
+            Phone.Tap("Redeem");
+
+            See("Promo code successful");
+            Assert.Contains("\"UserType\":0", Sent("POST", "payment/booking_events/activate_user_promo_code").Body);
+        }
+
+        [Fact]
         public void a_promo_of_an_unknown_type_still_lists_with_the_others()
         {
             Start(Driver, Answer("GET payment/booking_events/get_user_invitation_code", "SAM-2026"),

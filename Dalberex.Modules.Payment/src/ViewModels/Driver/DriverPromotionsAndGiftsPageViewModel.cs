@@ -146,13 +146,13 @@ namespace Dalberex.Modules.Payment.ViewModels.Driver
         {
             var userSettings = await _userSettingsManager.GetSettings();
 
-            // The mapping is crossed on purpose in the code: owner roles send Driver and driver or
-            // undefined roles send Owner. Changing it changes the UserType the service receives.
+            // An owner sends CarOwner, a driver or a user with both roles sends Driver, and
+            // undefined roles send CarOwner.
             var userRole = userSettings.UserRole switch
             {
-                UserRole.CarOwner => DomainUserRole.Driver,
+                UserRole.CarOwner => DomainUserRole.CarOwner,
                 UserRole.Both => DomainUserRole.Driver,
-                UserRole.Driver => DomainUserRole.CarOwner,
+                UserRole.Driver => DomainUserRole.Driver,
                 UserRole.None => DomainUserRole.CarOwner,
                 _ => DomainUserRole.CarOwner
             };
