@@ -213,6 +213,29 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void car_details_the_server_does_not_save_are_not_reported_saved()
+        {
+            var vehicle = new { vehicle_code = "V-9", make = new { MakeCode = "M-1", Name = "Kia" }, model = new { ModelCode = "R-1", Name = "Rio" }, manufacture_year = 2022, cc = 1600, trip_preferences = new { }, schedule = new { }, license = new { VerificationStatus = 3 }, auto_care_inspection = new { } };
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { vehicle }), Answer("GET vehicle/specs", new { OdometerRanges = new[] { "0-10000" }, Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
+                Answer("GET vehicle/makes", new[] { new { MakeCode = "M-1", Name = "Kia" } }), Answer("GET vehicle/years", new[] { "2022" }),
+                Answer("GET vehicle/models", new[] { new { MakeCode = "M-1", Models = new[] { new { ModelCode = "R-1", Name = "Rio", EligibleFromYear = 2015 } } } }), Answer("POST vehicle/edit", false));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            Phone.Tap("Edit");
+            Phone.Tap("CarDetailsButton");
+            See("AddVehicleInfoPage");
+            Phone.Tap("Range");
+            Phone.Answer("0-10000");
+
+            Phone.Tap("Save changes");
+
+            Assert.Contains("V-9", Sent("POST", "vehicle/edit").Body);
+            Assert.Empty(Phone.Dialogs);
+            See("AddVehicleInfoPage");
+        }
+
+        [Fact]
         public void a_trip_opened_from_its_push_is_cancelled_by_its_code()
         {
             Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } }),

@@ -44,6 +44,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
 
             var editedVehicle = new Models.EditVehicle.EditVehicle(Context.AddVehicle);
             var response = await Context.VehicleService.EditVehicle(editedVehicle);
+            // A response that is not a success leaves the page open, without the refresh or the
+            // success message.
+            if (response == null || response.SuccessCode != 0 || !response.Data)
+            {
+                Context.HideLoading();
+                return;
+            }
+
             var myVehicles = await Context.VehicleService.GetMyVehicles();
 
             // The cached MyVehicle is replaced by the server's copy and is null if none matches
