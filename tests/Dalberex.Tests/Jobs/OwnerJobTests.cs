@@ -236,6 +236,26 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void car_features_the_server_does_not_save_are_not_reported_saved()
+        {
+            Start(Owner, Answer("GET vehicle/my_vehicles", new[] { _vehicle }), Answer("GET vehicle/specs", new { Accessories = new object[0], FeatureGroups = new object[0] }), Answer("GET vehicle/pricing_range", null), Answer("GET vehicle/vehicle_details", new { VehicleCode = "V-9" }),
+                Answer("PUT vehicle/add_vehicle_features", null));
+            See("Earnings caps");
+            Push("CAR-ACT", new { vehicle_code = "V-9" });
+            Phone.Answer("Check");
+            Phone.Tap("Edit");
+            Phone.Tap("Description");
+            See("AddVehicleSpecsPage");
+            Phone.Type("TextEditor", "Clean and quiet");
+
+            Phone.Tap("Update");
+
+            Assert.Contains("Clean and quiet", Sent("PUT", "vehicle/add_vehicle_features").Body);
+            Assert.Empty(Phone.Dialogs);
+            See("AddVehicleSpecsPage");
+        }
+
+        [Fact]
         public void a_trip_opened_from_its_push_is_cancelled_by_its_code()
         {
             Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } }),

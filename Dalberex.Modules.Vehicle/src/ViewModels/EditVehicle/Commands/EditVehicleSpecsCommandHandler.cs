@@ -80,6 +80,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
             };
 
             var response = await Context.VehicleService.AddVehicleFeatures(vehicleFeatures);
+            // A response that is not a success leaves the page open, without the refresh or the
+            // success message.
+            if (response == null || response.SuccessCode != 0 || string.IsNullOrWhiteSpace(response.Data))
+            {
+                Context.HideLoading();
+                return;
+            }
+
             var myVehicles = await Context.VehicleService.GetMyVehicles();
 
             var myVehicle =
