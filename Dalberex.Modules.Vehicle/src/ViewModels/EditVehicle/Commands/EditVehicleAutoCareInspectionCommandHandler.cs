@@ -71,6 +71,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
             Singleton<StateManager>.Instance.SetItem("MyVehicle", Context.MyVehicle);
 
             var response = await Context.VehicleService.UpdateAutoCareInspection(Context.AutoCareInspection);
+            // A response that is not a success leaves the page open, without the refresh or the
+            // success message.
+            if (response == null || response.SuccessCode != 0 || !response.Data)
+            {
+                Context.HideLoading();
+                return;
+            }
+
             var myVehicles = await Context.VehicleService.GetMyVehicles();
 
             // The cached MyVehicle is replaced by the server's copy; it becomes null if no listed
