@@ -40,7 +40,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels
             {
                 Context.AutoCareInspection.VehicleCode= Context.MyVehicle.VehicleCode;
             }
-            await Context.VehicleService.UpdateAutoCareInspection(Context.AutoCareInspection);
+            var response = await Context.VehicleService.UpdateAutoCareInspection(Context.AutoCareInspection);
+            if (response == null || response.SuccessCode != 0 || !response.Data)
+            {
+                Context.HideLoading();
+                return;
+            }
+
             // When opened from vehicle details, an alert confirms the submission and the app
             // returns there. Otherwise the stack is reset to the success page, with make, model
             // and year passed as strings.
