@@ -47,7 +47,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.EditVehicle.Commands
                 var editVehicle = new Models.EditVehicle.EditVehicle(gpsVehicle);
                 // Vehicles are saved one at a time, in the order of GpsVehicles; an empty list
                 // skips straight to the success alert.
-                await Context.VehicleService.EditVehicle(editVehicle);
+                var response = await Context.VehicleService.EditVehicle(editVehicle);
+                if (response == null || response.SuccessCode != 0 || !response.Data)
+                {
+                    return;
+                }
             }
 
             await Context.PageDialogService.DisplayAlertAsync(AppResource.dataUpdateTitle,
