@@ -256,6 +256,29 @@ namespace Dalberex.Tests.Jobs
         }
 
         [Fact]
+        public void a_declined_request_opens_the_calendar_even_when_its_car_details_are_empty()
+        {
+            var request = new { booking_code = "B-9", driver_name = "Nour Driver", booking_status = 0, book_from = "2027-01-10T10:30:00", book_to = "2027-01-12T10:30:00", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } };
+            Start(Owner, Answer("POST vehicle/booking/owner_bookings", new[] { request }), Answer("GET vehicle/booking/owner_booking_details", request), Answer("GET vehicle/vehicle_details", null),
+                Answer("GET vehicle/booking/booking_rejection_reasons", new[] { new { Code = "BRR-1234", Reason = "The car is not available" } }), ("POST vehicle/update_schedule", Ok));
+            See("Earnings caps");
+            Phone.Tap("Trip caps");
+            Phone.Tap("Nour Driver");
+            See("OwnerBookingDetailsPage");
+            Phone.Tap("Reject booking");
+            See("RejectionReasonPage");
+            Phone.Tap("The car is not available");
+            Phone.Tap("Reject");
+            Phone.Tap("Change availability");
+            See("OwnerCalendarAvailabilityPage");
+            Assert.Empty(Phone.Dialogs);
+
+            Phone.Tap("Update");
+
+            Assert.Contains("\"ScheduleType\":3", Sent("POST", "vehicle/update_schedule").Body);
+        }
+
+        [Fact]
         public void a_trip_opened_from_its_push_is_cancelled_by_its_code()
         {
             Start(Owner, Answer("GET vehicle/trip/owner_trip_details", new { trip_code = "T-9", booking_code = "B-9", vehicle_summary = new { code = "V-9", make_and_model = "Kia Rio" } }),

@@ -181,8 +181,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
             }
             
             // An "AddSchedule" item in StateManager takes precedence over the schedule just
-            // loaded. Otherwise it is rebuilt from VehicleDetails, falling back to NONE when the
-            // vehicle has no schedule.
+            // loaded. Otherwise it is rebuilt from VehicleDetails, falling back to Always when no
+            // vehicle was loaded or the vehicle has no schedule.
             if(Singleton<StateManager>.Instance.GetItem("AddSchedule") is AddSchedule addSchedule)
             {
                 AddSchedule = addSchedule;
@@ -191,9 +191,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.OwnerBooking
             {
                 AddSchedule = new AddSchedule
                 {
-                    VehicleCode = VehicleDetails.VehicleCode,
-                    ScheduleType = VehicleDetails.Schedule?.ScheduleType ?? (short)ScheduleType.Always,
-                    CustomSchedulePeriods = VehicleDetails.Schedule?.CustomSchedulePeriods
+                    VehicleCode = VehicleDetails?.VehicleCode,
+                    ScheduleType = VehicleDetails?.Schedule?.ScheduleType ?? (short)ScheduleType.Always,
+                    CustomSchedulePeriods = VehicleDetails?.Schedule?.CustomSchedulePeriods
                 };
             }
         }
