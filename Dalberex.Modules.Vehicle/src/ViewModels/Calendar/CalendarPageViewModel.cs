@@ -108,8 +108,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Calendar
                     ShowLoading();
 
                     var highSeasonsResponse = await _lookups.GetHighSeasons();
-                    // A success code of 0 means success; on failure or an empty list,
-                    // SetDatesParameters stays unset and the region gets null input.
+                    // A success code of 0 means success; on failure or an empty list, the
+                    // region gets the booking range without high seasons.
                     if (highSeasonsResponse is not null && highSeasonsResponse.SuccessCode == 0)
                     {
                         var response = highSeasonsResponse.Data;
@@ -125,7 +125,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Calendar
                         }
                        
                     }
-                    
+
+                    SetDatesParameters ??= new SetDatesParameters(null) { BookingDatesRange = tripDates };
                     HideLoading();
 
                     _regionManager.RequestNavigate("CalendarPageMainContentRegion", "Vehicle_SetDatesRegion", _ => { }, new NavigationParameters
