@@ -58,11 +58,17 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
 
                     Context.ShowLoading(AppResource.uploadingImages);
                     // The preview shows the new image before the upload finishes; if the upload
-                    // throws, HideLoading is skipped and PolicyScanCode keeps its old value.
-                    var uploadedImage = await Context.BlobService.UploadImageBlobAsync(file, "insurance_policy");
-                    Context.HideLoading();
-
-                    Context.PolicyScanCode = uploadedImage.ImageCode;
+                    // throws, the loading indicator is still hidden and PolicyScanCode keeps its
+                    // old value.
+                    try
+                    {
+                        var uploadedImage = await Context.BlobService.UploadImageBlobAsync(file, "insurance_policy");
+                        Context.PolicyScanCode = uploadedImage.ImageCode;
+                    }
+                    finally
+                    {
+                        Context.HideLoading();
+                    }
 
                     return Context.PolicyScanImage;
                 };
