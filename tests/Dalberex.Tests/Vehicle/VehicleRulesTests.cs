@@ -4,8 +4,10 @@ using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Enums.Filters;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips;
+using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
 using Dalberex.Modules.Vehicle.Validations.Rules;
+using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Xunit;
 using BlockedRange = Core.FE.XAM.Utilities.SelectionRange;
 using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
@@ -107,6 +109,15 @@ namespace Dalberex.Tests.Vehicle
             Assert.Contains(nameof(BaseTrip.TripCode), changed);
             Assert.Equal(new DateTime(2030, 5, 10), range.StartDate.Date);
             Assert.Equal(new DateTime(2030, 5, 12), range.EndDate.Date);
+        }
+
+        [Fact]
+        public void DriverTripCardsShowTheStartDayAsFromAndTheEndDayAsTo()
+        {
+            var trip = new BaseTripsObservable(new TripsDriver { TripFrom = "2030-05-10T10:00:00", TripTo = "2030-05-14T10:00:00" });
+
+            Assert.Equal("May 10", trip.FromDayMonth);
+            Assert.Equal("May 14", trip.ToDayMonth);
         }
     }
 }

@@ -113,13 +113,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                 .Select(fromDate =>
                     new DateTimeHandler(fromDate, DateFormat.UtilityMonthDayFormat)
                         .Localized)
-                .ToPropertyEx(this, vm => vm.ToDayMonth, string.Empty);
+                .ToPropertyEx(this, vm => vm.FromDayMonth, string.Empty);
 
             _ = toDateObs
                 .Select(toDate =>
                     new DateTimeHandler(toDate, DateFormat.UtilityMonthDayFormat)
                         .Localized)
-                .ToPropertyEx(this, vm => vm.FromDayMonth, string.Empty);
+                .ToPropertyEx(this, vm => vm.ToDayMonth, string.Empty);
 
             // Day count is rounded to the nearest whole day, not truncated. Example: from the 1st
             // at 10:00 to the 4th at 08:00 is 2.92 days, which becomes 3.
