@@ -119,5 +119,14 @@ namespace Dalberex.Tests.Vehicle
             Assert.Equal("May 10", trip.FromDayMonth);
             Assert.Equal("May 14", trip.ToDayMonth);
         }
+
+        [Fact]
+        public void AnOngoingDriverTripThatStartedShowsItsPickupRoundedUpToTheHour()
+        {
+            var pickup = DateTime.Today.AddDays(-1).AddHours(9).AddMinutes(20);
+            var detail = new DriverTripDetail(new DriverTripDetails { TripStatus = (int)TripStatus.Ongoing, TripFrom = pickup.ToString("s"), TripTo = pickup.AddDays(3).ToString("s") });
+
+            Assert.Contains("10:00", detail.StartTimeFormat);
+        }
     }
 }

@@ -106,14 +106,11 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                             driverTripDetails.TripStatus == (int)Enums.TripStatus.OwnerRejectedPickupInspection || driverTripDetails.TripStatus == (int)Enums.TripStatus.Cancelled
                 ? new DateTimeHandler(DropOffDate, DateFormat.Time).Localized
                 : string.Format(AppResource.before, new DateTimeHandler(DropOffDate, DateFormat.Time).Localized);
-            // DisplStartTimeFormatayedPickUpDate reads TripStatus, which is still 0 here because
-            // TripStatus is set only on the next line. So it takes the NotStarted branch and
-            // returns the unrounded PickUpDate.
+            TripStatus = driverTripDetails.TripStatus;
             StartTimeFormat = driverTripDetails.TripStatus == (int)Enums.TripStatus.Completed || driverTripDetails.TripStatus == (int)Enums.TripStatus.Missed ||
                               driverTripDetails.TripStatus == (int)Enums.TripStatus.OwnerRejectedPickupInspection || driverTripDetails.TripStatus == (int)Enums.TripStatus.Cancelled
                 ? new DateTimeHandler(DisplStartTimeFormatayedPickUpDate, DateFormat.Time).Localized
                 : string.Format(AppResource.after, new DateTimeHandler(DisplStartTimeFormatayedPickUpDate, DateFormat.Time).Localized);
-            TripStatus = driverTripDetails.TripStatus;
         }
         #endregion
 
