@@ -93,7 +93,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 
                 RequestsList.Events().ItemTapped
                     .Select(x => x.Item as BookingDriver)
-                    .InvokeCommand(ViewModel, x => x.RefreshRequestsCommand)
+                    .InvokeCommand(ViewModel, x => x.RequestSelectedCommand)
                     .DisposeWith(disposables);
 
                 // Clearing the selection after each pick removes the highlight and lets the same
@@ -127,7 +127,7 @@ namespace Dalberex.Modules.Vehicle.Views.Trip.DriverTrip
 
                 TripsList.Events().ItemTapped
                     .Select(x => x.Item as BaseTripsObservable)
-                    .InvokeCommand(ViewModel, x => x.RefreshTripsCommand)
+                    .InvokeCommand(ViewModel, x => x.TripSelectedCommand)
                     .DisposeWith(disposables);
 
                 TripsList.Events().ItemSelected
