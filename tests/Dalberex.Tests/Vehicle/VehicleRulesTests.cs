@@ -128,5 +128,17 @@ namespace Dalberex.Tests.Vehicle
 
             Assert.Contains("10:00", detail.StartTimeFormat);
         }
+
+        [Fact]
+        public void ADisposedDriverTripStopsItsCountdownTimers()
+        {
+            var trip = new BaseTripsObservable(new TripsDriver { TripFrom = DateTime.Today.AddDays(3).ToString("s"), TripTo = DateTime.Today.AddDays(5).ToString("s") });
+
+            ((object)trip as IDisposable)?.Dispose();
+            System.Threading.Thread.Sleep(1500);
+
+            Assert.Equal(string.Empty, trip.FromTripDuration);
+            Assert.Equal(string.Empty, trip.ToTripDuration);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Core.FE.XAM.Enums;
 using Core.FE.XAM.Utilities;
@@ -13,7 +14,7 @@ using ReactiveUI.Fody.Helpers;
 
 namespace Dalberex.Modules.Vehicle.ViewModels.Observables
 {
-    public sealed class BaseTripsObservable : BaseTrip
+    public sealed class BaseTripsObservable : BaseTrip, IDisposable
     {
         #region Properties
 
@@ -48,6 +49,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
         #endregion
 
         public TimeSpan ResponseDuration { get; set; }
+
+        private readonly CompositeDisposable _countdowns = new CompositeDisposable();
 
         #endregion
 
@@ -159,13 +162,13 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                     string.Format(AppResource.days ?? "", tripDurationInDays))
                 .ToPropertyEx(this, vm => vm.TripDuration);
 
-            // A timestamp is emitted once per second, so both countdowns refresh every second; the
-            // first value arrives only after one second, and until then the countdowns stay at
-            // their empty initial value.
+            // A timestamp is emitted once per second, so both countdowns refresh every second until
+            // the trip is disposed; the first value arrives only after one second, and until then
+            // the countdowns stay at their empty initial value.
             IObservable<DateTimeOffset> tenSec = Observable.Interval(TimeSpan.FromSeconds(1))
                 .Timestamp().Select(timestamped => timestamped.Timestamp);
 
-            _ = tenSec.CombineLatest(fromDateObs)
+            tenSec.CombineLatest(fromDateObs)
                 .Select(changed =>
                 {
                     // The target is the calendar date with its time of day removed, so the
@@ -183,9 +186,9 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                                 $"{Math.Round(totalHours)}"))
                             : string.Empty;
                 })
-                .ToPropertyEx(this, vm => vm.FromTripDuration, string.Empty);
+                .ToPropertyEx(this, vm => vm.FromTripDuration, string.Empty).DisposeWith(_countdowns);
 
-            _ = tenSec.CombineLatest(toDateObs)
+            tenSec.CombineLatest(toDateObs)
                 .Select(changed =>
                 {
                     // Same countdown to midnight of the end date. Once that moment has passed,
@@ -201,7 +204,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
                                 Math.Round(totalHours)))
                             : NumbersHandler.ConvertToCurrentCulture($"{0} {AppResource.hours}");
                 })
-                .ToPropertyEx(this, vm => vm.ToTripDuration, string.Empty);
+                .ToPropertyEx(this, vm => vm.ToTripDuration, string.Empty).DisposeWith(_countdowns);
             // Only the first space-separated word of the owner name is kept and joined with the
             // make and model. OwnerName must be non-null here, since Split is called on it
             // directly.
@@ -213,5 +216,10 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Observables
         #endregion
 
         #endregion
+
+        /// <summary>
+        /// Stops both countdown timers; the list that made the trip disposes it when it drops it.
+        /// </summary>
+        public void Dispose() => _countdowns.Dispose();
     }
 }
