@@ -63,7 +63,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Trip.DriverTrip
                 .DisposeWith(Disposal);
 
             _requestsCache.Connect().Transform(booking => new BookingDriver(booking)).ObserveOn(RxApp.MainThreadScheduler).Bind(out _requests).Subscribe().DisposeWith(Disposal);
-            _tripsCache.Connect().Transform(trip => new BaseTripsObservable(trip)).ObserveOn(RxApp.MainThreadScheduler).Bind(out _trips).Subscribe().DisposeWith(Disposal);
+            _tripsCache.Connect().Transform(trip => new BaseTripsObservable(trip)).ObserveOn(RxApp.MainThreadScheduler).Bind(out _trips).DisposeMany().Subscribe().DisposeWith(Disposal);
             _requestsCache.CountChanged.Select(count => count > 0).ToPropertyEx(this, vm => vm.HasRequests).DisposeWith(Disposal);
             _tripsCache.CountChanged.Select(count => count > 0).ToPropertyEx(this, vm => vm.HasTrips).DisposeWith(Disposal);
             this.WhenAnyValue(vm => vm.SelectedIndex, index => index == PendingRequestsSelected || index == AcceptedRequestsSelected).ToPropertyEx(this, vm => vm.IsRequestsSelected).DisposeWith(Disposal);
