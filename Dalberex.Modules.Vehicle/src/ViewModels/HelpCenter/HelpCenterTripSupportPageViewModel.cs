@@ -203,5 +203,14 @@ namespace Dalberex.Modules.Vehicle.ViewModels.HelpCenter
                 userRole = (int)(await _userSettingsManager.GetSettings()).UserRole;
             }
         }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+            // Each driver trip runs its countdown timers until it is disposed.
+            Ongoing.ForEach(trip => trip.Dispose());
+            UpComing.ForEach(trip => trip.Dispose());
+            Completed.ForEach(trip => trip.Dispose());
+        }
     }
 }
