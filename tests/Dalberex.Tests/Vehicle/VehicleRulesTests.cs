@@ -4,8 +4,10 @@ using Dalberex.Modules.Vehicle.Enums;
 using Dalberex.Modules.Vehicle.Enums.Filters;
 using Dalberex.Modules.Vehicle.Models.Specs.Vehicle;
 using Dalberex.Modules.Vehicle.Models.Trips;
+using Dalberex.Modules.Vehicle.Models.Trips.DriverTrips;
 using Dalberex.Modules.Vehicle.Models.Vehicle;
 using Dalberex.Modules.Vehicle.Validations.Rules;
+using Dalberex.Modules.Vehicle.ViewModels.Observables;
 using Xunit;
 using BlockedRange = Core.FE.XAM.Utilities.SelectionRange;
 using SelectionRange = Syncfusion.SfCalendar.XForms.SelectionRange;
@@ -107,6 +109,36 @@ namespace Dalberex.Tests.Vehicle
             Assert.Contains(nameof(BaseTrip.TripCode), changed);
             Assert.Equal(new DateTime(2030, 5, 10), range.StartDate.Date);
             Assert.Equal(new DateTime(2030, 5, 12), range.EndDate.Date);
+        }
+
+        [Fact]
+        public void DriverTripCardsShowTheStartDayAsFromAndTheEndDayAsTo()
+        {
+            var trip = new BaseTripsObservable(new TripsDriver { TripFrom = "2030-05-10T10:00:00", TripTo = "2030-05-14T10:00:00" });
+
+            Assert.Equal("May 10", trip.FromDayMonth);
+            Assert.Equal("May 14", trip.ToDayMonth);
+        }
+
+        [Fact]
+        public void AnOngoingDriverTripThatStartedShowsItsPickupRoundedUpToTheHour()
+        {
+            var pickup = DateTime.Today.AddDays(-1).AddHours(9).AddMinutes(20);
+            var detail = new DriverTripDetail(new DriverTripDetails { TripStatus = (int)TripStatus.Ongoing, TripFrom = pickup.ToString("s"), TripTo = pickup.AddDays(3).ToString("s") });
+
+            Assert.Contains("10:00", detail.StartTimeFormat);
+        }
+
+        [Fact]
+        public void ADisposedDriverTripStopsItsCountdownTimers()
+        {
+            var trip = new BaseTripsObservable(new TripsDriver { TripFrom = DateTime.Today.AddDays(3).ToString("s"), TripTo = DateTime.Today.AddDays(5).ToString("s") });
+
+            ((object)trip as IDisposable)?.Dispose();
+            System.Threading.Thread.Sleep(1500);
+
+            Assert.Equal(string.Empty, trip.FromTripDuration);
+            Assert.Equal(string.Empty, trip.ToTripDuration);
         }
     }
 }
