@@ -39,7 +39,7 @@ namespace Dalberex.Modules.Vehicle.Views
 				.DisposeWith(this.ViewBindings);
 
 			this
-				.WhenAnyObservable(v => v.ViewModel.OpenAddVehicleCommand.CanExecute)
+				.WhenAnyObservable(v => v.ViewModel.OpenGetApprovedScreenCommand.CanExecute)
 				.Subscribe(canExecute => this.GetApprovedButton.ToggleVisibility(canExecute, inactiveOpacity))
 				.DisposeWith(this.ViewBindings);
 

@@ -33,13 +33,13 @@ namespace Dalberex.Modules.Vehicle.Views.DriverPages.Controls
             // run, the button fades to InactiveOpacity instead of disappearing, so the layout
             // stays the same.
             _changeLocation.WhenExecuteChanged(
-                viewModel, vm => vm.OpenPaymentAreaCommand, canExecute =>
+                viewModel, vm => vm.OpenBrowseCarsCommand, canExecute =>
                     Core.FE.XAM.Utilities.VisualElementUtilities.ToggleVisibility(
                         OpenBrowseCarsButton, canExecute, InactiveOpacity))
                 .DisposeWith(disposable);
 
             _changeLocation.WhenExecuteChanged(
-                viewModel, vm => vm.OpenInspectionAreaCommand, canExecute =>
+                viewModel, vm => vm.OpenEndTripInstructionCommand, canExecute =>
                     Core.FE.XAM.Utilities.VisualElementUtilities.ToggleVisibility(
                         OpenEndTripInstructionButton, canExecute, InactiveOpacity))
                 .DisposeWith(disposable);
