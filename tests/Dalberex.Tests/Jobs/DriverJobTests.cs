@@ -393,7 +393,7 @@ namespace Dalberex.Tests.Jobs
             See("Trips non caps");
 
             Phone.Link("https://dalberex.example/link?type=get-verified");
-            See("VerifyAccountPage");
+            See("VerifyAccountPage", "picker IdentityTypePicker = \"Passport\"");
             Phone.Tap("IdentityTypePicker");
             Phone.Answer("Passport");
 

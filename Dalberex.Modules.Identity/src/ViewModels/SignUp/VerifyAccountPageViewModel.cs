@@ -59,7 +59,7 @@ namespace Dalberex.Modules.Identity.ViewModels.SignUp
         /// 0 selects national ID and 1 selects passport, matching the order of IdentityTypes. -1
         /// means no type is selected and lets the profile pre-fill choose one.
         /// </summary>
-        [Reactive] public int SelectedIdentityTypeIndex { get; set; }
+        [Reactive] public int SelectedIdentityTypeIndex { get; set; } = -1;
 
         [Reactive] public ObservableCollection<BaseLookup> IdentityTypes { get; set; }
 
