@@ -34,7 +34,12 @@ namespace Dalberex.Modules.Vehicle.ViewModels.AddVehicle.Commands
                 Features = Context.AddVehicle.Features
             };
 
-            await Context.VehicleService.AddVehicleFeatures(features);
+            var response = await Context.VehicleService.AddVehicleFeatures(features);
+            // A response that is not a success leaves the page open, without going on to pricing.
+            if (response == null || response.SuccessCode != 0 || string.IsNullOrWhiteSpace(response.Data))
+            {
+                return;
+            }
 
             await Context.NavigationService.NavigateAsync("Vehicle_Pricing", new NavigationParameters
             {
