@@ -1539,6 +1539,7 @@ namespace Dalberex.Modules.Vehicle.ViewModels.Booking.DriverBooking
                         SetTripPreferencesProperties(vehicleDetail.TripPreferences ?? tripPreferences);
                         vehicleCode = vehicleDetail.VehicleCode;
                         license = vehicleDetail.License;
+                        VehicleDetails = vehicleDetail;
                         break;
                     case BrowseVehicleDetails vehicleDetails:
                         SetTripPreferencesProperties(vehicleDetails.TripPreferences ?? tripPreferences);
