@@ -38,7 +38,11 @@ namespace Dalberex.Host
             Device.SetFlags(Array.Empty<string>());
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesStore());
-            RxApp.MainThreadScheduler = new SynchronizationContextScheduler(loop.Context, false);
+            var mainThreadScheduler = new SynchronizationContextScheduler(loop.Context, false);
+            RxApp.MainThreadScheduler = mainThreadScheduler;
+            // Under a test runner ReactiveUI keeps this scheduler per thread, so the main loop's own
+            // thread is given it too, as the app's main thread has it on a device.
+            loop.Invoke(() => RxApp.MainThreadScheduler = mainThreadScheduler);
         }
 
         internal static void Record(string call)

@@ -132,8 +132,8 @@ namespace Dalberex.Modules.Vehicle.ViewModels.DriverPages
 
             // One-second tick that drives the countdown, the extend-availability check and the
             // response timer. Each CombineLatest subscribes to its own timer, so there are three
-            // independent tick sources.
-            var interval = Observable.Interval(TimeSpan.FromSeconds(1));
+            // independent tick sources; all of them tick on the main thread.
+            var interval = Observable.Interval(TimeSpan.FromSeconds(1), RxApp.MainThreadScheduler);
 
             tripDetailsWithDetailsObservable
                 .Select(tripDetails => tripDetails?.OdometerAtStart)
